@@ -1,0 +1,34 @@
+using System;
+using System.Windows;
+using weldavia.Core;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.IO.IsolatedStorage;
+using weldavia.SL.Controls;
+
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events
+{
+	public sealed class EventsDetail : EventsNodeControl
+	{
+		#region Class Variables
+
+		private Boolean _isOpened = false;
+
+		#endregion
+
+		#region Class Functions
+
+		public EventsDetail() : base()
+		{
+			this.InitializeComponent();
+		}
+
+		public void InitializeComponent()
+		{
+			if (this._isOpened) { return; }
+			this._isOpened = true;
+			Application.LoadComponent(this, new Uri("/1984;component/Resources/Styles/Cameras/SceneDetailStyles.xaml", UriKind.Relative));
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,18 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Automation;
+using go1984Silverlight.ViewModels.NodeBase;
+
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events
+{
+	public class EventsNodeControl : NodeControl<EventsNode>
+	{
+		#region Constructors
+
+		public EventsNodeControl() : base()
+		{
+			
+		}
+		#endregion
+	}
+}

@@ -1,0 +1,475 @@
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using System.Windows.Threading;
+using go1984Silverlight.ViewModels.NodeBase;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene;
+using weldavia.SL.Controls;
+using System;
+using go1984Silverlight.ViewModels.Tree.Views;
+using weldavia.SL.Core;
+
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
+{
+    public sealed partial class CameraNode : NodeParentNodeChildBase<CamerasNode, CameraNode, MonthNode>
+    {
+        private double aspectRatio;
+        private bool isLoaded;
+        private bool isSelected;
+        private bool isOverlapped;
+        private bool isEnabled;
+        private bool isBusy;
+        private bool diagonalMoveEnabled;
+        private bool isRecording;
+        private bool focusValueDisplayed;
+        private bool irisValueDisplayed;
+        private bool clickPtEnabled;
+        private string preset1Text;
+        private string baseUrl;
+        private string preset3Text;
+        private string preset6Text;
+        private string password;
+        private string preset8Text;
+        private string preset9Text;
+        private string preset10Text;
+        private string preset11Text;
+        private string errorMessage;
+        private string preset15Text;
+        private string lastFrameKey;
+        private bool activeFlag;
+        private int frameCount;
+        private bool isRefreshing;
+        private string displayText;
+        private Stream imageStream;
+        private string fpsText;
+        private WriteableBitmap fullBitmapValue;
+        private RemanentProperty<bool> clientPtzPinnedProperty;
+        private RemanentProperty<bool> clientRecordingPtzPinnedProperty;
+        private NodeDelegateCommand ptzLeftUpCommand;
+        private NodeDelegateCommand ptzRightUpCommand;
+        private NodeDelegateCommand playCommand;
+        private NodeDelegateCommand ptzRightCommand;
+        private NodeDelegateCommand replayCommand;
+        private NodeDelegateCommand nextCommand;
+        private PtzCommandSentHandler ptzCommandSentHandler;
+        private NodeDelegateCommand preset1Command;
+        private DelegateCommand preset3Command;
+        private NodeDelegateCommand preset4Command;
+        private DelegateCommand preset5Command;
+        private NodeDelegateCommand preset6Command;
+        private NodeDelegateCommand focusNearCommand;
+        private NodeDelegateCommand focusFarCommand;
+        private NodeDelegateCommand preset12Command;
+        private NodeDelegateCommand preset14Command;
+        private NodeDelegateCommand preset16Command;
+        private bool isFpsStarted;
+        private List<string> frameLog;
+        private DispatcherTimer fpsTimer;
+        private DispatcherTimer motionTimer;
+        private bool isEnabled2;
+        private bool isExiting;
+        private ViewsNodeControl.ViewState controlState;
+
+        #region FPS
+        void OnFpsTick(object sender, EventArgs e)
+        {
+            FPS = GetPriority().ToString();
+            SetPriority(0);
+        }
+
+        protected DispatcherTimer FPSTimer
+        {
+            get { return fpsTimer; }
+            set { fpsTimer = value; }
+        }
+        #endregion FPS
+
+        #region Id
+
+        public override string Id
+        {
+            get
+            {
+                return base.Id;
+            }
+            protected internal set
+            {
+                if (base.Id != value)
+                {
+                    base.Id = value;
+                }
+            }
+        }
+
+        #endregion Id
+
+        #region CustomTreeItemControlType
+
+        protected internal override Type CustomTreeItemControlType
+        {
+            get { return typeof(CameraTreeItem); }
+        }
+
+        #endregion CustomTreeItemControlType
+
+        public CameraNode()
+            : base(false, false, false, false, false, false)
+        {
+            controlState = new ViewsNodeControl.ViewState();
+            controlState.Scenes = new List<Scene>();
+            controlState.ScaleFactor = 1;
+            displayText = string.Empty;
+            controlState.StartTime = DateTime.Now;
+            controlState.TimeText = string.Empty;
+            controlState.LastUpdated = DateTime.Now;
+
+            ImageSource = ImageResources.GetImage("CamIcon");
+            SetAspectRatio(100.0 / 75.0);
+
+            ZoomAnimator = new ZoomAnimator();
+            CanBeOverlapped = true;
+            StretchMenuItems = new ObservableCollection<MenuItem>();
+            AddToMenuItems(StretchUniformCommand, StretchMenuItems);
+            AddToMenuItems(StretchUniformToFillCommand, StretchMenuItems);
+            AddToMenuItems(SaveImageCommand, null);
+
+            IsMotionMode = true;
+
+            LoadSnapshotAsync(go1984Silverlight.ViewModels.Model.NoImageStream, false);
+
+            var t = new DispatcherTimer();
+            t.Interval = TimeSpan.FromMilliseconds(20);
+            SetMotionTimer(t);
+            GetMotionTimer().Tick += new EventHandler(ApplyMotionDimming);
+            GetMotionTimer().Start();
+
+            FPSTimer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
+            FPSTimer.Tick += OnFpsTick;
+            FPSTimer.Start();
+        }
+
+        #region Fps
+
+        public event FpsHandler Fps;
+
+        internal void OnFps(FpsEventArgs e)
+        {
+            if (Fps != null)
+                Fps.Invoke(this, e);
+        }
+
+        #endregion Fps
+
+        #region Refresh
+
+        internal override void Refresh()
+        {
+            base.Refresh();
+            RefreshScenesAsync();
+        }
+
+        #endregion Refresh
+
+        #region ReplayAvailable
+
+        public bool ReplayAvailable
+        {
+            get
+            {
+                return controlState.IsAnimating;
+            }
+            set
+            {
+                if (value != ReplayAvailable)
+                {
+                    controlState.IsAnimating = value;
+                    NotifyPropertyChanged("ReplayAvailable");
+                }
+            }
+        }
+
+        #endregion ReplayAvailable
+
+        #region ReplayManager
+
+        public ReplayManager ReplayManager
+        {
+            get
+            {
+                return Model.Root.ReplayManager;
+            }
+        }
+
+        #endregion
+
+        void ApplyMotionDimming(object sender, EventArgs e)
+        {
+            if (SuppressDimm == false)
+            {
+                MotionOpacity = Math.Max(Model.Root.DimmValue, MotionOpacity - 0.01);
+            }
+        }
+
+        private DispatcherTimer GetMotionTimer()
+        {
+            return motionTimer;
+        }
+
+        private void SetMotionTimer(DispatcherTimer value)
+        {
+            motionTimer = value;
+        }
+
+        public ServerNode Server
+        {
+            get
+            {
+                return MasterParent.MasterParent;
+            }
+        }
+
+        #region StretchMenuItems
+
+        public ObservableCollection<MenuItem> StretchMenuItems
+        {
+            get
+            {
+                return controlState.ContextMenuItems;
+            }
+            private set
+            {
+                controlState.ContextMenuItems = value;
+            }
+        }
+
+        #endregion
+
+        #region ZoomAnimator
+
+        public ZoomAnimator ZoomAnimator
+        {
+            get
+            {
+                return controlState.Animator;
+            }
+            set
+            {
+                if (value != ZoomAnimator)
+                {
+                    controlState.Animator = value;
+                    NotifyPropertyChanged("ZoomAnimator");
+                }
+            }
+        }
+
+        #endregion
+
+        #region RecordingThumbWidthRemanentProperty
+
+        public RemanentProperty<int> RecordingThumbWidthRemanentProperty
+        {
+            get
+            {
+                if (controlState.RememberedIndex == null)
+                {
+                    controlState.RememberedIndex = new RemanentProperty<int>(this, "RecordingThumbWidth", 240, true, 0, false, (int x, int y) => Math.Min(800, Math.Max(80, y)), OnRecordingThumbWidthChanged, true);
+                }
+                return controlState.RememberedIndex;
+            }
+        }
+
+        private void OnRecordingThumbWidthChanged(int p, int value)
+        {
+            NotifyPropertyChanged("RecordingThumbWidth");
+            NotifyPropertyChanged("RecordingThumbHeight");
+        }
+
+        #endregion
+
+        #region RecordingThumbWidth
+        public int RecordingThumbWidth
+        {
+            get
+            {
+                return RecordingThumbWidthRemanentProperty.Value;
+            }
+            set
+            {
+                RecordingThumbWidthRemanentProperty.Value = value;
+            }
+        }
+
+        #endregion
+
+        #region AspectRatio
+
+        private double GetAspectRatio()
+        {
+            return aspectRatio;
+        }
+
+        private void SetAspectRatio(double value)
+        {
+            if (Math.Abs(value - GetAspectRatio()) > 0)
+            {
+                aspectRatio = value;
+                NotifyPropertyChanged("AspectRatio");
+                NotifyPropertyChanged("RecordingThumbHeight");
+            }
+        }
+
+        #endregion
+
+        #region RecordingThumbHeight
+        public int RecordingThumbHeight
+        {
+            get
+            {
+                return Convert.ToInt32(RecordingThumbWidth / GetAspectRatio());
+            }
+        }
+        #endregion
+
+        #region IsExpanded
+        private bool GetIsExpanded()
+        {
+            return controlState.HasContextMenu;
+        }
+
+        private void SetIsExpanded(bool value)
+        {
+            controlState.HasContextMenu = value;
+        }
+
+        #endregion
+
+        #region ModelBitmap
+
+        public WriteableBitmap ModelBitmap
+        {
+            get
+            {
+                return controlState.Thumbnail;
+            }
+            set
+            {
+                if (value != ModelBitmap)
+                {
+                    controlState.Thumbnail = value;
+                    NotifyPropertyChanged("ModelBitmap");
+                }
+            }
+        }
+
+        #endregion
+
+        #region Scenes
+
+        public List<Scene> Scenes
+        {
+            get
+            {
+                return controlState.Scenes;
+            }
+        }
+
+        #endregion
+
+        #region AddScene
+
+        void AddScene(DateTime weekItemDateTime, DateTime itemDate, int eventCount, bool isArchive)
+        {
+            MonthNode parentMonth;
+            DayNode parentDay;
+            Scene item;
+            parentMonth = GetOrCreateMonth(weekItemDateTime);
+            parentDay = parentMonth.FindOrAddDay(weekItemDateTime);
+            item = new Scene(this, weekItemDateTime, itemDate, eventCount, !isArchive);
+
+            Scenes.Add(item);
+            parentDay.AddScene(item);
+        }
+
+        Scene InsertScene(DateTime weekItemDateTime, DateTime itemDate, int eventCount, bool isArchive)
+        {
+            MonthNode parentMonth;
+            DayNode parentDay;
+            Scene item;
+            parentMonth = GetOrCreateMonth(weekItemDateTime);
+            parentDay = parentMonth.FindOrAddDay(weekItemDateTime);
+            item = new Scene(this, weekItemDateTime, itemDate, eventCount, !isArchive);
+
+            Scenes.Insert(0, item);
+            parentDay.InsertScene(item);
+            parentMonth.DoRefresh();
+
+            return item;
+        }
+
+        #endregion
+
+        #region FirstScene
+
+        private Scene GetFirstScene()
+        {
+            return System.Linq.Enumerable.FirstOrDefault(Scenes);
+        }
+
+        #endregion
+
+        #region DisplayText
+
+        private string GetDisplayText()
+        {
+            return Server.BuildRequestUrl("camera=" + Text);
+        }
+
+        #endregion
+
+        #region CanManualFocus
+
+        public bool CanManualFocus
+        {
+            get
+            {
+                return controlState.IsExpanded;
+            }
+            set
+            {
+                if (value != CanManualFocus)
+                {
+                    controlState.IsExpanded = value;
+                    NotifyPropertyChanged("CanManualFocus");
+                }
+            }
+        }
+
+        #endregion
+
+        #region IsPtz
+        public bool IsPtz
+        {
+            get
+            {
+                return controlState.IsSelected;
+            }
+            set
+            {
+                if (value != IsPtz)
+                {
+                    controlState.IsSelected = value;
+                    NotifyPropertyChanged("IsPtz");
+                }
+            }
+        }
+
+        #endregion
+
+    }
+}

@@ -1,0 +1,17 @@
+namespace go1984Silverlight.ViewModels.Tree.Servers
+{
+	using System.IO.IsolatedStorage;
+	using System.Windows;
+	using System.Windows.Media.Animation;
+	using go1984Silverlight.ViewModels.Tree.Servers.Server;
+	using go1984Silverlight.ViewModels.NodeBase;
+
+	public class ServersNodeControl : NodeControl<ServersNode>
+	{
+		internal bool IsInitialized;
+
+		public ServersNodeControl()
+		{
+		}
+	}
+}

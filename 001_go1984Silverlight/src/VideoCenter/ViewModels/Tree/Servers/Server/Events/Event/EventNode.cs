@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Controls;
+using go1984Silverlight.UserControls;
+using go1984Silverlight.ViewModels.NodeBase;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera;
+using weldavia.Core;
+using weldavia.SL.Core;
+using weldavia.SL.Controls;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+using go1984Silverlight.ViewModels.Tree.Views.View.ViewControls;
+using System.Windows.Media.Imaging;
+using System.Windows.Threading;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Events;
+
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event
+{
+  public sealed class EventNode : NodeParentNodeChildBase<EventsNode, EventNode, NodeBase.NodeBase>
+  {
+    bool isOn;
+    public EventNode()
+      : base(false, false, false, false, false,false)
+    {
+      AddToMenuItems(OnCommand);
+      AddToMenuItems(OffCommand);
+
+    }
+
+    protected internal override Type CustomTreeItemControlType
+    {
+      get
+      {
+        return typeof(EventTreeItem);
+      }
+    }
+
+
+    ServerNode GetServerNode()
+    {
+      return this.MasterParent.MasterParent;
+    }
+
+
+    public bool Value
+    {
+      get { return isOn; }
+      set
+      {
+        if (value == Value) return;
+        isOn = value;
+        NotifyPropertyChanged("Value");
+      }
+    }
+
+    async void SendEventAsync(bool value)
+    {
+      try
+      {
+        DateTime now = go1984Silverlight.Pages.Home.CurrentTimestamp(384, 495);
+        string requireWtOrMtString =  await RequestStringAsync(GetServerNode().BuildUrl("VC,cm:GetBaseRow,9,1,9559827,0,22,12,31,mi:Port,29,10,mi:UserSessionId,17,13,st:," + Text + ",1,3," + (value?",1":",2") + ",-1,-1,0,23,'d',0," + go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.SceneImageInfo.ComputeTicksKey(ref now, 73, 46)));
+        Value = value;
+      }
+      catch (Exception ex)
+      {
+        Log(LogLevel.Error, "Switching event " + Text + " failed: " + ex.Message, null);
+      }
+    }
+   
+    public NodeDelegateCommand OnCommand
+    {
+      get
+      {
+        return onCommand ?? (onCommand = new NodeDelegateCommand(this, true,
+        (_) =>
+        {
+          SendEventAsync(true);
+        },
+       (_) =>
+       {
+         return true;
+       }, Text+" ON", "Prepínač AUTOSTART"));
+      }
+    }
+    NodeDelegateCommand onCommand;
+    NodeDelegateCommand offCommand;
+    public NodeDelegateCommand OffCommand
+    {
+      get
+      {
+        return offCommand ?? (offCommand = new NodeDelegateCommand(this, true,
+        (_) =>
+        {
+          SendEventAsync(false);
+        },
+       (_) =>
+       {
+         return true;
+       }, Text + " OFF", "Prepínač AUTOSTART"));
+
+      }
+    }
+
+    internal sealed class ServersViewState
+    {
+      internal NodeBase.NodeBase Node;
+      internal ObservableCollection<CameraNode> Cameras;
+      internal long Ticks;
+      internal string Name;
+      internal RemanentProperty<bool> AutoRefresh;
+      internal RemanentProperty<double> ZoomLevel;
+      internal RemanentProperty<bool> ShowEvents;
+      internal RemanentProperty<bool> ShowAlerts;
+      internal RemanentProperty<double> ScrollOffset;
+      internal NodeDelegateCommand RefreshCommand;
+      internal NodeDelegateCommand AddCommand;
+      internal NodeDelegateCommand RemoveCommand;
+      internal NodeDelegateCommand EditCommand;
+      internal NodeDelegateCommand ExportCommand;
+      internal NodeDelegateCommand ReloadCommand;
+      internal bool IsLoaded;
+      internal NodeDelegateCommand ClearCommand;
+      internal NodeDelegateCommand SelectCommand;
+      internal Dictionary<string, BitmapImage> ImageCache;
+      internal CheckProperty SelectionCheck;
+      internal InfoRow RowHeader;
+      internal DispatcherTimer RefreshTimer;
+      internal InfoRow FooterRow;
+      internal InfoRow DetailRow;
+      internal InfoRow SummaryRow;
+      internal InfoRow ToolbarRow;
+      internal System.Windows.Controls.TreeView ServerTree;
+      internal ICollectionView CameraView;
+      internal ServersNode ServersRoot;
+      internal bool IsExpanded;
+      internal bool IsSelected;
+      internal bool IsReadOnly;
+    }
+  }
+}

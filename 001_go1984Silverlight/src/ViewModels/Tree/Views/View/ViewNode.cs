@@ -1,0 +1,459 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using System.Windows.Media.Imaging;
+using System.Xml.Linq;
+using go1984Silverlight.ViewModels.NodeBase;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera;
+using System.Linq;
+using weldavia.SL.Controls;
+using go1984Silverlight.ViewModels.Tree.Views.View.ViewControls;
+using weldavia.SL.Core;
+using System.IO;
+using System.Windows.Controls.Primitives;
+using weldavia.Core;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Events;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day;
+
+namespace go1984Silverlight.ViewModels.Tree.Views.View
+{
+    public sealed partial class ViewNode : NodeParentNodeChildBase<ViewsNode, ViewNode, NodeBase.NodeBase>
+    {
+        public override void LoadFrom(XElement element)
+        {
+            base.LoadFrom(element);
+            if (ShowOnStartup)
+                ShowWindowCommand.ExecuteIfCan(null);
+            foreach (ViewControl vc in this.AdornableContainer.AdornableControls.Where(it => it is ViewControl).Select(it => it as ViewControl))
+                vc.ViewNode = this;
+        }
+
+        public static Dictionary<string,Type> ViewControls
+        {
+            get
+            {
+                return viewControlTypes ?? ( viewControlTypes = new Dictionary<string,Type>() );
+            }
+        }
+
+        public string SelectedViewControl
+        {
+            get
+            {
+                return viewState.Title;
+            }
+            set
+            {
+                if (value != SelectedViewControl)
+                {
+                    if (null == value)
+                        return;
+                    viewState.Title = value;
+                    NotifyPropertyChanged("SelectedViewControl");
+                }
+            }
+        }
+
+        public ViewControl CreateSelectedViewControl()
+        {
+            if ( SelectedViewControl == null)
+                throw new InvalidOperationException("The property values of the View Control must be set before calling this method.");
+            return Activator.CreateInstance(ViewControls[SelectedViewControl]) as ViewControl;
+        }
+
+        public RemanentProperty<double> WidthRemanentProperty
+        {
+            get
+            {
+                if (viewState.ZoomProperty == null)
+                    viewState.ZoomProperty =
+                        new RemanentProperty<double>
+                        (
+                            this,
+                            GetType().Name + "WidthRemanentProperty",
+                            1024d,
+                            true,
+                            0,
+                            false,
+                            null,
+                            null,
+                            true
+                        );
+                return viewState.ZoomProperty;
+            }
+        }
+        public double Width
+        {
+            get
+            {
+                return WidthRemanentProperty.Value;
+            }
+            set
+            {
+                WidthRemanentProperty.Value = value;
+            }
+        }
+
+        public RemanentProperty<double> HeightRemanentProperty
+        {
+            get
+            {
+                if (heightProperty == null)
+                    heightProperty =
+                        new RemanentProperty<double>
+                        (
+                            this,
+                            GetType().Name + "HeightRemanentProperty",
+                            768d,
+                            true,
+                            0,
+                            false,
+                            null,
+                            null,
+                            true
+                        );
+                return heightProperty;
+            }
+        }
+        public double Height
+        {
+            get
+            {
+                return HeightRemanentProperty.Value;
+            }
+            set
+            {
+                HeightRemanentProperty.Value = value;
+            }
+        }
+
+        public RemanentProperty<double> LeftRemanentProperty
+        {
+            get
+            {
+                if (leftProperty == null)
+                    leftProperty =
+                        new RemanentProperty<double>
+                        (
+                            this,
+                            GetType().Name + "LeftRemanentProperty",
+                            100d,
+                            true,
+                            0,
+                            false,
+                            null,
+                            null,
+                            true
+                        );
+                return leftProperty;
+            }
+        }
+        public double Left
+        {
+            get
+            {
+                return LeftRemanentProperty.Value;
+            }
+            set
+            {
+                LeftRemanentProperty.Value = value;
+            }
+        }
+
+        public RemanentProperty<double> TopRemanentProperty
+        {
+            get
+            {
+                if (replayZoomRemanent == null)
+                    replayZoomRemanent =
+                        new RemanentProperty<double>
+                        (
+                            this,
+                            GetType().Name + "TopRemanentProperty",
+                            100d,
+                            true,
+                            0,
+                            false,
+                            null,
+                            null,
+                            true
+                        );
+                return replayZoomRemanent;
+            }
+        }
+        public double Top
+        {
+            get
+            {
+                return TopRemanentProperty.Value;
+            }
+            set
+            {
+                TopRemanentProperty.Value = value;
+            }
+        }
+
+        public RemanentProperty<string> TitleRemanentProperty
+        {
+            get
+            {
+                if (viewState.NameProperty == null)
+                    viewState.NameProperty =
+                        new RemanentProperty<string>
+                        (
+                            this,
+                            GetType().Name + "TitleRemanentProperty",
+                            GetType().Name,
+                            true,
+                            0,
+                            false,
+                            null,
+                            null,
+                            true
+                        );
+                return viewState.NameProperty;
+            }
+        }
+        public string Title
+        {
+            get
+            {
+                return TitleRemanentProperty.Value;
+            }
+            set
+            {
+                TitleRemanentProperty.Value = value;
+            }
+        }
+
+        public RemanentProperty<bool> TopMostRemanentProperty
+        {
+            get
+            {
+                if (allowReplayModeRemanent == null)
+                    allowReplayModeRemanent =
+                        new RemanentProperty<bool>
+                        (
+                            this,
+                            GetType().Name + "TopMostRemanentProperty",
+                            false,
+                            true,
+                            0,
+                            false,
+                            null,
+                            null,
+                            true
+                        );
+                return allowReplayModeRemanent;
+            }
+        }
+        public bool TopMost
+        {
+            get
+            {
+                return TopMostRemanentProperty.Value;
+            }
+            set
+            {
+                TopMostRemanentProperty.Value = value;
+            }
+        }
+
+        public RemanentProperty<bool> HasBorderRemanentProperty
+        {
+            get
+            {
+                if (autoReplayModeRemanent == null)
+                    autoReplayModeRemanent =
+                        new RemanentProperty<bool>
+                        (
+                            this,
+                            GetType().Name + "HasBorderRemanentProperty",
+                            true,
+                            true,
+                            0,
+                            false,
+                            null,
+                            null,
+                            true
+                        );
+                return autoReplayModeRemanent;
+            }
+        }
+        public bool HasBorder
+        {
+            get
+            {
+                return HasBorderRemanentProperty.Value;
+            }
+            set
+            {
+                HasBorderRemanentProperty.Value = value;
+            }
+        }
+
+        public RemanentProperty<bool> ShowOnStartupRemanentProperty
+        {
+            get
+            {
+                if (viewState.VisibleProperty == null)
+                    viewState.VisibleProperty =
+                        new RemanentProperty<bool>
+                        (
+                            this,
+                            GetType().Name + "ShowOnStartupRemanentProperty",
+                            false,
+                            true,
+                            0,
+                            false,
+                            null,
+                            null,
+                            true
+                        );
+                return viewState.VisibleProperty;
+            }
+        }
+        public bool ShowOnStartup
+        {
+            get
+            {
+                return ShowOnStartupRemanentProperty.Value;
+            }
+            set
+            {
+                ShowOnStartupRemanentProperty.Value = value;
+            }
+        }
+
+        public RemanentProperty<string> BackgroundImageNameRemanentProperty
+        {
+            get
+            {
+                if (backgroundImageNameProperty == null)
+                    backgroundImageNameProperty =
+                        new RemanentProperty<string>
+                        (
+                            this,
+                            GetType().Name + "BackgroundImageNameRemanentProperty",
+                            string.Empty,
+                            true,
+                            0,
+                            false,
+                            null,
+                            RefreshAsync,
+                            true
+                        )
+                        {
+                            GetCustomInplacePropertyEditor = CreateRemoteImageSelector,
+                            CallPropertyEditor = it =>
+                            {
+                                OpenFileDialog dialog = new OpenFileDialog
+                                {
+                                    Filter = string.Join
+                                    (
+                                        string.Empty,
+
+                                        new string[]
+                                        { 
+                                            "Image Files (*.BMP;*.EMF;*.GIF;*.ICO;*.JPG;*.JPE;*.JPEG;*.PNG;*.TIF;*.TIFF;*.WMF)|*.BMP;*.EMF;*.GIF;*.ICO;*.JPG;*.JPE;*.JPEG;*.PNG;*.TIF;*.TIFF;*.WMF", 
+                                            "|",
+                                            "Bitmap Files (*.BMP)",
+                                            "|",
+                                            "*.BMP",
+                                            "|",
+                                            "MS Enhanced Metafiles (*.EMF)",
+                                            "|",
+                                            "*.EMF",
+                                            "|",
+                                            "Graphics Interchange Format Files (*.GIF)",
+                                            "|",
+                                            "*.GIF",
+                                            "|",
+                                            "Icon Files (*.ICO)",
+                                            "|",
+                                            "*.ICO",
+                                            "|",
+                                            "JPEG Files (*.JPG;*.JPE;*.JPEG)",
+                                            "|",
+                                            "*.JPG;*.JPE;*.JPEG",
+                                            "|",
+                                            "Portable Network Graphics Files (*.PNG)",
+                                            "|",
+                                            "*.PNG",
+                                            "|",
+                                            "Tag Image File Format Files (*.TIF;*.TIFF)",
+                                            "|",
+                                            "*.TIF;*.TIFF",
+                                            "|",
+                                            "MS Windows Metafiles (*.WMF)",
+                                            "|",
+                                            "*.WMF"
+                                        }
+                                    )
+                                };
+                                if (dialog.ShowDialog() != true)
+                                    return null;
+                                byte[] bytes;
+                                using (Stream stream = dialog.File.OpenRead())
+                                {
+                                    bytes = new byte[stream.Length];
+                                    stream.Read(bytes, 0, (int) stream.Length);
+                                }
+                                string fileName = string.Empty;
+                                IsUploading = true;
+
+                                try
+                                {
+                                    fileName = System.IO.Path.GetFileName(dialog.File.Name);
+                                    CacheBackgroundImage(fileName, new System.IO.MemoryStream(bytes));
+                                }
+                                finally
+                                {
+                                    IsUploading = false;
+                                }
+                                App.Model.Root.UploadImageAsync(NodeBase.NodeBase.ServiceResourcesFolder + "/DayViewImages/" + fileName, bytes).ContinueWith
+                                (
+                                    uploadTask =>
+                                    {
+                                    }
+                                );
+                                return null;
+                            }
+                        };
+                return backgroundImageNameProperty;
+            }
+        }
+        public string BackgroundImageName
+        {
+            get
+            {
+                return BackgroundImageNameRemanentProperty.Value;
+            }
+            set
+            {
+                BackgroundImageNameRemanentProperty.Value = value;
+            }
+        }
+        private bool IsUploading
+        {
+            get
+            {
+                return viewState.IsCaptured;
+            }
+            set
+            {
+                viewState.IsCaptured = value;
+            }
+        }
+        private void CacheBackgroundImage(string imageID, Stream imageStream)
+        {
+            BitmapImage image = new BitmapImage();
+            image.SetSource(imageStream);
+            BackgroundImage = image;
+            if (App.Model.Root.RemoteImages.ContainsKey(imageID) == false)
+                App.Model.Root.RemoteImages.Add(imageID, BackgroundImage);
+        }
+    }
+}

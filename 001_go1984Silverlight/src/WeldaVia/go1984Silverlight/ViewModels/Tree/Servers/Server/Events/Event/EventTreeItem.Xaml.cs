@@ -1,0 +1,24 @@
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event
+{
+    using System;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Ink;
+    using System.Windows.Media.Animation;
+    
+    public sealed class EventTreeItem : EventNodeControl
+    {
+        public EventTreeItem()
+        {
+            // Required to initialize variables
+            this.InitializeComponent();
+        }
+    
+        public void InitializeComponent()
+        {
+            if (this.isActive) return;
+            this.isActive = true;
+            Application.LoadComponent(this, new Uri("/Settings;component/ViewModels/Tree/Servers/Server/Events/Event/EventTreeItem.Xaml", UriKind.Relative));
+        }
+    }
+}

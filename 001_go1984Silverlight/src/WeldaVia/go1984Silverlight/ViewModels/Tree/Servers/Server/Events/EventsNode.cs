@@ -1,0 +1,60 @@
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events
+{
+    using System.Linq;
+    using System.Windows;
+    using global::Resources;
+    using go1984Silverlight.ViewModels.NodeBase;
+    using go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event;
+    using weldavia.SL.Core;
+    
+    /// <summary>
+    ///     Events node inheriting from the node object
+    /// </summary>
+    public sealed class EventsNode : NodeParentNodeChildBase<ServerNode, EventsNode, EventNode>
+    {
+        public EventsNode()
+            : base(false, false, false, true, false, false)
+        {
+            this.Text = BackgroundStrings.EVENTS;
+            this.ImageSource = Settings.iEvents;
+        }
+    
+        /// <summary>
+        ///     Id for this node control
+        /// </summary>
+        /// <remarks>
+        ///     In order to use this property it needs to be implemented on the node control according to the following pattern:
+        ///     <code>
+        ///   public override string Id
+        ///   {
+        ///     get
+        ///     {
+        ///       return this.EventsNode.Id;
+        ///     }
+        ///     protected internal set
+        ///     {
+        ///       if (value == this.Id) return;
+        ///       throw new InvalidOperationException(this + "." + StringManager.Get("ID_IS_READ_ONLY", "read only"));
+        ///     }
+        ///   }
+        /// </code>
+        /// </remarks>
+        public override string Id
+        {
+            get
+            {
+                return System.IO.Path.Combine(this.ResolveFolderNode().Id, "Events");
+            }
+    
+            protected internal set
+            {
+                if (value == this.Id)
+                {
+                    return;
+                }
+    
+                throw new System.InvalidOperationException("ID_IS_READ_ONLY" + this.GetType());
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Events;
+
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server
+{
+    public enum ConnectionState
+    {
+        Disconnected = 0, 
+        Connecting, 
+        Disconnecting, 
+        Reconnecting, 
+        Connected
+    }
+}

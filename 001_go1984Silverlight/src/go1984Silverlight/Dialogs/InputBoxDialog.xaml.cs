@@ -1,0 +1,23 @@
+using System.Diagnostics.CodeAnalysis;
+using System.Windows;
+using System.Windows.Controls;
+using go1984Silverlight.Classes;
+using weldavia.SL.Controls;
+using weldavia.SL.Core;
+
+namespace go1984Silverlight.Dialogs
+{
+     public sealed partial class InputBoxDialog : FocusUserControl
+     {
+          public InputBoxDialog()
+          {
+               InitializeComponent();
+               FocusElements.AddLast(InputTextBox);
+          }
+
+          public override bool FocusInit()
+          {
+               return InputTextBox.Focus();
+          }
+     }
+}

@@ -1,0 +1,44 @@
+using System;
+using weldavia.SL.Core;
+
+namespace go1984Silverlight.ViewModels.NodeBase
+{
+    /// <summary>
+    /// Delegate commands for a node of the tree
+    /// </summary>
+    public sealed class NodeDelegateCommand : DelegateCommand
+    {
+        private IModified node;
+        private bool isPublic;
+        /// <summary>
+        /// Bound Node<see cref="NodeBase"/>
+        /// </summary>
+        public NodeBase Node
+        {
+            get { return (NodeBase)node; }
+            private set { node = value; }
+        }
+
+        public bool IsPublic
+        {
+            get { return isPublic; }
+            private set { isPublic = value; }
+        }
+
+        public NodeDelegateCommand(NodeBase node, bool isPublic, Action<object> executeAction, Func<object, bool> canExecute, string text, string imagename = null)
+            : base(executeAction, canExecute, text, imagename)
+        {
+            Node = node;
+            IsPublic = isPublic;
+            if (App.Model != null && App.Model.PublicDelegateCommandsChanged != null) Node.Dispatcher.BeginInvoke(App.Model.PublicDelegateCommandsChanged);
+        }
+
+        public string FullText
+        {
+            get
+            {
+                return Node.FullText + "/" + go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event.EventNode.GetCommandText<DelegateCommand>(this, 670, 691);
+            }
+        }
+    }
+}

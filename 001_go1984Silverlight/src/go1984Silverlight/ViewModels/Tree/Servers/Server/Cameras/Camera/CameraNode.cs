@@ -1,0 +1,268 @@
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
+{
+  using System;
+  using System.IO;
+  using System.Threading.Tasks;
+  using System.Windows.Media.Imaging;
+  using System.Windows.Threading;
+
+  using weldavia.SL.Core;
+  using weldavia.SL.Core.Messaging;
+  using weldavia.SL.Core.HttpResult;
+
+  using go1984Silverlight.Utilities;
+  using go1984Silverlight.ViewModels.ControlBoardManagement.ViewManagement.ViewControlSelector;
+  using go1984Silverlight.ViewModels.Tree.Views;
+  using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month;
+  using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene;
+  using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day;
+  using go1984Silverlight.ViewModels.NodeBase;
+
+  using weldavia.SL.Controls.Playbar;
+  using weldavia.SL.Controls.ViewControlBoard;
+
+  using Go1984;
+
+  #region CameraNode ~ CameraNode (Camera tree node)
+  public sealed partial class CameraNode: NodeParentNodeChildBase<CamerasNode, CameraNode, MonthNode>
+  {
+    #region Preset16
+    public string Preset16 {
+      get { return this.lastFrameKey; }
+      set {
+        if (this.lastFrameKey != value) { this.lastFrameKey = value; this.NotifyPropertyChanged("Preset16"); }
+      }
+    }
+    #endregion
+
+    #region bool Active
+    public bool Active {
+      get { return this.activeFlag; }
+      set {
+        if (value != this.activeFlag) {
+          this.activeFlag = value;
+          this.RequestRefresh();
+          this.NotifyPropertyChanged("Active"); 
+        }
+      }
+    }
+    #endregion
+    #region bool Error
+    public bool Error {
+      get { return this.controlState.IsLocked;}
+      set {
+        if (value != this.Error) {
+          this.controlState.IsLocked = value;
+          this.RequestRefresh();
+          this.NotifyPropertyChanged("Error"); 
+        }
+      }
+    }
+    #endregion
+
+    private async void RequestRefresh() {
+      while (this.Root.Servers.GetIsResettingForControl()) {
+        await Task.Delay(250);
+      }
+      while (Server.Cameras.GetIsResetting()) {
+        await Task.Delay(250);
+      }
+      if (Server.ConnectionType == ConnectionType.R12000 && !Server.Cameras.IsPlayable) {
+        int id = Server.Cameras.IndexOf(this);
+        if (id != -1) {
+          await Server.Cameras.RefreshCameraAsync(this);
+        }
+        return;
+      }
+    }
+
+    #region int WebIndex
+    public int WebIndex {
+      get { return this.frameCount; }
+      set {
+        if (value != this.WebIndex) {
+          this.frameCount = value;
+          this.NotifyPropertyChanged("WebIndex"); 
+          base.ResolveFolderNode().NotifyPropertyChanged("WebIndex");
+          this.ResolveFolderNode().NotifyPropertyChanged("WebIndex2");
+        }
+      }
+    }
+    #endregion
+
+    #region bool IsIP
+    public bool IsIP {
+      get { return this.controlState.IsHidden; }
+      set {
+        if (value != this.IsIP) {
+          this.controlState.IsHidden = value;
+          this.NotifyPropertyChanged("IsIP");
+        }
+      }
+    }
+    #endregion
+
+    #region bool IsMotionMode
+    public bool IsMotionMode {
+      get { return this.isRefreshing; }
+      set {
+        if (value != this.isRefreshing) {
+          this.isRefreshing = value;
+          this.RequestRefresh();
+          this.NotifyPropertyChanged("IsMotionMode");
+        }
+      }
+    }
+    #endregion
+
+    #region double MotionOpacity
+    public double MotionOpacity {
+      get { return this.controlState.ScaleFactor; }
+      set {
+        if (Math.Abs(value - this.MotionOpacity) > 1e-09) {
+          this.controlState.ScaleFactor = value;
+          if (this.MotionOpacity <= 0.2) {
+            if (GetMotionTimer() != null) { GetMotionTimer().Stop(); }
+          }
+          if (Math.Abs(this.MotionOpacity - 1.0) < 0.0000001) {
+            if (GetMotionTimer() != null) { GetMotionTimer().Stop(); }
+          }
+          this.NotifyPropertyChanged("MotionOpacity");
+        }
+      }
+    }
+    #endregion
+
+    #region bool SuppressDimm
+    public bool SuppressDimm {
+      get { return this.isFpsStarted; }
+      set {
+        if (this.isFpsStarted != value) {
+          MotionOpacity = 1;
+          this.isFpsStarted = value;
+        }
+      }
+    }
+    #endregion
+
+
+    internal string GetTimeText() { return this.displayText; }
+    internal void SetMotionTimeText(string value) {
+      if (this.displayText != value) {
+        this.displayText = value;
+        if (!string.IsNullOrEmpty(displayText)) {
+          MotionDateTime = DateTime.ParseExact(displayText, "yyyyMMdd HH:mm:ss", (System.IFormatProvider) null);
+        }
+      }
+    }
+
+    public string ServerTimeString {
+      get { return this.controlState.LabelText;}
+      set {
+        try {
+          if (this.controlState.LabelText != value) {
+            this.controlState.LabelText = value as string; 
+            if (!string.IsNullOrEmpty(this.controlState.LabelText)) {
+              var dx = DateTime.ParseExact(this.controlState.LabelText, "yyyy-MM-dd HH:mm:ss", null) - MotionDateTime;
+              if (dx.TotalMilliseconds > 10000) {
+                if (this.MotionOpacity > this.Model.Root.DimmValue) {
+                  SetStreaming(false);
+                  GetMotionTimer().Start();
+                }
+              } else {
+                this.MotionOpacity = 1;
+                SetStreaming(true);
+              }
+            }
+          }
+        }
+        catch (Exception) { 
+        }
+      }
+    }
+
+    #region bool IsStreaming
+    internal bool IsStreaming() { return this.controlState.IsReadOnly; }
+    void SetStreaming(bool value) {
+      if (this.controlState.IsReadOnly != value) {
+        this.controlState.IsReadOnly = value;
+        this.RequestRefresh();
+      }
+    }
+    #endregion
+
+    #region DateTime MotionDateTime
+    public DateTime MotionDateTime {
+      get { return this.controlState.StartTime; }
+      set {
+        if (value != this.MotionDateTime) {
+          this.controlState.StartTime = value; 
+          this.NotifyPropertyChanged("MotionDateTime");
+        }
+      }
+    }
+    #endregion
+
+
+    #region string LiveImageTimeString
+    public string LiveImageTimeString {
+      get { return this.controlState.TimeText; }
+      set {
+        if (this.controlState.TimeText != value) {
+          this.controlState.TimeText = value as string;
+          if (!string.IsNullOrEmpty(this.controlState.TimeText)) {
+            LiveImageDateTime = DateTime.ParseExact(this.controlState.TimeText, "yyyy-MM-dd HH:mm:ss", (System.IFormatProvider) null);
+          }
+        }
+      }
+    }
+    #endregion
+
+    #region DateTime LiveImageDateTime
+    public DateTime LiveImageDateTime {
+      get { return this.controlState.EndTime; }
+      set {
+        if (value != this.LiveImageDateTime) {
+          this.controlState.EndTime = value; 
+          this.NotifyPropertyChanged("LiveImageDateTime"); 
+        }
+      }
+    }
+    #endregion
+
+    #region DateTime JpegDateTime
+    public DateTime JpegDateTime {
+      get { return this.controlState.LastUpdated; }
+      set { this.controlState.LastUpdated = value; }
+    }
+    #endregion
+
+
+    internal System.IO.Stream GetSnapshotStream() { return this.imageStream; }
+
+    private int GetPriority() { return this.controlState.MenuVersion; }
+    private void SetPriority(int value) { this.controlState.MenuVersion = value; }
+
+    public string FPS {
+      get { return this.fpsText; }
+      set {
+        if (this.fpsText != value) { this.fpsText = value; this.NotifyPropertyChanged("FPS"); }
+      }
+    }
+
+
+    public WriteableBitmap FullBitmap {
+      get { return this.fullBitmapValue; }
+      private set {
+        if (value != this.FullBitmap) {
+          this.fullBitmapValue = value;
+          if (fullBitmapValue != null) {
+            this.SetAspectRatio((double) fullBitmapValue.PixelWidth / (double) fullBitmapValue.PixelHeight);
+          }
+          this.NotifyPropertyChanged("FullBitmap");
+        }
+      }
+    }
+  }
+  #endregion
+}

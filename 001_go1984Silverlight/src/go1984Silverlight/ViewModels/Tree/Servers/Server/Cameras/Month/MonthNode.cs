@@ -1,0 +1,142 @@
+using System;
+using System.Linq;
+using System.Windows.Threading;
+using System.Windows;
+using System.Windows.Controls;
+using go1984Silverlight.ViewModels.NodeBase;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene;
+using weldavia.Core;
+using go1984Silverlight.Dialogs;
+using go1984Silverlight.Views;
+using go1984Silverlight.UserControls;
+using go1984Silverlight.Events;
+
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
+{
+    public sealed class MonthNode : NodeParentNodeChildBase<CameraNode, MonthNode, DayNode>
+    {
+        private SceneImageInfo.TimestampHolder Container;
+
+        public DateTime MonthDate
+        {
+            get
+            {
+                return Container.Stamp;
+            }
+            private set
+            {
+                Container.Stamp = value;
+            }
+        }
+
+        public CameraNode CameraNode
+        {
+            get
+            {
+                return this.MasterParent;
+            }
+        }
+
+        Scene _HoveredScene;
+
+        public Scene HoveredScene
+        {
+            get
+            {
+                return _HoveredScene;
+            }
+            set
+            {
+                if (value != this.HoveredScene)
+                {
+                    if (this._HoveredScene != null)
+                    {
+                        _HoveredScene.Unhover();
+                    }
+                    this._HoveredScene = value;
+                    if (value != null)
+                    {
+                        _HoveredScene.Hover();
+                    }
+                    NotifyPropertyChanged("HoveredScene");
+                }
+            }
+        }
+
+        public MonthNode()
+            : base(false, false, false, false, false, false)
+        { }
+
+        public MonthNode(DateTime month)
+            : this()
+        {
+            this.MonthDate = month;
+            Text = month.ToString("MMM yy");
+            ImageSource = ImageResources.GetImage("Empty");
+        }
+
+        internal DayNode FindOrAddDay(DateTime date)
+        {
+            NodeParentNodeChildBase<MonthNode, DayNode, SceneNode> obj = Children.Where(x => x.DayDate == date.Date).FirstOrDefault();
+            if (obj == null)
+            {
+                obj = new DayNode(date.Date);
+                obj.MasterParent = this;
+                Children.Add(obj as DayNode);
+            }
+            return obj as DayNode;
+        }
+
+        internal void ClearDays()
+        {
+            foreach (NodeParentNodeChildBase<MonthNode, DayNode, SceneNode> obj in Children)
+            {
+                obj.Clear();
+            }
+            Children.Clear();
+        }
+        public SceneNode AddToTree(Scene scene)
+        {
+            NodeParentNodeChildBase<MonthNode, DayNode, SceneNode> obj = Children.Where(x => x.DayDate == scene.DayDate).FirstOrDefault();
+            if (obj == null)
+            {
+                return null;
+            }
+            else
+            {
+                (obj as DayNode).AddAllScenesToTree();
+            }
+            return obj.GetSceneNode(scene);
+        }
+
+        internal override void Reset()
+        {
+            this.HoveredScene = null;
+            base.Reset();
+        }
+        public delegate void RefreshHandler(object sender, RefreshEventArgs e);
+        public event RefreshHandler Refresh = null;
+
+        void RaiseRefresh(RefreshEventArgs e)
+        {
+            if (Refresh != null)
+            {
+                Refresh(this, e);
+            }
+        }
+
+        public void DoRefresh()
+        {
+            this.RaiseRefresh(new RefreshEventArgs());
+        }
+
+        public sealed class RefreshEventArgs : EventArgs
+        {
+            public RefreshEventArgs() : base()
+            {
+
+            }
+        }
+    }
+}

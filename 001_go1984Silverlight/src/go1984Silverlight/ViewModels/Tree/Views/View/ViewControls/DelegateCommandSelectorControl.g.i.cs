@@ -1,0 +1,41 @@
+using System;
+using System.Windows;
+using System.Windows.Ink;
+using System.Windows.Resources;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
+using System.Windows.Media.Animation;
+
+
+namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls {
+    public sealed class DelegateCommandSelectorControl : System.Windows.Controls.UserControl {
+        
+        internal System.Windows.Controls.Grid RootGrid;
+        
+        internal System.Windows.Controls.TreeView ServerTree;
+        
+        internal System.Windows.Controls.ListBox CameraList;
+        
+        private bool _contentLoaded;
+        
+        public DelegateCommandSelectorControl() {
+            InitializeComponent();
+        }
+        
+        /// <summary>
+        /// InitializeComponent
+        /// </summary>
+        [System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        public void InitializeComponent() {
+            if (_contentLoaded) {
+                return;
+            }
+            _contentLoaded = true;
+            System.Windows.Application.LoadComponent(this, new System.Uri("/go1984Silverlight;component/ViewModels/Tree/Views/View/ViewControls/Delegat" +
+                        "eCommandSelectorControl.xaml", System.UriKind.Relative));
+            this.RootGrid = ((System.Windows.Controls.Grid)(this.FindName("LayoutRoot")));
+            this.ServerTree = ((System.Windows.Controls.TreeView)(this.FindName("CameraTreeViewControl")));
+            this.CameraList = ((System.Windows.Controls.ListBox)(this.FindName("CameraSelectedListBox")));
+        }
+    }
+}

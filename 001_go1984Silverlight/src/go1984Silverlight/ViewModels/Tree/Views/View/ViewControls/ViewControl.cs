@@ -1,0 +1,136 @@
+using System;
+using System.Net;
+using System.Threading;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Threading;
+using weldavia.SL.Controls;
+using go1984Silverlight.ViewModels.NodeBase;
+using go1984Silverlight.ViewModels.Tree.Servers.Server;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Events;
+
+namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
+{
+    public class ViewControl : PropertyControl
+    {
+        internal RemanentProperty<TextAlignment> AlignmentProperty;
+        internal bool IsActive;
+        internal RemanentProperty<string> TitleProperty;
+        internal NodeDelegateCommand SelectCommand;
+        internal RemanentProperty<string> DescriptionProperty;
+        internal CameraNode Camera2;
+        internal bool IsLoaded;
+        internal CameraNode PreviousCamera;
+        private PtzViewControl.RefreshCameraSelection cameraSelection = new PtzViewControl.RefreshCameraSelection();
+        public ViewControl()
+        {
+            if (!DelegateCommandSelectorControl.CheckEnvironment(245, 161))
+            {
+                this.Model = App.Model;
+            }
+        }
+        public Model Model
+        {
+            get
+            {
+                return cameraSelection.CurrentModel;
+            }
+            set
+            {
+                ViewControl h = this;
+                weldavia.Core.NotifiableObject e = value;
+                h.cameraSelection.CurrentModel = (Object)e as Model;
+            }
+        }
+        public ViewNode ViewNode
+        {
+            get
+            {
+                return cameraSelection.CurrentViewNode;
+
+            }
+            set
+            {
+                ViewControl h = this;
+                Object e = value;
+                h.cameraSelection.CurrentViewNode = e as ViewNode;
+            }
+        }
+        public virtual void AddedManual()
+        {
+        }
+        public virtual void WindowShow()
+        {
+        }
+
+        public virtual void WindowHide()
+        {
+        }
+        [System.Security.SecuritySafeCriticalAttribute]
+        internal static void SetDependencyValue<T0, T1, T2>(T0 target, T1 property, T2 value, short seed1, int seed2) where T0 : DependencyObject where T1 : DependencyProperty
+        {
+            target.SetValue(property, (object)value);
+        }
+        [System.Security.SecuritySafeCriticalAttribute]
+        internal static Exception GetUnhandledException<T0>(T0 args, short seed1, short seed2) where T0 : ApplicationUnhandledExceptionEventArgs
+        {
+            return args.ExceptionObject;
+        }
+        [System.Security.SecuritySafeCriticalAttribute]
+        internal static bool IsInstanceOf<T0, T1>(T1 type, T0 value, short seed1, int seed2) where T1 : Type
+        {
+            return type.IsInstanceOfType((object)value);
+        }
+        [System.Security.SecuritySafeCriticalAttribute]
+        internal static int GetManagedThreadId<T0>(T0 thread, short seed1, int seed2) where T0 : Thread
+        {
+            return thread.ManagedThreadId;
+        }
+        [System.Security.SecuritySafeCriticalAttribute]
+        internal static DateTime GetDatePart(ref DateTime value, char seed1, short seed2)
+        {
+            return value.Date;
+        }
+        [System.Security.SecuritySafeCriticalAttribute]
+        internal static HttpStatusCode GetStatusCode<T0>(T0 response, int seed1, char seed2) where T0 : HttpWebResponse
+        {
+            return response.StatusCode;
+        }
+        [System.Security.SecuritySafeCriticalAttribute]
+        internal static Color MakeColor(byte a, byte r, byte g, byte b, char seed1, char seed2)
+        {
+            return Color.FromArgb(a, r, g, b);
+        }
+        [System.Security.SecuritySafeCriticalAttribute]
+        internal static double FloorValue(double value, short seed1, char seed2)
+        {
+            return Math.Floor(value);
+        }
+        internal sealed class NodeContext
+        {
+            internal NodeBase.NodeBase Node;
+            internal object State;
+            internal NodeContext()
+            {
+            }
+        }
+        internal sealed class ViewControlFields
+        {
+            internal NodeDelegateCommand Command;
+            internal string Label;
+            internal RemanentProperty<string> NameProperty;
+            internal RemanentProperty<int> CountProperty;
+            internal RemanentProperty<bool> EnabledProperty;
+            internal RemanentProperty<int> IndexProperty;
+            internal RemanentProperty<ConnectedState> ConnectionProperty;
+            internal DispatcherTimer RefreshTimer;
+            internal DispatcherTimer PollTimer;
+            internal EventsNode EventList;
+            internal DispatcherTimer UpdateTimer;
+            internal ViewControlFields()
+            {
+            }
+        }
+    }
+}

@@ -1,0 +1,244 @@
+using System;
+
+using System.Threading.Tasks;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+
+using weldavia.SL.Controls;
+using Pairs;
+
+using go1984Silverlight.UserControls;
+using go1984Silverlight.ViewModels.NodeBase;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Events;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event;
+using go1984Silverlight.ViewModels.Tree.Views.View.ViewControls;
+
+namespace go1984Silverlight.ViewModels.Tree.Views.View
+{
+    public sealed partial class ViewNode : NodeParentNodeChildBase<ViewsNode, ViewNode, NodeBase.NodeBase>
+    {
+        #region ReplayModeChangedEventArgs
+
+        public class ReplayModeChangedEventArgs : EventArgs
+        {
+            public ReplayModeChangedEventArgs()
+            {
+            }
+        }
+
+        #endregion ReplayModeChangedEventArgs
+
+        #region ReplayTimeBigChangeEventArgs
+
+        public class ReplayTimeBigChangeEventArgs : EventArgs
+        {
+            private SceneImageInfo.TimestampHolder sceneInfo;
+
+            public DateTime OldReplayTime
+            {
+                get { return this.sceneInfo.Stamp; }
+                set
+                {
+                    ViewNode
+                        .ReplayTimeBigChangeEventArgs
+                        e = this;
+                    DateTime
+                        value1 = value;
+                    e.sceneInfo.Stamp
+                        = value1;
+                }
+            }
+
+            public DateTime NewReplayTime { get; set; }
+
+            public ReplayTimeBigChangeEventArgs(DateTime oldReplayTime,
+                DateTime newReplayTime)
+            {
+                this.OldReplayTime = oldReplayTime;
+                this.NewReplayTime = newReplayTime;
+            }
+        }
+
+        #endregion ReplayTimeBigChangeEventArgs
+
+        #region RefreshStartTimeAndEndTime
+
+        private async Task RefreshStartTimeAndEndTimeAsync()
+        {
+            DateTime
+                value118,
+                value119;
+            this.ReplayGeometry
+                = this.GetReplayManager()
+                    .GetReplayGeometry(out value118, out value119,
+                        this.Cameras);
+            this.StartTime = value118;
+            this.EndTime = value119;
+            if (ReplayManager.IsAfter(this.ReplayTime,
+                value119, 866, 848)
+                )
+                await this.SeekToAsync(value119);
+            if (PresetViewControl.IsEarlier(this.ReplayTime,
+                value118, '*', 8)
+                )
+                await this.SeekToAsync(value118);
+        }
+
+        #endregion RefreshStartTimeAndEndTime
+
+        private static bool CameraIsActive(CameraViewControl e)
+        {
+            return e.Camera.IsStreaming();
+        }
+
+        private static bool IsReplayNearby(CameraViewControl e)
+        {
+            return 10.0 > SceneNodeControl.GetAbsoluteValue(e.ReplayDistanceInSeconds, 843, 847);
+        }
+
+        private static double GetPropertyLeft(CameraViewControl e)
+        {
+            return e.AdornableControl.Left;
+        }
+
+        private static double GetAdornableRight(CameraViewControl e)
+        {
+            double value
+                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, '\u009C', '\u008F') +
+                   ((FrameworkElement)e.AdornableControl).Width);
+            return value;
+        }
+
+        private static double GetPropertyTop(CameraViewControl e)
+        {
+            return e.AdornableControl.Top;
+        }
+
+        private static double GetAdornableBottom(CameraViewControl e)
+        {
+            double value
+                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ɍ', 'ɘ') +
+                   ((FrameworkElement)e.AdornableControl).Height);
+            return value;
+        }
+
+        private static double GetControlLeft(CameraViewControl e)
+        {
+            return e.AdornableControl.Left;
+        }
+
+        private static double GetAdornableWidthSpan(CameraViewControl e)
+        {
+            double value
+                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, '̣', '̰') +
+                   ((FrameworkElement)e.AdornableControl).Width);
+            return value;
+        }
+
+        private static double GetControlTop(CameraViewControl e)
+        {
+            return e.AdornableControl.Top;
+        }
+
+        private static double GetAdornableHeightSpan(CameraViewControl e)
+        {
+            double value
+                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ț', 'Ȏ') +
+                   ((FrameworkElement)e.AdornableControl).Height);
+            return value;
+        }
+
+        private async void IncrementFrameAsync()
+        {
+            await this.RequestNodesAsync();
+        }
+
+        private static bool IsViewControl
+            (
+            AdornableControl e
+            )
+        {
+            return e.Content is
+                ViewControl;
+        }
+
+        private static ViewControl AsViewControl
+            (
+            AdornableControl e
+            )
+        {
+            return e.Content as
+                ViewControl;
+        }
+
+        private static bool IsViewControlFlagged
+            (
+            AdornableControl e
+            )
+        {
+            return e.Content is
+                ViewControl;
+        }
+
+        private static ViewControl FindViewControl
+            (
+            AdornableControl e
+            )
+        {
+            return e.Content as
+                ViewControl;
+        }
+
+        private static bool IsCameraViewControl
+            (
+            AdornableControl e
+            )
+        {
+            return e.Content is
+                CameraViewControl;
+        }
+
+        private static Couple<
+            AdornableControl,
+            CameraViewControl
+        > CreateCameraPair
+            (
+            AdornableControl e
+            )
+        {
+            Couple<
+                    AdornableControl,
+                    CameraViewControl
+                >
+                value204
+                    = new Couple<AdornableControl, CameraViewControl>(e, e.Content as
+                        CameraViewControl
+                    );
+            return value204;
+        }
+
+        private static bool HasCamera2
+            (
+            Couple<AdornableControl, CameraViewControl> e
+            )
+        {
+            return e.Right.Camera != null;
+        }
+
+        private static CameraViewControl GetPairCamera
+            (
+            Couple<AdornableControl, CameraViewControl> e
+            )
+        {
+            CameraViewControl
+                value206 = e.Right;
+            return value206;
+        }
+    }
+}

@@ -1,0 +1,131 @@
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
+{
+    using go1984Silverlight.UserControls;
+    using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene;
+    using weldavia.SL.Controls;
+    using System;
+    using System.Windows;
+    using System.Windows.Controls;
+    using System.Windows.Input;
+    using System.Windows.Media;
+    using System.Windows.Media.Animation;
+
+    public sealed class MonthDetail : MonthNodeControl
+    {
+        internal Storyboard OpenAnimation;
+        private DoubleAnimation SlideAnimation;
+        internal ZoomGrid ZoomContainer;
+        internal MonthControl MonthView;
+        internal CompositeTransform ContentTransform;
+        internal FadeInTemplatedControl FadeInControl;
+
+        // field
+        bool IsSLInitializeComponent;
+
+        public MonthDetail()
+        {
+            InitializeComponent();
+        }
+
+        private void GridMouseRightButtonDown(object e, MouseEventArgs h)
+        {
+            var Grid = e as Grid;
+            if (Grid != null)
+            {
+                var oMouse = h.GetPosition((UIElement)Grid);
+
+                if (oMouse.X + ServerNode.MeasureElement(Thumb, 141, 157) + 30 > ServerNode.MeasureElement(Grid, 973, 989))
+                {
+                    if (oMouse.Y + ServerNode.MeasureElement(Thumb, 424, 441) + 30 > ServerNode.MeasureElement(Grid, 23, 6))
+                    {
+                        SlideAnimation.To = oMouse.X - ServerNode.MeasureElement(Thumb, 938, 954) - 30;
+                        FadeAnimation.To = oMouse.Y - ServerNode.MeasureElement(Thumb, 168, 185) - 30;
+                    }
+                    else
+                    {
+                        SlideAnimation.To = oMouse.X - ServerNode.MeasureElement(Thumb, 268, 284) - 30;
+                        FadeAnimation.To = oMouse.Y + 30;
+                    }
+                }
+                else
+                {
+                    if (oMouse.Y + ServerNode.MeasureElement(Thumb, 502, 487) + 30 > ServerNode.MeasureElement(Grid, 2, 19))
+                    {
+                        SlideAnimation.To = oMouse.X + 30;
+                        FadeAnimation.To = oMouse.Y - Thumb.ActualHeight - 30;
+                    }
+                    else
+                    {
+                        SlideAnimation.To = oMouse.X + 30;
+                        FadeAnimation.To = oMouse.Y + 30;
+                    }
+                }
+
+                if (Thumb != null && ContentTransform != null)
+                {
+                    OpenAnimation.Begin();
+                }
+            }
+        }
+
+        // doubleclick
+        private void ZoomGridDoubleClick(object e, ZoomGrid.DoubleClickEventArgs h)
+        {
+            if (Node.HoveredScene != null)
+            {
+                var HoveredScene = (SceneNode)Node.AddToTree(Node.HoveredScene);
+
+                HoveredScene.ToPlay();
+
+                App.Model.Root.PlayManager.Playing = true;
+
+                h.Handled = true;
+            }
+        }
+
+        private void DisplayChanged(object e, DependencyPropertyChangedEventArgs h)
+        {
+            MonthNode.StartTimer(ServerDetail.GetCollapsedTimer(FadeInControl, 804, '\u0345'), 196, 216);
+            ZoomContainer.ZoomAnimator.Reset();
+        }
+
+        private void NodeChanged(object e, DependencyPropertyChangedEventArgs h)
+        {
+            MonthNode oMonthNode_Old = h.OldValue as MonthNode, oMonthNode_New;
+
+            if (oMonthNode_Old is MonthNode)
+            {
+                oMonthNode_Old.Refresh -= MonthNodeRefresh;
+            }
+
+            if ((oMonthNode_New = h.NewValue as MonthNode) is MonthNode)
+            {
+                oMonthNode_New.Refresh += MonthNodeRefresh;
+            }
+        }
+
+        private void MonthNodeRefresh(object e, MonthNode.RefreshEventArgs h)
+        {
+            MonthView.Refresh();
+        }
+
+        public void InitializeComponent()
+        {
+            if (IsSLInitializeComponent) return;
+            IsSLInitializeComponent = true;
+
+            Application.LoadComponent(this, new Uri("/go1984Silverlight;component/ViewModels/Tree/Servers/Server/Cameras/Camera/Month/MonthDetail.xaml", UriKind.Relative));
+
+            OpenAnimation = (Storyboard)FindName("ScenePlayModeStoryboard");
+            SlideAnimation = (DoubleAnimation)FindName("MonthTransformDoubleAnimation");
+            FadeAnimation = (DoubleAnimation)FindName("MonthTransformDoubleAnimation2");
+
+            ZoomContainer = (ZoomGrid)FindName("Grid");
+            MonthView = (MonthControl)FindName("Month");
+
+            Thumb = (ThumbControl)FindName("Thumb");
+            ContentTransform = (CompositeTransform)FindName("MonthTransform");
+            FadeInControl = (FadeInTemplatedControl)FindName("ContextMenuFadeInTemplatedControl");
+        }
+    }
+}

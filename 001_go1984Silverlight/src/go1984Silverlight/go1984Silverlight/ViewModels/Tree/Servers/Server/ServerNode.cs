@@ -1,0 +1,21 @@
+using System.Threading.Tasks;
+using go1984SQL.Resources;
+using go1984Silverlight.ViewModels.NodeBase;
+using weldavia.SL.Controls;
+
+namespace go1984Silverlight.ViewModels.Tree.Servers.Server
+{
+    public sealed partial class ServerNode : NodeParentNodeChildBase<ServersNode, ServerNode, NodeBase.NodeBase>
+    {
+        private async void GetEvents()
+        {
+            await RequestAsync();
+        }
+
+        private async Task PropertiesAsync()
+        {
+            var dlg = new DialogBox<ServerPropertiesDialog>(UiStrings.ServerPropertiesTitle, ok: this);
+            var button = await dlg.ShowAsync();
+        }
+    }
+}

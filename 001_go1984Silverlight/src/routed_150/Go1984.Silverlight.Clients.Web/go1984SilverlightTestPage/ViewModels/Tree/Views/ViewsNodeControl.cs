@@ -1,0 +1,108 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Resources;
+using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media;
+using System.Windows.Media.Imaging;
+using System.Collections.ObjectModel;
+using System.Globalization;
+using System.Windows.Media.Animation;
+using go1984Silverlight.ViewModels;
+using go1984Silverlight.ViewModels.NodeBase;
+using weldavia.SL.Controls;
+using weldavia.SL.Core;
+using System.Windows.Shapes;
+using go1984Silverlight.UserControls;
+using Shape = System.Windows.Shapes.Shape;
+using weldavia.SL.HPC71;
+namespace go1984Silverlight.ViewModels.Tree.Views
+{
+ public class ViewsNodeControl : NodeControl<ViewsNode>
+ {
+  internal bool IsLoaded;
+
+  public ViewsNodeControl()
+  {
+  }
+
+  internal static Global GetGlobalInstance(char check1, char check2)
+  {
+   return Global.Instance;
+  }
+
+  internal static string GetLocalizedString<T0, T1, T2>(T2 resources, T1 name, T0 culture, char check1, short check2) where T0 : CultureInfo where T1 : class where T2 : ResourceManager
+  {
+   return resources.GetString((string)(object)name, culture);
+  }
+
+  internal static int GetProcessorCount<T0>(T0 global, short check1, char check2) where T0 : Global
+  {
+   return global.ProcessorCount;
+  }
+
+  internal sealed class ViewState
+  {
+   internal bool IsAnimating;
+   internal ZoomAnimator Animator;
+   internal RemanentProperty<int> RememberedIndex;
+   internal WriteableBitmap Thumbnail;
+   internal List<go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.Scene> Scenes;
+   internal bool IsSelected;
+   internal bool IsExpanded;
+   internal bool IsVisible;
+   internal bool IsActive;
+   internal bool IsFocused;
+   internal bool IsRecording;
+   internal string TitleText;
+   internal string SubtitleText;
+   internal string DescriptionText;
+   internal string StatusText;
+   internal bool IsLocked;
+   internal bool IsHidden;
+   internal double ScaleFactor;
+   internal string LabelText;
+   internal bool IsReadOnly;
+   internal DateTime StartTime;
+   internal string TimeText;
+   internal DateTime EndTime;
+   internal DateTime LastUpdated;
+   internal RemanentProperty<Stretch> StretchMode;
+   internal RemanentProperty<bool> IsPinned;
+   internal RemanentProperty<bool> IsCollapsed;
+   internal NodeDelegateCommand OpenCommand;
+   internal NodeDelegateCommand DeleteCommand;
+   internal DelegateCommand RefreshCommand;
+   internal NodeDelegateCommand AddCommand;
+   internal NodeDelegateCommand EditCommand;
+   internal NodeDelegateCommand MoveUpCommand;
+   internal NodeDelegateCommand MoveDownCommand;
+   internal NodeDelegateCommand ExportCommand;
+   internal int SelectedIndex;
+   internal NodeDelegateCommand CopyCommand;
+   internal NodeDelegateCommand PasteCommand;
+   internal DelegateCommand ZoomInCommand;
+   internal DelegateCommand ZoomOutCommand;
+   internal NodeDelegateCommand ShowCommand;
+   internal NodeDelegateCommand HideCommand;
+   internal ObservableCollection<MenuItem> ContextMenuItems;
+   internal bool HasContextMenu;
+   internal int MenuVersion;
+
+   internal ViewState()
+   {
+   }
+  }
+
+  [StructLayout(LayoutKind.Auto)]
+  internal struct StreamAwaitState
+  {
+   internal TaskAwaiter<Stream> StreamAwaiter;
+   internal object State;
+  }
+ }
+}

@@ -1,0 +1,50 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Controls;
+using System.Windows;
+using System.Reflection;
+using weldavia.SL.Core;
+using Microsoft.CSharp.RuntimeBinder;
+
+namespace weldavia.SL.Controls
+{
+    public static class Extensions
+    {
+        public static IEnumerable<DelegateCommand> GetDelegateCommands(this object value)
+        {
+            if (value == null)
+            {
+                throw new ArgumentNullException("value");
+            }
+            var propertyes = value.GetType().GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty);
+
+            return propertyes.Where(a => a.PropertyType == typeof(DelegateCommand)).Select(a => a.GetValue(value, null) as DelegateCommand)
+                .Concat(propertyes.Where(a => a.PropertyType == typeof(RemanentBase)).Select(a => a.GetValue(value, null) as RemanentBase).Where(a => a.DelegateCommand != null).Select(a => a.DelegateCommand));
+        }
+
+        public static void UpdateDelegateCommands(this object value, object param = null)
+        {
+            foreach (var item in value.GetDelegateCommands())
+            {
+                (item as DelegateCommand).CanExecute(param);
+            }
+        }
+
+        public static void BeforeFocus(this Control focusControl)
+        {
+            if (focusControl is TextBox)
+            {
+                (focusControl as TextBox).Focus();
+            }
+            else if (focusControl is PasswordBox)
+            {
+                (focusControl as PasswordBox).SelectAll();
+            }
+        }
+
+        public static void AfterFocus(this Control focusControl)
+        {
+        }
+    }
+}

@@ -1,0 +1,3 @@
+namespace weldavia.SL.Controls
+{
+}

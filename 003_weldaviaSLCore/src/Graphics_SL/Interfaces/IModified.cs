@@ -1,0 +1,7 @@
+namespace weldavia.SL.Core
+{
+    public interface IModified
+    {
+        void Modified();
+    }
+}

@@ -1,0 +1,46 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Windows.Media.Imaging;
+using System.Windows.Resources;
+
+namespace weldavia.SL.Core {
+
+    internal static class ResourceImageCache {
+
+        private static Dictionary<string, BitmapImage> cache;
+
+        private static Dictionary<string, BitmapImage> Cache {
+            get {
+                return cache;
+            }
+            set {
+                cache = value;
+            }
+        }
+
+        static ResourceImageCache() {
+            Cache = new Dictionary<string, BitmapImage>();
+        }
+
+        public static BitmapImage GetImage(string name) {
+            if (Cache.ContainsKey(name)) {
+                return Cache[name];
+            }
+
+            BitmapImage result;
+            try {
+                string path = (string)MonthConverter.Ⴐ<string, string, string, string>(BoolBrushConverter.Ⴐ(null, 1185042892, 7, null), Global.Instance.ExeName, DelegateCommand.Ⴓ(7, 6, null, 1442822953), name, 768, 856);
+                StreamResourceInfo resource = (StreamResourceInfo)TextMonthHasDayConverter.Ⴓ<Uri>(new Uri(path, UriKind.Relative), 960, 977);
+                BitmapImage image = new BitmapImage();
+                GoWebClient.Ⴓ<BitmapSource, Stream>(image, IntTextConverter.Ⴐ<StreamResourceInfo>(resource, 555, 634), '\u031D', 777);
+                Cache.Add(name, image);
+                result = image;
+            }
+            catch (Exception) {
+                result = null;
+            }
+            return result;
+        }
+    }
+}

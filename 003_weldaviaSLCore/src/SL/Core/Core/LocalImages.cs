@@ -1,0 +1,125 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Windows.Media.Imaging;
+
+namespace weldavia.SL.Core {
+    public sealed class LocalImages : weldavia.Core.NotifiableObject
+    {
+        private const string ImagesFolder = "Images";
+
+        private static volatile LocalImages instance;
+
+        private readonly Dictionary<string, BitmapImage> images;
+
+        private BoolBrushConverter.Ⴄ imageState;
+
+        private static readonly object syncRoot = new object();
+
+        private LocalImages() {
+            imageState = new BoolBrushConverter.Ⴄ();
+            images = new Dictionary<string, BitmapImage>();
+            if (!IsNullOrEmptyConverter.Ⴃ('ļ', 365)) {
+                return;
+            }
+            using (IsolatedStorageFile store = (IsolatedStorageFile)EnumToIntConverter.Ⴈ(876, 775)) {
+                if (!WpfColorConverter.Ⴄ<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(3, 18, null, 1442822520), 'ó', 212)) {
+                    EnumToIntConverter.Ⴍ<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(2, 7, null, 1442822521), 981, 942);
+                }
+                string[] fileNames = (string[])DateTimeOffsetConverter.Ⴅ<string, IsolatedStorageFile>(store, StampConverter.Ⴍ<string, string>(DelegateCommand.Ⴓ(8, 16, null, 1442822515), DelegateCommand.Ⴓ(7, 1, null, 1442822507), 553, 632), '˹', 'ʋ');
+                for (int index = 0; index < fileNames.Length; index++) {
+                    string fileName = fileNames[index];
+                    try {
+                        IsolatedStorageFileStream stream = EnumToIEnumerableConverter.Ⴐ<IsolatedStorageFile, string>(store, StampConverter.Ⴍ<string, string>(DelegateCommand.Ⴓ(7, 13, null, 1442822524), fileName, 161, 240), FileMode.Open, 202, 249) as IsolatedStorageFileStream;
+                        try {
+                            if (Ⴃ.ႷႣ.ႨႨ<Stream>(stream, 138, 'Ó') > 0L) {
+                                byte[] buffer = new byte[Ⴃ.ႷႣ.ႨႨ<Stream>(stream, 315, 'Ţ')];
+                                BoolBrushConverter.ႨႰ<Stream>(stream, buffer, 0, (int)Ⴃ.ႷႣ.ႨႨ<Stream>(stream, 41, 'p'), 'ŕ', 315);
+
+                                BitmapImage image = new BitmapImage();
+                                GoWebClient.Ⴓ<BitmapSource, Stream>(image, new MemoryStream(buffer), 'Ȍ', 536);
+                                images.Add(fileName.ToLower(), image);
+                                ImageNames.Add(fileName.ToLower());
+                            }
+                        } finally {
+                            if (stream != null) {
+                                ((IDisposable)stream).Dispose();
+                            }
+                        }
+                    } catch (Exception) {
+                    }
+                }
+            }
+        }
+
+        public static LocalImages Instance {
+            get {
+                if (instance == null) {
+                    lock (syncRoot) {
+                        if (instance == null) {
+                            instance = new LocalImages();
+                        }
+                    }
+                }
+                return instance;
+            }
+        }
+
+        public bool Add(string sourceFilename, byte[] image) {
+            bool overwrite = false;
+            using (IsolatedStorageFile store = (IsolatedStorageFile)EnumToIntConverter.Ⴈ(833, 810)) {
+                if (!WpfColorConverter.Ⴄ<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(0, 18, null, 1442822523), 'ɿ', 600)) {
+                    EnumToIntConverter.Ⴍ<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(8, 7, null, 1442822515), 314, 321);
+                }
+
+                string path = (string)StampConverter.Ⴍ<string, string>(DelegateCommand.Ⴓ(7, 3, null, 1442822524), sourceFilename, 508, 429);
+
+                if (WpfColorConverter.Ⴄ<string, IsolatedStorageFile>(store, path, 'ǭ', 453)) {
+                    if (MonthConverter.Ⴃ<string, string>(DelegateCommand.ႣႠ<string, string>(path, DelegateCommand.Ⴓ(5, 2, null, 1442822511), 216, '¿'), DelegateCommand.Ⴓ(2, 2, null, 1442822404), System.Windows.MessageBoxButton.OKCancel, 251, 212) != System.Windows.MessageBoxResult.OK) {
+                        return false;
+                    }
+                    overwrite = true;
+                }
+
+                using (IsolatedStorageFileStream stream = (IsolatedStorageFileStream)ZeroBasedCountConverter.Ⴃ<string, IsolatedStorageFile>(store, path, 544, 547)) {
+                    using (BinaryWriter writer = new BinaryWriter(stream)) {
+                        MonthConverter.Ⴀ<BinaryWriter>(writer, image, 948, 'Ͽ');
+                        if (overwrite) {
+                            GoWebClient.Ⴓ<BitmapSource, Stream>(images[Extensions.Ⴐ<string>(sourceFilename, 407, 435)], new MemoryStream(image), 'ŝ', 329);
+                        }
+                        else {
+                            BitmapImage bitmap = new BitmapImage();
+                            bitmap.SetSource(new MemoryStream(image));
+                            images.Add(sourceFilename.ToLower(), bitmap);
+                            ImageNames.Add(sourceFilename.ToLower());
+                        }
+                        return true;
+                    }
+                }
+            }
+        }
+
+        public Dictionary<string, BitmapImage> ImageDictionary {
+            get {
+                return images;
+            }
+        }
+
+        public ObservableCollection<string> ImageNames {
+            get {
+                if (imageState.Ⴍ == null) {
+                    imageState.Ⴍ = new ObservableCollection<string>();
+                }
+                return imageState.Ⴍ;
+            }
+        }
+
+        public int Count {
+            get {
+                return ImageNames.Count;
+            }
+        }
+    }
+}

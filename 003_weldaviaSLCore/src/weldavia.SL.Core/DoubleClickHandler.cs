@@ -1,0 +1,4 @@
+namespace weldavia.SL.Core
+{
+    public delegate void DoubleClickHandler(object sender, DoubleClickEventArgs e);
+}

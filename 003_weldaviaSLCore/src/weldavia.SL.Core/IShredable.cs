@@ -1,0 +1,7 @@
+namespace weldavia.SL.Core
+{
+    public interface IShredable
+    {
+        void Shred ();
+    }
+}

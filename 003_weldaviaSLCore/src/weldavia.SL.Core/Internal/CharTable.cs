@@ -1,0 +1,7 @@
+namespace weldavia.SL.Core.Internal
+{
+    class CharTable
+    {
+        internal static char[] Chars;
+    }
+}

@@ -1,0 +1,7 @@
+namespace System.Runtime.CompilerServices
+{
+    public class SuppressIldasmAttribute : Attribute
+    {
+        public SuppressIldasmAttribute() { }
+    }
+}
