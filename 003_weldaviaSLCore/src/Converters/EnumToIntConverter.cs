@@ -21,5 +21,20 @@ namespace weldavia.SL.Core
 			var result = Enum.Parse(targetType, value.ToString(), true);
 			return result;
 		}
+
+		[System.Security.SecuritySafeCritical]
+		internal static object Ⴈ(int key1, int key2)
+		{
+			return (key1 ^ key2) == 107 ? System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication() : null;
+		}
+
+		[System.Security.SecuritySafeCritical]
+		internal static void Ⴍ<T0, T1>(T1 store, T0 dir, int key1, int key2)
+		{
+			if ((key1 ^ key2) == 123)
+			{
+				(store as System.IO.IsolatedStorage.IsolatedStorageFile).CreateDirectory(dir as string);
+			}
+		}
 	}
 }

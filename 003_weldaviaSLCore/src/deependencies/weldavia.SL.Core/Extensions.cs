@@ -62,7 +62,7 @@ namespace weldavia.SL.Core
                 throw new ArgumentNullException("Key is Null or Empty!");
             }
 
-            return EncryptionLibrary.EncryptionLibrary.Encrypt(value, key);
+            return Helpers.CoreHelper.Encrypt(value, key);
         }
 
         public static String Decrypt(this String value, String key)
@@ -72,7 +72,7 @@ namespace weldavia.SL.Core
                 throw new ArgumentNullException("Key is Null or Empty!");
             }
 
-            return EncryptionLibrary.EncryptionLibrary.Decrypt(value, key);
+            return Helpers.CoreHelper.Decrypt(value, key);
         }
 
         public static Boolean IsNearlyEqual(this Double value, Double compareTo, Double nearlyComparer)
@@ -342,6 +342,12 @@ namespace weldavia.SL.Core
 
                 items.Add(t);
             }
+        }
+
+        [System.Security.SecuritySafeCritical]
+        internal static String Ⴐ<T0>(T0 value, int key1, int key2) where T0 : class
+        {
+            return (key1 ^ key2) == 36 ? (value as String).ToLower() : null;
         }
     }
 }

@@ -34,9 +34,9 @@ namespace weldavia.SL.Core {
                     try {
                         IsolatedStorageFileStream stream = EnumToIEnumerableConverter.Ⴐ<IsolatedStorageFile, string>(store, StampConverter.Ⴍ<string, string>(DelegateCommand.Ⴓ(7, 13, null, 1442822524), fileName, 161, 240), FileMode.Open, 202, 249) as IsolatedStorageFileStream;
                         try {
-                            if (Ⴃ.ႷႣ.ႨႨ<Stream>(stream, 138, 'Ó') > 0L) {
-                                byte[] buffer = new byte[Ⴃ.ႷႣ.ႨႨ<Stream>(stream, 315, 'Ţ')];
-                                BoolBrushConverter.ႨႰ<Stream>(stream, buffer, 0, (int)Ⴃ.ႷႣ.ႨႨ<Stream>(stream, 41, 'p'), 'ŕ', 315);
+                            if (Helpers.CoreHelper.GetLength<Stream>(stream, 138, 'Ó') > 0L) {
+                                byte[] buffer = new byte[Helpers.CoreHelper.GetLength<Stream>(stream, 315, 'Ţ')];
+                                BoolBrushConverter.ႨႰ<Stream>(stream, buffer, 0, (int)Helpers.CoreHelper.GetLength<Stream>(stream, 41, 'p'), 'ŕ', 315);
 
                                 BitmapImage image = new BitmapImage();
                                 GoWebClient.Ⴓ<BitmapSource, Stream>(image, new MemoryStream(buffer), 'Ȍ', 536);

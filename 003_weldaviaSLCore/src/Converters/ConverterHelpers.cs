@@ -1,0 +1,161 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.IO.IsolatedStorage;
+using System.Security;
+using System.Windows;
+using System.Windows.Media.Imaging;
+using System.Windows.Resources;
+using System.Windows.Threading;
+
+namespace weldavia.SL.Core
+{
+    internal static class BoolBrushConverter
+    {
+        internal sealed class Ⴄ
+        {
+            internal ObservableCollection<string> Ⴍ;
+        }
+
+        internal static string Ⴐ(object state, int id, int key, object tag)
+        {
+            return Internal.StringTable.Lookup("BoolBrushConverter.Ⴐ", id ^ key);
+        }
+
+        [SecuritySafeCritical]
+        internal static int ႨႰ<T0>(T0 stream, byte[] buffer, int offset, int count, char key1, int key2) where T0 : Stream
+        {
+            return (key1 ^ key2) == 110 ? stream.Read(buffer, offset, count) : 0;
+        }
+    }
+
+    internal static class MonthConverter
+    {
+        [SecuritySafeCritical]
+        internal static object Ⴐ<T0, T1, T2, T3>(T0 format, T1 arg0, T2 arg1, T3 arg2, int key1, int key2)
+        {
+            return (key1 ^ key2) == 88 ? string.Format(format as string, arg0, arg1, arg2) : null;
+        }
+
+        [SecuritySafeCritical]
+        internal static MessageBoxResult Ⴃ<T0, T1>(T0 text, T1 caption, MessageBoxButton button, int key1, int key2)
+        {
+            return (key1 ^ key2) == 47 ? MessageBox.Show(text as string, caption as string, button) : MessageBoxResult.None;
+        }
+
+        [SecuritySafeCritical]
+        internal static void Ⴀ<T0>(T0 writer, byte[] buffer, int key1, char key2) where T0 : BinaryWriter
+        {
+            if ((key1 ^ key2) == 75)
+            {
+                writer.Write(buffer);
+            }
+        }
+    }
+
+    internal static class TextMonthHasDayConverter
+    {
+        internal struct Ⴃ
+        {
+            internal long Ⴍ;
+            internal int Ⴗ;
+            internal long Ⴓ;
+            internal long Ⴐ;
+        }
+
+        [SecuritySafeCritical]
+        internal static void Ⴈ<T0>(T0 timer, TimeSpan interval, int key1, int key2) where T0 : DispatcherTimer
+        {
+            if ((key1 ^ key2) == 23)
+            {
+                timer.Interval = interval;
+            }
+        }
+
+        [SecuritySafeCritical]
+        internal static object Ⴓ<T0>(T0 uri, int key1, int key2) where T0 : Uri
+        {
+            return (key1 ^ key2) == 17 ? Application.GetResourceStream(uri) : null;
+        }
+    }
+
+    internal static class VisibilityMonthHasDayConverter
+    {
+        [SecuritySafeCritical]
+        internal static TimeSpan Ⴈ(double milliseconds, char key1, char key2)
+        {
+            return (key1 ^ key2) == 8 ? TimeSpan.FromMilliseconds(milliseconds) : TimeSpan.Zero;
+        }
+    }
+
+    internal static class WpfColorBurshConverter
+    {
+        [SecuritySafeCritical]
+        internal static long Ⴄ(bool forceFullCollection, int key1, char key2)
+        {
+            return (key1 ^ key2) == 65 ? GC.GetTotalMemory(forceFullCollection) : 0L;
+        }
+    }
+
+    internal static class IntTextConverter
+    {
+        [SecuritySafeCritical]
+        internal static Stream Ⴐ<T0>(T0 resource, int key1, int key2) where T0 : StreamResourceInfo
+        {
+            return (key1 ^ key2) == 81 ? resource.Stream : null;
+        }
+    }
+
+    internal static class IsNullOrEmptyConverter
+    {
+        [SecuritySafeCritical]
+        internal static bool Ⴃ(char key1, int key2)
+        {
+            return (key1 ^ key2) == 81 && IsolatedStorageFile.IsEnabled;
+        }
+    }
+
+    internal static class WpfColorConverter
+    {
+        [SecuritySafeCritical]
+        internal static bool Ⴄ<T0, T1>(T1 store, T0 path, char key1, int key2)
+        {
+            switch ((key1 ^ key2) - 39)
+            {
+                case 0:
+                    return (store as IsolatedStorageFile).DirectoryExists(path as string);
+                case 1:
+                    return (store as IsolatedStorageFile).FileExists(path as string);
+                default:
+                    return false;
+            }
+        }
+    }
+
+    internal static class DateTimeOffsetConverter
+    {
+        [SecuritySafeCritical]
+        internal static object Ⴅ<T0, T1>(T1 store, T0 searchPattern, char key1, char key2)
+        {
+            return (key1 ^ key2) == 114 ? (store as IsolatedStorageFile).GetFileNames(searchPattern as string) : null;
+        }
+    }
+
+    internal static class StampConverter
+    {
+        [SecuritySafeCritical]
+        internal static string Ⴍ<T0, T1>(T0 path1, T1 path2, int key1, int key2)
+        {
+            return (key1 ^ key2) == 81 ? Path.Combine(path1 as string, path2 as string) : null;
+        }
+    }
+
+    internal static class ZeroBasedCountConverter
+    {
+        [SecuritySafeCritical]
+        internal static object Ⴃ<T0, T1>(T1 store, T0 path, int key1, int key2)
+        {
+            return (key1 ^ key2) == 3 ? (store as IsolatedStorageFile).CreateFile(path as string) : null;
+        }
+    }
+}

@@ -1,0 +1,179 @@
+// Stand-in for Silverlight 5's Application, Deployment and MessageBox (System.Windows). The
+// browser plug-in's part is played by stubs/SilverlightHost; what the user would answer comes
+// from environment variables (README): SL_OUT_OF_BROWSER, SL_ELEVATED, SL_MESSAGEBOX_RESULT.
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Resources;
+using System.Windows.Threading;
+
+namespace System.Windows
+{
+    public sealed class Deployment
+    {
+        private static readonly Deployment current = new Deployment();
+
+        private Deployment()
+        {
+            Dispatcher = new Dispatcher();
+        }
+
+        public static Deployment Current => current;
+
+        public Dispatcher Dispatcher { get; private set; }
+    }
+
+    public sealed class ApplicationUnhandledExceptionEventArgs : EventArgs
+    {
+        public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled)
+        {
+            ExceptionObject = ex;
+            Handled = handled;
+        }
+
+        public Exception ExceptionObject { get; set; }
+        public bool Handled { get; set; }
+    }
+
+    public class Application
+    {
+        public Application()
+        {
+            Current = this;
+        }
+
+        public static Application Current { get; private set; }
+
+        public bool IsRunningOutOfBrowser => Setting("SL_OUT_OF_BROWSER");
+
+        public bool HasElevatedPermissions => Setting("SL_ELEVATED") || IsRunningOutOfBrowser;
+
+        public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
+
+        internal static bool Setting(string name)
+        {
+            string value = Environment.GetEnvironmentVariable(name);
+            return value == "1" || string.Equals(value, "true", StringComparison.OrdinalIgnoreCase);
+        }
+
+        internal static bool RaiseUnhandledException(Exception ex)
+        {
+            var handler = Current?.UnhandledException;
+            if (handler == null)
+                return false;
+            var args = new ApplicationUnhandledExceptionEventArgs(ex, false);
+            handler(Current, args);
+            return args.Handled;
+        }
+
+        /// <summary>
+        /// A resource embedded in an assembly: "/Assembly;component/path" or "path" in the
+        /// application's own assembly. Null when there is none.
+        /// </summary>
+        public static StreamResourceInfo GetResourceStream(Uri uriResource)
+        {
+            Assembly assembly;
+            string path = ResolveResource(uriResource, out assembly);
+            if (assembly == null)
+                return null;
+            string name = assembly.GetManifestResourceNames().FirstOrDefault(n => string.Equals(n, path, StringComparison.OrdinalIgnoreCase));
+            if (name == null)
+                return null;
+            return new StreamResourceInfo(assembly.GetManifestResourceStream(name), ContentTypeOf(name));
+        }
+
+        internal static string ResolveResource(Uri uri, out Assembly assembly)
+        {
+            string text = Uri.UnescapeDataString(uri.OriginalString).Replace('\\', '/');
+            int component = text.IndexOf(";component/", StringComparison.OrdinalIgnoreCase);
+            if (component >= 0)
+            {
+                string assemblyName = text.Substring(0, component).TrimStart('/');
+                assembly = FindAssembly(assemblyName);
+                return text.Substring(component + ";component/".Length);
+            }
+            assembly = Current == null ? Assembly.GetEntryAssembly() : Current.GetType().Assembly;
+            return text.TrimStart('/');
+        }
+
+        private static Assembly FindAssembly(string name)
+        {
+            var loaded = AppDomain.CurrentDomain.GetAssemblies().FirstOrDefault(a => string.Equals(a.GetName().Name, name, StringComparison.OrdinalIgnoreCase));
+            if (loaded != null)
+                return loaded;
+            try
+            {
+                return Assembly.Load(new AssemblyName(name));
+            }
+            catch (IOException)
+            {
+                return null;
+            }
+        }
+
+        private static string ContentTypeOf(string name)
+        {
+            switch (Path.GetExtension(name).ToLowerInvariant())
+            {
+                case ".png": return "image/png";
+                case ".jpg":
+                case ".jpeg": return "image/jpeg";
+                case ".xaml": return "application/xaml+xml";
+                default: return "application/octet-stream";
+            }
+        }
+    }
+
+    public enum MessageBoxButton
+    {
+        OK = 0,
+        OKCancel = 1,
+    }
+
+    public enum MessageBoxResult
+    {
+        None = 0,
+        OK = 1,
+        Cancel = 2,
+        Yes = 6,
+        No = 7,
+    }
+
+    /// <summary>
+    /// Stand-in: nothing is shown. The message is written to the error output and kept in
+    /// Shown; the answer is SL_MESSAGEBOX_RESULT (OK or Cancel), OK when unset.
+    /// </summary>
+    public static class MessageBox
+    {
+        public static readonly List<string> Shown = new List<string>();
+
+        public static MessageBoxResult Show(string messageBoxText) => Show(messageBoxText, string.Empty, MessageBoxButton.OK);
+
+        public static MessageBoxResult Show(string messageBoxText, string caption, MessageBoxButton button)
+        {
+            lock (Shown)
+                Shown.Add(messageBoxText);
+            Console.Error.WriteLine("[MessageBox] " + caption + ": " + messageBoxText);
+            if (button == MessageBoxButton.OK)
+                return MessageBoxResult.OK;
+            MessageBoxResult answer;
+            return Enum.TryParse(Environment.GetEnvironmentVariable("SL_MESSAGEBOX_RESULT"), true, out answer) ? answer : MessageBoxResult.OK;
+        }
+    }
+}
+
+namespace System.Windows.Resources
+{
+    public class StreamResourceInfo
+    {
+        public StreamResourceInfo(Stream stream, string contentType)
+        {
+            Stream = stream;
+            ContentType = contentType;
+        }
+
+        public Stream Stream { get; private set; }
+        public string ContentType { get; private set; }
+    }
+}

@@ -1,0 +1,110 @@
+// Stand-in for Silverlight 5's dependency property system (System.Windows): values are kept per
+// object, PropertyChangedCallback is called on change. No inheritance, styles or bindings.
+using System.Collections.Generic;
+using System.Windows.Threading;
+
+namespace System.Windows
+{
+    public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
+
+    public sealed class DependencyPropertyChangedEventArgs : EventArgs
+    {
+        public DependencyPropertyChangedEventArgs(DependencyProperty property, object oldValue, object newValue)
+        {
+            Property = property;
+            OldValue = oldValue;
+            NewValue = newValue;
+        }
+
+        public DependencyProperty Property { get; private set; }
+        public object OldValue { get; private set; }
+        public object NewValue { get; private set; }
+    }
+
+    public class PropertyMetadata
+    {
+        public PropertyMetadata(object defaultValue) : this(defaultValue, null) { }
+        public PropertyMetadata(PropertyChangedCallback propertyChangedCallback) : this(null, propertyChangedCallback) { }
+        public PropertyMetadata(object defaultValue, PropertyChangedCallback propertyChangedCallback)
+        {
+            DefaultValue = defaultValue;
+            PropertyChangedCallback = propertyChangedCallback;
+        }
+
+        public object DefaultValue { get; set; }
+        public PropertyChangedCallback PropertyChangedCallback { get; private set; }
+    }
+
+    public sealed class DependencyProperty
+    {
+        public static readonly object UnsetValue = new object();
+
+        private DependencyProperty(string name, Type propertyType, Type ownerType, PropertyMetadata metadata)
+        {
+            Name = name;
+            PropertyType = propertyType;
+            OwnerType = ownerType;
+            Metadata = metadata;
+            if (Metadata.DefaultValue == null && propertyType.IsValueType)
+                Metadata.DefaultValue = Activator.CreateInstance(propertyType);
+        }
+
+        public string Name { get; private set; }
+        public Type PropertyType { get; private set; }
+        public Type OwnerType { get; private set; }
+        internal PropertyMetadata Metadata { get; private set; }
+
+        public static DependencyProperty Register(string name, Type propertyType, Type ownerType, PropertyMetadata typeMetadata)
+            => new DependencyProperty(name, propertyType, ownerType, typeMetadata ?? new PropertyMetadata(null));
+
+        public static DependencyProperty RegisterAttached(string name, Type propertyType, Type ownerType, PropertyMetadata defaultMetadata)
+            => Register(name, propertyType, ownerType, defaultMetadata);
+
+        public PropertyMetadata GetMetadata(Type forType) => Metadata;
+
+        public override string ToString() => Name;
+    }
+
+    public abstract class DependencyObject
+    {
+        private readonly Dictionary<DependencyProperty, object> values = new Dictionary<DependencyProperty, object>();
+
+        public Dispatcher Dispatcher => Deployment.Current.Dispatcher;
+
+        public bool CheckAccess() => Dispatcher.CheckAccess();
+
+        public object GetValue(DependencyProperty dp)
+        {
+            object value;
+            return values.TryGetValue(dp, out value) ? value : dp.Metadata.DefaultValue;
+        }
+
+        public object ReadLocalValue(DependencyProperty dp)
+        {
+            object value;
+            return values.TryGetValue(dp, out value) ? value : DependencyProperty.UnsetValue;
+        }
+
+        public void SetValue(DependencyProperty dp, object value)
+        {
+            object oldValue = GetValue(dp);
+            values[dp] = value;
+            if (!Equals(oldValue, value))
+                OnValueChanged(dp, oldValue, value);
+        }
+
+        public void ClearValue(DependencyProperty dp)
+        {
+            object oldValue = GetValue(dp);
+            values.Remove(dp);
+            if (!Equals(oldValue, dp.Metadata.DefaultValue))
+                OnValueChanged(dp, oldValue, dp.Metadata.DefaultValue);
+        }
+
+        private void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)
+        {
+            if (dp.Metadata.PropertyChangedCallback != null)
+                dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(dp, oldValue, newValue));
+        }
+    }
+}

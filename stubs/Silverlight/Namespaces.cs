@@ -1,0 +1,10 @@
+// Stand-in: Silverlight namespaces that the project only names in using directives.
+namespace System.Windows.Ink
+{
+    internal sealed class InkNamespace { }
+}
+
+namespace System.Windows.Documents
+{
+    internal sealed class DocumentsNamespace { }
+}
