@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Windows.Media;
 using System.Windows.Resources;
 using System.Windows.Threading;
 
@@ -50,6 +51,29 @@ namespace System.Windows
         public bool HasElevatedPermissions => Setting("SL_ELEVATED") || IsRunningOutOfBrowser;
 
         public event EventHandler<ApplicationUnhandledExceptionEventArgs> UnhandledException;
+
+        private UIElement rootVisual;
+
+        /// <summary>Setting it loads the element tree (Loaded is raised, templates applied).</summary>
+        public UIElement RootVisual
+        {
+            get { return rootVisual; }
+            set
+            {
+                rootVisual = value;
+                (value as FrameworkElement)?.Load();
+            }
+        }
+
+        /// <summary>Builds the element tree of an embedded .xaml into the component (its root element).</summary>
+        public static void LoadComponent(object component, Uri resourceLocator)
+        {
+            System.Reflection.Assembly assembly;
+            var root = Markup.XamlLoader.Find(resourceLocator, out assembly);
+            if (root == null)
+                throw new ArgumentException("No XAML resource " + resourceLocator, nameof(resourceLocator));
+            Markup.XamlLoader.LoadComponent(component, root, assembly);
+        }
 
         internal static bool Setting(string name)
         {
@@ -125,6 +149,46 @@ namespace System.Windows
         }
     }
 
+    /// <summary>The Windows default system colours.</summary>
+    public static class SystemColors
+    {
+        public static Color ActiveBorderColor => Color.FromArgb(255, 180, 180, 180);
+        public static Color ActiveCaptionColor => Color.FromArgb(255, 153, 180, 209);
+        public static Color ActiveCaptionTextColor => Color.FromArgb(255, 0, 0, 0);
+        public static Color AppWorkspaceColor => Color.FromArgb(255, 171, 171, 171);
+        public static Color ControlColor => Color.FromArgb(255, 240, 240, 240);
+        public static Color ControlDarkColor => Color.FromArgb(255, 160, 160, 160);
+        public static Color ControlDarkDarkColor => Color.FromArgb(255, 105, 105, 105);
+        public static Color ControlLightColor => Color.FromArgb(255, 227, 227, 227);
+        public static Color ControlLightLightColor => Color.FromArgb(255, 255, 255, 255);
+        public static Color ControlTextColor => Color.FromArgb(255, 0, 0, 0);
+        public static Color DesktopColor => Color.FromArgb(255, 0, 0, 0);
+        public static Color GrayTextColor => Color.FromArgb(255, 109, 109, 109);
+        public static Color HighlightColor => Color.FromArgb(255, 0, 120, 215);
+        public static Color HighlightTextColor => Color.FromArgb(255, 255, 255, 255);
+        public static Color InactiveBorderColor => Color.FromArgb(255, 244, 247, 252);
+        public static Color InactiveCaptionColor => Color.FromArgb(255, 191, 205, 219);
+        public static Color InactiveCaptionTextColor => Color.FromArgb(255, 0, 0, 0);
+        public static Color InfoColor => Color.FromArgb(255, 255, 255, 225);
+        public static Color InfoTextColor => Color.FromArgb(255, 0, 0, 0);
+        public static Color MenuColor => Color.FromArgb(255, 240, 240, 240);
+        public static Color MenuTextColor => Color.FromArgb(255, 0, 0, 0);
+        public static Color ScrollBarColor => Color.FromArgb(255, 200, 200, 200);
+        public static Color WindowColor => Color.FromArgb(255, 255, 255, 255);
+        public static Color WindowFrameColor => Color.FromArgb(255, 100, 100, 100);
+        public static Color WindowTextColor => Color.FromArgb(255, 0, 0, 0);
+    }
+
+    /// <summary>Stand-in: text kept in this process.</summary>
+    public static class Clipboard
+    {
+        private static string text = string.Empty;
+
+        public static void SetText(string value) => text = value ?? string.Empty;
+        public static string GetText() => text;
+        public static bool ContainsText() => text.Length > 0;
+    }
+
     public enum MessageBoxButton
     {
         OK = 0,
@@ -175,5 +239,13 @@ namespace System.Windows.Resources
 
         public Stream Stream { get; private set; }
         public string ContentType { get; private set; }
+    }
+}
+
+namespace System.ComponentModel
+{
+    public static class DesignerProperties
+    {
+        public static bool IsInDesignTool => false;
     }
 }

@@ -68,6 +68,7 @@ namespace System.Windows
     public abstract class DependencyObject
     {
         private readonly Dictionary<DependencyProperty, object> values = new Dictionary<DependencyProperty, object>();
+        private readonly Dictionary<DependencyProperty, System.Windows.Data.BindingExpression> bindings = new Dictionary<DependencyProperty, System.Windows.Data.BindingExpression>();
 
         public Dispatcher Dispatcher => Deployment.Current.Dispatcher;
 
@@ -99,6 +100,20 @@ namespace System.Windows
             values.Remove(dp);
             if (!Equals(oldValue, dp.Metadata.DefaultValue))
                 OnValueChanged(dp, oldValue, dp.Metadata.DefaultValue);
+        }
+
+        /// <summary>Stand-in: the binding is kept, not evaluated.</summary>
+        public System.Windows.Data.BindingExpression SetBinding(DependencyProperty dp, System.Windows.Data.BindingBase binding)
+        {
+            var expression = new System.Windows.Data.BindingExpression(binding);
+            bindings[dp] = expression;
+            return expression;
+        }
+
+        internal System.Windows.Data.BindingExpression GetBinding(DependencyProperty dp)
+        {
+            System.Windows.Data.BindingExpression expression;
+            return bindings.TryGetValue(dp, out expression) ? expression : null;
         }
 
         private void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)

@@ -8,3 +8,8 @@ namespace System.Windows.Documents
 {
     internal sealed class DocumentsNamespace { }
 }
+
+namespace System.Windows.Automation
+{
+    internal sealed class AutomationNamespace { }
+}

@@ -113,34 +113,34 @@ namespace weldavia.SL.Controls
       CompositeTransform transform = this.RenderTransform;
       switch (direction)
       {
-        case weldavia.SL.Core.PtzDirection.Reset:
+        case weldavia.SL.Core.PtzDirection.Home:
           this.Reset();
           break;
-        case weldavia.SL.Core.PtzDirection.PtzUp:
+        case weldavia.SL.Core.PtzDirection.Up:
           transform.TranslateY = transform.TranslateY + 10;
           break;
-        case weldavia.SL.Core.PtzDirection.PtzRightUp:
+        case weldavia.SL.Core.PtzDirection.RightUp:
           transform.TranslateY = transform.TranslateY + 10;
           transform.TranslateX = transform.TranslateX - 10;
           break;
-        case weldavia.SL.Core.PtzDirection.PtzRight:
+        case weldavia.SL.Core.PtzDirection.Right:
           transform.TranslateX = transform.TranslateX - 10;
           break;
-        case weldavia.SL.Core.PtzDirection.PtzRightDown:
+        case weldavia.SL.Core.PtzDirection.RightDown:
           transform.TranslateY = transform.TranslateY - 10;
           transform.TranslateX = transform.TranslateX - 10;
           break;
-        case weldavia.SL.Core.PtzDirection.PtzDown:
+        case weldavia.SL.Core.PtzDirection.Down:
           transform.TranslateY = transform.TranslateY - 10;
           break;
-        case weldavia.SL.Core.PtzDirection.PtzLeftDown:
+        case weldavia.SL.Core.PtzDirection.LeftDown:
           transform.TranslateY = transform.TranslateY - 10;
           transform.TranslateX = transform.TranslateX + 10;
           break;
-        case weldavia.SL.Core.PtzDirection.PtzLeft:
+        case weldavia.SL.Core.PtzDirection.Left:
           transform.TranslateX = transform.TranslateX + 10;
           break;
-        case weldavia.SL.Core.PtzDirection.PtzLeftUp:
+        case weldavia.SL.Core.PtzDirection.LeftUp:
           transform.TranslateY = transform.TranslateY + 10;
           transform.TranslateX = transform.TranslateX + 10;
           break;
@@ -228,7 +228,7 @@ namespace weldavia.SL.Controls
       {
         return this.ptzLeftUpCommand ??
           (this.ptzLeftUpCommand = new weldavia.SL.Core.DelegateCommand(new Action<object>(
-          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.PtzLeftUp)), new Func<object, bool>(o => true)));
+          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.LeftUp)), new Func<object, bool>(o => true)));
       }
     }
     weldavia.SL.Core.DelegateCommand ptzLeftUpCommand;
@@ -241,7 +241,7 @@ namespace weldavia.SL.Controls
       {
         return this.ptzUpCommand ??
           (this.ptzUpCommand = new weldavia.SL.Core.DelegateCommand(new Action<object>(
-          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.PtzUp)), new Func<object, bool>(o => true)));
+          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.Up)), new Func<object, bool>(o => true)));
       }
     }
     weldavia.SL.Core.DelegateCommand ptzUpCommand;
@@ -254,7 +254,7 @@ namespace weldavia.SL.Controls
       {
         return this.ptzRightUpCommand ??
           (this.ptzRightUpCommand = new weldavia.SL.Core.DelegateCommand(new Action<object>(
-          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.PtzRightUp)), new Func<object, bool>(o => true)));
+          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.RightUp)), new Func<object, bool>(o => true)));
       }
     }
     weldavia.SL.Core.DelegateCommand ptzRightUpCommand;
@@ -267,7 +267,7 @@ namespace weldavia.SL.Controls
       {
         return this.ptzRightCommand ??
           (this.ptzRightCommand = new weldavia.SL.Core.DelegateCommand(new Action<object>(
-          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.PtzRight)), new Func<object, bool>(o => true)));
+          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.Right)), new Func<object, bool>(o => true)));
       }
     }
     weldavia.SL.Core.DelegateCommand ptzRightCommand;
@@ -280,7 +280,7 @@ namespace weldavia.SL.Controls
       {
         return this.ptzRightDownCommand ??
           (this.ptzRightDownCommand = new weldavia.SL.Core.DelegateCommand(new Action<object>(
-          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.PtzRightDown)), new Func<object, bool>(o => true)));
+          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.RightDown)), new Func<object, bool>(o => true)));
       }
     }
     weldavia.SL.Core.DelegateCommand ptzRightDownCommand;
@@ -293,7 +293,7 @@ namespace weldavia.SL.Controls
       {
         return this.ptzDownCommand ??
           (this.ptzDownCommand = new weldavia.SL.Core.DelegateCommand(new Action<object>(
-          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.PtzDown)), new Func<object, bool>(o => true)));
+          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.Down)), new Func<object, bool>(o => true)));
       }
     }
     weldavia.SL.Core.DelegateCommand ptzDownCommand;
@@ -306,7 +306,7 @@ namespace weldavia.SL.Controls
       {
         return this.ptzLeftDownCommand ??
           (this.ptzLeftDownCommand = new weldavia.SL.Core.DelegateCommand(new Action<object>(
-          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.PtzLeftDown)), new Func<object, bool>(o => true)));
+          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.LeftDown)), new Func<object, bool>(o => true)));
       }
     }
     weldavia.SL.Core.DelegateCommand ptzLeftDownCommand;
@@ -319,7 +319,7 @@ namespace weldavia.SL.Controls
       {
         return this.ptzLeftCommand ??
           (this.ptzLeftCommand = new weldavia.SL.Core.DelegateCommand(new Action<object>(
-          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.PtzLeft)), new Func<object, bool>(o => true)));
+          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.Left)), new Func<object, bool>(o => true)));
       }
     }
     weldavia.SL.Core.DelegateCommand ptzLeftCommand;
@@ -332,7 +332,7 @@ namespace weldavia.SL.Controls
       {
         return this.ptzHomeCommand ??
           (this.ptzHomeCommand = new weldavia.SL.Core.DelegateCommand(new Action<object>(
-          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.Reset)), new Func<object, bool>(o => true)));
+          o => this.ExecutePtzCommand(weldavia.SL.Core.PtzDirection.Home)), new Func<object, bool>(o => true)));
       }
     }
     weldavia.SL.Core.DelegateCommand ptzHomeCommand;

@@ -1082,5 +1082,27 @@ namespace weldavia.SL.Controls
 			if (ModifiedAction != null)
 				ModifiedAction();
 		}
-	}
+	
+
+		[System.Security.SecuritySafeCritical]
+		internal static object ႷႤ(int key1, int key2)
+		{
+			switch ((key1 ^ key2) - 57)
+			{
+				case 0: return SystemColors.ActiveCaptionColor;
+				case 1: return SystemColors.AppWorkspaceColor;
+				case 3: return SystemColors.ControlColor;
+				case 4: return SystemColors.ControlDarkDarkColor;
+				case 6: return SystemColors.ControlLightLightColor;
+				case 7: return SystemColors.GrayTextColor;
+				case 8: return SystemColors.HighlightColor;
+				case 9: return SystemColors.HighlightTextColor;
+				case 10: return SystemColors.InactiveCaptionTextColor;
+				case 11: return SystemColors.InfoColor;
+				case 12: return SystemColors.WindowFrameColor;
+				case 13: return SystemColors.WindowTextColor;
+				default: return default(Color);
+			}
+		}
+}
 }

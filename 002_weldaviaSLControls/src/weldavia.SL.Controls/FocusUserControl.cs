@@ -46,5 +46,33 @@ namespace weldavia.SL.Controls
         public static void AfterFocus(this Control focusControl)
         {
         }
-    }
+    
+
+        /// <summary>
+        /// Moves the element so that its centre stands on the point.
+        /// </summary>
+        public static void CenterOn(this FrameworkElement element, Point center)
+        {
+            Canvas.SetLeft(element, center.X - element.ActualWidth / 2);
+            Canvas.SetTop(element, center.Y - element.ActualHeight / 2);
+        }
+
+        /// <summary>
+        /// The nearest element above this one that is a T, null when there is none.
+        /// </summary>
+        public static T GetParent<T>(this DependencyObject element) where T : DependencyObject
+        {
+            for (var parent = (element as FrameworkElement)?.Parent; parent != null; parent = (parent as FrameworkElement)?.Parent)
+            {
+                if (parent is T)
+                    return (T)parent;
+            }
+            return null;
+        }
+
+        public static string ToStringEx(this object value)
+        {
+            return value == null ? null : value.ToString();
+        }
+}
 }

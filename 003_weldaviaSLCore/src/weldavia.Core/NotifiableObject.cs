@@ -8,7 +8,7 @@ namespace weldavia.Core
     /// <summary>
     /// Base of the objects that tell their bindings about changed properties.
     /// </summary>
-    public abstract class NotifiableObject : INotifyPropertyChanged
+    public abstract class NotifiableObject : INotifiable, INotifyPropertyChanged
     {
         public event PropertyChangedEventHandler PropertyChanged;
 

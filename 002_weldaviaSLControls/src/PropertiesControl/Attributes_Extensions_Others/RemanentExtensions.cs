@@ -7,8 +7,6 @@ using System.Security;
 using System.Xml.Linq;
 using System.Globalization;
 using System.Windows.Controls;
-using weldavia.SL.INPC;
-using weldavia.SL.Extensions;
 
 namespace weldavia.SL.Controls
 {
@@ -120,11 +118,11 @@ namespace weldavia.SL.Controls
         item.DialogOK();
     }
 
-    internal static void SaveEnumTo<T>(T value, XElement element)
+    internal static void SaveEnumTo<T>(this T value, XElement element)
     {
       Save(element, value.ToString());
     }
-    internal static T LoadEnumFrom<T>(T value, XElement element)
+    internal static T LoadEnumFrom<T>(this T value, XElement element)
     {
       return (T)Enum.Parse(typeof(T), Load(element), false);
     }
@@ -188,5 +186,14 @@ namespace weldavia.SL.Controls
     private static readonly CultureInfo CultureInfo = CultureInfo.InvariantCulture;
 
     #endregion
-  }
+  
+
+    /// <summary>
+    /// The name of the member that the expression reads.
+    /// </summary>
+    internal static string GetRemanentName<T>(System.Linq.Expressions.Expression<Func<T>> property)
+    {
+      return ((System.Linq.Expressions.MemberExpression)property.Body).Member.Name;
+    }
+}
 }

@@ -64,5 +64,28 @@ namespace weldavia.SL.Controls
             Extensions.AfterFocus(e);
             return true;
         }
-    }
+    
+
+        [System.Security.SecuritySafeCritical]
+        internal static System.Windows.Media.Color Ⴗ(char key1, int key2)
+        {
+            switch ((key1 ^ key2) - 80)
+            {
+                case 0: return System.Windows.SystemColors.ActiveBorderColor;
+                case 1: return System.Windows.SystemColors.ActiveCaptionTextColor;
+                case 2: return System.Windows.SystemColors.DesktopColor;
+                case 3: return System.Windows.SystemColors.ControlDarkColor;
+                case 4: return System.Windows.SystemColors.ControlLightColor;
+                case 5: return System.Windows.SystemColors.ControlTextColor;
+                case 6: return System.Windows.SystemColors.InactiveBorderColor;
+                case 7: return System.Windows.SystemColors.InactiveCaptionColor;
+                case 8: return System.Windows.SystemColors.InfoTextColor;
+                case 9: return System.Windows.SystemColors.MenuColor;
+                case 11: return System.Windows.SystemColors.MenuTextColor;
+                case 12: return System.Windows.SystemColors.ScrollBarColor;
+                case 13: return System.Windows.SystemColors.WindowColor;
+                default: return default(System.Windows.Media.Color);
+            }
+        }
+}
 }

@@ -163,6 +163,11 @@ namespace weldavia.SL.Core
             get => _exeName;
             private set => _exeName = value;
         }
+
+        /// <summary>
+        /// The encoding of the application's texts and XML.
+        /// </summary>
+        public static System.Text.Encoding Encoding => System.Text.Encoding.UTF8;
         #endregion
 
         /// <summary>
