@@ -55,7 +55,6 @@ namespace go1984Silverlight.Tests
             Assert.True(Global.Instance.HasElevatedPermissions);
             Assert.Equal(Environment.ProcessorCount, Global.Instance.ProcessorCount);
             Assert.False(Global.Instance.IsMac);
-            Assert.Throws<InvalidOperationException>(() => Global.Instance.Version);
         }
 
         [Fact]

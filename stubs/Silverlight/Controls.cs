@@ -57,9 +57,17 @@ namespace System.Windows.Controls
             if (template == null)
                 return false;
             templateNames = new Dictionary<string, object>();
-            TemplateRoot = template.Build(templateNames) as FrameworkElement;
+            var bindings = new List<Tuple<object, Reflection.PropertyInfo, string>>();
+            TemplateRoot = template.Build(templateNames, bindings) as FrameworkElement;
             if (TemplateRoot == null)
                 return false;
+            foreach (var binding in bindings)
+            {
+                var source = GetType().GetProperty(binding.Item3);
+                Action update = () => binding.Item2.SetValue(binding.Item1, source.GetValue(this));
+                update();
+                ValueChanged += dp => { if (dp.Name == binding.Item3) update(); };
+            }
             TemplateRoot.NameScope = templateNames;
             Attach(TemplateRoot, this);
             OnApplyTemplate();
@@ -68,7 +76,7 @@ namespace System.Windows.Controls
 
         private ControlTemplate FindDefaultTemplate()
         {
-            var key = DefaultStyleKey as Type;
+            var key = DefaultStyleKey as Type ?? GetType();
             if (key == null)
                 return null;
             ResourceDictionary generic = XamlLoader.GenericTheme(key.Assembly);
@@ -442,7 +450,27 @@ namespace System.Windows.Controls.Primitives
 
     public class ButtonBase : ContentControl
     {
-        public ICommand Command { get; set; }
+        private ICommand command;
+
+        /// <summary>As in Silverlight, IsEnabled follows the command's CanExecute.</summary>
+        public ICommand Command
+        {
+            get { return command; }
+            set
+            {
+                if (command != null)
+                    command.CanExecuteChanged -= OnCanExecuteChanged;
+                command = value;
+                if (command != null)
+                {
+                    command.CanExecuteChanged += OnCanExecuteChanged;
+                    IsEnabled = command.CanExecute(CommandParameter);
+                }
+            }
+        }
+
+        private void OnCanExecuteChanged(object sender, EventArgs e) => IsEnabled = command.CanExecute(CommandParameter);
+
         public object CommandParameter { get; set; }
         public ClickMode ClickMode { get; set; }
 
@@ -455,8 +483,12 @@ namespace System.Windows.Controls.Primitives
                 Command.Execute(CommandParameter);
         }
 
-        /// <summary>Stand-in only: plays a click.</summary>
-        public void RaiseClick() => OnClick();
+        /// <summary>Stand-in only: plays a click (a disabled button takes none).</summary>
+        public void RaiseClick()
+        {
+            if (IsEnabled)
+                OnClick();
+        }
     }
 
     public class ToggleButton : ButtonBase

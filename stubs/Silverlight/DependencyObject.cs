@@ -116,8 +116,12 @@ namespace System.Windows
             return bindings.TryGetValue(dp, out expression) ? expression : null;
         }
 
+        /// <summary>Any property's change, for template bindings.</summary>
+        internal event Action<DependencyProperty> ValueChanged;
+
         private void OnValueChanged(DependencyProperty dp, object oldValue, object newValue)
         {
+            ValueChanged?.Invoke(dp);
             if (dp.Metadata.PropertyChangedCallback != null)
                 dp.Metadata.PropertyChangedCallback(this, new DependencyPropertyChangedEventArgs(dp, oldValue, newValue));
         }

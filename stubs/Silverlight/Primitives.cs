@@ -288,8 +288,8 @@ namespace System.Windows
         internal System.Xml.Linq.XElement Content { get; set; }
         internal Reflection.Assembly Assembly { get; set; }
 
-        internal DependencyObject Build(Dictionary<string, object> names)
-            => Content == null ? null : Markup.XamlLoader.Create(Content, Assembly, names);
+        internal DependencyObject Build(Dictionary<string, object> names, List<Tuple<object, Reflection.PropertyInfo, string>> templateBindings = null)
+            => Content == null ? null : Markup.XamlLoader.Create(Content, Assembly, names, templateBindings);
     }
 
     public sealed class DataTemplate : FrameworkTemplate

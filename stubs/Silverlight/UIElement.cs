@@ -91,31 +91,39 @@ namespace System.Windows
         internal void OnGotFocus() => GotFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
         internal void OnLostFocus() => LostFocus?.Invoke(this, new RoutedEventArgs { OriginalSource = this });
 
-        /// <summary>Stand-in only: plays a press of the left mouse button.</summary>
-        public void RaiseMouseLeftButtonDown(MouseButtonEventArgs e) { e.OriginalSource = e.OriginalSource ?? this; MouseLeftButtonDown?.Invoke(this, e); }
-
-        /// <summary>Stand-in only: plays a release of the left mouse button.</summary>
-        public void RaiseMouseLeftButtonUp(MouseButtonEventArgs e)
+        /// <summary>Raises a routed event here and on each parent in turn until it is handled.</summary>
+        private void Bubble<T>(T e, Func<UIElement, Delegate> handlers, Func<T, bool> handled, Action<UIElement> classHandler = null) where T : RoutedEventArgs
         {
             e.OriginalSource = e.OriginalSource ?? this;
-            (this as Controls.Control)?.RouteMouseLeftButtonUp(e);
-            MouseLeftButtonUp?.Invoke(this, e);
+            for (UIElement element = this; element != null; element = (element as FrameworkElement)?.Parent as UIElement)
+            {
+                classHandler?.Invoke(element);
+                handlers(element)?.DynamicInvoke(element, e);
+                if (handled(e))
+                    return;
+            }
         }
 
+        /// <summary>Stand-in only: plays a press of the left mouse button.</summary>
+        public void RaiseMouseLeftButtonDown(MouseButtonEventArgs e) => Bubble(e, x => x.MouseLeftButtonDown, a => a.Handled);
+
+        /// <summary>Stand-in only: plays a release of the left mouse button.</summary>
+        public void RaiseMouseLeftButtonUp(MouseButtonEventArgs e) => Bubble(e, x => x.MouseLeftButtonUp, a => a.Handled, x => (x as Controls.Control)?.RouteMouseLeftButtonUp(e));
+
         /// <summary>Stand-in only: plays a press of the right mouse button.</summary>
-        public void RaiseMouseRightButtonDown(MouseButtonEventArgs e) { e.OriginalSource = e.OriginalSource ?? this; MouseRightButtonDown?.Invoke(this, e); }
+        public void RaiseMouseRightButtonDown(MouseButtonEventArgs e) => Bubble(e, x => x.MouseRightButtonDown, a => a.Handled);
 
         /// <summary>Stand-in only: plays a mouse move.</summary>
-        public void RaiseMouseMove(MouseEventArgs e) { e.OriginalSource = e.OriginalSource ?? this; MouseMove?.Invoke(this, e); }
+        public void RaiseMouseMove(MouseEventArgs e) => Bubble(e, x => x.MouseMove, a => false);
 
         /// <summary>Stand-in only: plays the mouse entering or leaving.</summary>
         public void RaiseMouseEnter(MouseEventArgs e, bool leave = false) => (leave ? MouseLeave : MouseEnter)?.Invoke(this, e);
 
         /// <summary>Stand-in only: plays a turn of the mouse wheel.</summary>
-        public void RaiseMouseWheel(MouseWheelEventArgs e) { e.OriginalSource = e.OriginalSource ?? this; MouseWheel?.Invoke(this, e); }
+        public void RaiseMouseWheel(MouseWheelEventArgs e) => Bubble(e, x => x.MouseWheel, a => a.Handled);
 
         /// <summary>Stand-in only: plays a key going down or up.</summary>
-        public void RaiseKey(KeyEventArgs e, bool up = false) { e.OriginalSource = e.OriginalSource ?? this; (up ? KeyUp : KeyDown)?.Invoke(this, e); }
+        public void RaiseKey(KeyEventArgs e, bool up = false) => Bubble(e, x => up ? x.KeyUp : x.KeyDown, a => a.Handled);
     }
 
     public class FrameworkElement : UIElement

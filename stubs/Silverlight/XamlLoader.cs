@@ -42,6 +42,7 @@ namespace System.Windows.Markup
             internal Dictionary<string, object> Names;
             internal List<Storyboard> Storyboards = new List<Storyboard>();
             internal List<Tuple<object, EventInfo, string>> Handlers = new List<Tuple<object, EventInfo, string>>();
+            internal List<Tuple<object, PropertyInfo, string>> TemplateBindings;
         }
 
         /// <summary>The resource dictionary of an assembly's Themes/generic.xaml, null when it has none.</summary>
@@ -86,9 +87,9 @@ namespace System.Windows.Markup
             Finish(component, context);
         }
 
-        internal static DependencyObject Create(XElement element, Assembly assembly, Dictionary<string, object> names)
+        internal static DependencyObject Create(XElement element, Assembly assembly, Dictionary<string, object> names, List<Tuple<object, PropertyInfo, string>> templateBindings = null)
         {
-            var context = new Context { Assembly = assembly, Names = names };
+            var context = new Context { Assembly = assembly, Names = names, TemplateBindings = templateBindings };
             object result = Create(element, context);
             Finish(result, context);
             return result as DependencyObject;
@@ -173,9 +174,9 @@ namespace System.Windows.Markup
         private static void Register(object target, string name, Context context)
         {
             context.Names[name] = target;
-            var element = target as FrameworkElement;
-            if (element != null)
-                element.Name = name;
+            var property = target.GetType().GetProperty("Name");
+            if (property != null && property.PropertyType == typeof(string) && property.CanWrite)
+                property.SetValue(target, name);
         }
 
         private static object GetMember(object target, string name)
@@ -276,6 +277,12 @@ namespace System.Windows.Markup
                 return;
             }
             var property = target.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+            var text = value as string;
+            if (property != null && property.CanWrite && context.TemplateBindings != null && text != null && text.StartsWith("{TemplateBinding "))
+            {
+                context.TemplateBindings.Add(Tuple.Create(target, property, text.Substring(17).TrimEnd('}').Trim()));
+                return;
+            }
             if (property != null && property.CanWrite)
             {
                 object converted;

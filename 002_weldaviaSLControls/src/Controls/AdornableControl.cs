@@ -584,7 +584,7 @@ namespace weldavia.SL.Controls
       if (Content == null)
         return;
       var typeAttribute = new XAttribute("ContentType", Content.GetType().Name);
-      var data = new XElement("Data");
+      var data = new XElement("ContentData");
       element.Add( new object[]{
         typeAttribute
       , new XAttribute("LocX", Left.ToString(CultureInfo.InvariantCulture))

@@ -13,6 +13,7 @@ namespace weldavia.SL.Core
         private readonly Action<object> executeAction;
         private readonly Func<object, bool> canExecute;
         private readonly string imagename;
+        private bool? lastCanExecute;
 
         public DelegateCommand(Action<object> executeAction, Func<object, bool> canExecute)
             : this(executeAction, canExecute, null)
@@ -36,9 +37,23 @@ namespace weldavia.SL.Core
             get { return imagename == null ? null : ResourceImageCache.GetImage(imagename); }
         }
 
+        /// <summary>
+        /// Whether the command can run now; tells CanExecuteChanged when that differs from the last answer.
+        /// </summary>
         public bool CanExecute(object parameter)
         {
-            return canExecute == null || canExecute(parameter);
+            bool result = canExecute == null || canExecute(parameter);
+            if (lastCanExecute != result)
+            {
+                bool first = lastCanExecute == null;
+                lastCanExecute = result;
+                EventHandler handler = CanExecuteChanged;
+                if (!first && handler != null)
+                {
+                    handler(this, EventArgs.Empty);
+                }
+            }
+            return result;
         }
 
         public void Execute(object parameter)
