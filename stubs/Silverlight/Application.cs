@@ -25,7 +25,7 @@ namespace System.Windows
         public Dispatcher Dispatcher { get; private set; }
     }
 
-    public sealed class ApplicationUnhandledExceptionEventArgs : EventArgs
+    public class ApplicationUnhandledExceptionEventArgs : EventArgs
     {
         public ApplicationUnhandledExceptionEventArgs(Exception ex, bool handled)
         {
@@ -37,14 +37,68 @@ namespace System.Windows
         public bool Handled { get; set; }
     }
 
+    public sealed class StartupEventArgs : EventArgs
+    {
+        public System.Collections.Generic.IDictionary<string, string> InitParams { get; } = new System.Collections.Generic.Dictionary<string, string>();
+    }
+
+    public delegate void StartupEventHandler(object sender, StartupEventArgs e);
+
+    public enum InstallState { NotInstalled, Installing, Installed, InstallFailed }
+
+    /// <summary>
+    /// The application. The host (stubs/SilverlightHost, or a test) creates it and calls
+    /// RaiseStartup; closing MainWindow raises Exit and ends the dispatcher's Run.
+    /// </summary>
     public class Application
     {
         public Application()
         {
             Current = this;
+            Host = new Interop.SilverlightHost();
+            InstallState = IsRunningOutOfBrowser || Setting("SL_INSTALLED") ? InstallState.Installed : InstallState.NotInstalled;
+            MainWindow = new Window { IsMain = true };
         }
 
         public static Application Current { get; private set; }
+
+        public Interop.SilverlightHost Host { get; private set; }
+
+        public Window MainWindow { get; private set; }
+
+        public InstallState InstallState { get; private set; }
+
+        public event StartupEventHandler Startup;
+        public event EventHandler Exit;
+        public event EventHandler InstallStateChanged;
+
+        /// <summary>Stand-in only: what the plug-in does once the application is created.</summary>
+        public void RaiseStartup() => Startup?.Invoke(this, new StartupEventArgs());
+
+        internal void RaiseExit()
+        {
+            Exit?.Invoke(this, EventArgs.Empty);
+            Deployment.Current.Dispatcher.Shutdown();
+        }
+
+        /// <summary>
+        /// Stand-in: the user's answer to the install prompt is SL_INSTALL (yes, the default, or
+        /// no); the state goes through Installing to Installed, or to InstallFailed.
+        /// </summary>
+        public bool Install()
+        {
+            if (InstallState == InstallState.Installed || string.Equals(Environment.GetEnvironmentVariable("SL_INSTALL"), "no", StringComparison.OrdinalIgnoreCase))
+                return false;
+            SetInstallState(InstallState.Installing);
+            Deployment.Current.Dispatcher.BeginInvoke(() => SetInstallState(Setting("SL_INSTALL_FAILS") ? InstallState.InstallFailed : InstallState.Installed));
+            return true;
+        }
+
+        private void SetInstallState(InstallState state)
+        {
+            InstallState = state;
+            InstallStateChanged?.Invoke(this, EventArgs.Empty);
+        }
 
         public bool IsRunningOutOfBrowser => Setting("SL_OUT_OF_BROWSER");
 
@@ -70,6 +124,11 @@ namespace System.Windows
         {
             System.Reflection.Assembly assembly;
             var root = Markup.XamlLoader.Find(resourceLocator, out assembly);
+            if (root == null && component != null)
+            {
+                assembly = component.GetType().Assembly;
+                root = Markup.XamlLoader.FindByClass(component.GetType());
+            }
             if (root == null)
                 throw new ArgumentException("No XAML resource " + resourceLocator, nameof(resourceLocator));
             Markup.XamlLoader.LoadComponent(component, root, assembly);
@@ -224,6 +283,98 @@ namespace System.Windows
             MessageBoxResult answer;
             return Enum.TryParse(Environment.GetEnvironmentVariable("SL_MESSAGEBOX_RESULT"), true, out answer) ? answer : MessageBoxResult.OK;
         }
+    }
+}
+
+namespace System.Windows.Interop
+{
+    public sealed class SilverlightHost
+    {
+        public Content Content { get; } = new Content();
+        public Settings Settings { get; } = new Settings();
+    }
+
+    public sealed class Settings
+    {
+        public bool EnableAutoZoom { get; set; } = true;
+    }
+
+    /// <summary>Stand-in: full screen is a flag; nothing is shown.</summary>
+    public sealed class Content
+    {
+        private bool isFullScreen;
+
+        public bool IsFullScreen
+        {
+            get { return isFullScreen; }
+            set
+            {
+                if (isFullScreen == value)
+                    return;
+                isFullScreen = value;
+                FullScreenChanged?.Invoke(this, EventArgs.Empty);
+            }
+        }
+
+        public event EventHandler FullScreenChanged;
+    }
+}
+
+namespace System.Windows
+{
+    public enum WindowStyle { SingleBorderWindow, None, BorderlessRoundCornersWindow }
+
+    /// <summary>
+    /// Stand-in for an out-of-browser window: its values and content are kept. Closing the main
+    /// window ends the application.
+    /// </summary>
+    public class Window : DependencyObject
+    {
+        internal bool IsMain;
+
+        public double Width { get; set; }
+        public double Height { get; set; }
+        public double Left { get; set; }
+        public double Top { get; set; }
+        public bool TopMost { get; set; }
+        public string Title { get; set; }
+        public WindowStyle WindowStyle { get; set; }
+        public FrameworkElement Content { get; set; }
+        public bool IsVisible { get; private set; }
+
+        public event EventHandler<System.ComponentModel.ClosingEventArgs> Closing;
+
+        public void Show()
+        {
+            IsVisible = true;
+            Content?.Load();
+        }
+
+        public void Close()
+        {
+            var args = new System.ComponentModel.ClosingEventArgs(true);
+            Closing?.Invoke(this, args);
+            if (args.Cancel)
+                return;
+            IsVisible = false;
+            if (IsMain)
+                Application.Current?.RaiseExit();
+        }
+
+        public static Window GetWindow(DependencyObject dependencyObject) => Application.Current?.MainWindow;
+    }
+}
+
+namespace System.ComponentModel
+{
+    public class ClosingEventArgs : CancelEventArgs
+    {
+        public ClosingEventArgs(bool isCancelable)
+        {
+            IsCancelable = isCancelable;
+        }
+
+        public bool IsCancelable { get; private set; }
     }
 }
 

@@ -319,7 +319,7 @@ namespace System.Windows.Controls
         }
     }
 
-    public sealed class PasswordBox : Control
+    public class PasswordBox : Control
     {
         public string Password { get; set; } = string.Empty;
 
@@ -342,12 +342,6 @@ namespace System.Windows.Controls
 
     public class Button : ButtonBase
     {
-    }
-
-    public class RepeatButton : ButtonBase
-    {
-        public int Delay { get; set; } = 250;
-        public int Interval { get; set; } = 250;
     }
 
     public class CheckBox : ToggleButton
@@ -391,6 +385,102 @@ namespace System.Windows.Controls
     }
 
     public enum ScrollBarVisibility { Disabled, Auto, Hidden, Visible }
+
+    public class Slider : RangeBase
+    {
+        public Orientation Orientation { get; set; } = Orientation.Horizontal;
+    }
+
+    /// <summary>SDK's TabControl.</summary>
+    public class TabControl : Selector
+    {
+    }
+
+    /// <summary>SDK's TreeView: SelectedItem is a data item; selecting raises SelectedItemChanged.</summary>
+    public class TreeView : ItemsControl
+    {
+        private object selectedItem;
+
+        public object SelectedItem => selectedItem;
+
+        public event RoutedPropertyChangedEventHandler<object> SelectedItemChanged;
+
+        internal bool Select(object item)
+        {
+            if (Equals(selectedItem, item))
+                return true;
+            object old = selectedItem;
+            selectedItem = item;
+            SelectedItemChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<object>(old, item) { OriginalSource = this });
+            return true;
+        }
+    }
+
+    /// <summary>Toolkit's TreeViewExtensions: nothing is laid out, so every item counts as expanded.</summary>
+    public static class TreeViewExtensions
+    {
+        public static void ExpandAll(this TreeView view) { }
+
+        public static bool SelectItem(this TreeView view, object item) => item != null && view.Select(item);
+    }
+
+    /// <summary>SDK's navigation Frame: Navigate records the address and raises Navigated through the dispatcher.</summary>
+    public class Frame : ContentControl
+    {
+        public Uri Source { get; private set; }
+
+        public event Navigation.NavigatedEventHandler Navigated;
+
+        public bool Navigate(Uri source)
+        {
+            Source = source;
+            Dispatcher.BeginInvoke(() => Navigated?.Invoke(this, new Navigation.NavigationEventArgs(Content, source)));
+            return true;
+        }
+    }
+
+    /// <summary>SDK's navigation Page.</summary>
+    public class Page : UserControl
+    {
+        public string Title { get; set; }
+
+        protected virtual void OnNavigatedTo(Navigation.NavigationEventArgs e) { }
+    }
+
+    /// <summary>
+    /// Stand-in: no dialog is shown. The "user" picks the file that SL_SAVE_FILE names (cancels
+    /// when it is unset).
+    /// </summary>
+    public sealed class SaveFileDialog
+    {
+        public string Filter { get; set; }
+        public int FilterIndex { get; set; } = 1;
+        public string DefaultExt { get; set; }
+        public string DefaultFileName { get; set; }
+        public string SafeFileName => System.IO.Path.GetFileName(Environment.GetEnvironmentVariable("SL_SAVE_FILE"));
+
+        public bool? ShowDialog() => !string.IsNullOrEmpty(Environment.GetEnvironmentVariable("SL_SAVE_FILE"));
+
+        public System.IO.Stream OpenFile() => System.IO.File.Create(Environment.GetEnvironmentVariable("SL_SAVE_FILE"));
+    }
+
+    /// <summary>
+    /// Stand-in: no dialog is shown. The "user" picks the file(s) that SL_OPEN_FILE names
+    /// (separated by the path separator; cancels when it is unset).
+    /// </summary>
+    public sealed class OpenFileDialog
+    {
+        public string Filter { get; set; }
+        public int FilterIndex { get; set; } = 1;
+        public bool Multiselect { get; set; }
+
+        public System.Collections.Generic.IEnumerable<System.IO.FileInfo> Files
+            => (Environment.GetEnvironmentVariable("SL_OPEN_FILE") ?? string.Empty).Split(new[] { System.IO.Path.PathSeparator }, StringSplitOptions.RemoveEmptyEntries).Select(f => new System.IO.FileInfo(f));
+
+        public System.IO.FileInfo File => Files.FirstOrDefault();
+
+        public bool? ShowDialog() => File != null;
+    }
 
     public enum Dock { Left, Top, Right, Bottom }
 
@@ -447,6 +537,28 @@ namespace System.Windows.Controls
 namespace System.Windows.Controls.Primitives
 {
     public enum ClickMode { Release, Press, Hover }
+
+    public class RepeatButton : ButtonBase
+    {
+        public int Delay { get; set; } = 250;
+        public int Interval { get; set; } = 250;
+    }
+
+    public class RangeBase : Control
+    {
+        public static readonly DependencyProperty ValueProperty = DependencyProperty.Register("Value", typeof(double), typeof(RangeBase), new PropertyMetadata(OnValueChanged));
+
+        public double Minimum { get; set; }
+        public double Maximum { get; set; } = 1;
+        public double SmallChange { get; set; } = 0.1;
+        public double LargeChange { get; set; } = 1;
+        public double Value { get { return (double)GetValue(ValueProperty); } set { SetValue(ValueProperty, value); } }
+
+        public event RoutedPropertyChangedEventHandler<double> ValueChanged;
+
+        private static void OnValueChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+            => ((RangeBase)d).ValueChanged?.Invoke(d, new RoutedPropertyChangedEventArgs<double>((double)e.OldValue, (double)e.NewValue) { OriginalSource = d });
+    }
 
     public class ButtonBase : ContentControl
     {

@@ -7,7 +7,7 @@ namespace System.Windows
 {
     public delegate void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e);
 
-    public sealed class DependencyPropertyChangedEventArgs : EventArgs
+    public class DependencyPropertyChangedEventArgs : EventArgs
     {
         public DependencyPropertyChangedEventArgs(DependencyProperty property, object oldValue, object newValue)
         {
@@ -35,7 +35,7 @@ namespace System.Windows
         public PropertyChangedCallback PropertyChangedCallback { get; private set; }
     }
 
-    public sealed class DependencyProperty
+    public class DependencyProperty
     {
         public static readonly object UnsetValue = new object();
 

@@ -259,6 +259,36 @@ namespace System.Windows.Media
         public double RadiusY { get; set; }
     }
 
+    public sealed class PathGeometry : Geometry
+    {
+        public PathFigureCollection Figures { get; set; } = new PathFigureCollection();
+    }
+
+    public sealed class PathFigureCollection : System.Collections.ObjectModel.Collection<PathFigure>
+    {
+    }
+
+    public sealed class PathFigure : DependencyObject
+    {
+        public Point StartPoint { get; set; }
+        public bool IsClosed { get; set; }
+        public bool IsFilled { get; set; } = true;
+        public PathSegmentCollection Segments { get; set; } = new PathSegmentCollection();
+    }
+
+    public sealed class PathSegmentCollection : System.Collections.ObjectModel.Collection<PathSegment>
+    {
+    }
+
+    public abstract class PathSegment : DependencyObject
+    {
+    }
+
+    public sealed class LineSegment : PathSegment
+    {
+        public Point Point { get; set; }
+    }
+
     public sealed class EllipseGeometry : Geometry
     {
         public Point Center { get; set; }
@@ -344,6 +374,47 @@ namespace System.Windows.Media.Imaging
         }
 
         internal virtual void OnSourceSet() { }
+    }
+
+    /// <summary>Pixels as premultiplied ARGB ints, as Silverlight keeps them.</summary>
+    public sealed class WriteableBitmap : BitmapSource
+    {
+        public WriteableBitmap(int pixelWidth, int pixelHeight)
+        {
+            PixelWidth = pixelWidth;
+            PixelHeight = pixelHeight;
+            Buffer = new int[pixelWidth * pixelHeight];
+        }
+
+        public WriteableBitmap(BitmapSource source)
+        {
+            PixelWidth = source.PixelWidth;
+            PixelHeight = source.PixelHeight;
+            Buffer = source.Buffer == null ? new int[PixelWidth * PixelHeight] : (int[])source.Buffer.Clone();
+        }
+
+        /// <summary>Stand-in: "renders" an Image showing a bitmap, scaled by the transform's
+        /// scale (nearest pixel); any other element gives an empty bitmap of its size.</summary>
+        public WriteableBitmap(UIElement element, Transform transform)
+        {
+            var image = element as Controls.Image;
+            var source = image == null ? null : image.Source as BitmapSource;
+            Matrix m = transform == null ? Matrix.Identity : transform.Value;
+            int sourceWidth = source == null ? (int)((element as FrameworkElement)?.ActualWidth ?? 0) : source.PixelWidth;
+            int sourceHeight = source == null ? (int)((element as FrameworkElement)?.ActualHeight ?? 0) : source.PixelHeight;
+            PixelWidth = Math.Max(1, (int)Math.Round(sourceWidth * m.M11));
+            PixelHeight = Math.Max(1, (int)Math.Round(sourceHeight * m.M22));
+            Buffer = new int[PixelWidth * PixelHeight];
+            if (source == null || source.Buffer == null)
+                return;
+            for (int y = 0; y < PixelHeight; y++)
+                for (int x = 0; x < PixelWidth; x++)
+                    Buffer[y * PixelWidth + x] = source.Buffer[Math.Min(source.PixelHeight - 1, (int)(y / m.M22)) * source.PixelWidth + Math.Min(source.PixelWidth - 1, (int)(x / m.M11))];
+        }
+
+        public int[] Pixels => Buffer;
+
+        public void Invalidate() { }
     }
 
     public sealed class BitmapImage : BitmapSource

@@ -13,3 +13,8 @@ namespace System.Windows.Automation
 {
     internal sealed class AutomationNamespace { }
 }
+
+namespace System.Windows.Automation.Peers
+{
+    internal sealed class PeersNamespace { }
+}

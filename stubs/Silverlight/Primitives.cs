@@ -153,7 +153,7 @@ namespace System.Windows
         public static implicit operator Duration(TimeSpan timeSpan) => new Duration(timeSpan);
     }
 
-    public sealed class PropertyPath
+    public class PropertyPath
     {
         public PropertyPath(string path, params object[] pathParameters)
         {

@@ -382,7 +382,7 @@ namespace System.Windows.Input
         public int ClickCount { get; set; } = 1;
     }
 
-    public sealed class MouseWheelEventArgs : MouseEventArgs
+    public class MouseWheelEventArgs : MouseEventArgs
     {
         public MouseWheelEventArgs(Point position, int delta) : base(position)
         {

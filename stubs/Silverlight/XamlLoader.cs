@@ -77,6 +77,19 @@ namespace System.Windows.Markup
                 return XElement.Load(stream);
         }
 
+        /// <summary>The embedded .xaml whose x:Class is the type, null when there is none.</summary>
+        internal static XElement FindByClass(Type type)
+        {
+            foreach (string name in type.Assembly.GetManifestResourceNames().Where(n => n.EndsWith(".xaml", StringComparison.OrdinalIgnoreCase)))
+                using (var stream = type.Assembly.GetManifestResourceStream(name))
+                {
+                    XElement root = XElement.Load(stream);
+                    if ((string)root.Attribute(XName.Get("Class", XamlNs)) == type.FullName)
+                        return root;
+                }
+            return null;
+        }
+
         internal static void LoadComponent(object component, XElement root, Assembly assembly)
         {
             var context = new Context { Assembly = assembly, Names = new Dictionary<string, object>() };
@@ -103,7 +116,9 @@ namespace System.Windows.Markup
                 storyboard.NameScopeOwner = root as FrameworkElement;
             foreach (var item in context.Handlers)
             {
-                var method = root.GetType().GetMethod(item.Item3, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance);
+                int count = item.Item2.EventHandlerType.GetMethod("Invoke").GetParameters().Length;
+                var method = root.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                    .FirstOrDefault(m => m.Name == item.Item3 && m.GetParameters().Length == count);
                 if (method != null)
                     item.Item2.AddEventHandler(item.Item1, Delegate.CreateDelegate(item.Item2.EventHandlerType, root, method));
             }

@@ -13,7 +13,7 @@ using weldavia.SL.Core;
 
 namespace weldavia.SL.Controls
 {
-  public sealed class AdornableControl : ContentControl, ILoadSave
+  public class AdornableControl : ContentControl, ILoadSave
   {
     private AdornableContainer _adornableContainer;
 

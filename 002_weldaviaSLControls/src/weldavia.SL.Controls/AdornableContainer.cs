@@ -14,7 +14,7 @@ using weldavia.SL.Core;
 
 namespace weldavia.SL.Controls
 {
-	public sealed class AdornableContainer : weldavia.Core.NotifiableObject, ILoadSave
+	public class AdornableContainer : weldavia.Core.NotifiableObject, ILoadSave
 	{
 		readonly ObservableCollection<AdornableControl> _container = new ObservableCollection<AdornableControl>();
 		private Action ModifiedAction { get; set; }

@@ -9,7 +9,7 @@ using System.Windows.Shapes;
 
 namespace weldavia.SL.Controls
 {
-  public sealed partial class LogoControl : UserControl
+  public partial class LogoControl : UserControl
   {
     public static readonly DependencyProperty AutoReverseProperty = DependencyProperty.Register("AutoReverse", typeof(bool),
       typeof(LogoControl), new PropertyMetadata(OnAutoReverseChanged));

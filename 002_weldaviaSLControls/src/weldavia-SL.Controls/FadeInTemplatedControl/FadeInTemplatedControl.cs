@@ -16,7 +16,7 @@ namespace weldavia.SL.Controls
 	/// <summary>
 	/// Represents a FadeInTemplatedControl
 	/// </summary>
-	public sealed class FadeInTemplatedControl 
+	public class FadeInTemplatedControl 
 	    : ContentControl
 	{
         #region constructors and destructors

@@ -8,7 +8,7 @@ namespace weldavia.SL.Core
     /// <summary>
 	/// Application wide settings and environment information.
 	/// </summary>
-	public sealed class Global
+	public class Global
     {
         private static volatile Global _global;
         private static readonly object _lock = new object();
