@@ -288,7 +288,7 @@ namespace System.Windows
 
 namespace System.Windows.Interop
 {
-    public sealed class SilverlightHost
+    public class SilverlightHost
     {
         public Content Content { get; } = new Content();
         public Settings Settings { get; } = new Settings();

@@ -8,7 +8,7 @@ using System.Threading.Tasks;
 namespace System.Windows.Browser
 {
     /// <summary>Stand-in: there is no browser; it tells what runs the program instead.</summary>
-    public sealed class BrowserInformation
+    public class BrowserInformation
     {
         internal BrowserInformation() { }
 

@@ -10,6 +10,12 @@ namespace System.ComponentModel
     {
     }
 
+}
+
+namespace System.Windows.Data
+{
+    using System.ComponentModel;
+
     public sealed class PageChangingEventArgs : CancelEventArgs
     {
         public PageChangingEventArgs(int newPageIndex)
@@ -19,11 +25,6 @@ namespace System.ComponentModel
 
         public int NewPageIndex { get; private set; }
     }
-}
-
-namespace System.Windows.Data
-{
-    using System.ComponentModel;
 
     public sealed class CollectionViewSource : DependencyObject
     {

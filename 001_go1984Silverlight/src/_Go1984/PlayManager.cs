@@ -184,5 +184,38 @@ namespace go1984Silverlight.ViewModels.Tree
             LastTime                                                = DateTime.Now;
             PlayTime                                                = playTime;
         }
+
+        internal static string DecodeString(int key1, int id, long key2)
+        {
+            return weldavia.SL.Core.Internal.StringTable.Lookup("PlayManager.DecodeString", id ^ key1);
+        }
+
+        internal sealed class ViewState
+        {
+            internal weldavia.SL.Controls.RemanentProperty<bool> AutoPlayProperty, FullScreenProperty, LoopProperty, MuteProperty, ReverseProperty, ShowControlsProperty, VisibleProperty;
+            internal weldavia.SL.Controls.RemanentProperty<string> NameProperty;
+            internal weldavia.SL.Controls.RemanentProperty<double> PositionProperty, ZoomProperty;
+            internal System.Windows.Threading.DispatcherTimer HideTimer, playbackTimer, replayTimer;
+            internal bool IsCaptured, ReplayMode, replayModeFromAutomatic;
+            internal DateTime LastReplayTime, replayTime, storeddate;
+            internal NodeBase.NodeDelegateCommand PlayCommand;
+            internal weldavia.SL.Core.DelegateCommand StopCommand;
+            internal System.Windows.Media.Imaging.BitmapImage Thumbnail;
+            internal string Title, livereplaytxt;
+            internal weldavia.SL.Controls.ZoomAnimator ZoomAnimation;
+            internal weldavia.SL.Controls.AdornableContainer adornableContainer;
+            internal System.Windows.Rect zoomRect;
+        }
+
+        [System.Security.SecuritySafeCritical]
+        internal static int GetStringLength(string value, int key1, char key2)
+        {
+            return (key1 ^ key2) == 61 ? value.Length : 0;
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static TimeSpan ToTimeSpan(double milliseconds, char key1, char key2)
+        {
+            return (key1 ^ key2) == 36 ? TimeSpan.FromMilliseconds(milliseconds) : default(TimeSpan);
+        }
     }
 }

@@ -31,7 +31,7 @@ namespace go1984Silverlight
         private async void ShowLogo()
         {
             await TaskEx.Delay(1200);
-            logoControl.Play();
+            logoControl.Start();
             logoControl.Visibility = Visibility.Visible;
         }
 

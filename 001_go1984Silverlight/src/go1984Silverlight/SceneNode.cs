@@ -10,7 +10,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         public SceneNodeControl() { }
 
         [System.Security.SecuritySafeCriticalAttribute]
-        internal static void AttachRendering<T0>(T0 e, short h, short w) where T0 : System.EventHandler
+        internal static void AttachRendering<T0>(System.EventHandler e, short h, short w)
         {
             System.Windows.Media.CompositionTarget.Rendering += e;
         }

@@ -4,7 +4,7 @@ using System.Windows.Controls;
 
 namespace weldavia.SL.Controls
 {
-    public enum DialogButtonResult { Yes, No, Ok, Cancel }
+    public enum DialogButtonResult { Yes, No, Ok, Cancel, OK = Ok }
     [Flags]
     public enum DialogButton
     {
@@ -15,7 +15,9 @@ namespace weldavia.SL.Controls
         Cancel = 1 << 3,
         YesNo = Yes | No,
         YesNoCancel = Yes | No | Cancel,
-        OkCancel = Ok | Cancel
+        OkCancel = Ok | Cancel,
+        OK = Ok,
+        OKCancel = OkCancel
     }
 
     public interface IDialogBoxFocus

@@ -17,41 +17,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 {
   public sealed partial class CameraNode : NodeParentNodeChildBase<CamerasNode, CameraNode, go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.MonthNode>
   {
-    private RemanentProperty<bool> clientPtzPinnedProperty;
-    private RemanentProperty<bool> clientRecordingPtzPinnedProperty;
 
-    #region ReplayManager property
-    /// <summary>
-    /// Property "ReplayManager".
-    /// <remarks>Read-only automatic property.</remarks>
-    /// </summary>
-    public ReplayManager ReplayManager
-    {
-      get;
-    }
-    #endregion
-
-    #region Server property
-    /// <summary>
-    /// Property "Server".
-    /// <remarks>Read-only automatic property.</remarks>
-    /// </summary>
-    public ServerNode Server
-    {
-      get;
-    }
-    #endregion
-
-    NodeDelegateCommand ptzLeftUpCommand;
-    NodeDelegateCommand ptzRightUpCommand;
-    NodeDelegateCommand playCommand;
-    NodeDelegateCommand ptzRightCommand;
-    bool isEnabled2;
-    ViewsNodeControl.ViewState controlState;
 
     #region RefreshAsync
     /// <param name="timestamp">The timestamp in seconds since 1970-01-01.</param>
-    async internal void RefreshAsync(double timestamp)
+    async internal void SelectTimeAsync(double timestamp)
     {
       if (timestamp > 0.0)
       {
@@ -352,29 +322,6 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     private bool CanSaveImage(object ignored)
     {
       return true;
-    }
-
-    async void SaveImageAsync(object ignored)
-    {
-      string text = Time.ToFilename();
-      SaveFileDialog saveFileDialog = new SaveFileDialog
-      {
-        DefaultExt = ".jpg",
-        Filter = Properties.Resources.CORE_JPEG_IMAGE_FILTER,
-        FilterIndex = 0,
-        DefaultFileName = text
-      };
-      bool? result = saveFileDialog.ShowDialog();
-      if (result != null && result != false)
-      {
-        try
-        {
-          await ReplayManager.SaveImageAsync(saveFileDialog.SafeFileName);
-        }
-        catch
-        {
-        }
-      } //  if
     }
 
     #region PtzLeftUpCommand property

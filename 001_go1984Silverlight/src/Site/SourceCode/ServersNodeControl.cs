@@ -13,5 +13,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers
 		public ServersNodeControl()
 		{
 		}
+
+		[System.Security.SecuritySafeCritical]
+		internal static void WriteMessage(System.IO.TextWriter writer, string text, int key1, int key2)
+		{
+			if ((key1 ^ key2) == 121)
+			{
+				writer.WriteLine(text);
+			}
+		}
 	}
 }

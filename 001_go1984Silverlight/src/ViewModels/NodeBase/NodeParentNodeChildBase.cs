@@ -172,6 +172,31 @@ namespace go1984Silverlight.ViewModels.NodeBase
 
 
 
+        /// <summary>
+        /// The child that the add command creates; null when the user cancels.
+        /// </summary>
+        protected virtual System.Threading.Tasks.Task<TChild> AddAsync()
+        {
+            return System.Threading.Tasks.Task.FromResult(new TChild());
+        }
+
+        /// <summary>
+        /// The folder that the add-folder command creates.
+        /// </summary>
+        protected virtual TSelf AddFolder()
+        {
+            return null;
+        }
+
+        private void AddFolderEvent(object parameter)
+        {
+            var folder = AddFolder();
+            if (folder == null) return;
+            Folders.Add(folder);
+            folder.ExpandAndSelect();
+            Modified();
+        }
+
         protected virtual bool TreeSelectFirstChild()
         {
             return Children.Count > 0 && Children[0].ExpandAndSelect();

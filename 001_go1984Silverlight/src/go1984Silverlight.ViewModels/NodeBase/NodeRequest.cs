@@ -50,5 +50,11 @@ namespace go1984Silverlight.ViewModels.NodeBase
 		}
 
 		public bool Canceled { get; set; }
+
+		[System.Security.SecuritySafeCritical]
+		internal static object CreateIsolatedFile(IsolatedStorageFile store, string path, int key1, char key2)
+		{
+			return (key1 ^ key2) == 51 ? store.CreateFile(path) : null;
+		}
 	}
 }

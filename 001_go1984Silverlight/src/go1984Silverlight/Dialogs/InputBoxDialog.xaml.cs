@@ -1,7 +1,6 @@
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using System.Windows.Controls;
-using go1984Silverlight.Classes;
 using weldavia.SL.Controls;
 using weldavia.SL.Core;
 

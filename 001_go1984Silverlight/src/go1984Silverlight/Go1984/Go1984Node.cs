@@ -69,8 +69,6 @@ namespace go1984Silverlight.ViewModels.Tree
         private bool isActive;
         private EventNode.ServersViewState commands = new EventNode.ServersViewState();
 
-        public delegate void ExitHandler(object sender, EventArgs e);
-
 		/// <summary>
 		/// Constructor.
 		/// </summary>

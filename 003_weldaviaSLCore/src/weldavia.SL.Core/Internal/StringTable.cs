@@ -41,5 +41,24 @@ namespace weldavia.SL.Core.Internal
                 throw new KeyNotFoundException("StringTable.txt has no entry " + decoder + " " + id);
             return result;
         }
+
+        /// <summary>
+        /// The entries of one decoder (id and string), sorted by id.
+        /// </summary>
+        public static KeyValuePair<long, string>[] EntriesOf(string decoder)
+        {
+            var result = new List<KeyValuePair<long, string>>();
+            string prefix = decoder + "/";
+            foreach (KeyValuePair<string, string> entry in entries)
+            {
+                long id;
+                if (entry.Key.StartsWith(prefix, StringComparison.Ordinal)
+                    && entry.Key.IndexOf('/', prefix.Length) < 0
+                    && long.TryParse(entry.Key.Substring(prefix.Length), out id))
+                    result.Add(new KeyValuePair<long, string>(id, entry.Value));
+            }
+            result.Sort((a, b) => a.Key.CompareTo(b.Key));
+            return result.ToArray();
+        }
     }
 }

@@ -138,5 +138,11 @@ namespace go1984Silverlight.UserControls
             internal bool IsSet;
             internal RemanentProperty<WpfColorsEnum> ColorProperty;
         }
+
+        [SecuritySafeCritical]
+        internal static string DecryptString(string value, string key, char key1, char key2)
+        {
+            return (key1 ^ key2) == 64 ? value.Decrypt(key) : null;
+        }
     }
 }

@@ -96,5 +96,14 @@ namespace go1984Silverlight.ViewModels.Tree.Views
                         Text = "New Folder".MakeUnique(names)
                     };
          }
+
+         [System.Security.SecuritySafeCritical]
+         internal static void UpdateCommands<T0, T1>(T0 value, T1 parameter, char key1, int key2)
+         {
+             if ((key1 ^ key2) == 17)
+             {
+                 value.UpdateDelegateCommands(parameter);
+             }
+         }
      }
 }

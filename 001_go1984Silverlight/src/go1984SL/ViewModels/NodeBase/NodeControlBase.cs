@@ -116,6 +116,25 @@ namespace go1984Silverlight.ViewModels.NodeBase
             FadeOutStoryboard.Begin();
         }
         #endregion
+
+        [System.Security.SecuritySafeCritical]
+        internal static string CombinePaths(string first, string second, int key1, int key2)
+        {
+            switch ((key1 ^ key2) - 38)
+            {
+                case 0:
+                    return string.Concat(first, second);
+                case 1:
+                    return string.Concat(first, "=", second);
+                default:
+                    return null;
+            }
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static string CombinePaths<T0, T1>(T0 first, T1 second, int key1, int key2)
+        {
+            return (key1 ^ key2) == 38 ? string.Concat(first, second) : null;
+        }
     }
 
     public class NodeControl<T> : NodeControlBase where T : NodeBase

@@ -40,5 +40,19 @@ namespace go1984Silverlight.ViewModels.NodeBase
                 return Node.FullText + "/" + go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event.EventNode.GetCommandText<DelegateCommand>(this, 670, 691);
             }
         }
+
+        internal static string DecodeString(int key, object a, object b, int id)
+        {
+            return weldavia.SL.Core.Internal.StringTable.Lookup("NodeDelegateCommand.DecodeString", id ^ key);
+        }
+
+        [System.Security.SecuritySafeCritical]
+        internal static void ShredInto<T0, T1>(Shredder shredder, T1 item, int key1, int key2) where T1 : IShredable
+        {
+            if ((key1 ^ key2) == 31)
+            {
+                shredder.RemoveFromShredder(item);
+            }
+        }
     }
 }

@@ -339,6 +339,55 @@ namespace go1984Silverlight.ViewModels.NodeBase
 			}
 		}
 
+		/// <summary>
+		/// Reads what SaveTo wrote: the node's own attributes, its properties, and, when it
+		/// creates its children on load, its children and folders.
+		/// </summary>
+		public override void LoadFrom(XElement element)
+		{
+			base.LoadFrom(element);
+			ChildrenElement = element.Element("children");
+			FoldersElement = element.Element("folders");
+
+			if (AutoCreateChildrenAndFoldersOnLoad)
+			{
+				if (ChildrenElement != null)
+				{
+					foreach (var childElement in ChildrenElement.Elements())
+					{
+						var child = new TChild();
+						child.MasterParentBase = this;
+						child.LoadFrom(childElement);
+						if (!Children.Any(c => c.Id == child.Id))
+						{
+							Children.Add(child);
+						}
+					}
+				}
+
+				if (FoldersElement != null)
+				{
+					foreach (var folderElement in FoldersElement.Elements())
+					{
+						var folder = new TSelf();
+						folder.MasterParentBase = MasterParentBase;
+						folder.FolderNode = Self;
+						folder.LoadFrom(folderElement);
+						if (!Folders.Any(f => f.Id == folder.Id))
+						{
+							Folders.Add(folder);
+						}
+					}
+				}
+			}
+
+			var classElement = element.Element("class");
+			if (classElement != null)
+			{
+				LoadProperties(classElement);
+			}
+		}
+
 		protected bool AllowDelayLoad
 		{
 			get

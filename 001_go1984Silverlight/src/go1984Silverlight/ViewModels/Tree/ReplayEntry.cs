@@ -45,5 +45,11 @@ namespace go1984Silverlight.ViewModels.Tree
             get { return stream; }
             set { stream = value; }
         }
+
+        [System.Security.SecuritySafeCritical]
+        internal static bool ParseFlag(string value, int key1, char key2)
+        {
+            return (key1 ^ key2) == 115 ? string.IsNullOrEmpty(value) : false;
+        }
     }
 }

@@ -231,19 +231,5 @@ namespace go1984Silverlight.ViewModels.Tree
 
       GetReplaysByCamera().Remove(cameraNode);
     }
-
-    private Task ProcessEntryAsync(ReplayEntry entry)
-    {
-      var stateMachine = new CacheLoadStateMachine();
-      stateMachine.manager = this;
-      stateMachine.entry = entry;
-      stateMachine.builder = AsyncTaskMethodBuilder.Create();
-      stateMachine.state = -1;
-
-      var builder = stateMachine.builder;
-      builder.Start(ref stateMachine);
-
-      return (stateMachine.builder.Task);
-    }
   }
 }

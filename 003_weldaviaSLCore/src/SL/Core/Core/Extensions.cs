@@ -6,7 +6,7 @@ using System.Windows.Resources;
 
 namespace weldavia.SL.Core {
 
-    internal static class ResourceImageCache {
+    public static class ResourceImageCache {
 
         private static Dictionary<string, BitmapImage> cache;
 

@@ -78,10 +78,10 @@ namespace go1984Silverlight.ViewModels.Tree {
     private static bool IsCameraNode(NodeBase.NodeBase node) {
       return node is CameraNode;
     }
-    private static Twin3<NodeBase.NodeBase, CameraNode> ToCameraNodePair(NodeBase.NodeBase node) {
-      return new Twin3<NodeBase.NodeBase, CameraNode>(node, node as CameraNode);
+    private static Twin<NodeBase.NodeBase, CameraNode> ToCameraNodePair(NodeBase.NodeBase node) {
+      return new Twin<NodeBase.NodeBase, CameraNode>(node, node as CameraNode);
     }
-    private static CameraNode GetCameraNode(Twin3<NodeBase.NodeBase, CameraNode> pair) {
+    private static CameraNode GetCameraNode(Twin<NodeBase.NodeBase, CameraNode> pair) {
       return pair.Right;
     }
   }

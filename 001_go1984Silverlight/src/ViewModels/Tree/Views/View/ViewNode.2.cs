@@ -197,11 +197,11 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       return e.Value;
     }
 
-    static Couple3 <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateCameraEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> e, ReplayEntry h) {
-      return new Couple3 <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (e, h);
+    static Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateCameraEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> e, ReplayEntry h) {
+      return new Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (e, h);
     }
 
-    static ReplayEntry GetEntry (Couple3 <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> e) {
+    static ReplayEntry GetEntry (Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> e) {
       return e.Second;
     }
 
@@ -213,15 +213,15 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       return e.Value;
     }
 
-    static Couple3 <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateTrackedEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> e, ReplayEntry h) {
-      return new Couple3 <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (e, h);
+    static Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateTrackedEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> e, ReplayEntry h) {
+      return new Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (e, h);
     }
 
-    static DateTime GetTimeStamp (Couple3 <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> e) {
+    static DateTime GetTimeStamp (Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> e) {
       return e.Second.TimeStamp;
     }
 
-    static ReplayEntry GetEntryValue (Couple3 <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> e) {
+    static ReplayEntry GetEntryValue (Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> e) {
       return e.Second;
     }
 

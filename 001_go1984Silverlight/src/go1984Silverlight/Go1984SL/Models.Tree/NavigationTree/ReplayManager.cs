@@ -26,17 +26,17 @@ namespace go1984Silverlight.ViewModels.Tree
             return e.Value.Count > 0;
         }
 
-        private static Couple3<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> SelectFirst(KeyValuePair<CameraNode, List<ReplayEntry>> e)
+        private static Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> SelectFirst(KeyValuePair<CameraNode, List<ReplayEntry>> e)
         {
-            return new Couple3<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry>(e, e.Value.First());
+            return new Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry>(e, e.Value.First());
         }
 
-        private static DateTime GetFirstTimeStamp(Couple3<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
+        private static DateTime GetFirstTimeStamp(Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
         {
             return e.Second.TimeStamp;
         }
 
-        private static ReplayEntry GetFirstEntry(Couple3<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
+        private static ReplayEntry GetFirstEntry(Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
         {
             return e.Second;
         }
@@ -46,17 +46,17 @@ namespace go1984Silverlight.ViewModels.Tree
             return e.Value.Count > 0;
         }
 
-        private static Couple3<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> SelectLast(KeyValuePair<CameraNode, List<ReplayEntry>> e)
+        private static Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> SelectLast(KeyValuePair<CameraNode, List<ReplayEntry>> e)
         {
-            return new Couple3<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry>(e, e.Value.Last());
+            return new Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry>(e, e.Value.Last());
         }
 
-        private static DateTime GetLastTimeStamp(Couple3<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
+        private static DateTime GetLastTimeStamp(Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
         {
             return e.Second.TimeStamp;
         }
 
-        private static ReplayEntry GetLastEntry(Couple3<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
+        private static ReplayEntry GetLastEntry(Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
         {
             return e.Second;
         }
@@ -79,17 +79,17 @@ namespace go1984Silverlight.ViewModels.Tree
             return e.Value;
         }
 
-        private static Bond<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> CreateSelection(KeyValuePair<CameraNode, List<ReplayEntry>> e, ReplayEntry entry)
+        private static Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> CreateSelection(KeyValuePair<CameraNode, List<ReplayEntry>> e, ReplayEntry entry)
         {
-            return new Bond<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry>(e, entry);
+            return new Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry>(e, entry);
         }
 
-        private static DateTime GetSelectionStamp(Bond<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
+        private static DateTime GetSelectionStamp(Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
         {
             return e.Second.TimeStamp;
         }
 
-        private static DateTime GetSelectionStampMarked(Bond<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
+        private static DateTime GetSelectionStampMarked(Pair<KeyValuePair<CameraNode, List<ReplayEntry>>, ReplayEntry> e)
         {
             return e.Second.TimeStamp;
         }

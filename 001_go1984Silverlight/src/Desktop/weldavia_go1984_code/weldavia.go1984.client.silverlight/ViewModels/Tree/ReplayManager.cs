@@ -160,18 +160,18 @@ namespace go1984Silverlight.ViewModels.Tree
                 Cts.Cancel(false);
             }
 
-            private static Pair3<string, string> CreatePair(string e, string h)
+            private static Pair<string, string> CreatePair(string e, string h)
             {
-                var _returnValue = new Pair3<string, string>(e, h);
+                var _returnValue = new Pair<string, string>(e, h);
                 return _returnValue;
             }
 
-            private static string GetValue(Pair3<string, string> e)
+            private static string GetValue(Pair<string, string> e)
             {
                 return e.Second;
             }
 
-            private static string JoinKeyValue(Pair3<string, string> e)
+            private static string JoinKeyValue(Pair<string, string> e)
             {
                 return NodeControlBase.CombinePaths(e.First, e.Second, 60, 27);
             }

@@ -2,12 +2,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
-using go1984Silverlight.ViewModels.Tree.Controls;
-using go1984Silverlight.ViewModels.Tree.Resources;
-using go1984Silverlight.Views.Resources;
-using go1984Silverlight.Languages;
-using go1984Silverlight.Views;
-using go1984Silverlight.Views.Help;
 using weldavia.SL.Controls;
 
 namespace go1984Silverlight.ViewModels.Tree.Views

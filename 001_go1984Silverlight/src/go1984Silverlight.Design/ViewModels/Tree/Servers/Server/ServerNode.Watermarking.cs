@@ -239,7 +239,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         {
             if ((key2 ^ key1) == 36)
             {
-                return HPC.JpegReadHeader(data, length, ref width, ref height, ref components, ref colorSpace, ref subsampling, ref precision);
+                return HPC.JpegReadHeader(data, length, out width, out height, out components, out colorSpace, out subsampling, out precision);
             }
             return true;
         }

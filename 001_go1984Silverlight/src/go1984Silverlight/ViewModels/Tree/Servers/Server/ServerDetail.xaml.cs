@@ -32,7 +32,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server {
             System.Windows.Application.LoadComponent(this, new System.Uri("/go1984Silverlight;component/ViewModels/Tree/Servers/Server/ServerDetail.xaml", System.UriKind.Relative));
         }
 
-        internal static void InvokeAction<T0>(T0 action, int key1, char key2) where T0 : Action {
+        internal static void InvokeAction<T0>(Action action, int key1, char key2) {
             action.Invoke();
         }
 
@@ -52,11 +52,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server {
             command.Execute((object)parameter);
         }
 
-        internal static long GetUsedSize<T0>(T0 store, char key1, int key2) where T0 : IsolatedStorageFile {
+        internal static long GetUsedSize<T0>(IsolatedStorageFile store, char key1, int key2) {
             return store.UsedSize;
         }
 
-        internal static Task StartTask<T0, T1>(T1 factory, T0 action, CancellationToken token, short key1, int key2) where T0 : Action where T1 : TaskFactory {
+        internal static Task StartTask<T0, T1>(T1 factory, Action action, CancellationToken token, short key1, int key2) where T1 : TaskFactory {
             return factory.StartNew(action, token);
         }
 

@@ -48,7 +48,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                 }
                 else
                 {
-                    ZoomArea.ResetZoom();
+                    ZoomArea.ZoomAnimator.Reset();
                 }
             }
             if ((Key)e.Key == Key.Delete)
@@ -90,7 +90,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
             viewControl.AddedManual();
 
-            Point point = ZoomArea.PointMousePosition();
+            Point point = e.Position;
 
             ContentControl adorner = new AdornableControl(point.X, point.Y);
 

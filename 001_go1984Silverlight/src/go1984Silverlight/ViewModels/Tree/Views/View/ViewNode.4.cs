@@ -1,14 +1,9 @@
 using System;
 using System.Windows;
-using go1984Silverlight.ContextMenuItems;
 using go1984Silverlight.UserControls;
 using go1984Silverlight.ViewModels.NodeBase;
 using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera;
 using go1984Silverlight.ViewModels.Tree.Views.View.ViewControls;
-using go1984Silverlight.Models;
-using go1984Silverlight.ViewModels.Tree.Servers.ServerDevice;
-using go1984Silverlight.Dialogs.Other;
-using go1984Silverlight.Dialogs.ViewDialogs;
 using go1984Silverlight.Dialogs;
 using System.IO;
 using weldavia.SL.Controls;

@@ -101,5 +101,11 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
 			ZoomTransform = (CompositeTransform)FindName("ZoomTransform");
 			FadeInControl = (FadeInTemplatedControl)FindName("FadeInControl");
 		}
+
+		[System.Security.SecuritySafeCritical]
+		internal static object FindNamedElement<T0, T1>(T0 element, T1 name, char key1, int key2) where T0 : FrameworkElement
+		{
+			return (key1 ^ key2) == 20 ? element.FindName(name as string) : null;
+		}
 	}
 }

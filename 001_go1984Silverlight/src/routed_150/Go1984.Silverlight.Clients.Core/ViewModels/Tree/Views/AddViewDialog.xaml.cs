@@ -15,7 +15,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views
 {
  public sealed partial class AddViewDialog : FocusUserControl
  {
-  internal static void EnsureDirectory<T0, T1>(T0 store, T1 path, int check1, short check2) where T0 : IsolatedStorageFile where T1 : class
+  internal static void EnsureDirectory<T0, T1>(IsolatedStorageFile store, T1 path, int check1, short check2) where T1 : class
   {
    store.CreateDirectory((string)(object)path);
   }
@@ -30,7 +30,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views
    return type.IsSubclassOf(baseType);
   }
 
-  internal static long GetStorageQuota<T0>(T0 store, short check1, short check2) where T0 : IsolatedStorageFile
+  internal static long GetStorageQuota<T0>(IsolatedStorageFile store, short check1, short check2)
   {
    return store.Quota;
   }

@@ -200,5 +200,21 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
             System.Windows.Application.LoadComponent(this, new System.Uri("/go1984Silverlight;component/ViewModels/Tree/Views/View/ViewControls/" +
                         "ImageViewControl.xaml", System.UriKind.Relative));
         }
+
+        [System.Security.SecuritySafeCritical]
+        internal static object GetUserStore(int key1, int key2)
+        {
+            return (key1 ^ key2) == 2 ? IsolatedStorageFile.GetUserStoreForApplication() : null;
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static object ReadStreamAsString<T>(T stream, char key1, int key2) where T : Stream
+        {
+            return (key1 ^ key2) == 18 ? new StreamReader(stream).ReadToEnd() : null;
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static void LoadFromXml(AdornableContainer container, System.Xml.Linq.XElement element)
+        {
+            container.LoadFrom(element);
+        }
     }
 }

@@ -146,6 +146,11 @@ namespace go1984Silverlight.ViewModels.NodeBase
             Requests.Insert(0, _Request as NodeRequest);
             return _Request as NodeRequest;
         }
-        
+
+        [SecuritySafeCritical]
+        internal static string ToBase64(byte[] data, char key1, int key2)
+        {
+            return (key1 ^ key2) == 68 ? Convert.ToBase64String(data) : null;
+        }
     }
 }

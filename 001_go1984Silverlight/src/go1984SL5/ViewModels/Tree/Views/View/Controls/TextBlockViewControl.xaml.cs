@@ -118,5 +118,11 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
             {
             }
         }
+
+        [System.Security.SecuritySafeCritical]
+        internal static TimeSpan SecondsToTimeSpan(double seconds, int key1, int key2)
+        {
+            return (key1 ^ key2) == 27 ? TimeSpan.FromSeconds(seconds) : default(TimeSpan);
+        }
     }
 }

@@ -362,20 +362,20 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                         int height = 0;
                         int components = 0;
                         JCOLOR colorMode = default(JCOLOR);
-                        JSS sampling = JSS.SS_444;
+                        JSS sampling = JSS.JS_444;
                         int precision = 0;
 
-                        HPC.JpegParse(
+                        HPC.JpegReadHeader(
                             jpegHandle.AddrOfPinnedObject(),
                             jpegbuffer.Length,
-                            ref width,
-                            ref height,
-                            ref components,
-                            ref colorMode,
-                            ref sampling,
-                            ref precision);
+                            out width,
+                            out height,
+                            out components,
+                            out colorMode,
+                            out sampling,
+                            out precision);
 
-                        sampling = JSS.SS_444;
+                        sampling = JSS.JS_444;
 
                         if (width > 0 && height > 0)
                         {
@@ -399,8 +399,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                                         jpegbuffer.Length,
                                         pixelHandle.AddrOfPinnedObject(),
                                         buffer_size,
-                                        width, height, 3, JCOLOR.JCS_BGRA,
-                                        sampling, precision, JDD.JDD_NORMAL);
+                                        width, height, 3, JCOLOR.JC_BGRA,
+                                        sampling, precision, JDD.JD_1_1);
 
                                     useFallback = false;
                                 }

@@ -37,5 +37,23 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls {
             this.ServerTree = ((System.Windows.Controls.TreeView)(this.FindName("CameraTreeViewControl")));
             this.CameraList = ((System.Windows.Controls.ListBox)(this.FindName("CameraSelectedListBox")));
         }
+
+        [System.Security.SecuritySafeCritical]
+        internal static bool CheckEnvironment(int key1, int key2)
+        {
+            switch ((key1 ^ key2) - 84)
+            {
+                case 0:
+                    return System.ComponentModel.DesignerProperties.IsInDesignTool;
+                case 1:
+                    return System.IO.IsolatedStorage.IsolatedStorageFile.IsEnabled;
+                case 2:
+                    return !System.Windows.Application.Current.IsRunningOutOfBrowser;
+                case 3:
+                    return false; // HtmlPage.IsEnabled: the stand-in has no HtmlPage.IsEnabled
+                default:
+                    return false;
+            }
+        }
     }
 }

@@ -83,7 +83,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
             return type.IsInstanceOfType((object)value);
         }
         [System.Security.SecuritySafeCriticalAttribute]
-        internal static int GetManagedThreadId<T0>(T0 thread, short seed1, int seed2) where T0 : Thread
+        internal static int GetManagedThreadId<T0>(Thread thread, short seed1, int seed2)
         {
             return thread.ManagedThreadId;
         }

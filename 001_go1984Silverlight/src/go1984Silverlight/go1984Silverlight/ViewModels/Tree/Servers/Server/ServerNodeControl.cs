@@ -9,5 +9,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         public ServerNodeControl()
         {
         }
+
+        internal static string DecodeString(int a, int b, int c, int id)
+        {
+            return weldavia.SL.Core.Internal.StringTable.Lookup("ServerNodeControl.DecodeString", id ^ a);
+        }
     }
 }

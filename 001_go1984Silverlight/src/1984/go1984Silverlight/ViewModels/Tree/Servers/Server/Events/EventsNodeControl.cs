@@ -14,5 +14,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events
 			
 		}
 		#endregion
+
+		[System.Security.SecuritySafeCritical]
+		internal static bool IsServiceAvailable(int key1, char key2)
+		{
+			return (key1 ^ key2) == 66 ? Application.Current.HasElevatedPermissions : false;
+		}
 	}
 }

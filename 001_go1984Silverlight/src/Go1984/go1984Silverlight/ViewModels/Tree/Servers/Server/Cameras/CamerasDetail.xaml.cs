@@ -1,4 +1,3 @@
-using weldavia.Core.Enums;
 using weldavia.SL.Controls;
 using System;
 using System.Windows;

@@ -101,7 +101,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                 var targetHandle = GCHandle.Alloc(Node.FullBitmap.Pixels, GCHandleType.Pinned);
                 try
                 {
-                    HPC.JpegDecode(PinnedBuffer.Handle.AddrOfPinnedObject(), PinnedBuffer.Buffer.Length, targetHandle.AddrOfPinnedObject(), buffersize, Offset, Height, 3, JCOLOR.JCN_BGRA, JpegSettings, Quality, 0);
+                    HPC.JpegDecode(PinnedBuffer.Handle.AddrOfPinnedObject(), PinnedBuffer.Buffer.Length, targetHandle.AddrOfPinnedObject(), buffersize, Offset, Height, 3, JCOLOR.JC_BGRA, JpegSettings, Quality, 0);
                     Flag.IsActive = false;
                 }
                 finally

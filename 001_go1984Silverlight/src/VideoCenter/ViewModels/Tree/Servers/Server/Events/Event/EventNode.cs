@@ -137,5 +137,32 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event
       internal bool IsSelected;
       internal bool IsReadOnly;
     }
+
+    [System.Security.SecuritySafeCritical]
+    internal static string GetCommandText<T>(T command, int key1, int key2) where T : DelegateCommand
+    {
+      return (key1 ^ key2) == 45 ? command.Text : null;
+    }
+    [System.Security.SecuritySafeCritical]
+    internal static bool CheckStringSuffix<T0, T1>(T0 first, T1 second, int key1, int key2)
+    {
+      switch ((key1 ^ key2) - 7)
+      {
+        case 0:
+          return (first as string) != (second as string);
+        case 1:
+          return (first as string).EndsWith(second as string);
+        default:
+          return false;
+      }
+    }
+    [System.Security.SecuritySafeCritical]
+    internal static void SetSnapToRaster(AdornableContainer container, bool value, char key1, int key2)
+    {
+      if ((key1 ^ key2) == 116)
+      {
+        container.SnapToRaster = value;
+      }
+    }
   }
 }

@@ -2,7 +2,6 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events
 {
     using System.Linq;
     using System.Windows;
-    using global::Resources;
     using go1984Silverlight.ViewModels.NodeBase;
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event;
     using weldavia.SL.Core;
@@ -54,6 +53,28 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events
                 }
     
                 throw new System.InvalidOperationException("ID_IS_READ_ONLY" + this.GetType());
+            }
+        }
+
+        [System.Security.SecuritySafeCritical]
+        internal static void ResetLogo(weldavia.SL.Controls.LogoControl logo, int key1, char key2)
+        {
+            if ((key1 ^ key2) == 63)
+            {
+                logo.Reset();
+            }
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static System.DateTime OffsetDateTime(ref System.DateTime time, double days, int key1, char key2)
+        {
+            return (key1 ^ key2) == 115 ? time.AddDays(days) : default(System.DateTime);
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static void SetBindingSource<T0, T1>(T1 binding, T0 source, char key1, char key2) where T1 : System.Windows.Data.Binding
+        {
+            if ((key1 ^ key2) == 54)
+            {
+                binding.Source = source;
             }
         }
     }

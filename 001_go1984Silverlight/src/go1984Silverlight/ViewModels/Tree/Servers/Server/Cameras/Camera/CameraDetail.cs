@@ -19,7 +19,6 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month;
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day;
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene;
-    using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.Part;
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event;
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Events;
 
@@ -51,7 +50,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             {
                 if (this.Node.IsPtz == false) return;
 
-                this.zoomGrid.ResetZoom();
+                this.zoomGrid.ZoomAnimator.Reset();
                 if (this.Node.CanSliderZoom)
                 {
                     this.Node.ReloadAsync(0);

@@ -12,10 +12,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     using weldavia.SL.Controls;
     using weldavia.SL.Core;
-    using weldavia.SL.Core.Event;
 
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event;
-    using go1984Silverlight.ViewModels.Extensions;
     using go1984Silverlight.ViewModels.NodeBase;
     using go1984Silverlight.ViewModels.Tree.Views.View;
     using go1984Silverlight.ViewModels.Tree.Views.View.ViewControls;

@@ -6,15 +6,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month;
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day;
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene;
-    using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.Part;
-    using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.Part.Event;
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Events;
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event;
     using go1984Silverlight.ViewModels.Tree.Views.View.ViewControls;
-    using weldavia.Core.Helpers;
     using weldavia.SL.Controls;
     using weldavia.SL.Core;
-    using weldavia.SL.Core.Event;
     using System.Windows;
     using System.Windows.Controls;
     using System.Windows.Controls.Primitives;

@@ -7,21 +7,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
   using System.Windows.Threading;
 
   using weldavia.SL.Core;
-  using weldavia.SL.Core.Messaging;
-  using weldavia.SL.Core.HttpResult;
 
-  using go1984Silverlight.Utilities;
-  using go1984Silverlight.ViewModels.ControlBoardManagement.ViewManagement.ViewControlSelector;
   using go1984Silverlight.ViewModels.Tree.Views;
   using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month;
   using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene;
   using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day;
   using go1984Silverlight.ViewModels.NodeBase;
 
-  using weldavia.SL.Controls.Playbar;
-  using weldavia.SL.Controls.ViewControlBoard;
 
-  using Go1984;
 
   #region CameraNode ~ CameraNode (Camera tree node)
   public sealed partial class CameraNode: NodeParentNodeChildBase<CamerasNode, CameraNode, MonthNode>

@@ -8,9 +8,7 @@ using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day;
 using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene;
 using weldavia.Core;
 using go1984Silverlight.Dialogs;
-using go1984Silverlight.Views;
 using go1984Silverlight.UserControls;
-using go1984Silverlight.Events;
 
 namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
 {
@@ -137,6 +135,42 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
             {
 
             }
+
+            internal sealed class SceneHolder
+            {
+                internal Day.Scene.Scene Scene;
+            }
+
+            internal sealed class LoadState
+            {
+                internal DateTime Date;
+                internal int Index;
+                internal bool IsBusy;
+                internal bool IsLoaded;
+                internal bool IsSelected;
+                internal Action OnLoaded;
+                internal System.Collections.ObjectModel.ObservableCollection<Day.Scene.SceneImageInfo> Scenes;
+            }
+
+            [System.Security.SecuritySafeCritical]
+            internal static string ReadBuildStamp(weldavia.SL.Core.Global global, int key1, int key2)
+            {
+                return (key1 ^ key2) == 71 ? global.BuildStamp : null;
+            }
+        }
+
+        [System.Security.SecuritySafeCritical]
+        internal static void StartTimer<T>(T timer, int key1, int key2) where T : DispatcherTimer
+        {
+            if ((key1 ^ key2) == 28)
+            {
+                timer.Start();
+            }
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static System.Windows.Media.Color ChooseColor(char key1, int key2)
+        {
+            return (key1 ^ key2) == 95 ? SystemColors.WindowFrameColor : default(System.Windows.Media.Color);
         }
     }
 }

@@ -39,7 +39,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             }
         }
 
-		public async void SetPriority(int value)
+		public async void ReloadAsync(int value)
 		{
             if(!CanSliderZoom)
                 return;

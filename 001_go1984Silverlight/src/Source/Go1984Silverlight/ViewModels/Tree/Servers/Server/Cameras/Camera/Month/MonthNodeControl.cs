@@ -21,5 +21,21 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
             {
             internal NodeDelegateCommand Command;
             }
+
+        [System.Security.SecuritySafeCritical]
+        internal static string NormalizeName(string value, int key1, int key2)
+            {
+            return (key1 ^ key2) == 26 ? value.ToLower() : null;
+            }
+        [System.Security.SecuritySafeCritical]
+        internal static string NormalizeName<T>(T value, int key1, int key2)
+            {
+            return (key1 ^ key2) == 26 ? (value as string).ToLower() : null;
+            }
+        [System.Security.SecuritySafeCritical]
+        internal static string ResolveType<T>(T value, int key1, int key2)
+            {
+            return (key1 ^ key2) == 46 ? value.GetType().ToString() : null;
+            }
         }
     }

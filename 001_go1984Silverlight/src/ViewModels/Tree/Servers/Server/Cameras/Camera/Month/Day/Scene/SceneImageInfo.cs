@@ -61,5 +61,21 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
                 State = PositionState.Missing;
             }
         }
+
+        internal struct TimestampHolder
+        {
+            internal DateTime Stamp;
+        }
+
+        internal sealed class ColorSettingsHolder
+        {
+            internal weldavia.SL.Controls.RemanentProperty<weldavia.SL.Core.WpfColorsEnum> ColorSetting;
+        }
+
+        [System.Security.SecuritySafeCritical]
+        internal static long ComputeTicksKey(ref DateTime time, int key1, int key2)
+        {
+            return (key1 ^ key2) == 103 ? time.Ticks : 0L;
+        }
     }
 }

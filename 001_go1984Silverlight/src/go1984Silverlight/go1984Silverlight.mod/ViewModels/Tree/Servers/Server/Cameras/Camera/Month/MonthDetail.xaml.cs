@@ -127,5 +127,21 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
             ContentTransform = (CompositeTransform)FindName("MonthTransform");
             FadeInControl = (FadeInTemplatedControl)FindName("ContextMenuFadeInTemplatedControl");
         }
+
+        [System.Security.SecuritySafeCritical]
+        internal static int CompareStrings(string first, string second, char key1, int key2)
+        {
+            return (key1 ^ key2) == 49 ? string.Compare(first, second) : 0;
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static string GetOsVersion(weldavia.SL.Core.Global global, int key1, int key2)
+        {
+            return (key1 ^ key2) == 122 ? global.OSVersion : null;
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static string RemoveTrailingCharacter(string value, int key1, int key2)
+        {
+            return (key1 ^ key2) == 123 ? value.Substring(0, value.Length - 1) : null;
+        }
     }
 }

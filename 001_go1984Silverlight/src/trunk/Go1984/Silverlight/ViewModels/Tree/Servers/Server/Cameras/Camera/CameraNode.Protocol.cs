@@ -72,6 +72,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       public PtzCommandSentEventArgs()
       {
       }
+
+      internal sealed class GridLayoutState
+      {
+        internal System.Collections.Generic.KeyValuePair<System.Windows.Controls.Grid, System.Collections.Generic.List<Views.GridRect>> GridEntry;
+        internal bool IsReady;
+        internal string Name;
+        internal System.Collections.Generic.Dictionary<string, System.Windows.Size> SizeByName;
+      }
     }
 
     #endregion

@@ -24,7 +24,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             this.InitializeComponent();
         }
 
-        private ViewModels.Tree.Scene Scenes
+        private ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.Scene Scenes
         {
             get
             {

@@ -286,5 +286,21 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         }
 
         #endregion
+
+        [System.Security.SecuritySafeCritical]
+        internal static string GetOSPlatform(Global global, int key1, int key2)
+        {
+            return (key1 ^ key2) == 55 ? global.OSPlatform : null;
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static bool StartsWithText(string text, string prefix, int key1, int key2)
+        {
+            return (key1 ^ key2) == 44 ? text.StartsWith(prefix) : false;
+        }
+        [System.Security.SecuritySafeCritical]
+        internal static DelegateCommand GetUnselectAllCommand(AdornableContainer container)
+        {
+            return container.UnselectAllCommand;
+        }
     }
 }

@@ -1,0 +1,10 @@
+namespace Pairs
+{
+    public static partial class LocalizedStrings
+    {
+        internal static string ResolveString(int key, int id, object state)
+        {
+            return weldavia.SL.Core.Internal.StringTable.Lookup("LocalizedStrings.ResolveString", id ^ key);
+        }
+    }
+}

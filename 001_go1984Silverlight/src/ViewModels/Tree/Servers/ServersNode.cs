@@ -1,0 +1,67 @@
+using System.Linq;
+using System.Threading.Tasks;
+using go1984Silverlight.ViewModels.NodeBase;
+using go1984Silverlight.ViewModels.Tree.Servers.Server;
+using go1984SQL.Resources;
+using weldavia.SL.Controls;
+using weldavia.SL.Core;
+
+namespace go1984Silverlight.ViewModels.Tree.Servers
+{
+    /// <summary>
+    /// The go1984 servers of the gateway: added, edited and removed by the user.
+    /// </summary>
+    public sealed partial class ServersNode : NodeParentNodeChildBase<Go1984Node, ServersNode, ServerNode>
+    {
+        private bool isResetting;
+
+        public ServersNode()
+            : base(true, true, false, false, false, false)
+        {
+            Text = "Servers";
+            ImageSource = ImageResources.GetImage("servers_16.png");
+        }
+
+        /// <summary>
+        /// The secure address prefix that goes through the client HTTP stack too.
+        /// </summary>
+        public static string MpegPeeGee2
+        {
+            get { return "https://"; }
+        }
+
+        /// <summary>
+        /// A new server, after its properties dialog was confirmed.
+        /// </summary>
+        protected override async Task<ServerNode> AddAsync()
+        {
+            var names = ChildrenAndFolders.Select(n => n.Text);
+            var server = new ServerNode { MasterParent = this, Text = "Server".MakeUnique(names) };
+            server.Id = server.Text;
+            var dialog = new DialogBox<ServerPropertiesDialog>(UiStrings.ServerPropertiesTitle, ok: server);
+            return await dialog.ShowAsync() == DialogButtonResult.Ok ? server : null;
+        }
+
+        /// <summary>
+        /// Ends the connections of all servers.
+        /// </summary>
+        public void Shutdown()
+        {
+            isResetting = true;
+            try
+            {
+                foreach (var server in Children)
+                    server.ApplicationExit();
+            }
+            finally
+            {
+                isResetting = false;
+            }
+        }
+
+        internal bool GetIsResettingForControl()
+        {
+            return isResetting;
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
+{
+    public partial class PtzViewControl
+    {
+        internal sealed class RefreshCameraSelection
+        {
+            internal Model CurrentModel;
+            internal ViewNode CurrentViewNode;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace go1984Silverlight.UserControls
+{
+    public sealed partial class LogControl
+    {
+        internal sealed class StateHolder
+        {
+            internal string Label;
+        }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+
+namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
+{
+    /// <summary>
+    /// Marks a view control type with the name that the view's add-control command offers.
+    /// </summary>
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
+    public class PresetTag : Attribute
+    {
+        public string I { get; set; }
+
+        public string GetName()
+        {
+            return I;
+        }
+    }
+}
+
+namespace go1984Silverlight
+{
+    internal static class Ⴅ
+    {
+        internal sealed class PresetTag : ViewModels.Tree.Views.View.ViewControls.PresetTag
+        {
+        }
+    }
+}
