@@ -6,5 +6,13 @@ namespace Pairs
         {
             return weldavia.SL.Core.Internal.StringTable.Lookup("LocalizedStrings.ResolveString", id ^ key);
         }
+
+        /// <summary>
+        /// The caption of a command that has no text of its own.
+        /// </summary>
+        internal static string GetFallbackText()
+        {
+            return "Play";
+        }
     }
 }

@@ -206,5 +206,9 @@ namespace go1984Silverlight.ViewModels.NodeBase
         {
             return Children.Count > 0 && Children[Children.Count - 1].ExpandAndSelect();
         }
+
+        internal sealed class AddFolderStateMachine
+        {
+        }
     }
 }

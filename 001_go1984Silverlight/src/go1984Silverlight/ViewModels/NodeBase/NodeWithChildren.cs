@@ -436,5 +436,9 @@ namespace go1984Silverlight.ViewModels.NodeBase
 					return false;
 			}
 		}
+
+		internal sealed class SourceElementFilter
+		{
+		}
 	}
 }

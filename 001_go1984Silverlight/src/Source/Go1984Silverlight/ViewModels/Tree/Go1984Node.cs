@@ -15,7 +15,7 @@ namespace go1984Silverlight.ViewModels.Tree
     public sealed partial class Go1984Node : NodeWithChildren<Go1984Node, NodeBase.NodeBase>
     {
         public delegate void ExitHandler(object sender, ExitEventArgs e);
-        public async Task<Stream> GetCloudServerResponse(string address)
+        public async Task<Stream> DownloadImageAsync(string address)
         {
             string soa = this.Source + "/servers/list/" + address + ".srslt" + System.DateTime.Now.ToString("yyyyMMddHHmmssfff");
             string uri = Uri.EscapeUriString(soa);

@@ -9,6 +9,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         Connecting, 
         Disconnecting, 
         Reconnecting, 
-        Connected
+        Connected,
+        ConnectError,
+        ConnectOK
     }
 }

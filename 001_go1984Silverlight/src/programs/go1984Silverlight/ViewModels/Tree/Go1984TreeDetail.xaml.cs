@@ -58,10 +58,10 @@ namespace go1984Silverlight.ViewModels.Tree
                     {
                         int Pixels = 0, JpegWidth = 0, JpegHeight = 0, SubsampleFormat = 0;
                         JCOLOR Colorspace = default(JCOLOR);
-                        JSS SubSamp = JSS.JPEG_SS_API444;
+                        JSS SubSamp = JSS.JS_444;
                         Utility.JPEGFUNCS.DecodeJPEGheader(pJpgData.AddrOfPinnedObject(), ImageBuffer.Length, ref Pixels, ref JpegWidth, ref JpegHeight,
                                                            ref Colorspace, ref SubSamp, ref SubsampleFormat);
-                        SubSamp = JSS.JPEG_SS_API444;
+                        SubSamp = JSS.JS_444;
                         await TaskEx.Delay(1);
                         GC.Collect();
                     }

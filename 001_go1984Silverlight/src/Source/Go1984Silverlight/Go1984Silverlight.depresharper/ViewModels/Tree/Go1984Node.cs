@@ -67,7 +67,7 @@ namespace go1984Silverlight.ViewModels.Tree
             await CheckForUpdateAsync(payload != null);
         }
 
-        public async Task PostAsync(string detail, byte[] payload)
+        public async Task UploadImageAsync(string detail, byte[] payload)
         {
             DateTime now = Home.CurrentTimestamp(434, 477);
             string url = ReplayManager.JoinArguments(new object[]

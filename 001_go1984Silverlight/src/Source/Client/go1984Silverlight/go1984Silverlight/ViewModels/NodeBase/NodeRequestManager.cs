@@ -152,5 +152,9 @@ namespace go1984Silverlight.ViewModels.NodeBase
         {
             return (key1 ^ key2) == 68 ? Convert.ToBase64String(data) : null;
         }
+
+        internal sealed class PathFilter
+        {
+        }
     }
 }
