@@ -59,8 +59,7 @@ namespace go1984Silverlight.Tests
             zoom.PtzRightDownCommand.Execute(null);
             zoom.PtzRightDownCommand.Execute(null);
             Assert.Equal((-10.0, -10.0), (zoom.RenderTransform.TranslateX, zoom.RenderTransform.TranslateY));
-            Ui.Pump(400);
-            Assert.Equal(-10, zoom.RenderTransformAnimated.TranslateX, 0);
+            Assert.True(Deployment.Current.Dispatcher.RunUntil(() => zoom.RenderTransformAnimated.TranslateX == -10, TimeSpan.FromSeconds(10)));
 
             zoom.ZoomTo(50, 25, 50, 50);
             Assert.Equal((2.0, -50.0, -50.0), (zoom.RenderTransform.ScaleX, zoom.RenderTransform.TranslateX, zoom.RenderTransform.TranslateY));

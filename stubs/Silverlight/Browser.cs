@@ -23,6 +23,9 @@ namespace System.Windows.Browser
 
     public static class HtmlPage
     {
+        /// <summary>In the browser there is a page; out of browser there is none.</summary>
+        public static bool IsEnabled => Application.Current != null && !Application.Current.IsRunningOutOfBrowser;
+
         public static BrowserInformation BrowserInformation { get; } = new BrowserInformation();
     }
 }

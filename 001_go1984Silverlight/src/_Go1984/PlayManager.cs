@@ -75,7 +75,7 @@ namespace go1984Silverlight.ViewModels.Tree
 
                 if ( Scene.IsStartPosition() )
                 {
-                    Scene.GotoFirstPosition();
+                    Scene.GotoInitializePosition();
                     return;
                 }
 

@@ -4,6 +4,7 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using System.Windows.Navigation;
+using System.Threading.Tasks;
 using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera;
 using go1984Silverlight.ViewModels.Tree.Views;
 

@@ -63,7 +63,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         internal static System.Windows.Media.Imaging.BitmapImage GetImageSource<T0>(T0 e, short h, char w)
             where T0 : weldavia.SL.Core.DelegateCommand
         {
-            object y = e.ImageSource;
+            object y = e.Image;
             return y as System.Windows.Media.Imaging.BitmapImage;
         }
     }

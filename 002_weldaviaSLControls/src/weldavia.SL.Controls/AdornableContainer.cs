@@ -134,7 +134,7 @@ namespace weldavia.SL.Controls
 		}
 		ObservableCollection<object> _selectedObjects;
 
-		internal void AddCommandToPopupMenu(DelegateCommand command, ObservableCollection<MenuItem> menuItems)
+		public void AddCommandToPopupMenu(DelegateCommand command, ObservableCollection<MenuItem> menuItems)
 		{
 			menuItems.Add(new MenuItem
 			              {

@@ -74,5 +74,13 @@ namespace weldavia.SL.Controls
         {
             return value == null ? null : value.ToString();
         }
+
+        /// <summary>
+        /// The image at this path of the application's resources.
+        /// </summary>
+        public static System.Windows.Media.ImageSource ToImageSource(this string value)
+        {
+            return new System.Windows.Media.Imaging.BitmapImage(new Uri(value, UriKind.Relative));
+        }
 }
 }

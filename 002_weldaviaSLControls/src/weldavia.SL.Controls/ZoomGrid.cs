@@ -450,6 +450,17 @@ namespace weldavia.SL.Controls
 			ZoomAnimator.Reset();
 		}
 
+		/// <summary>
+		/// Forgets what belongs to the previous content: the mouse state, an area selection and the zoom.
+		/// </summary>
+		public void ClearCache()
+		{
+			LastMouseEventArgs = null;
+			IsMouseDown = false;
+			IsAreaSelecting = false;
+			RestoreMatrix();
+		}
+
 		private void OnMouseUp(object a, MouseButtonEventArgs b)
 		{
 			try

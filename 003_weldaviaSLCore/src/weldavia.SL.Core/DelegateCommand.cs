@@ -61,6 +61,17 @@ namespace weldavia.SL.Core
             executeAction(parameter);
         }
 
+        /// <summary>
+        /// Runs the command when it can run now.
+        /// </summary>
+        public void ExecuteIfCan(object parameter)
+        {
+            if (CanExecute(parameter))
+            {
+                Execute(parameter);
+            }
+        }
+
         internal static string Ⴓ(int key, int seed, object state, int id)
         {
             return Internal.StringTable.Lookup("DelegateCommand.Ⴓ", id ^ key);

@@ -8,7 +8,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 {
     public sealed partial class ServerNode: NodeParentNodeChildBase<ServersNode, ServerNode, NodeBase.NodeBase>
     {				
-        private async Task<Stream> OpenRequestStreamAsync(HttpWebRequest req)
+        private async Task<Stream> OpenStreamAsync(HttpWebRequest req)
         {
             req.Headers["HEADER_NAME"] = "HEADER_VALUE";
 

@@ -38,7 +38,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     private MonthNode GetOrCreateMonth(DateTime date)
     {
       DateTime dateT = new DateTime(date.Year, date.Month, 1);
-      MonthNode node = Children.Where(x => x.Time == dateT).FirstOrDefault();
+      MonthNode node = Children.Where(x => x.MonthDate == dateT).FirstOrDefault();
       if (node == null)
       {
         node = new MonthNode(dateT);

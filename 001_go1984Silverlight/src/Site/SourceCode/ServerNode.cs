@@ -13,7 +13,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 {
 	public sealed partial class ServerNode : NodeParentNodeChildBase<ServersNode, Server.ServerNode, NodeBase.NodeBase>
 	{
-		private async void Disconnect()
+		private async System.Threading.Tasks.Task Disconnect()
 		{
 			if (this.ConnectionState == ConnectionState.Disconnected || this.ConnectionState == ConnectionState.Disconnecting)
 			{

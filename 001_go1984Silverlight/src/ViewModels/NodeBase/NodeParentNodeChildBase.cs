@@ -167,7 +167,7 @@ namespace go1984Silverlight.ViewModels.NodeBase
         {
             if (!(MasterParent as INodeWithChildren<TSelf>).IsNotNull())
                 return default(TSelf);
-            return (MasterParent as INodeWithChildren<TSelf>).Children.Next(this as TSelf);
+            return (MasterParent as INodeWithChildren<TSelf>).Children.Previous(this as TSelf);
         }
 
 

@@ -16,7 +16,7 @@ namespace weldavia.SL.Core
     {
         public static DoubleClickManager RegisterDoubleClick(this FrameworkElement value, 
             Action<FrameworkElement, Point, MouseButtonEventArgs> doubleClick, 
-            Action<FrameworkElement, Point, MouseButtonEventArgs> oneClick)
+            Action<FrameworkElement, Point, MouseButtonEventArgs> oneClick = null)
         {
             return new DoubleClickManager(value, doubleClick, oneClick);
         }
@@ -24,6 +24,11 @@ namespace weldavia.SL.Core
         public static void Nop(this Object value)
         {
             
+        }
+
+        public static T As<T>(this Object value) where T : class
+        {
+            return value as T;
         }
 
         public static async Task SleepAsync(this Object value, Int32 millis, CancellationTokenSource cts = null)
@@ -83,6 +88,24 @@ namespace weldavia.SL.Core
                 return true;
             }
             return false;
+        }
+
+        public static Double Abs(this Double value)
+        {
+            return Math.Abs(value);
+        }
+
+        /// <summary>
+        /// The value as a time span of seconds.
+        /// </summary>
+        public static TimeSpan _s(this Double value)
+        {
+            return TimeSpan.FromSeconds(value);
+        }
+
+        public static Boolean IsNullOrWhiteSpace(this String value)
+        {
+            return String.IsNullOrWhiteSpace(value);
         }
 
         public static Double DistanceTo(this Point p1, Point p2)

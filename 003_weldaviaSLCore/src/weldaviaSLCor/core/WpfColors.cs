@@ -174,6 +174,17 @@ namespace weldavia.SL.Core
 
 
         /// <summary>
+        /// Gets a solid brush of the color by enum.
+        /// </summary>
+        /// <param name="value">The enum value.</param>
+        /// <returns>A brush.</returns>
+        public static SolidColorBrush ToSolidColorBrush(this WpfColorsEnum value)
+        {
+            return new SolidColorBrush(value.GetColor());
+        }
+
+
+        /// <summary>
         /// Gets the system enum for the given color.
         /// </summary>
         /// <param name="value">The color.</param>

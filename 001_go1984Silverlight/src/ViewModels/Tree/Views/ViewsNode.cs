@@ -77,7 +77,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views
                      cameraIndex++;
                  }
                  viewNode.AdornableContainer.UnselectAllCommand.Execute(null);
-                 if (Global.IsOutOfBrowser)
+                 if (Global.Instance.IsOutOfBrowser)
                      viewNode.ShowWindowCommand.Execute(null);
                  if (IsTopLevel)
                      Children.Add(viewNode);

@@ -248,7 +248,12 @@ namespace go1984Silverlight.ViewModels.NodeBase
         /// </summary>
         public void Prepare()
         {
+            var previous = selectedNode;
             selectedNode = this;
+            if (previous != null && previous != this)
+                previous.ReleasePlayback();
+            if (previous != this)
+                ApplyPlayback();
             Type detailType;
             var page = App.MainPage;
             if (page == null || page.ContentGrid == null || !detailTypes.TryGetValue(GetType(), out detailType))

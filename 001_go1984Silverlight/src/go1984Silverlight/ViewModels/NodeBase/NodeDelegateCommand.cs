@@ -25,11 +25,11 @@ namespace go1984Silverlight.ViewModels.NodeBase
             private set { isPublic = value; }
         }
 
-        public NodeDelegateCommand(NodeBase node, bool isPublic, Action<object> executeAction, Func<object, bool> canExecute, string text, string imagename = null)
-            : base(executeAction, canExecute, text, imagename)
+        public NodeDelegateCommand(NodeBase node, bool showWhenDisabledNode, Action<object> execute, Func<object, bool> canExecute, string header, string inputGestureText = null)
+            : base(execute, canExecute, header, inputGestureText)
         {
             Node = node;
-            IsPublic = isPublic;
+            IsPublic = showWhenDisabledNode;
             if (App.Model != null && App.Model.PublicDelegateCommandsChanged != null) Node.Dispatcher.BeginInvoke(App.Model.PublicDelegateCommandsChanged);
         }
 

@@ -131,7 +131,7 @@ namespace go1984Silverlight.ViewModels.Tree
       if (HasReplayEntries() == false)
         return (null);
 
-      var allEntries = GetReplaysByCamera().Where(kvp => kvp.Value.Count > 0).Select(kvp => kvp.Value[0]).OrderBy(re => re.At);
+      var allEntries = GetReplaysByCamera().Where(kvp => kvp.Value.Count > 0).Select(kvp => kvp.Value[0]).OrderBy(re => re.TimeStamp);
       var oldest = allEntries.Select(re => re as ReplayEntry);
 
       return (oldest.First());
@@ -142,7 +142,7 @@ namespace go1984Silverlight.ViewModels.Tree
       if (HasReplayEntries() == false)
         return (null);
 
-      var allEntries = GetReplaysByCamera().Where(kvp => kvp.Value.Count > 0).Select(kvp => kvp.Value[kvp.Value.Count - 1]).OrderBy(re => re.At);
+      var allEntries = GetReplaysByCamera().Where(kvp => kvp.Value.Count > 0).Select(kvp => kvp.Value[kvp.Value.Count - 1]).OrderBy(re => re.TimeStamp);
       var oldest = allEntries.Select(re => re as ReplayEntry);
 
       return (oldest.Last());
@@ -198,18 +198,9 @@ namespace go1984Silverlight.ViewModels.Tree
         GetReplaysByCamera().Add(cameraNode, new List<ReplayEntry>());
     }
 
-    public Task LoadCameraFromCacheAsync(CameraNode cameraNode)
+    public async Task LoadCameraFromCacheAsync(CameraNode cameraNode)
     {
-      var stateMachine = new LoadCameraStateMachine();
-      stateMachine.manager = this;
-      stateMachine.cameraNode = cameraNode;
-      stateMachine.builder = AsyncTaskMethodBuilder.Create();
-      stateMachine.state = -1;
-
-      var builder = stateMachine.builder;
-      builder.Start(ref stateMachine);
-
-      return (stateMachine.builder.Task);
+      await Start(cameraNode);
     }
 
     public void RemoveCameraFromMemory(CameraNode cameraNode)

@@ -34,8 +34,19 @@ namespace weldavia.SL.Controls
         public void SaveTo(XElement element) { if (element != null) RemanentExtensions.SaveProperties(this, element); }
         public virtual bool DoubleClick() { return false; }
 
-        public void NotifyPropertyChanged(string propertyName) { if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(propertyName)); }
+        public void NotifyPropertyChanged([CallerMemberName] string propertyName = null) { if (PropertyChanged != null) PropertyChanged(this, new PropertyChangedEventArgs(propertyName)); }
 		public event PropertyChangedEventHandler PropertyChanged;
+
+        /// <summary>
+        /// Creates the remanent property that the calling property returns, named after it;
+        /// a method "{name}_ValueModified(T, T)" of the control, if any, is called when the value changes.
+        /// </summary>
+        protected RemanentProperty<T> RegisterForRemanent<T>(T defaultValue, [CallerMemberName] string propertyName = null)
+        {
+            var method = GetType().GetMethod(propertyName + "_ValueModified", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic);
+            var changed = method == null ? null : (Action<T, T>)Delegate.CreateDelegate(typeof(Action<T, T>), this, method, false);
+            return new RemanentProperty<T>(this, propertyName, defaultValue, whenChangedValueAction: changed);
+        }
         #endregion
 
         #region Opacity

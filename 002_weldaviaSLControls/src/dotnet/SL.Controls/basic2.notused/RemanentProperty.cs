@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Xml.Linq;
 using System.Windows.Controls;
@@ -26,17 +27,17 @@ namespace weldavia.SL.Controls
         private bool ResetOnLoadFailure { get; set; }
         private bool Encrypted { get; set; }
 
-        public RemanentProperty(object owner, string propertyName, T defaultValue, bool resetOnLoadFailure = true, int loadPosition = 0, bool encrypted = false, Func<T, T, T> validate = null, Action<T, T> changed = null, bool editable = true)
-            : base(owner, propertyName, loadPosition, editable)
+        public RemanentProperty(object owner, [CallerMemberName] string propertyName = null, T defaultValue = default(T), bool isAutoLoadStore = true, int priority = 0, bool encrypted = false, Func<T, T, T> upperValueTransform = null, Action<T, T> whenChangedValueAction = null, bool editable = true)
+            : base(owner, propertyName, priority, editable)
         {
-            ResetOnLoadFailure = resetOnLoadFailure;
+            ResetOnLoadFailure = isAutoLoadStore;
             Encrypted = encrypted;
             DefaultValue = defaultValue;
             _value = defaultValue;
             DialogValue = defaultValue;
 
-            Validate = validate;
-            Changed = changed;
+            Validate = upperValueTransform;
+            Changed = whenChangedValueAction;
         }
 
         static bool Equals(T a, T b)
@@ -138,14 +139,14 @@ namespace weldavia.SL.Controls
             }
         }
 
-        internal T DefaultValue { get; private set; }
+        public T DefaultValue { get; private set; }
 
         internal void Reset()
         {
             Value = DefaultValue;
         }
 
-        internal bool Loading { get; private set; }
+        public bool Loading { get; private set; }
         bool IsModified { get; set; }
 
         void SaveTo(XElement element, bool dialogValue)

@@ -21,7 +21,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       if (WindowZoomAnimator == null) {
         return;
       }
-      WindowZoomAnimator.ZoomTo (cvc.Left, cvc.Left, cvc.Width, cvc.Height);
+      WindowZoomAnimator.ZoomTo (cvc.Left, cvc.Top, cvc.Width, cvc.Height);
     }
 
     #region ReplayFasterCommand

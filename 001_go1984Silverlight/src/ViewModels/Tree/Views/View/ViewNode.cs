@@ -26,7 +26,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             base.LoadFrom(element);
             if (ShowOnStartup)
                 ShowWindowCommand.ExecuteIfCan(null);
-            foreach (ViewControl vc in this.AdornableContainer.AdornableControls.Where(it => it is ViewControl).Select(it => it as ViewControl))
+            foreach (ViewControl vc in this.AdornableContainer.AdornableControls.Where(it => it.Content is ViewControl).Select(it => it.Content as ViewControl))
                 vc.ViewNode = this;
         }
 

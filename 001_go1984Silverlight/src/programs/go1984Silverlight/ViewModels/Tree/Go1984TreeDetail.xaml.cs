@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using weldavia.SL.HPC71;
@@ -59,8 +60,8 @@ namespace go1984Silverlight.ViewModels.Tree
                         int Pixels = 0, JpegWidth = 0, JpegHeight = 0, SubsampleFormat = 0;
                         JCOLOR Colorspace = default(JCOLOR);
                         JSS SubSamp = JSS.JS_444;
-                        Utility.JPEGFUNCS.DecodeJPEGheader(pJpgData.AddrOfPinnedObject(), ImageBuffer.Length, ref Pixels, ref JpegWidth, ref JpegHeight,
-                                                           ref Colorspace, ref SubSamp, ref SubsampleFormat);
+                        HPC.JpegReadHeader(pJpgData.AddrOfPinnedObject(), ImageBuffer.Length, out JpegWidth, out JpegHeight, out Pixels,
+                                                           out Colorspace, out SubSamp, out SubsampleFormat);
                         SubSamp = JSS.JS_444;
                         await TaskEx.Delay(1);
                         GC.Collect();

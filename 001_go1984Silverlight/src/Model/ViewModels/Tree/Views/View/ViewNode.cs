@@ -144,7 +144,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
                         if (rect != GetZoomRect())
                         {
-                            WindowZoomAnimator.Zoom(left, top, right - left, bottom - top);
+                            WindowZoomAnimator.ZoomTo(left, top, right - left, bottom - top);
                             SetZoomRect(rect);
                         }
                     }
@@ -165,7 +165,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
                     if (rect != GetZoomRect())
                     {
-                        WindowZoomAnimator.Zoom(left, top, right - left, bottom - top);
+                        WindowZoomAnimator.ZoomTo(left, top, right - left, bottom - top);
                         SetZoomRect(rect);
                     }
                 }
@@ -254,14 +254,14 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             base.SaveProperties(propertiesElement);
 
-            AdornableContainer.Save(propertiesElement);
+            AdornableContainer.SaveTo(propertiesElement);
         }
 
         protected override void LoadProperties(XElement propertiesElement)
         {
             base.LoadProperties(propertiesElement);
 
-            AdornableContainer.Load(propertiesElement);
+            AdornableContainer.LoadFrom(propertiesElement);
         }
 
         #endregion

@@ -85,6 +85,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
             }
             switch (ConnectionState)
             {
+                case ConnectionState.ConnectError:
+                case ConnectionState.ConnectOK:
                 case ConnectionState.Disconnected:
                     ImageSource = ImageResources.GetImage(PlayManager.DecodeString(6, 464567259, 1L));
                     break;

@@ -12,7 +12,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         ServerNode,
         NodeBase.NodeBase>
     {
-        private async void RequestAsync()
+        private async Task RequestAsync()
         {
             if (!IsConnected)
             {
@@ -40,7 +40,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
         private async Task StartRequestAsync()
         {
-            string url = BuildUrl("REQUEST_PATH");
+            string url = BuildUrl(ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u009D', 1385596646, 1));
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 
@@ -48,7 +48,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
             List<Task> tasks = new List<Task>();
 
-            while (!Exited)
+            while (!Exited && IsConnected)
             {
                 HttpWebRequest pendingRequest = (HttpWebRequest)WebRequest.Create(url);
 

@@ -67,10 +67,10 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             // Select Rectangle Selected
 
             foreach( AdornableControl aView in (from AdornableControl en in Node.AdornableContainer.AdornableControls
-                                                          where (en.X > e.SelectedRectXPos
-                                                          && en.Y > e.SelectedRectYPos
-                                                          && ( en.X + en.Width ) < ( e.SelectedRectXPos + e.SelectedRectWidth )
-                                                          && ( en.Y + en.Height ) < ( e.SelectedRectYPos + e.SelectedRectHeight ))
+                                                          where (en.Left > e.SelectedRectXPos
+                                                          && en.Top > e.SelectedRectYPos
+                                                          && ( en.Left + en.Width ) < ( e.SelectedRectXPos + e.SelectedRectWidth )
+                                                          && ( en.Top + en.Height ) < ( e.SelectedRectYPos + e.SelectedRectHeight ))
                                                           select en ) ) {
                 aView.IsAdorned = true;
             }

@@ -69,7 +69,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         #region RefreshStartTimeAndEndTime
 
-        private async Task RefreshStartTimeAndEndTimeAsync()
+        private async Task RequestNodesAsync()
         {
             DateTime
                 value118,
@@ -154,7 +154,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             return value;
         }
 
-        private async void IncrementFrameAsync()
+        private async void ReplayManagerStartOrEndChanged(object sender, ReplayManager.StartOrEndChangedEventArgs e)
         {
             await this.RequestNodesAsync();
         }

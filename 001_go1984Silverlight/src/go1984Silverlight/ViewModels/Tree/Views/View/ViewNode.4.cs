@@ -20,13 +20,13 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
     #endregion
 
     #region Private Functions
-    private async void OnBackgroundImageNameChanged ()
+    private async void RefreshAsync (string oldValue, string newValue)
     {
       /// if the image is already loading, we don't want to start another
       if (BackgroundImageNameRemanentProperty.Loading)
         return;
       Modified ();
-      if (!IsUploading ())
+      if (!IsUploading)
       {
         if (string.IsNullOrEmpty (BackgroundImageName) || BackgroundImageName == "Gratis_DefaultElement.png")
         {
@@ -44,7 +44,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
           {
             ///Start the download
 
-            streamTask = await App.Model.Root.DownloadImageAsync(ServerNode.URL + "/" + BackgroundImageName);
+            streamTask = await App.Model.Root.DownloadImageAsync(ServiceResourcesFolder + "/DayViewImages/" + BackgroundImageName);
 
             ///resume execution, because DownloadImageAsync has finished
             CacheBackgroundImage (BackgroundImageName, streamTask);

@@ -41,6 +41,13 @@ namespace weldavia.SL.Core
 				mouseButtonEventArgs = value;
 			}
 		}
+		public object OriginalSource
+		{
+			get
+			{
+				return (MouseButtonEventArgs != null ? MouseButtonEventArgs.OriginalSource : null) ?? FrameworkElement;
+			}
+		}
 
 		public DoubleClickEventArgs (System.Windows.FrameworkElement frameworkElement, System.Windows.Point position, System.Windows.Input.MouseButtonEventArgs e)
 		{

@@ -30,15 +30,15 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             var viewControlElement = new XElement("AdornableContainer");
 
-            MessageDialog.SaveContainerTo(AdornableContainer,viewControlElement);
+            MessageDialog.SaveContainerTo(AdornableContainer,viewControlElement,'\0','\0');
 
             WindowAdornableContainer=new AdornableContainer();
 
             ImageViewControl.LoadFromXml(WindowAdornableContainer,viewControlElement);
 
             var viewControls=(from adornableControl in WindowAdornableContainer.AdornableControls
-                              where adornableControl is ViewControl
-                              select (ViewControl)adornableControl);
+                              where adornableControl.Content is ViewControl
+                              select (ViewControl)adornableControl.Content);
 
             foreach(var viewControl in viewControls)
                 viewControl.ViewNode=this;
@@ -125,7 +125,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                         if(ReplayMode)
                             {
                             GetPlaybackTimer().Start();
-                            SetFrameTime(Home.CurrentTimestamp());
+                            SetFrameTime(Home.CurrentTimestamp(345, 310));
                             }
                         else
                             {
@@ -166,9 +166,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
                 return 
                     (from adornableControl in WindowAdornableContainer.AdornableControls
-                     where adornableControl is CameraViewControl
-                     let cameraViewControl=(CameraViewControl)adornableControl
-                     where cameraViewControl.ReplayReference?? true
+                     where adornableControl.Content is CameraViewControl
+                     let cameraViewControl=(CameraViewControl)adornableControl.Content
+                     where cameraViewControl.Camera != null
                      select cameraViewControl); 
                 }
         }
@@ -218,7 +218,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         var viewControlElement=new XElement(
                 "ViewControl",
 
-                new XAttribute("Type",SceneNodeControl.GetVersion(ViewsNodeControl.GetGlobalInstance())),
+                new XAttribute("Type",SceneNodeControl.GetVersion(ViewsNodeControl.GetGlobalInstance('Ź', 'Ī'), 912, 'ϡ')),
                 new XAttribute("NodeName",GetType().Name),
 
                 Save(false));

@@ -65,7 +65,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                         // Revise image in the background
                         await Task.Factory.StartNew(delegate
                         {
-                            Utility.BmpToPtr(FullBitmap, buffer, true, true);
+                            new JpegDecodeContext { PinnedBuffer = new CameraListStateMachine { Buffer = buffer, Handle = handle }, Flag = new FlagHolder(), Offset = offset, Height = height, JpegSettings = jpegSettings, Quality = quality, Node = this }.DecodeJpeg();
                             if(AreDimensionsCorrect == false)
                             {
                                 return;

@@ -28,7 +28,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
     {
         #region Timers
 
-        private async void MultiplexTimer_Tick(object sender, EventArgs e)
+        private async void RefreshTimerTick(object sender, EventArgs e)
         {
             if (!IsConnected)
             {
@@ -166,7 +166,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
                 if (GetPollingFlag())
                 {
-                    await Model.Root.ViewsNode.RefreshAsync(true, CameraSelectorUserControl.DecodeString(0, 8L, 2147295364));
+                    await Model.Root.ViewsNode.CreateViewAsync(true, CameraSelectorUserControl.DecodeString(0, 8L, 2147295364));
                 }
             }
             catch (Exception ex)

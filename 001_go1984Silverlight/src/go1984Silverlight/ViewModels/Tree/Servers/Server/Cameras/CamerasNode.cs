@@ -262,5 +262,56 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
         {
             source.Cancel();
         }
+
+        /// <summary>
+        /// The path of the configuration request (followed by the ticks) that the server gets when
+        /// it is disconnected.
+        /// </summary>
+        internal static string cameras
+        {
+            get { return ServerNodeControl.DecodeString(2, 0, 17, 1706829273); }
+        }
+
+        /// <summary>
+        /// True while the server's connection is being set up, taken down or set up again: the
+        /// camera list is reset then.
+        /// </summary>
+        internal bool GetIsResetting()
+        {
+            if (MasterParent == null)
+                return false;
+            var state = MasterParent.ConnectionState;
+            return state == ConnectionState.Connecting
+                || state == ConnectionState.Disconnecting
+                || state == ConnectionState.Reconnecting;
+        }
+
+        /// <summary>
+        /// True while the live stream delivers the images of some camera.
+        /// </summary>
+        public bool IsPlayable
+        {
+            get { return Children.Any(c => c.IsStreaming()); }
+        }
+
+        public int IndexOf(CameraNode camera)
+        {
+            return Children.IndexOf(camera);
+        }
+
+        /// <summary>
+        /// Refreshes a camera on its own: loads its last image.
+        /// </summary>
+        internal async System.Threading.Tasks.Task RefreshCameraAsync(CameraNode camera)
+        {
+            try
+            {
+                await camera.LoadImageAsync();
+            }
+            catch (Exception e)
+            {
+                camera.Log(LogLevel.Warn, "RefreshCameraAsync: " + e.Message, null);
+            }
+        }
     }
 }

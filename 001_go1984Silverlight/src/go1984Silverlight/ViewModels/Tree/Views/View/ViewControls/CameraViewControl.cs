@@ -176,7 +176,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                 {
                     string newValue = null;
 
-                    _cameraID = new RemanentProperty<string>(this, "CameraID", newValue, true, onValueChanged: CameraIDChanged);
+                    _cameraID = new RemanentProperty<string>(this, "CameraID", newValue, true, whenChangedValueAction: CameraIDChanged);
 
                     _cameraID.GetCustomInplacePropertyEditor = CameraIdInplaceEditor;
                     _cameraID.PropertyDialog = ShowCameraDialog;

@@ -50,7 +50,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls {
                 case 2:
                     return !System.Windows.Application.Current.IsRunningOutOfBrowser;
                 case 3:
-                    return false; // HtmlPage.IsEnabled: the stand-in has no HtmlPage.IsEnabled
+                    return System.Windows.Browser.HtmlPage.IsEnabled;
                 default:
                     return false;
             }

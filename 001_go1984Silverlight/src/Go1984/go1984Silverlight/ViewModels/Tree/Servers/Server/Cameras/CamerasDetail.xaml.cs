@@ -40,7 +40,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
         private void UserControlDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             CameraGrid.ClearCache();
-            ServerDetail.GetCollapsedTimer(FadeIn2).Start();
+            ServerDetail.GetCollapsedTimer(FadeIn2, 804, '\u0345').Start();
         }
 
         private void MouseEnter(object sender, MouseEventArgs e)

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.InteropServices;
 using System.IO;
+using System.Threading.Tasks;
 using weldavia.Core;
 using weldavia.SL.Core;
 using weldavia.SL.HPC71;

@@ -203,7 +203,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                 {
                     var getDayNode =
                         (from dn in getMonthNode.Children
-                         where dn.Day.Date == scene.StartTime.Date
+                         where dn.DayDate.Date == scene.StartTime.Date
                          select dn).FirstOrDefault();
                     if (getDayNode is DayNode)
                     {

@@ -88,7 +88,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
 
         internal void ClearDays()
         {
-            foreach (NodeParentNodeChildBase<MonthNode, DayNode, SceneNode> obj in Children)
+            foreach (DayNode obj in Children)
             {
                 obj.Clear();
             }
@@ -105,7 +105,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
             {
                 (obj as DayNode).AddAllScenesToTree();
             }
-            return obj.GetSceneNode(scene);
+            return (obj as DayNode).GetSceneNode(scene);
         }
 
         internal override void Reset()
@@ -171,6 +171,28 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
         internal static System.Windows.Media.Color ChooseColor(char key1, int key2)
         {
             return (key1 ^ key2) == 95 ? SystemColors.WindowFrameColor : default(System.Windows.Media.Color);
+        }
+
+        /// <summary>
+        /// The days of the month.
+        /// </summary>
+        public System.Collections.Generic.IEnumerable<DateTime> Month
+        {
+            get
+            {
+                for (DateTime day = new DateTime(MonthDate.Year, MonthDate.Month, 1); day.Month == MonthDate.Month; day = day.AddDays(1))
+                    yield return day;
+            }
+        }
+
+        /// <summary>
+        /// Selects the day of the time in the tree, created when it is not there yet.
+        /// </summary>
+        internal System.Threading.Tasks.Task SelectOrCreateChildTimeAsync(DateTime time)
+        {
+            DayNode day = FindOrAddDay(time);
+            day.ExpandAndSelect();
+            return System.Threading.Tasks.Task.FromResult(day);
         }
     }
 }

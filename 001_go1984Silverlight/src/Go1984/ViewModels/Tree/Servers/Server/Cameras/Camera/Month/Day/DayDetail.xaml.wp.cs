@@ -7,13 +7,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         partial class DayDetail
     {
         private ItemsControl ViewContainer;
+        private bool _contentLoaded;
 
         public void InitializeComponent()
         {
-            if (IsEnabled)
+            if (_contentLoaded)
                 return;
 
-            IsEnabled = true;
+            _contentLoaded = true;
 
             // Load the XAML document
             var resourceLocater = new Uri("/go1984Silverlight;component/ViewModels/Tree/Servers/Server/Cameras/Camera/Month/Day/DayDetail.xaml", UriKind.Relative);

@@ -75,7 +75,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
             {
                 var HoveredScene = (SceneNode)Node.AddToTree(Node.HoveredScene);
 
-                HoveredScene.ToPlay();
+                HoveredScene.Play();
 
                 App.Model.Root.PlayManager.Playing = true;
 

@@ -92,9 +92,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         {
             internal DateTime StartTime;
             internal DateTime EndTime;
-            internal bool IsRunning;
-            internal DispatcherTimer Timer;
-            internal Dictionary<CameraNode, List<ReplayEntry>> ReplaysByCamera;
+            internal bool StartOrEndModified;
+            internal DispatcherTimer StartOrEndModifiedTimer;
+            internal Dictionary<CameraNode, List<ReplayEntry>> RTPs;
 
             internal SceneDetailState()
             {

@@ -249,7 +249,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
 		{
 			get
 			{
-                Access();
+                LoadFrames();
 				return bitmap;
 			}
 			private set
@@ -343,7 +343,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         }
 		#endregion
 		
-        internal void Access()
+        internal void LoadFrames()
         {
             if (!Loading)
                 StartRequestForInfos();
@@ -356,7 +356,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             Camera.SceneAccess();
         }
 		
-        internal void SceneUnAccess()
+        internal void UnloadFrames()
 		{
             if (!Accessed)
                 return;
@@ -818,5 +818,93 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             await savestream.FlushAsync();
         }
         
+        /// <summary>
+        /// The time of the shown frame, for file names.
+        /// </summary>
+        public string Stamp
+        {
+            get { return GetPositionTime().ToString("HH-mm-ss-fff"); }
+        }
+        
+        /// <summary>
+        /// Still at the preview frame (the middle one) that the thumbnail showed: playing starts from the first frame.
+        /// </summary>
+        public bool IsStartPosition()
+        {
+            if (!InfosReceived)
+                return false;
+            if (Position == 0 || Position != Count / 2)
+                return false;
+            return state.Scenes.Where((SceneImageInfo imageInfo) => imageInfo.State != PositionState.Missing).Count() == 1;
+        }
+        
+        /// <summary>
+        /// The scene becomes the played one: its infos and frames are loaded.
+        /// </summary>
+        internal void SelectScene()
+        {
+            LoadFrames();
+        }
+        
+        internal void UnselectIfSelected()
+        {
+            if (Accessed)
+                UnloadFrames();
+        }
+        
+        /// <summary>
+        /// Shows the scene's node, which plays it.
+        /// </summary>
+        internal void Play()
+        {
+            SceneNode sceneNode = SceneNode;
+            if (sceneNode != null)
+                sceneNode.Play();
+        }
+        
+        /// <summary>
+        /// The mouse is over the scene in the month: its preview frame is shown.
+        /// </summary>
+        internal void Hover()
+        {
+            LoadFrames();
+            GotoInitializePosition();
+        }
+        
+        internal void Unhover()
+        {
+            UnloadFrames();
+        }
+        
+        /// <summary>
+        /// The mouse is over the scene in a day's bar: its infos (and with them its duration) are loaded.
+        /// </summary>
+        internal void Highlight()
+        {
+            LoadFrames();
+        }
+        
+        internal void Unhighlight()
+        {
+            UnloadFrames();
+        }
+        
+        /// <summary>
+        /// The camera's frames are shown as thumbnails again (the mouse left the preview).
+        /// </summary>
+        internal void SetCameraThumb()
+        {
+            Camera.SetIsEnabled(true);
+            UpdateBitmap();
+        }
+        
+        /// <summary>
+        /// The camera's frames are shown at full size while the mouse is over the preview.
+        /// </summary>
+        internal void SetCameraPreview()
+        {
+            Camera.SetIsEnabled(false);
+            UpdateBitmap();
+        }
     }
 }

@@ -147,6 +147,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
                 NextScene.LoadFrames();
         }
 
+        /// <summary>
+        /// Selects the node in the tree: its detail shows and plays the scene.
+        /// </summary>
+        internal void Play()
+        {
+            ExpandAndSelect();
+        }
+
         internal override void ReleasePlayback()
         {
             base.ReleasePlayback();
