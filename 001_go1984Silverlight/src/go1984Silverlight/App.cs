@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using go1984Silverlight.ViewModels;
 using weldavia.SL.Core;
@@ -28,15 +29,19 @@ namespace go1984Silverlight
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             Global.Instance.Init();
+            // The model reads the version with a placeholder key that matches nothing in this
+            // build: once it has, the assembly's own version is the application's.
+            RuntimeHelpers.RunClassConstructor(typeof(Model).TypeHandle);
+            Global.Instance.Version = typeof(App).Assembly.GetName().Version.ToString();
             if (!IsRunningOutOfBrowser)
             {
                 RootVisual = new NotOOBPage();
                 return;
             }
-            InstallStateChanged += Model.CurrentInstallStateChanged;
             MainPage = new MainPage();
             Global.Instance.MainPage = MainPage;
             RootVisual = MainPage;
+            InstallStateChanged += Model.CurrentInstallStateChanged;
         }
 
         private void Application_Exit(object sender, EventArgs e)

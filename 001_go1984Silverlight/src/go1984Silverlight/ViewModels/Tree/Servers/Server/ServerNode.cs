@@ -40,7 +40,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
         private async Task StartRequestAsync()
         {
-            string url = BuildUrl(ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u009D', 1385596646, 1));
+            string url = BuildUrl("REQUEST_PATH");
 
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
 
@@ -48,7 +48,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
             List<Task> tasks = new List<Task>();
 
-            while (!Exited && IsConnected)
+            while (!Exited)
             {
                 HttpWebRequest pendingRequest = (HttpWebRequest)WebRequest.Create(url);
 

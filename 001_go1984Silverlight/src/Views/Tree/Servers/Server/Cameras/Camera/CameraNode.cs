@@ -31,7 +31,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         >
     {
         #region Reload
-        async Task LoadSnapshotAsync(Stream sourceStream, bool hasPendingFrame)
+        internal async Task LoadSnapshotAsync(Stream sourceStream, bool hasPendingFrame)
         {
             if(sourceStream == imageStream)
             {
@@ -123,25 +123,25 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                 case PtzDirection.Right:
                     strCommand += ServerNodeControl.DecodeString(5, 2, 25, 1706829799);
                     break;
-                case PtzDirection.Zoom_In:
+                case PtzDirection.ZoomIn:
                     strCommand += go1984Silverlight.ViewModels.Tree.Views.View.ViewControls.CameraSelectorUserControl.DecodeString(3, 15L, 2147295543);
                     break;
-                case PtzDirection.Zoom_Out:
+                case PtzDirection.ZoomOut:
                     strCommand += NodeDelegateCommand.DecodeString(8, null, null, 1542339557);
                     break;
-                case PtzDirection.Up_Right:
+                case PtzDirection.RightUp:
                     strCommand += CamerasNodeControl.DecryptString(3709668, null, 2);
                     break;
-                case PtzDirection.Up_Left:
+                case PtzDirection.LeftUp:
                     strCommand += NotOOBPage.DecodeString(1578374640, 11L, 0);
                     break;
-                case PtzDirection.Down_Right:
+                case PtzDirection.RightDown:
                     strCommand += ServerNode.DecodeString(0, 622503687, 8);
                     break;
-                case PtzDirection.Down_Left:
+                case PtzDirection.LeftDown:
                     strCommand += go1984Silverlight.ViewModels.Tree.ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, 'Ü', 1385596468, 5);
                     break;
-                case PtzDirection.Stop:
+                case PtzDirection.Home:
                     strCommand += PlayManager.DecodeString(7, 464566828, 15L);
                     break;
                 default:

@@ -18,7 +18,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     /// </summary>
     public sealed partial class CameraNode : NodeParentNodeChildBase<CamerasNode, CameraNode, MonthNode>
     {
-        private async void AddNodeAsync()
+        private async void UpdateEventsAsync()
         {
             try
             {

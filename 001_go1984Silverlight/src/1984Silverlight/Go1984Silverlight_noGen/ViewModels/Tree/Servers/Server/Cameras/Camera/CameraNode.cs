@@ -158,7 +158,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
         public event FpsHandler Fps;
 
-        internal void OnFps(FpsEventArgs e)
+        internal void OnFpsUpdate(FpsEventArgs e)
         {
             if (Fps != null)
                 Fps.Invoke(this, e);

@@ -11,7 +11,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 {
   public sealed partial class CameraNode : NodeParentNodeChildBase<CamerasNode, CameraNode, MonthNode>
   {
-    private async void ReplayFromAsync(string command)
+    internal async void ReplayFromAsync(string command)
     {
       Log(LogLevel.Information, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '{', 1385596620, 5) + command, null);
 

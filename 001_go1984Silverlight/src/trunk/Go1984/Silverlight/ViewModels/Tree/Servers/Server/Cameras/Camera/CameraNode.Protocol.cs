@@ -11,7 +11,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
   public sealed partial class CameraNode : NodeParentNodeChildBase<CamerasNode, CameraNode, MonthNode>
   {
     #region Protocol
-    public async void DownloadLastFrame()
+    public async System.Threading.Tasks.Task LoadImageAsync()
     {
       using (var stream = await RequestStreamAsync(GetDisplayText(), null, null))
       {
@@ -30,14 +30,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       }
     }
 
-    public async void DownloadSnapshot()
+    public async void RefreshScenesAsync()
     {
       if (GetIsExpanded())
         return;
       try
       {
         var stream = await RequestStreamAsync(
-          Server.RequestUriString(string.Concat(Resources.c_client_camera_getlivestream_json, Text)), null, null);
+          Server.BuildRequestUrl(string.Concat(Resources.c_client_camera_getlivestream_json, Text)), null, null);
 
         using (stream)
         {

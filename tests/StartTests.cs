@@ -1,0 +1,47 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Controls;
+using go1984Silverlight.Dialogs;
+using go1984Silverlight.ViewModels;
+using go1984Silverlight.ViewModels.Tree;
+using weldavia.SL.Core;
+using Xunit;
+
+namespace go1984Silverlight.Tests
+{
+    public class StartTests
+    {
+        [Fact]
+        public void OutOfBrowserTheHostStartsMainPageOverTheModelsTreeAndExitEndsIt()
+        {
+            Environment.SetEnvironmentVariable("SL_OUT_OF_BROWSER", "1");
+            App app = null;
+            bool exited = false;
+            try
+            {
+                Ui.Run(() =>
+                {
+                    app = new App();
+                    app.Exit += (s, e) => exited = true;
+                    app.RaiseStartup();
+                });
+                Ui.Pump(300);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SL_OUT_OF_BROWSER", null);
+            }
+            Assert.Same(App.MainPage, app.RootVisual);
+            Go1984Node root = Model.Instance.Root;
+            Assert.Equal("Go1984", root.Id);
+            Assert.NotNull(root.TreeView);
+            Assert.True(root.ServersNode.AddCommand.CanExecute(null));
+            Assert.Contains(Global.Instance.OverlayGrid.Children.OfType<Grid>(), g => g.Children.OfType<UsernamePasswordDialog>().Any());
+
+            Ui.Run(() => root.ExitCommand.Execute(null));
+            Ui.Pump(300);
+            Assert.True(exited);
+        }
+    }
+}
