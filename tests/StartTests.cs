@@ -43,5 +43,27 @@ namespace go1984Silverlight.Tests
             Ui.Pump(300);
             Assert.True(exited);
         }
+
+        [Fact]
+        public void InTheBrowserTheInstallPageInstallsAndFollowsTheInstallState()
+        {
+            App app = null;
+            Ui.Run(() =>
+            {
+                app = new App();
+                app.RaiseStartup();
+            });
+            var page = Assert.IsType<NotOOBPage>(app.RootVisual);
+            Func<string, Visibility> shown = name => ((UIElement)page.FindName(name)).Visibility;
+            Assert.Equal(InstallState.NotInstalled, app.InstallState);
+            Assert.Equal((Visibility.Visible, Visibility.Collapsed), (shown("retryButton"), shown("overlayGrid")));
+
+            Ui.Run(() => ((Button)page.FindName("retryButton")).RaiseClick());
+            Assert.Equal(InstallState.Installing, app.InstallState);
+            Assert.Equal((Visibility.Collapsed, Visibility.Visible), (shown("retryButton"), shown("messageText")));
+            Ui.Pump(100);
+            Assert.Equal(InstallState.Installed, app.InstallState);
+            Assert.Equal((Visibility.Visible, Visibility.Collapsed), (shown("overlayGrid"), shown("messageText")));
+        }
     }
 }
