@@ -39,6 +39,15 @@ namespace go1984Silverlight.Tests
             Assert.True(root.ServersNode.AddCommand.CanExecute(null));
             Assert.Contains(Global.Instance.OverlayGrid.Children.OfType<Grid>(), g => g.Children.OfType<UsernamePasswordDialog>().Any());
 
+            foreach (var node in new go1984Silverlight.ViewModels.NodeBase.NodeBase[] { root, root.ServersNode, root.ViewsNode })
+            {
+                Ui.Run(() => TreeViewExtensions.SelectItem(root.TreeView, node));
+                Ui.Pump(300);
+                var shownDetails = ((Grid)App.MainPage.FindName("GridContents")).Children.OfType<go1984Silverlight.ViewModels.NodeBase.NodeControlBase>().Where(d => d.Visibility == Visibility.Visible).ToArray();
+                Assert.Same(node, Assert.Single(shownDetails).DataContext);
+            }
+            Assert.Equal(new[] { "Go1984TreeDetail", "ServersDetail", "ViewsDetail" }, ((Grid)App.MainPage.FindName("GridContents")).Children.Select(c => c.GetType().Name));
+
             Ui.Run(() => root.ExitCommand.Execute(null));
             Ui.Pump(300);
             Assert.True(exited);
