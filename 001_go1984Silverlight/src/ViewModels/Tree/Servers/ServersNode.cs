@@ -2,8 +2,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using go1984Silverlight.ViewModels.NodeBase;
 using go1984Silverlight.ViewModels.Tree.Servers.Server;
-using go1984SQL.Resources;
-using weldavia.SL.Controls;
 using weldavia.SL.Core;
 
 namespace go1984Silverlight.ViewModels.Tree.Servers
@@ -31,15 +29,22 @@ namespace go1984Silverlight.ViewModels.Tree.Servers
         }
 
         /// <summary>
-        /// A new server, after its properties dialog was confirmed.
+        /// A new server with a name of its own.
         /// </summary>
-        protected override async Task<ServerNode> AddAsync()
+        protected override Task<ServerNode> AddAsync()
         {
             var names = ChildrenAndFolders.Select(n => n.Text);
             var server = new ServerNode { MasterParent = this, Text = "Server".MakeUnique(names) };
             server.Id = server.Text;
-            var dialog = new DialogBox<ServerPropertiesDialog>(UiStrings.ServerPropertiesTitle, ok: server);
-            return await dialog.ShowAsync() == DialogButtonResult.Ok ? server : null;
+            return Task.FromResult(server);
+        }
+
+        /// <summary>
+        /// A server the user added gets its properties edited at once.
+        /// </summary>
+        protected override void AddCommandExecuted(ServerNode newChild)
+        {
+            newChild.EditCommand.Execute(null);
         }
 
         /// <summary>

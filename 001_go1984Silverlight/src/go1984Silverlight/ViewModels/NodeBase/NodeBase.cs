@@ -478,9 +478,12 @@ namespace go1984Silverlight.ViewModels.NodeBase
         #endregion
 
         #region XML
+        /// <summary>
+        /// The node's element, named after its type (a folder is the same type as its parent).
+        /// </summary>
         public XElement Save(bool isFolder)
         {
-            var element = new XElement(isFolder ? "folder" : "node");
+            var element = new XElement(GetType().Name);
             SaveTo(element);
             return element;
         }
