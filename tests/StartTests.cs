@@ -15,6 +15,9 @@ namespace go1984Silverlight.Tests
         [Fact]
         public void OutOfBrowserTheHostStartsMainPageOverTheModelsTreeAndExitEndsIt()
         {
+            using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+                if (store.FileExists("login.txt"))
+                    store.DeleteFile("login.txt");
             Environment.SetEnvironmentVariable("SL_OUT_OF_BROWSER", "1");
             App app = null;
             bool exited = false;
@@ -37,7 +40,24 @@ namespace go1984Silverlight.Tests
             Assert.Equal("Go1984", root.Id);
             Assert.NotNull(root.TreeView);
             Assert.True(root.ServersNode.AddCommand.CanExecute(null));
-            Assert.Contains(Global.Instance.OverlayGrid.Children.OfType<Grid>(), g => g.Children.OfType<UsernamePasswordDialog>().Any());
+            var login = Global.Instance.OverlayGrid.Children.OfType<Grid>().Single(g => g.Children.OfType<UsernamePasswordDialog>().Any());
+            var dialog = login.Children.OfType<UsernamePasswordDialog>().Single();
+
+            string source;
+            using (var server = go1984Server.Go1984Server.StartNew(new go1984Server.ServerOptions()))
+            {
+                source = server.BaseUrl;
+                Ui.Run(() =>
+                {
+                    ((TextBox)dialog.FindName("UsernameTextBox")).Text = server.BaseUrl;
+                    ((TextBox)dialog.FindName("DomainTextBox")).Text = "admin";
+                    ((PasswordBox)dialog.FindName("PasswordBox")).Password = "go1984";
+                    ((Button)login.FindName("Ok")).RaiseClick();
+                });
+                Assert.True(System.Windows.Deployment.Current.Dispatcher.RunUntil(() => root.ConnectionState == go1984Silverlight.ViewModels.Tree.Servers.Server.ConnectionState.Connected, TimeSpan.FromSeconds(10)));
+            Assert.Equal(source, root.Source);
+            Assert.Equal(new go1984Silverlight.ViewModels.NodeBase.NodeBase[] { root.ServersNode, root.ViewsNode }, root.Children);
+            Assert.Single(root.ServersNode.Children);
 
             foreach (var node in new go1984Silverlight.ViewModels.NodeBase.NodeBase[] { root, root.ServersNode, root.ViewsNode })
             {
@@ -48,9 +68,9 @@ namespace go1984Silverlight.Tests
             }
             Assert.Equal(new[] { "Go1984TreeDetail", "ServersDetail", "ViewsDetail" }, ((Grid)App.MainPage.FindName("GridContents")).Children.Select(c => c.GetType().Name));
 
-            Ui.Run(() => root.ExitCommand.Execute(null));
-            Ui.Pump(300);
-            Assert.True(exited);
+                Ui.Run(() => root.ExitCommand.Execute(null));
+                Assert.True(System.Windows.Deployment.Current.Dispatcher.RunUntil(() => exited, TimeSpan.FromSeconds(10)));
+            }
         }
 
         [Fact]

@@ -117,6 +117,8 @@ namespace System.Windows.Threading
             }
             finally
             {
+                lock (gate)
+                    shutdown = false;
                 thread = previousThread;
                 SynchronizationContext.SetSynchronizationContext(previousContext);
             }
