@@ -40,6 +40,7 @@ namespace go1984Silverlight.Tests
             Assert.Equal("Go1984", root.Id);
             Assert.NotNull(root.TreeView);
             Assert.True(root.ServersNode.AddCommand.CanExecute(null));
+            Assert.Equal(16, ((System.Windows.Media.Imaging.BitmapSource)root.ServersNode.AddCommand.Image).PixelWidth);
             var login = Global.Instance.OverlayGrid.Children.OfType<Grid>().Single(g => g.Children.OfType<UsernamePasswordDialog>().Any());
             var dialog = login.Children.OfType<UsernamePasswordDialog>().Single();
 

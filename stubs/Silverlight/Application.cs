@@ -169,6 +169,8 @@ namespace System.Windows
         internal static string ResolveResource(Uri uri, out Assembly assembly)
         {
             string text = Uri.UnescapeDataString(uri.OriginalString).Replace('\\', '/');
+            while (text.Contains("//") && !text.Contains("://"))
+                text = text.Replace("//", "/");
             int component = text.IndexOf(";component/", StringComparison.OrdinalIgnoreCase);
             if (component >= 0)
             {
