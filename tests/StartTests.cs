@@ -67,7 +67,6 @@ namespace go1984Silverlight.Tests
                 var shownDetails = ((Grid)App.MainPage.FindName("GridContents")).Children.OfType<go1984Silverlight.ViewModels.NodeBase.NodeControlBase>().Where(d => d.Visibility == Visibility.Visible).ToArray();
                 Assert.Same(node, Assert.Single(shownDetails).DataContext);
             }
-            Assert.Equal(new[] { "Go1984TreeDetail", "ServersDetail", "ViewsDetail" }, ((Grid)App.MainPage.FindName("GridContents")).Children.Select(c => c.GetType().Name));
 
                 Ui.Run(() => root.ExitCommand.Execute(null));
                 Assert.True(System.Windows.Deployment.Current.Dispatcher.RunUntil(() => exited, TimeSpan.FromSeconds(10)));

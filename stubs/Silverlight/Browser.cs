@@ -56,7 +56,14 @@ namespace System.Net.Browser
 
         private sealed class ClientHttpCreator : IWebRequestCreate
         {
-            public WebRequest Create(Uri uri) => WebRequest.CreateHttp(uri);
+            /// <summary>As in Silverlight, the response is read whole before it is handed on
+            /// (AllowReadStreamBuffering), so its stream can seek and knows its length.</summary>
+            public WebRequest Create(Uri uri)
+            {
+                HttpWebRequest request = WebRequest.CreateHttp(uri);
+                request.AllowReadStreamBuffering = true;
+                return request;
+            }
         }
     }
 }
