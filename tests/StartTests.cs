@@ -26,6 +26,7 @@ namespace go1984Silverlight.Tests
                 Ui.Run(() =>
                 {
                     app = new App();
+                    ServerTests.ForgetModel(); // a new model, as in a new process, whichever test ran before
                     app.Exit += (s, e) => exited = true;
                     app.RaiseStartup();
                 });

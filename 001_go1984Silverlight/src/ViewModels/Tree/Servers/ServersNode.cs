@@ -35,7 +35,6 @@ namespace go1984Silverlight.ViewModels.Tree.Servers
         {
             var names = ChildrenAndFolders.Select(n => n.Text);
             var server = new ServerNode { MasterParent = this, Text = "Server".MakeUnique(names) };
-            server.Id = server.Text;
             return Task.FromResult(server);
         }
 

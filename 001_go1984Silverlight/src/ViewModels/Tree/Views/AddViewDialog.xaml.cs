@@ -55,7 +55,6 @@ namespace go1984Silverlight.ViewModels.Tree.Views
 				{ "16:10 2560x1600", new Size(2560, 1600) }, 
 				{ "5:4 2560x2048", new Size(2560, 2048) }, 
 				{ "5:4 2048x1152", new Size(2048, 1152) }, 
-				{ "5:4 2560x2048", new Size(2560, 2048) }, 
 				{ "4:3 3200x2400", new Size(3200, 2400) }, 
 				{ "16:10 3840x2400", new Size(3840, 2400) }, 
 				{ "4:3 4096x3072", new Size(4096, 3072) }, 

@@ -59,7 +59,7 @@ namespace go1984Silverlight.ViewModels.NodeBase
         #region Identity
         public virtual string Id
         {
-            get { return id; }
+            get { return id ?? (MasterParentBase == null ? Text : MasterParentBase.Id + "/" + Text); }
             protected internal set
             {
                 if (id == value) return;

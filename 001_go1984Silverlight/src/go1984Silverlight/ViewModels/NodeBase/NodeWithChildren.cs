@@ -380,6 +380,11 @@ namespace go1984Silverlight.ViewModels.NodeBase
 					}
 				}
 			}
+			else
+			{
+				foreach (var child in Children.ToArray())
+					LoadChild(child, child.Id);
+			}
 
 			var classElement = element.Element("class");
 			if (classElement != null)

@@ -263,7 +263,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 			var result = MessageBox.Show("Remove \"" + Name + "\"", "Remove?", MessageBoxButton.OKCancel);
 			if (result == MessageBoxResult.OK)
 			{
-				ResolveFolderNode().DeleteChild(this);
+				ResolveFolderNode().Delete(this);
 			}
 		}
 

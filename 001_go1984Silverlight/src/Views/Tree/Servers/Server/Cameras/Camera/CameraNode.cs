@@ -90,6 +90,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                 BitmapImage bitmap;
                 bitmap = new BitmapImage();
                 bitmap.SetSource(sourceStream);
+                sourceStream.Seek(0, System.IO.SeekOrigin.Begin); // Reset position for what follows
                 FullBitmap = new WriteableBitmap(bitmap);
             }
             imageStream = sourceStream;

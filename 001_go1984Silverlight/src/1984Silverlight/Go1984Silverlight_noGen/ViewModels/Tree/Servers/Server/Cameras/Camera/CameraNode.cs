@@ -139,7 +139,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             AddToMenuItems(StretchUniformToFillCommand, StretchMenuItems);
             AddToMenuItems(SaveImageCommand, null);
 
-            IsMotionMode = true;
+            isRefreshing = true;
 
             LoadSnapshotAsync(go1984Silverlight.ViewModels.Model.NoImageStream, false);
 

@@ -1,0 +1,343 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Imaging;
+using go1984Silverlight.Dialogs;
+using go1984Silverlight.ViewModels;
+using go1984Silverlight.ViewModels.Tree;
+using go1984Silverlight.ViewModels.Tree.Servers.Server;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Events;
+using go1984Server;
+using weldavia.SL.Core;
+using Xunit;
+
+namespace go1984Silverlight.Tests
+{
+    /// <summary>The server jobs, through the program's classes against the server stand-in.</summary>
+    public sealed class ServerTests : IDisposable
+    {
+        private readonly List<Go1984Server> standIns = new List<Go1984Server>();
+        private readonly List<Go1984Node> roots = new List<Go1984Node>();
+        private Go1984Node root;
+
+        private static bool Wait(Func<bool> condition, double seconds = 10)
+        {
+            return Deployment.Current.Dispatcher.RunUntil(condition, TimeSpan.FromSeconds(seconds));
+        }
+
+        private Go1984Server NewStandIn(ServerOptions options = null)
+        {
+            var standIn = Go1984Server.StartNew(options ?? new ServerOptions());
+            standIns.Add(standIn);
+            return standIn;
+        }
+
+        /// <summary>
+        /// Starts the program as the host does, with a new model as a new process would have, and
+        /// logs into the gateway through the login dialog; returns the gateway's first server.
+        /// </summary>
+        private ServerNode Start(Go1984Server gateway, bool connected = true)
+        {
+            using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+                if (store.FileExists("login.txt"))
+                    store.DeleteFile("login.txt");
+            Environment.SetEnvironmentVariable("SL_OUT_OF_BROWSER", "1"); // until Dispose: out of browser, elevated
+            Ui.Run(() =>
+            {
+                var app = new App();
+                ForgetModel();
+                app.RaiseStartup();
+            });
+            roots.Add(root = Model.Instance.Root);
+            Grid login = null;
+            Assert.True(Wait(() => (login = Overlay<UsernamePasswordDialog>()) != null));
+            var dialog = login.Children.OfType<UsernamePasswordDialog>().Single();
+            Ui.Run(() =>
+            {
+                ((TextBox)dialog.FindName("UsernameTextBox")).Text = gateway.BaseUrl;
+                ((TextBox)dialog.FindName("DomainTextBox")).Text = "admin";
+                ((PasswordBox)dialog.FindName("PasswordBox")).Password = "go1984";
+                ((Button)login.FindName("Ok")).RaiseClick();
+            });
+            Assert.True(Wait(() => root.ConnectionState == ConnectionState.Connected && root.ServersNode.Children.Count > 0));
+            var server = root.ServersNode.Children[0];
+            if (connected)
+                Assert.True(Wait(() => server.IsConnected && server.Cameras.Children.Count == gateway.Cameras.Count), server.Status);
+            return server;
+        }
+
+        /// <summary>
+        /// Drops the model singleton and the detail views kept for the main page, so that the next
+        /// start creates them anew, as a new process would.
+        /// </summary>
+        internal static void ForgetModel()
+        {
+            typeof(Model).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            ((System.Collections.IDictionary)typeof(go1984Silverlight.ViewModels.NodeBase.NodeBase).GetField("details", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        }
+
+        private static Grid Overlay<T>()
+        {
+            return Global.Instance.OverlayGrid.Children.OfType<Grid>().LastOrDefault(g => g.Children.OfType<T>().Any());
+        }
+
+        private static CameraNode Camera(ServerNode server, string name)
+        {
+            return server.Cameras.Children.Single(c => c.Text == name);
+        }
+
+        private static BitmapSource Icon(string name)
+        {
+            return ImageResources.GetImage(name);
+        }
+
+        public void Dispose()
+        {
+            Ui.Run(() =>
+            {
+                foreach (var server in roots.SelectMany(r => r.ServersNode.Children).Where(s => s.DisconnectCommand.CanExecute(null)))
+                    server.DisconnectCommand.Execute(null);
+            });
+            Ui.Pump(50);
+            foreach (var standIn in standIns)
+                standIn.Dispose();
+            Environment.SetEnvironmentVariable("SL_OUT_OF_BROWSER", null);
+        }
+
+        [Fact]
+        public void ServersAreAddedEditedAndRemovedThroughTheirDialogStoredAtTheGatewayAndBackAfterARestart()
+        {
+            var gateway = NewStandIn();
+            Start(gateway);
+            var servers = root.ServersNode;
+
+            // Add: the new server's properties dialog. Its XAML binds nothing and the stand-in
+            // evaluates no bindings, so the test sets the dialog values the bindings would set.
+            Ui.Run(() => servers.AddCommand.Execute(null));
+            var added = servers.Children.Last();
+            Grid dialog = Overlay<ServerPropertiesDialog>();
+            Assert.NotNull(dialog);
+            Assert.Same(added, dialog.Children.OfType<ServerPropertiesDialog>().Single().DataContext);
+            Ui.Run(() =>
+            {
+                added.NameRemanentProperty.DialogValue = "Second";
+                added.HostRemanentProperty.DialogValue = "127.0.0.1";
+                added.PortRemanentProperty.DialogValue = gateway.Port;
+                added.UsernameRemanentProperty.DialogValue = "admin";
+                added.PasswordRemanentProperty.DialogValue = "go1984";
+                added.QualityRemanentProperty.DialogValue = 55;
+                ((Button)dialog.FindName("Ok")).RaiseClick();
+            });
+            Assert.Equal(("Second", "Second", "127.0.0.1", gateway.Port, "admin", "go1984", 55), (added.Name, added.Text, added.Host, added.Port, added.Username, added.Password, added.Quality));
+
+            // Edit: Cancel keeps the values, OK takes them.
+            foreach (var button in new[] { "Cancel", "Ok" })
+            {
+                Ui.Run(() => added.EditCommand.Execute(null));
+                dialog = Overlay<ServerPropertiesDialog>();
+                Ui.Run(() =>
+                {
+                    added.QualityRemanentProperty.DialogValue = 70;
+                    ((Button)dialog.FindName(button)).RaiseClick();
+                });
+                Assert.Equal(button == "Ok" ? 70 : 55, added.Quality);
+                Assert.Null(Overlay<ServerPropertiesDialog>());
+            }
+            Assert.True(Wait(() => gateway.Settings != null && gateway.Settings.Contains("Second") && !root.IsModified, 5));
+
+            // A restart of the program loads them from the gateway.
+            Start(gateway, false);
+            var restored = root.ServersNode.Children.Single(s => s.Name == "Second");
+            Assert.Equal(("127.0.0.1", gateway.Port, "admin", "go1984", 70), (restored.Host, restored.Port, restored.Username, restored.Password, restored.Quality));
+            Assert.Equal(2, root.ServersNode.Children.Count);
+
+            // Remove (the message box is answered OK), and the gateway forgets it.
+            Ui.Run(() => restored.RemoveCommand.Execute(null));
+            Assert.DoesNotContain(restored, root.ServersNode.Children);
+            Assert.True(Wait(() => !gateway.Settings.Contains("Second"), 5));
+        }
+
+        [Fact]
+        public void ConnectTakesTheLicenseAndFollowsTheStateRefusesOldServersAndWrongLoginsAndDisconnects()
+        {
+            var stand = NewStandIn(new ServerOptions { LicenseId = "LIC-42", Edition = "Enterprise" });
+            var server = Start(stand);
+            Assert.Equal((ConnectionState.Connected, "Connected", "LIC-42", "Enterprise"), (server.ConnectionState, server.Status, server.LicenseID, server.Edition));
+            Assert.True(Wait(() => server.ImageSource == Icon("server_connected_16.png")), "icon server_connected_16.png");
+            Assert.Single(stand.Sessions);
+
+            Ui.Run(() => server.DisconnectCommand.Execute(null));
+            Assert.True(Wait(() => server.ConnectionState == ConnectionState.Disconnected && stand.Sessions.Count == 0));
+            Assert.Empty(server.Cameras.Children);
+            Assert.True(Wait(() => server.ImageSource == Icon("server_offline_16.png")), "icon server_offline_16.png");
+
+            // A server older than 3.7.2.3 or than the client is refused with the program's message.
+            foreach (var version in new[] { "3.7.2.2", "3.8.3.6" })
+            {
+                stand.Options.Version = version;
+                Ui.Run(() => server.ConnectCommand.Execute(null));
+                Assert.True(Wait(() => server.ConnectionState == ConnectionState.ConnectError));
+                Assert.StartsWith("Server version too old: ", server.Status);
+                Assert.Contains(version, server.Status);
+                Assert.True(Wait(() => server.ImageSource == Icon("server_disconnected_16.png")), "icon server_disconnected_16.png");
+                Ui.Run(() => server.DisconnectCommand.Execute(null));
+                Assert.True(Wait(() => server.ConnectionState == ConnectionState.Disconnected));
+            }
+            stand.Options.Version = "3.8.3.7";
+
+            // A wrong password gets 401; a server that accepts no more logins 406.
+            server.Password = "wrong";
+            Ui.Run(() => server.ConnectCommand.Execute(null));
+            Assert.True(Wait(() => server.ConnectionState == ConnectionState.ConnectOK));
+            Assert.Contains("401", server.Status);
+            Ui.Run(() => server.DisconnectCommand.Execute(null));
+            server.Password = "go1984";
+            stand.Options.RefuseLogins = true;
+            Assert.True(Wait(() => server.ConnectionState == ConnectionState.Disconnected));
+            Ui.Run(() => server.ConnectCommand.Execute(null));
+            Assert.True(Wait(() => server.ConnectionState == ConnectionState.ConnectOK));
+            Assert.Equal("Server refused the connection (406)", server.Status);
+            Assert.Equal(new[] { 401, 406 }, stand.Requests.Where(r => r.Route.StartsWith("login-")).Select(r => r.Status));
+        }
+
+        [Fact]
+        public void CameraListGivesEachCameraItsNameFlagsPtzCapabilitiesAndPresets()
+        {
+            var stand = NewStandIn();
+            var server = Start(stand);
+            Assert.Equal(new[] { "Entrance", "Yard PTZ", "Garage", "Storage" }, server.Cameras.Children.Select(c => c.Text));
+            Assert.Equal(new[] { true, true, true, false }, server.Cameras.Children.Select(c => c.Active));
+            Assert.Equal(new[] { false, false, true, false }, server.Cameras.Children.Select(c => c.Error));
+            var yard = Camera(server, "Yard PTZ");
+            Assert.True(yard.IsPtz && yard.IsIP && yard.CanPan && yard.CanTilt && yard.CanZoom && yard.CanSliderZoom && yard.CanPreset && yard.CanClickPT && yard.CanAreaZoom);
+            Assert.False(yard.CanManualFocus || yard.CanAutoFocus || yard.CanManualIris);
+            Assert.Equal(new[] { "Gate", "Parking", "Door", "Fence", "" }, new[] { yard.Preset1, yard.Preset2, yard.Preset3, yard.Preset4, yard.Preset16 });
+            var entrance = Camera(server, "Entrance");
+            Assert.False(entrance.IsPtz || entrance.CanPreset || entrance.CanPan);
+            Assert.True(Wait(() => server.Cameras.Children.All(c => c.Scenes.Count > 0 && c.Children.Count > 0)));
+            Assert.DoesNotContain(root.LogsWithChildren, e => e.Level >= LogLevel.Warning && !e.Message.StartsWith("Loading configuration from"));
+        }
+
+        [Fact]
+        public void LiveStreamDecodesFramesCountsFpsUpdatesTimesAndMotionManagedAndThroughHpcAndEndsOnDisconnect()
+        {
+            var stand = NewStandIn();
+            var server = Start(stand);
+            var entrance = Camera(server, "Entrance");
+            var yard = Camera(server, "Yard PTZ");
+            Func<CameraNode, int> pixel = camera => camera.FullBitmap.Pixels[60 * camera.FullBitmap.PixelWidth + 300];
+            // The frame's colour at (300, 60): the camera's colour, shaded by 7/8.
+            Action<CameraNode, byte[]> looksLike = (camera, rgb) =>
+            {
+                Assert.Equal((320, 240), (camera.FullBitmap.PixelWidth, camera.FullBitmap.PixelHeight));
+                int p = pixel(camera);
+                Assert.InRange((p >> 16) & 255, rgb[0] * 7 / 8 - 12, rgb[0] * 7 / 8 + 12);
+                Assert.InRange((p >> 8) & 255, rgb[1] * 7 / 8 - 12, rgb[1] * 7 / 8 + 12);
+                Assert.InRange(p & 255, rgb[2] * 7 / 8 - 12, rgb[2] * 7 / 8 + 12);
+            };
+            // Managed decoding: each frame a new bitmap. Through HPC: decoded into the same one.
+            foreach (bool hpc in new[] { false, true })
+            {
+                root.HPCActive = hpc;
+                int count = stand.LiveAnswerCount;
+                Assert.True(Wait(() => stand.LiveAnswerCount > count + 2 && entrance.FullBitmap != null && yard.FullBitmap != null));
+                var bitmap = entrance.FullBitmap;
+                var pixels = bitmap.Pixels.ToArray();
+                Assert.True(Wait(() => hpc ? !bitmap.Pixels.SequenceEqual(pixels) : entrance.FullBitmap != bitmap));
+                Assert.Equal(hpc, bitmap == entrance.FullBitmap);
+                looksLike(entrance, stand.FindCamera("Entrance").Color);
+                looksLike(yard, stand.FindCamera("Yard PTZ").Color);
+            }
+            Assert.True(Wait(() => entrance.FPS != null && int.Parse(entrance.FPS) > 0));
+            Assert.InRange((stand.FindCamera("Entrance").LastImage - entrance.LiveImageDateTime).TotalSeconds, 0, 2);
+            Assert.InRange((DateTime.Now - entrance.MotionDateTime).TotalSeconds, 0, 5);
+            Assert.Equal(1.0, entrance.MotionOpacity);
+            Assert.True(Wait(() => yard.MotionOpacity < 1.0), "no motion on the yard: its image dims");
+            Assert.Equal("0", Camera(server, "Garage").FPS); // the camera with an error sends no frames
+
+            Ui.Run(() => server.DisconnectCommand.Execute(null));
+            Assert.True(Wait(() => server.ConnectionState == ConnectionState.Disconnected));
+            Ui.Pump(600);
+            int answers = stand.LiveAnswerCount;
+            Ui.Pump(1500);
+            Assert.Equal(answers, stand.LiveAnswerCount);
+        }
+
+        [Fact]
+        public void FrameRateAndZoomModeReachTheServerWithCameraAndValue()
+        {
+            var stand = NewStandIn();
+            var server = Start(stand);
+            var yard = Camera(server, "Yard PTZ");
+            Ui.Run(() =>
+            {
+                yard.RefreshAsync(1.5);
+                yard.ReloadAsync(3);
+                Camera(server, "Entrance").ReloadAsync(4);
+            });
+            Assert.True(Wait(() => stand.Commands.Count(c => c.Kind == "FPS" || c.Kind == "Mode") == 2, 5));
+            Ui.Pump(200);
+            var commands = stand.Commands.Where(c => c.Kind == "FPS" || c.Kind == "Mode").Select(c => c.ToString()).OrderBy(c => c);
+            Assert.Equal(new[] { "FPS Yard PTZ FPS=10", "Mode Yard PTZ Mode=3" }, commands);
+            Assert.Equal((10, 3), (stand.FindCamera("Yard PTZ").Fps, stand.FindCamera("Yard PTZ").Mode));
+        }
+
+        [Fact]
+        public void EventsOfTheStreamBecomeEventNodesWhoseOnOffCommandsTheServerRecords()
+        {
+            var stand = NewStandIn();
+            var server = Start(stand);
+            EventsNode events = null;
+            Assert.True(Wait(() => (events = server.Children.OfType<EventsNode>().FirstOrDefault()) != null && events.Children.Count == 2));
+            Assert.Equal(new[] { ("Alarm", false), ("Motion detection", true) }, events.Children.Select(e => (e.Text, e.Value)));
+
+            var alarm = events.Children[0];
+            Ui.Run(() =>
+            {
+                alarm.OnCommand.Execute(null);
+                events.Children[1].OffCommand.Execute(null);
+            });
+            Assert.True(Wait(() => stand.Commands.Count(c => c.Kind == "Event") == 2, 5));
+            Assert.Equal(new[] { "Event  name=Alarm&on=1", "Event  name=Motion detection&on=0" }, stand.Commands.Where(c => c.Kind == "Event").Select(c => c.ToString()).OrderBy(c => c));
+            Assert.True(Wait(() => alarm.Value && !events.Children[1].Value));
+        }
+
+        [Fact]
+        public void SavingALiveSnapshotWritesTheLastJpegToTheChosenFile()
+        {
+            var stand = NewStandIn();
+            var server = Start(stand);
+            var entrance = Camera(server, "Entrance");
+            root.HPCActive = false; // the shown frame and the saved file decode alike
+            var shown = entrance.FullBitmap;
+            Assert.True(Wait(() => entrance.FullBitmap != shown && entrance.FullBitmap.PixelWidth == 320));
+            lock (stand.Sync)
+                stand.FindCamera("Entrance").Active = false; // no more frames: the last one stays
+            int answers = stand.LiveAnswerCount;
+            Assert.True(Wait(() => stand.LiveAnswerCount >= answers + 3));
+
+            string path = Path.Combine(Path.GetTempPath(), "go1984-snapshot-" + Guid.NewGuid().ToString("N") + ".jpg");
+            Environment.SetEnvironmentVariable("SL_SAVE_FILE", path);
+            try
+            {
+                Ui.Run(() => entrance.SaveImageCommand.Execute(null));
+                Assert.True(Wait(() => File.Exists(path) && new FileInfo(path).Length > 0, 5));
+                Ui.Pump(100);
+                var saved = new BitmapImage();
+                using (var file = File.OpenRead(path))
+                    saved.SetSource(file);
+                Assert.Equal(entrance.FullBitmap.Pixels, new WriteableBitmap(saved).Pixels);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SL_SAVE_FILE", null);
+                File.Delete(path);
+            }
+        }
+    }
+}
