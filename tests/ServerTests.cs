@@ -25,12 +25,12 @@ namespace go1984Silverlight.Tests
         private readonly List<Go1984Node> roots = new List<Go1984Node>();
         private Go1984Node root;
 
-        private static bool Wait(Func<bool> condition, double seconds = 10)
+        internal static bool Wait(Func<bool> condition, double seconds = 10)
         {
             return Deployment.Current.Dispatcher.RunUntil(condition, TimeSpan.FromSeconds(seconds));
         }
 
-        private Go1984Server NewStandIn(ServerOptions options = null)
+        internal Go1984Server NewStandIn(ServerOptions options = null)
         {
             var standIn = Go1984Server.StartNew(options ?? new ServerOptions());
             standIns.Add(standIn);
@@ -41,7 +41,7 @@ namespace go1984Silverlight.Tests
         /// Starts the program as the host does, with a new model as a new process would have, and
         /// logs into the gateway through the login dialog; returns the gateway's first server.
         /// </summary>
-        private ServerNode Start(Go1984Server gateway, bool connected = true)
+        internal ServerNode Start(Go1984Server gateway, bool connected = true)
         {
             using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
                 if (store.FileExists("login.txt"))
@@ -86,7 +86,7 @@ namespace go1984Silverlight.Tests
             return Global.Instance.OverlayGrid.Children.OfType<Grid>().LastOrDefault(g => g.Children.OfType<T>().Any());
         }
 
-        private static CameraNode Camera(ServerNode server, string name)
+        internal static CameraNode Camera(ServerNode server, string name)
         {
             return server.Cameras.Children.Single(c => c.Text == name);
         }
