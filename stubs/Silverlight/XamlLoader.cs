@@ -172,11 +172,12 @@ namespace System.Windows.Markup
                 if (local.Contains("."))
                 {
                     string member = local.Substring(local.IndexOf('.') + 1);
-                    var values = child.Elements().Select(e => Create(e, context)).ToList();
+                    var sources = child.Elements().ToList();
+                    var values = sources.Select(e => Create(e, context)).ToList();
                     if (member == "VisualStateGroups")
                         foreach (var group in values)
                             VisualStateManager.GetVisualStateGroups((FrameworkElement)target).Add(group);
-                    else if (!AddTo(GetMember(target, member), values, child) && values.Count == 1)
+                    else if (!AddTo(GetMember(target, member), values, sources) && values.Count == 1)
                         SetMember(target, element, member, values[0], context);
                 }
                 else
@@ -200,13 +201,13 @@ namespace System.Windows.Markup
             return property == null ? null : property.GetValue(target);
         }
 
-        private static bool AddTo(object collection, List<object> values, XElement source)
+        private static bool AddTo(object collection, List<object> values, List<XElement> sources)
         {
             var dictionary = collection as ResourceDictionary;
             if (dictionary != null)
             {
-                foreach (var value in values)
-                    AddResource(dictionary, value, source);
+                for (int i = 0; i < values.Count; i++)
+                    AddResource(dictionary, values[i], sources[i]);
                 return true;
             }
             var list = collection as IList;
@@ -219,8 +220,7 @@ namespace System.Windows.Markup
 
         private static void AddResource(ResourceDictionary dictionary, object value, XElement source)
         {
-            var element = source.Elements().Skip(dictionary.Count).FirstOrDefault();
-            string key = element == null ? null : (string)element.Attribute(XName.Get("Key", XamlNs)) ?? (string)element.Attribute(XName.Get("Name", XamlNs));
+            string key = (string)source.Attribute(XName.Get("Key", XamlNs)) ?? (string)source.Attribute(XName.Get("Name", XamlNs));
             if (value is ResourceDictionary && key == null)
             {
                 dictionary.MergedDictionaries.Add((ResourceDictionary)value);
@@ -235,11 +235,7 @@ namespace System.Windows.Markup
             var dictionary = target as ResourceDictionary;
             if (dictionary != null)
             {
-                string key = (string)source.Attribute(XName.Get("Key", XamlNs));
-                if (content is ResourceDictionary && key == null)
-                    dictionary.MergedDictionaries.Add((ResourceDictionary)content);
-                else
-                    dictionary[key ?? (content is Style ? (object)((Style)content).TargetType : Guid.NewGuid().ToString())] = content;
+                AddResource(dictionary, content, source);
                 return;
             }
             if (target is Panel && content is UIElement) ((Panel)target).Children.Add((UIElement)content);
