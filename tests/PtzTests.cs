@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using go1984Silverlight.ViewModels.Tree.Views.View.ViewControls;
 using weldavia.SL.Controls;
@@ -96,7 +97,6 @@ namespace go1984Silverlight.Tests
                 grid = (ZoomGrid)detail.FindName("zoomGrid");
                 grid.Width = 400;
                 grid.Height = 200;
-                grid.CanAreaSelect = yard.CanAreaZoom; // no XAML sets it and the stand-in evaluates no bindings: as a binding would
             });
             Assert.Same(yard, detail.DataContext);
             Ui.Pump(1100); // the wheel zooms at most once a second
@@ -154,14 +154,14 @@ namespace go1984Silverlight.Tests
             });
             Assert.Same(yard, ptz.Camera);
             Assert.Same(yard, presets.Camera);
-            // Their XAML wires no buttons and the stand-in evaluates no bindings: the commands the buttons would run.
+            // Their buttons, as the user clicks them.
             Ui.Run(() =>
             {
-                ptz.Camera.PtzLeftCommand.Execute(null);
-                ptz.Camera.ZoomInCommand.Execute(null);
+                ((RepeatButton)ptz.FindName("LeftButton")).RaiseClick();
+                ((RepeatButton)ptz.FindName("ZoomInButton")).RaiseClick();
             });
             Assert.Equal(new[] { "PTZ Yard PTZ PTZ=Left", "PTZ Yard PTZ PTZ=ZoomIn" }, Sent(stand, "PTZ", 2));
-            Ui.Run(() => presets.Camera.Preset3Command.Execute(null));
+            Ui.Run(() => ((StackPanel)((Grid)presets.FindName("ContentGrid")).Children[1]).Children.OfType<Button>().ElementAt(2).RaiseClick());
             Assert.Equal(new[] { "Preset Yard PTZ preset=3" }, Sent(stand, "Preset", 1));
         }
     }

@@ -116,21 +116,22 @@ namespace go1984Silverlight.Tests
             Start(gateway);
             var servers = root.ServersNode;
 
-            // Add: the new server's properties dialog. Its XAML binds nothing and the stand-in
-            // evaluates no bindings, so the test sets the dialog values the bindings would set.
+            // Add: the new server's properties dialog, filled in as the user does (its fields' names are
+            // the decoded strings of its InitializeComponent: AllCheckBox is the name, and so on).
             Ui.Run(() => servers.AddCommand.Execute(null));
             var added = servers.Children.Last();
             Grid dialog = Overlay<ServerPropertiesDialog>();
             Assert.NotNull(dialog);
-            Assert.Same(added, dialog.Children.OfType<ServerPropertiesDialog>().Single().DataContext);
+            var fields = dialog.Children.OfType<ServerPropertiesDialog>().Single();
+            Assert.Same(added, fields.DataContext);
             Ui.Run(() =>
             {
-                added.NameRemanentProperty.DialogValue = "Second";
-                added.HostRemanentProperty.DialogValue = "127.0.0.1";
-                added.PortRemanentProperty.DialogValue = gateway.Port;
-                added.UsernameRemanentProperty.DialogValue = "admin";
-                added.PasswordRemanentProperty.DialogValue = "go1984";
-                added.QualityRemanentProperty.DialogValue = 55;
+                ((TextBox)fields.FindName("AllCheckBox")).Text = "Second";
+                ((TextBox)fields.FindName("ResolutionComboBox")).Text = "127.0.0.1";
+                ((TextBox)fields.FindName("DescriptionTextBox")).Text = gateway.Port.ToString();
+                ((TextBox)fields.FindName("CameraTextBox")).Text = "admin";
+                ((PasswordBox)fields.FindName("PtzTextBox")).Password = "go1984";
+                ((Slider)fields.FindName("RecordCheckBox")).Value = 55;
                 ((Button)dialog.FindName("Ok")).RaiseClick();
             });
             Assert.Equal(("Second", "Second", "127.0.0.1", gateway.Port, "admin", "go1984", 55), (added.Name, added.Text, added.Host, added.Port, added.Username, added.Password, added.Quality));
@@ -140,9 +141,11 @@ namespace go1984Silverlight.Tests
             {
                 Ui.Run(() => added.EditCommand.Execute(null));
                 dialog = Overlay<ServerPropertiesDialog>();
+                fields = dialog.Children.OfType<ServerPropertiesDialog>().Single();
+                Assert.Equal(("Second", gateway.Port.ToString(), 55.0), (((TextBox)fields.FindName("AllCheckBox")).Text, ((TextBox)fields.FindName("DescriptionTextBox")).Text, ((Slider)fields.FindName("RecordCheckBox")).Value));
                 Ui.Run(() =>
                 {
-                    added.QualityRemanentProperty.DialogValue = 70;
+                    ((Slider)fields.FindName("RecordCheckBox")).Value = 70;
                     ((Button)dialog.FindName(button)).RaiseClick();
                 });
                 Assert.Equal(button == "Ok" ? 70 : 55, added.Quality);

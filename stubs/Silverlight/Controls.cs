@@ -321,7 +321,9 @@ namespace System.Windows.Controls
 
     public class PasswordBox : Control
     {
-        public string Password { get; set; } = string.Empty;
+        public static readonly DependencyProperty PasswordProperty = DependencyProperty.Register("Password", typeof(string), typeof(PasswordBox), new PropertyMetadata(string.Empty));
+
+        public string Password { get { return (string)GetValue(PasswordProperty); } set { SetValue(PasswordProperty, value); } }
 
         public void SelectAll() { }
     }
@@ -562,26 +564,24 @@ namespace System.Windows.Controls.Primitives
 
     public class ButtonBase : ContentControl
     {
-        private ICommand command;
+        public static readonly DependencyProperty CommandProperty = DependencyProperty.Register("Command", typeof(ICommand), typeof(ButtonBase), new PropertyMetadata(OnCommandChanged));
 
         /// <summary>As in Silverlight, IsEnabled follows the command's CanExecute.</summary>
-        public ICommand Command
+        public ICommand Command { get { return (ICommand)GetValue(CommandProperty); } set { SetValue(CommandProperty, value); } }
+
+        private static void OnCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            get { return command; }
-            set
+            var button = (ButtonBase)d;
+            if (e.OldValue != null)
+                ((ICommand)e.OldValue).CanExecuteChanged -= button.OnCanExecuteChanged;
+            if (e.NewValue != null)
             {
-                if (command != null)
-                    command.CanExecuteChanged -= OnCanExecuteChanged;
-                command = value;
-                if (command != null)
-                {
-                    command.CanExecuteChanged += OnCanExecuteChanged;
-                    IsEnabled = command.CanExecute(CommandParameter);
-                }
+                ((ICommand)e.NewValue).CanExecuteChanged += button.OnCanExecuteChanged;
+                button.IsEnabled = ((ICommand)e.NewValue).CanExecute(button.CommandParameter);
             }
         }
 
-        private void OnCanExecuteChanged(object sender, EventArgs e) => IsEnabled = command.CanExecute(CommandParameter);
+        private void OnCanExecuteChanged(object sender, EventArgs e) => IsEnabled = Command.CanExecute(CommandParameter);
 
         public object CommandParameter { get; set; }
         public ClickMode ClickMode { get; set; }

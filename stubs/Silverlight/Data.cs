@@ -1,6 +1,11 @@
-// Stand-in for Silverlight 5's System.Windows.Data: bindings are kept on their element, not
-// evaluated.
+// Stand-in for Silverlight 5's System.Windows.Data: a binding reads its Path from its Source,
+// the element named by ElementName or the inherited DataContext, follows INotifyPropertyChanged
+// (and dependency property changes) along the path, and a TwoWay one writes the target's changes
+// back. Errors leave the target as it is, as Silverlight's silent binding errors do.
+using System.Collections.Generic;
+using System.ComponentModel;
 using System.Globalization;
+using System.Reflection;
 
 namespace System.Windows.Data
 {
@@ -44,14 +49,151 @@ namespace System.Windows.Data
 
     public sealed class BindingExpression : BindingExpressionBase
     {
-        internal BindingExpression(BindingBase binding)
+        private readonly DependencyObject target;
+        private readonly DependencyProperty property;
+        private readonly List<Action> unhooks = new List<Action>();
+        private bool updating;
+
+        internal BindingExpression(BindingBase binding, DependencyObject target, DependencyProperty property)
         {
             ParentBinding = binding as Binding;
+            this.target = target;
+            this.property = property;
+            if (ParentBinding != null && ParentBinding.Mode == BindingMode.TwoWay)
+                target.ValueChanged += dp => { if (dp == property && !updating) UpdateSource(); };
         }
 
         public Binding ParentBinding { get; private set; }
 
-        /// <summary>Stand-in: bindings are not evaluated, so there is nothing to push.</summary>
-        public void UpdateSource() { }
+        /// <summary>True when the source is the inherited DataContext or a named element.</summary>
+        internal bool UsesTree => ParentBinding != null && ParentBinding.Source == null;
+
+        private string[] Segments
+        {
+            get
+            {
+                string path = ParentBinding.Path == null ? null : ParentBinding.Path.Path;
+                return string.IsNullOrEmpty(path) || path == "." ? new string[0] : path.Split('.');
+            }
+        }
+
+        private object Root
+        {
+            get
+            {
+                if (ParentBinding.Source != null)
+                    return ParentBinding.Source;
+                var element = target as FrameworkElement;
+                if (element == null)
+                    return null;
+                return ParentBinding.ElementName != null ? element.FindName(ParentBinding.ElementName) : element.DataContext;
+            }
+        }
+
+        /// <summary>Source to target: reads the path again and watches each step of it.</summary>
+        internal void Refresh()
+        {
+            if (ParentBinding == null)
+                return;
+            foreach (var unhook in unhooks)
+                unhook();
+            unhooks.Clear();
+            object value = Root;
+            if (value == null)
+                return;
+            foreach (var segment in Segments)
+            {
+                Watch(value, segment);
+                var info = value.GetType().GetProperty(segment, BindingFlags.Public | BindingFlags.Instance);
+                if (info == null)
+                    return;
+                value = info.GetValue(value);
+                if (value == null)
+                    break;
+            }
+            if (ParentBinding.Mode == BindingMode.OneTime && unhooks.Count > 0)
+            {
+                foreach (var unhook in unhooks)
+                    unhook();
+                unhooks.Clear();
+            }
+            if (ParentBinding.Converter != null)
+                value = ParentBinding.Converter.Convert(value, property.PropertyType, ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
+            object converted;
+            if (!TryChangeType(value, property.PropertyType, out converted))
+                return;
+            updating = true;
+            try
+            {
+                target.SetValue(property, converted);
+            }
+            finally
+            {
+                updating = false;
+            }
+        }
+
+        private void Watch(object owner, string name)
+        {
+            var notifying = owner as INotifyPropertyChanged;
+            if (notifying != null)
+            {
+                PropertyChangedEventHandler handler = (s, e) => { if (string.IsNullOrEmpty(e.PropertyName) || e.PropertyName == name) Refresh(); };
+                notifying.PropertyChanged += handler;
+                unhooks.Add(() => notifying.PropertyChanged -= handler);
+            }
+            var dependency = owner as DependencyObject;
+            if (dependency != null)
+            {
+                Action<DependencyProperty> handler = dp => { if (dp.Name == name) Refresh(); };
+                dependency.ValueChanged += handler;
+                unhooks.Add(() => dependency.ValueChanged -= handler);
+            }
+        }
+
+        /// <summary>Target to source: writes the target's value to the last step of the path.</summary>
+        public void UpdateSource()
+        {
+            if (ParentBinding == null || ParentBinding.Mode != BindingMode.TwoWay)
+                return;
+            var segments = Segments;
+            object owner = Root;
+            for (int i = 0; owner != null && i < segments.Length - 1; i++)
+            {
+                var step = owner.GetType().GetProperty(segments[i], BindingFlags.Public | BindingFlags.Instance);
+                owner = step == null ? null : step.GetValue(owner);
+            }
+            var info = owner == null || segments.Length == 0 ? null : owner.GetType().GetProperty(segments[segments.Length - 1], BindingFlags.Public | BindingFlags.Instance);
+            if (info == null || !info.CanWrite)
+                return;
+            object value = target.GetValue(property);
+            if (ParentBinding.Converter != null)
+                value = ParentBinding.Converter.ConvertBack(value, info.PropertyType, ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
+            object converted;
+            if (TryChangeType(value, info.PropertyType, out converted))
+                info.SetValue(owner, converted);
+        }
+
+        private static bool TryChangeType(object value, Type type, out object result)
+        {
+            result = value;
+            if (value == null || type.IsInstanceOfType(value))
+                return value != null || !type.IsValueType || Nullable.GetUnderlyingType(type) != null;
+            Type plain = Nullable.GetUnderlyingType(type) ?? type;
+            try
+            {
+                if (plain == typeof(string))
+                    result = System.Convert.ToString(value, CultureInfo.CurrentCulture);
+                else if (plain.IsEnum)
+                    result = Enum.Parse(plain, value.ToString(), true);
+                else
+                    result = System.Convert.ChangeType(value, plain, CultureInfo.CurrentCulture);
+                return true;
+            }
+            catch (Exception)
+            {
+                return false;
+            }
+        }
     }
 }

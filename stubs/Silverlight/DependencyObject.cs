@@ -1,5 +1,6 @@
 // Stand-in for Silverlight 5's dependency property system (System.Windows): values are kept per
-// object, PropertyChangedCallback is called on change. No inheritance, styles or bindings.
+// object, PropertyChangedCallback is called on change; bindings are evaluated (System.Windows.Data).
+// No inheritance or styles.
 using System.Collections.Generic;
 using System.Windows.Threading;
 
@@ -102,12 +103,20 @@ namespace System.Windows
                 OnValueChanged(dp, oldValue, dp.Metadata.DefaultValue);
         }
 
-        /// <summary>Stand-in: the binding is kept, not evaluated.</summary>
         public System.Windows.Data.BindingExpression SetBinding(DependencyProperty dp, System.Windows.Data.BindingBase binding)
         {
-            var expression = new System.Windows.Data.BindingExpression(binding);
+            var expression = new System.Windows.Data.BindingExpression(binding, this, dp);
             bindings[dp] = expression;
+            expression.Refresh();
             return expression;
+        }
+
+        /// <summary>Evaluates again the bindings whose source is the DataContext or a named element (it changed, or the element moved).</summary>
+        internal void RefreshBindings()
+        {
+            foreach (var expression in new List<System.Windows.Data.BindingExpression>(bindings.Values))
+                if (expression.UsesTree)
+                    expression.Refresh();
         }
 
         internal System.Windows.Data.BindingExpression GetBinding(DependencyProperty dp)

@@ -23,7 +23,9 @@ namespace System.Windows.Shapes
 
     public sealed class Path : Shape
     {
-        public Geometry Data { get; set; }
+        public static readonly DependencyProperty DataProperty = DependencyProperty.Register("Data", typeof(Geometry), typeof(Path), null);
+
+        public Geometry Data { get { return (Geometry)GetValue(DataProperty); } set { SetValue(DataProperty, value); } }
     }
 
     public sealed class Line : Shape

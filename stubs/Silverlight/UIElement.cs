@@ -189,7 +189,18 @@ namespace System.Windows
         public event DependencyPropertyChangedEventHandler DataContextChanged;
 
         private static void OnDataContextChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-            => ((FrameworkElement)d).DataContextChanged?.Invoke(d, e);
+        {
+            ((FrameworkElement)d).DataContextChanged?.Invoke(d, e);
+            ((FrameworkElement)d).RefreshTreeBindings();
+        }
+
+        /// <summary>The DataContext of this element and those below it, or the names they see, may have changed.</summary>
+        internal void RefreshTreeBindings()
+        {
+            RefreshBindings();
+            foreach (var child in LogicalChildren.ToList())
+                (child as FrameworkElement)?.RefreshTreeBindings();
+        }
 
         private static void OnSizeChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
@@ -239,6 +250,7 @@ namespace System.Windows
             if (element == null)
                 return;
             element.Parent = parent;
+            element.RefreshTreeBindings();
             var parentElement = parent as FrameworkElement;
             if (parentElement != null && parentElement.IsLoaded)
                 element.Load();

@@ -1,8 +1,8 @@
 // Stand-in for Silverlight 5's XAML parser (System.Windows.Markup): builds the element tree of
 // a .xaml that is embedded in an assembly, so that the generated InitializeComponent and
 // FindName work. Known element types are created and their plain attributes set; an element
-// type the stand-in lacks becomes a placeholder FrameworkElement; markup extensions (Binding,
-// StaticResource, TemplateBinding) are kept as text, not evaluated; templates keep their XAML
+// type the stand-in lacks becomes a placeholder FrameworkElement; {Binding} becomes a binding;
+// other markup extensions (StaticResource, TemplateBinding) are kept as text, not evaluated; templates keep their XAML
 // and build a new tree each time they are applied.
 using System.Collections;
 using System.Collections.Generic;
@@ -122,6 +122,7 @@ namespace System.Windows.Markup
                 if (method != null)
                     item.Item2.AddEventHandler(item.Item1, Delegate.CreateDelegate(item.Item2.EventHandlerType, root, method));
             }
+            (root as FrameworkElement)?.RefreshTreeBindings();
         }
 
         private static object Create(XElement element, Context context)
@@ -294,6 +295,19 @@ namespace System.Windows.Markup
                 context.TemplateBindings.Add(Tuple.Create(target, property, text.Substring(17).TrimEnd('}').Trim()));
                 return;
             }
+            if (text != null && text.StartsWith("{Binding") && target is DependencyObject)
+            {
+                for (Type type = target.GetType(); type != null; type = type.BaseType)
+                {
+                    var field = type.GetField(name + "Property", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly);
+                    if (field != null && field.GetValue(null) is DependencyProperty)
+                    {
+                        ((DependencyObject)target).SetBinding((DependencyProperty)field.GetValue(null), ParseBinding(text));
+                        break;
+                    }
+                }
+                return;
+            }
             if (property != null && property.CanWrite)
             {
                 object converted;
@@ -306,6 +320,22 @@ namespace System.Windows.Markup
                 context.Handlers.Add(Tuple.Create(target, @event, (string)value));
         }
 
+
+        /// <summary>"{Binding Path, Mode=TwoWay, ElementName=x, ConverterParameter=p}".</summary>
+        private static System.Windows.Data.Binding ParseBinding(string text)
+        {
+            var binding = new System.Windows.Data.Binding();
+            foreach (var part in text.Substring(8).TrimEnd('}').Split(','))
+            {
+                string[] pair = part.Split(new[] { '=' }, 2);
+                string key = pair.Length == 2 ? pair[0].Trim() : "Path", value = pair[pair.Length - 1].Trim();
+                if (key == "Path" && value.Length > 0) binding.Path = new PropertyPath(value);
+                else if (key == "Mode") binding.Mode = (System.Windows.Data.BindingMode)Enum.Parse(typeof(System.Windows.Data.BindingMode), value);
+                else if (key == "ElementName") binding.ElementName = value;
+                else if (key == "ConverterParameter") binding.ConverterParameter = value;
+            }
+            return binding;
+        }
 
         private static bool TryConvert(object value, Type type, XElement element, out object result)
         {
