@@ -255,7 +255,7 @@ namespace weldavia.SL.Controls
                                 {
                                     try
                                     {
-                                        var f = dialogValue ? (dynamic)DialogValue : (dynamic)Value;
+                                        var f = (dialogValue ? (dynamic)DialogValue : (dynamic)Value) ?? (typeof(T) == typeof(string) ? (dynamic)string.Empty : null); // a null string still picks the string overload
                                         if (dialogValue)
                                             DialogValue = RemanentExtensions.LoadFrom(f, e);
                                         else

@@ -408,6 +408,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                                 {
                                     fileName = System.IO.Path.GetFileName(dialog.File.Name);
                                     CacheBackgroundImage(fileName, new System.IO.MemoryStream(bytes));
+                                    BackgroundImageName = fileName; // the uploaded image is the view's background (RefreshAsync skips its download while uploading)
                                 }
                                 finally
                                 {

@@ -91,8 +91,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         public DateTime ReplayTime
         {
-            get { return viewState.replayTime; }
-            set { viewState.replayTime = value; }
+            get { return viewState.LastReplayTime; } // SeekToAsync keeps the replay time there
+            set { viewState.LastReplayTime = value; }
         }
 
         public string ReplayTimeText

@@ -91,7 +91,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                             binding.Source = App.Model.Root.RemoteImageNames;
                             imageNamesComboBox.SetBinding(ComboBox.ItemsSourceProperty, binding);
                             imageNamesComboBox.SelectedItem = this.ImageName() == null ? null : MonthNodeControl.NormalizeName(this.ImageName(), 810, 816);
-                            var imageNameBinding = new Binding("ImageNameRemanentProperty") { Source = this.ImageNameRemanentProperty, Mode = BindingMode.TwoWay };
+                            var imageNameBinding = new Binding("Value") { Source = this.ImageNameRemanentProperty, Mode = BindingMode.TwoWay };
                             imageNamesComboBox.SetBinding(ComboBox.SelectedItemProperty, imageNameBinding);
                             return imageNamesComboBox;
                         };

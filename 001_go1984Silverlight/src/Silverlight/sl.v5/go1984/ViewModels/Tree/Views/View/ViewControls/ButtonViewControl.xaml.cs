@@ -27,7 +27,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 
         public RemanentProperty<string> TextRemanentProperty
         {
-            get { if (textRemanentProperty == null) textRemanentProperty = new RemanentProperty<string>(this, "660B779752A34FFF6CCF901959C745EC", "Button", true, 0, false, null, null, true); return textRemanentProperty; }
+            get { if (textRemanentProperty == null) textRemanentProperty = new RemanentProperty<string>(this, "Text", "Button", true, 0, false, null, null, true); return textRemanentProperty; }
         }
 
         public string Text { get { return TextRemanentProperty.Value; } set { TextRemanentProperty.Value = value; } }
@@ -103,7 +103,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
         private FrameworkElement CreateInplaceEditor()
         {
             var textBlock = new TextBlock();
-            var binding = new Binding("660B779752A34FFF6CCF901959C745EC");
+            var binding = new Binding("Text");
             binding.Source = this;
             binding.Mode = BindingMode.OneWay;
 
@@ -130,7 +130,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 
                 if (value != null && (string.IsNullOrEmpty(Text) || Text == TextRemanentProperty.DefaultValue || Text == previousText as string)) Text = DelegateCommand.Text;
 
-                NotifyPropertyChanged("HeaderPropertyText");
+                NotifyPropertyChanged("DelegateCommand");
             }
         }
 
