@@ -158,6 +158,7 @@ namespace go1984Silverlight.Tests
             var restored = root.ServersNode.Children.Single(s => s.Name == "Second");
             Assert.Equal(("127.0.0.1", gateway.Port, "admin", "go1984", 70), (restored.Host, restored.Port, restored.Username, restored.Password, restored.Quality));
             Assert.Equal(2, root.ServersNode.Children.Count);
+            Assert.True(Wait(() => root.ServersNode.Children[0].IsConnected)); // saved connected: its state loads last, after its address
 
             // Remove (the message box is answered OK), and the gateway forgets it.
             Ui.Run(() => restored.RemoveCommand.Execute(null));

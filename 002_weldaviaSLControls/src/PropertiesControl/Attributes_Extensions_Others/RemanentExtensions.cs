@@ -66,7 +66,7 @@ namespace weldavia.SL.Controls
     /// <param name="propertiesElement">The element from where to load values.</param>
     public static void LoadProperties(this object value, XElement propertiesElement)
     {
-      foreach (var item in value.GetRemanentProperties())
+      foreach (var item in value.GetRemanentProperties().OrderBy(item => item.LoadPosition))
         item.LoadFrom(propertiesElement);
     }
 
