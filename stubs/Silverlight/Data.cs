@@ -1,7 +1,8 @@
 // Stand-in for Silverlight 5's System.Windows.Data: a binding reads its Path from its Source,
 // the element named by ElementName or the inherited DataContext, follows INotifyPropertyChanged
 // (and dependency property changes) along the path, and a TwoWay one writes the target's changes
-// back. Errors leave the target as it is, as Silverlight's silent binding errors do.
+// back. A step may index a list ("Days[3]"). Errors leave the target as it is, as Silverlight's
+// silent binding errors do.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -103,11 +104,22 @@ namespace System.Windows.Data
                 return;
             foreach (var segment in Segments)
             {
-                Watch(value, segment);
-                var info = value.GetType().GetProperty(segment, BindingFlags.Public | BindingFlags.Instance);
+                int bracket = segment.IndexOf('[');
+                string name = bracket < 0 ? segment : segment.Substring(0, bracket);
+                Watch(value, name);
+                var info = value.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
                 if (info == null)
                     return;
                 value = info.GetValue(value);
+                if (bracket >= 0 && value != null)
+                {
+                    // An index into a list: out of its range is a binding error.
+                    var list = value as System.Collections.IList;
+                    int index;
+                    if (list == null || !int.TryParse(segment.Substring(bracket + 1).TrimEnd(']'), NumberStyles.Integer, CultureInfo.InvariantCulture, out index) || index < 0 || index >= list.Count)
+                        return;
+                    value = list[index];
+                }
                 if (value == null)
                     break;
             }

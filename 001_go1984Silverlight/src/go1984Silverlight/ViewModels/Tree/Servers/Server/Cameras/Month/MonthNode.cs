@@ -174,14 +174,16 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
         }
 
         /// <summary>
-        /// The days of the month.
+        /// The days of the month (MonthControl's rows bind to them by index).
         /// </summary>
-        public System.Collections.Generic.IEnumerable<DateTime> Month
+        public System.Collections.Generic.IList<DateTime> Month
         {
             get
             {
+                var days = new System.Collections.Generic.List<DateTime>();
                 for (DateTime day = new DateTime(MonthDate.Year, MonthDate.Month, 1); day.Month == MonthDate.Month; day = day.AddDays(1))
-                    yield return day;
+                    days.Add(day);
+                return days;
             }
         }
 
