@@ -69,13 +69,13 @@ namespace go1984Silverlight.ViewModels.Tree
 
                 if ( !Playing || Scene == null )
                 {
-                    LastTime                                        = PlayTime;
+                    LastTime                                        = DateTime.Now;
                     return;
                 }
 
                 if ( Scene.IsStartPosition() )
                 {
-                    Scene.GotoInitializePosition();
+                    Scene.GotoFirstPosition();
                     return;
                 }
 
@@ -197,7 +197,7 @@ namespace go1984Silverlight.ViewModels.Tree
             internal weldavia.SL.Controls.RemanentProperty<double> PositionProperty, ZoomProperty;
             internal System.Windows.Threading.DispatcherTimer HideTimer, playbackTimer, replayTimer;
             internal bool IsCaptured, ReplayMode, replayModeFromAutomatic;
-            internal DateTime LastReplayTime, replayTime, storeddate;
+            internal DateTime LastReplayTime, storeddate;
             internal NodeBase.NodeDelegateCommand PlayCommand;
             internal weldavia.SL.Core.DelegateCommand StopCommand;
             internal System.Windows.Media.Imaging.BitmapImage Thumbnail;

@@ -749,6 +749,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
                 return null;
             return GotoPosition(Count - 1, setPlayTime);
         }
+        
+        /// <summary>
+        /// Goes to the first frame and the play time with it: playing goes on from there.
+        /// </summary>
+        public DateTime? GotoFirstPosition()
+        {
+            return GotoPosition(0, true);
+        }
 		
         public bool HasTime(DateTime playTime)
         {
