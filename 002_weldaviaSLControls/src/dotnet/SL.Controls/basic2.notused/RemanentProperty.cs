@@ -256,6 +256,8 @@ namespace weldavia.SL.Controls
                                     try
                                     {
                                         var f = dialogValue ? (dynamic)DialogValue : (dynamic)Value;
+                                        if (f == null && typeof(T) == typeof(string))
+                                            f = string.Empty; // a null string picks no LoadFrom overload
                                         if (dialogValue)
                                             DialogValue = RemanentExtensions.LoadFrom(f, e);
                                         else

@@ -22,7 +22,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                     return;
 
                 viewState.storeddate = value;
-                NotifyPropertyChanged(() => Model.Root.ReplayManager);
+                NotifyPropertyChanged(() => StartTime);
             }
         }
         public DateTime EndTime
@@ -34,7 +34,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                     return;
 
                 replayTimestamp = value;
-                NotifyPropertyChanged(() => StartTime);
+                NotifyPropertyChanged(() => EndTime);
             }
         }
 
@@ -91,8 +91,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         public DateTime ReplayTime
         {
-            get { return viewState.replayTime; }
-            set { viewState.replayTime = value; }
+            get { return viewState.LastReplayTime; }
+            set { viewState.LastReplayTime = value; }
         }
 
         public string ReplayTimeText
