@@ -255,7 +255,9 @@ namespace weldavia.SL.Controls
                                 {
                                     try
                                     {
-                                        var f = (dialogValue ? (dynamic)DialogValue : (dynamic)Value) ?? (typeof(T) == typeof(string) ? (dynamic)string.Empty : null); // a null string still picks the string overload
+                                        var f = dialogValue ? (dynamic)DialogValue : (dynamic)Value;
+                                        if (f == null && typeof(T) == typeof(string))
+                                            f = string.Empty; // a null string picks no LoadFrom overload
                                         if (dialogValue)
                                             DialogValue = RemanentExtensions.LoadFrom(f, e);
                                         else
