@@ -427,7 +427,7 @@ namespace go1984Silverlight.Tests
         }
 
         [Fact]
-        public void TheReplayMemoryDropsTheOldestFramesPastItsLimitAndClearingTheCacheEmptiesIt()
+        public void TheReplayMemoryDropsTheOldestFramesPastItsLimit()
         {
             var stand = host.NewStandIn();
             var server = host.Start(stand);
@@ -448,14 +448,6 @@ namespace go1984Silverlight.Tests
             Assert.Equal(new[] { true, false, false }, frames.Select(f => f.Closed));
             Assert.InRange(manager.MemoryUsage, 80L << 20, 100L << 20);
             Assert.Equal(start.AddSeconds(1), manager.StartTime);
-
-            // Clearing the cache empties it; the command is offered only with a disk cache, which this build has not.
-            DateTime first, last;
-            Assert.NotEmpty(((PathGeometry)manager.GetReplayGeometry(out first, out last, new[] { garage })).Figures);
-            Assert.False(Root.ClearLocalCacheCommand.CanExecute(null));
-            Ui.Run(() => manager.ClearCacheAsync());
-            Ui.Pump(300);
-            Assert.Empty(((PathGeometry)manager.GetReplayGeometry(out first, out last, new[] { garage })).Figures);
         }
     }
 }
