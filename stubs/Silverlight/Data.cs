@@ -96,39 +96,19 @@ namespace System.Windows.Data
         {
             if (ParentBinding == null)
                 return;
-            foreach (var unhook in unhooks)
-                unhook();
-            unhooks.Clear();
+            Unhook();
             object value = Root;
             if (value == null)
                 return;
             foreach (var segment in Segments)
             {
-                int bracket = segment.IndexOf('[');
-                string name = bracket < 0 ? segment : segment.Substring(0, bracket);
-                Watch(value, name);
-                var info = value.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
-                if (info == null)
+                if (!TryStep(ref value, segment, true))
                     return;
-                value = info.GetValue(value);
-                if (bracket >= 0 && value != null)
-                {
-                    // An index into a list: out of its range is a binding error.
-                    var list = value as System.Collections.IList;
-                    int index;
-                    if (list == null || !int.TryParse(segment.Substring(bracket + 1).TrimEnd(']'), NumberStyles.Integer, CultureInfo.InvariantCulture, out index) || index < 0 || index >= list.Count)
-                        return;
-                    value = list[index];
-                }
                 if (value == null)
                     break;
             }
-            if (ParentBinding.Mode == BindingMode.OneTime && unhooks.Count > 0)
-            {
-                foreach (var unhook in unhooks)
-                    unhook();
-                unhooks.Clear();
-            }
+            if (ParentBinding.Mode == BindingMode.OneTime)
+                Unhook();
             if (ParentBinding.Converter != null)
                 value = ParentBinding.Converter.Convert(value, property.PropertyType, ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
             object converted;
@@ -143,6 +123,35 @@ namespace System.Windows.Data
             {
                 updating = false;
             }
+        }
+
+        private void Unhook()
+        {
+            foreach (var unhook in unhooks)
+                unhook();
+            unhooks.Clear();
+        }
+
+        /// <summary>One step of the path ("Name" or "Name[3]"); false when it does not resolve, a binding error.</summary>
+        private bool TryStep(ref object value, string segment, bool watch)
+        {
+            int bracket = segment.IndexOf('[');
+            string name = bracket < 0 ? segment : segment.Substring(0, bracket);
+            if (watch)
+                Watch(value, name);
+            var info = value.GetType().GetProperty(name, BindingFlags.Public | BindingFlags.Instance);
+            if (info == null)
+                return false;
+            value = info.GetValue(value);
+            if (bracket < 0 || value == null)
+                return true;
+            // An index into a list: out of its range is a binding error.
+            var list = value as System.Collections.IList;
+            int index;
+            if (list == null || !int.TryParse(segment.Substring(bracket + 1).TrimEnd(']'), NumberStyles.Integer, CultureInfo.InvariantCulture, out index) || index < 0 || index >= list.Count)
+                return false;
+            value = list[index];
+            return true;
         }
 
         private void Watch(object owner, string name)
@@ -171,10 +180,8 @@ namespace System.Windows.Data
             var segments = Segments;
             object owner = Root;
             for (int i = 0; owner != null && i < segments.Length - 1; i++)
-            {
-                var step = owner.GetType().GetProperty(segments[i], BindingFlags.Public | BindingFlags.Instance);
-                owner = step == null ? null : step.GetValue(owner);
-            }
+                if (!TryStep(ref owner, segments[i], false))
+                    return;
             var info = owner == null || segments.Length == 0 ? null : owner.GetType().GetProperty(segments[segments.Length - 1], BindingFlags.Public | BindingFlags.Instance);
             if (info == null || !info.CanWrite)
                 return;

@@ -297,15 +297,9 @@ namespace System.Windows.Markup
             }
             if (text != null && text.StartsWith("{Binding") && target is DependencyObject)
             {
-                for (Type type = target.GetType(); type != null; type = type.BaseType)
-                {
-                    var field = type.GetField(name + "Property", BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.DeclaredOnly);
-                    if (field != null && field.GetValue(null) is DependencyProperty)
-                    {
-                        ((DependencyObject)target).SetBinding((DependencyProperty)field.GetValue(null), ParseBinding(text));
-                        break;
-                    }
-                }
+                var field = target.GetType().GetField(name + "Property", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
+                if (field != null && field.GetValue(null) is DependencyProperty)
+                    ((DependencyObject)target).SetBinding((DependencyProperty)field.GetValue(null), ParseBinding(text));
                 return;
             }
             if (property != null && property.CanWrite)
