@@ -23,15 +23,9 @@ namespace go1984Silverlight.Tests
     public sealed class RootTests : IDisposable
     {
         private readonly ServerTests host = new ServerTests();
-        private readonly List<Go1984Node> launched = new List<Go1984Node>();
 
         public void Dispose()
         {
-            Ui.Run(() =>
-            {
-                foreach (var server in launched.SelectMany(r => r.ServersNode.Children).Where(s => s.DisconnectCommand.CanExecute(null)))
-                    server.DisconnectCommand.Execute(null);
-            });
             Keyboard.Modifiers = ModifierKeys.None;
             Ui.Run(() =>
             {
@@ -39,14 +33,7 @@ namespace go1984Silverlight.Tests
                     Application.Current.Host.Content.IsFullScreen = false;
             });
             host.Dispose();
-            ForgetLogin();
-        }
-
-        private static void ForgetLogin()
-        {
-            using (var store = IsolatedStorageFile.GetUserStoreForApplication())
-                if (store.FileExists("login.txt"))
-                    store.DeleteFile("login.txt");
+            ServerTests.ForgetLogin();
         }
 
         private static string[] StoredLogin()
@@ -54,26 +41,6 @@ namespace go1984Silverlight.Tests
             using (var store = IsolatedStorageFile.GetUserStoreForApplication())
             using (var reader = new StreamReader(store.OpenFile("login.txt", FileMode.Open)))
                 return reader.ReadToEnd().Split(new[] { "\r\n", "\n" }, StringSplitOptions.RemoveEmptyEntries);
-        }
-
-        /// <summary>Starts the program as the host does, keeping what the isolated storage holds.</summary>
-        private Go1984Node Launch()
-        {
-            Environment.SetEnvironmentVariable("SL_OUT_OF_BROWSER", "1"); // until host.Dispose
-            Ui.Run(() =>
-            {
-                var app = new App();
-                ServerTests.ForgetModel();
-                app.RaiseStartup();
-            });
-            var root = Model.Instance.Root;
-            launched.Add(root);
-            return root;
-        }
-
-        private static Grid Overlay<T>()
-        {
-            return Global.Instance.OverlayGrid.Children.OfType<Grid>().LastOrDefault(g => g.Children.OfType<T>().Any());
         }
 
         private static T Field<T>(UsernamePasswordDialog dialog, string name) where T : class
@@ -85,7 +52,7 @@ namespace go1984Silverlight.Tests
         private static Grid LoginDialog(Grid before = null)
         {
             Grid login = null;
-            Assert.True(ServerTests.Wait(() => (login = Overlay<UsernamePasswordDialog>()) != null && login != before, 5), "no login dialog");
+            Assert.True(ServerTests.Wait(() => (login = ServerTests.Overlay<UsernamePasswordDialog>()) != null && login != before, 5), "no login dialog");
             Assert.Single(Global.Instance.OverlayGrid.Children.OfType<Grid>(), g => g.Children.OfType<UsernamePasswordDialog>().Any());
             return login;
         }
@@ -124,7 +91,7 @@ namespace go1984Silverlight.Tests
         private static string Message(double seconds = 5)
         {
             Grid box = null;
-            if (!ServerTests.Wait(() => (box = Overlay<MessageDialog>()) != null, seconds))
+            if (!ServerTests.Wait(() => (box = ServerTests.Overlay<MessageDialog>()) != null, seconds))
                 return null;
             string text = ((TextBlock)box.Children.OfType<MessageDialog>().Single().FindName("DescriptionTextBox")).Text;
             Ui.Run(() => ((Button)box.FindName("Ok")).RaiseClick());
@@ -135,8 +102,8 @@ namespace go1984Silverlight.Tests
         public void GatewayLoginAsksAgainOn401AndARememberedLoginIsStoredEncryptedAndLogsInAtTheNextStart()
         {
             var stand = host.NewStandIn();
-            ForgetLogin();
-            var root = Launch();
+            ServerTests.ForgetLogin();
+            var root = host.Launch();
             var first = LoginDialog();
             Login(first, stand.BaseUrl, "admin", "wrong", true);
 
@@ -145,7 +112,7 @@ namespace go1984Silverlight.Tests
             var again = LoginDialog(first);
             var dialog = again.Children.OfType<UsernamePasswordDialog>().Single();
             Assert.Equal((stand.BaseUrl, "admin", "wrong", true), (Field<TextBox>(dialog, "UsernameTextBox").Text, Field<TextBox>(dialog, "DomainTextBox").Text, Field<PasswordBox>(dialog, "PasswordBox").Password, Field<ToggleButton>(dialog, "RememberCheckBox").IsChecked == true));
-            Assert.Null(Overlay<MessageDialog>());
+            Assert.Null(ServerTests.Overlay<MessageDialog>());
             Assert.Equal(ConnectionState.Disconnected, root.ConnectionState);
             Login(again, stand.BaseUrl, "admin", "go1984", true);
             Assert.True(ServerTests.Wait(() => Connected(root)));
@@ -159,10 +126,10 @@ namespace go1984Silverlight.Tests
 
             // The next start logs in with it, without asking.
             int settingsRequests = stand.Requests.Count(r => r.Route == "settings");
-            root = Launch();
+            root = host.Launch();
             Assert.Equal((stand.BaseUrl, "admin", "go1984"), (root.Source, root.Username, root.Password));
             Assert.True(ServerTests.Wait(() => Connected(root)));
-            Assert.Null(Overlay<UsernamePasswordDialog>());
+            Assert.Null(ServerTests.Overlay<UsernamePasswordDialog>());
             Assert.Equal(settingsRequests + 1, stand.Requests.Count(r => r.Route == "settings"));
         }
 
@@ -170,14 +137,14 @@ namespace go1984Silverlight.Tests
         public void ALoginNotRememberedKeepsOnlyTheAddressAndTheNextStartAsksAgain()
         {
             var stand = host.NewStandIn();
-            ForgetLogin();
-            var root = Launch();
+            ServerTests.ForgetLogin();
+            var root = host.Launch();
             Login(LoginDialog(), stand.BaseUrl.Substring("http://".Length) + "/", "admin", "go1984", false); // without scheme, with a slash
             Assert.True(ServerTests.Wait(() => Connected(root)));
             Assert.Equal(stand.BaseUrl, root.Source);
             Assert.Equal(new[] { stand.BaseUrl, "0" }, StoredLogin());
 
-            root = Launch();
+            root = host.Launch();
             Assert.Equal((stand.BaseUrl, "", ""), (root.Source, root.Username, root.Password));
             var login = LoginDialog(); // the configuration without credentials got 401
             var dialog = login.Children.OfType<UsernamePasswordDialog>().Single();

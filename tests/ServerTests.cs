@@ -43,17 +43,8 @@ namespace go1984Silverlight.Tests
         /// </summary>
         internal ServerNode Start(Go1984Server gateway, bool connected = true)
         {
-            using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
-                if (store.FileExists("login.txt"))
-                    store.DeleteFile("login.txt");
-            Environment.SetEnvironmentVariable("SL_OUT_OF_BROWSER", "1"); // until Dispose: out of browser, elevated
-            Ui.Run(() =>
-            {
-                var app = new App();
-                ForgetModel();
-                app.RaiseStartup();
-            });
-            roots.Add(root = Model.Instance.Root);
+            ForgetLogin();
+            Launch();
             Grid login = null;
             Assert.True(Wait(() => (login = Overlay<UsernamePasswordDialog>()) != null));
             var dialog = login.Children.OfType<UsernamePasswordDialog>().Single();
@@ -71,6 +62,28 @@ namespace go1984Silverlight.Tests
             return server;
         }
 
+        /// <summary>Starts the program as the host does, keeping what the isolated storage holds; returns its root.</summary>
+        internal Go1984Node Launch()
+        {
+            Environment.SetEnvironmentVariable("SL_OUT_OF_BROWSER", "1"); // until Dispose: out of browser, elevated
+            Ui.Run(() =>
+            {
+                var app = new App();
+                ForgetModel();
+                app.RaiseStartup();
+            });
+            roots.Add(root = Model.Instance.Root);
+            return root;
+        }
+
+        /// <summary>Forgets the login that "remember" stored.</summary>
+        internal static void ForgetLogin()
+        {
+            using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
+                if (store.FileExists("login.txt"))
+                    store.DeleteFile("login.txt");
+        }
+
         /// <summary>
         /// Drops the model singleton and the detail views kept for the main page, so that the next
         /// start creates them anew, as a new process would.
@@ -81,7 +94,7 @@ namespace go1984Silverlight.Tests
             ((System.Collections.IDictionary)typeof(go1984Silverlight.ViewModels.NodeBase.NodeBase).GetField("details", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
         }
 
-        private static Grid Overlay<T>()
+        internal static Grid Overlay<T>()
         {
             return Global.Instance.OverlayGrid.Children.OfType<Grid>().LastOrDefault(g => g.Children.OfType<T>().Any());
         }

@@ -15,9 +15,7 @@ namespace go1984Silverlight.Tests
         [Fact]
         public void OutOfBrowserTheHostStartsMainPageOverTheModelsTreeAndExitEndsIt()
         {
-            using (var store = System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication())
-                if (store.FileExists("login.txt"))
-                    store.DeleteFile("login.txt");
+            ServerTests.ForgetLogin();
             Environment.SetEnvironmentVariable("SL_OUT_OF_BROWSER", "1");
             App app = null;
             bool exited = false;

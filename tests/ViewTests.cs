@@ -33,17 +33,12 @@ namespace go1984Silverlight.Tests
 
         private static Go1984Node Root => Model.Instance.Root;
 
-        private static Grid Overlay<T>()
-        {
-            return Global.Instance.OverlayGrid.Children.OfType<Grid>().LastOrDefault(g => g.Children.OfType<T>().Any());
-        }
-
         /// <summary>The add-view dialog of the parent's add command, named, titled and confirmed as the user does.</summary>
         private static ViewNode AddView(ViewsNode parent, string name)
         {
             int before = parent.Children.Count;
             Ui.Run(() => parent.AddCommand.Execute(null));
-            var box = Overlay<AddViewDialog>();
+            var box = ServerTests.Overlay<AddViewDialog>();
             Ui.Run(() =>
             {
                 var dialog = box.Children.OfType<AddViewDialog>().Single();
@@ -57,7 +52,7 @@ namespace go1984Silverlight.Tests
 
         private static void Answer<T>(string field, string text, string button = "Ok") where T : FrameworkElement
         {
-            var box = Overlay<T>();
+            var box = ServerTests.Overlay<T>();
             Assert.NotNull(box);
             Ui.Run(() =>
             {
@@ -84,7 +79,7 @@ namespace go1984Silverlight.Tests
 
             // The dialog preselects the layout with a cell per camera; the user picks another layout and resolution.
             Ui.Run(() => views.AddCommand.Execute(null));
-            var box = Overlay<AddViewDialog>();
+            var box = ServerTests.Overlay<AddViewDialog>();
             var dialog = box.Children.OfType<AddViewDialog>().Single();
             Assert.Equal(4, ((KeyValuePair<Grid, List<GridRect>>)((ListBox)dialog.FindName("CameraListBox")).SelectedItem).Value.Count);
             Assert.Equal("4:3 768x576", ((ComboBox)dialog.FindName("ResolutionComboBox")).SelectedItem);
@@ -142,11 +137,11 @@ namespace go1984Silverlight.Tests
             int shown = MessageBox.Shown.Count;
             Ui.Run(() => second.RenameCommand.Execute(null));
             Answer<InputBoxDialog>("InputTextBox", "New View");
-            Assert.True(ServerTests.Wait(() => Overlay<InputBoxDialog>() != null, 5));
+            Assert.True(ServerTests.Wait(() => ServerTests.Overlay<InputBoxDialog>() != null, 5));
             Assert.Equal("New View exists already.", MessageBox.Shown.Skip(shown).Single());
             Answer<InputBoxDialog>("InputTextBox", "Front");
             Assert.True(ServerTests.Wait(() => second.Text == "Front", 5));
-            Assert.Null(Overlay<InputBoxDialog>());
+            Assert.Null(ServerTests.Overlay<InputBoxDialog>());
             Assert.Equal(new[] { "New View", "Front" }, views.Children.Select(v => v.Text));
         }
 
@@ -262,7 +257,7 @@ namespace go1984Silverlight.Tests
             // Button: its command property's dialog lists the public commands; the user picks the server's Disconnect.
             var button = AddControl<ButtonViewControl>(view, "Button");
             Ui.Run(() => { button.DelegateCommandPathRemanentProperty.PropertyDialog(); });
-            var box = Overlay<DelegateCommandSelectorControl>();
+            var box = ServerTests.Overlay<DelegateCommandSelectorControl>();
             Ui.Run(() =>
             {
                 var commands = (ListBox)box.Children.OfType<DelegateCommandSelectorControl>().Single().FindName("CameraSelectedListBox");
