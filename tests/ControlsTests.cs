@@ -383,6 +383,7 @@ namespace go1984Silverlight.Tests
             Assert.IsType<Grid>(logo.FindName("StaticLogo"));
             Assert.Equal(26 * 5 + 1, logo.Storyboard.Children.Count);
             logo.Start();
+            Assert.All(canvas.Children.OfType<System.Windows.Shapes.Path>(), part => Assert.Equal(1, part.Opacity)); // each part's From-only fade ends at its base value
         }
     }
 }

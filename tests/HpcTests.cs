@@ -33,6 +33,22 @@ namespace go1984Silverlight.Tests
             }
             Assert.True(length > 0);
 
+            // Into a buffer too small for the image: failure, and nothing written past it.
+            var small = new byte[1024];
+            Array.Fill(small, (byte)0xAA);
+            GCHandle smallHandle = GCHandle.Alloc(small, GCHandleType.Pinned);
+            bitmapHandle = GCHandle.Alloc(bgra, GCHandleType.Pinned);
+            try
+            {
+                Assert.Equal(0, HPC.JpegEncode(smallHandle.AddrOfPinnedObject(), 100, bitmapHandle.AddrOfPinnedObject(), bgra.Length, width * 4, width, height, JCOLOR.JC_BGRA, JSS.JS_444, 0, 0, 95));
+            }
+            finally
+            {
+                smallHandle.Free();
+                bitmapHandle.Free();
+            }
+            Assert.All(small[100..], b => Assert.Equal(0xAA, b));
+
             var decoded = new byte[width * height * 4];
             bitmapHandle = GCHandle.Alloc(decoded, GCHandleType.Pinned);
             try

@@ -331,6 +331,7 @@ namespace go1984Silverlight.Tests
             Assert.Equal(Environment.OSVersion.Version.ToString(), rows["OS Version"]);
             Assert.Equal(("True", "True", "Installed"), (rows["Out of Browser"], rows["Elevated Permissions"], rows["Install State"]));
             Assert.True(long.Parse(rows["Memory"]) > 0);
+            Assert.True(ServerTests.Wait(() => long.Parse(root.ReplayMemoryUsageInfo.Value) > 0, 5)); // follows the replay of the live frames
             var server = root.ServerInfosView.Cast<InfoRow>().ToDictionary(r => r.Caption, r => r.Value);
             Assert.Equal((stand.BaseUrl, "admin"), (server["Source"], server["Username"]));
         }

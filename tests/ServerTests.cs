@@ -137,6 +137,7 @@ namespace go1984Silverlight.Tests
             Assert.NotNull(dialog);
             var fields = dialog.Children.OfType<ServerPropertiesDialog>().Single();
             Assert.Same(added, fields.DataContext);
+            Assert.Equal("Server", ((TextBox)fields.FindName("AllCheckBox")).Text);
             Ui.Run(() =>
             {
                 ((TextBox)fields.FindName("AllCheckBox")).Text = "Second";
@@ -144,24 +145,24 @@ namespace go1984Silverlight.Tests
                 ((TextBox)fields.FindName("DescriptionTextBox")).Text = gateway.Port.ToString();
                 ((TextBox)fields.FindName("CameraTextBox")).Text = "admin";
                 ((PasswordBox)fields.FindName("PtzTextBox")).Password = "go1984";
-                ((Slider)fields.FindName("RecordCheckBox")).Value = 55;
                 ((Button)dialog.FindName("Ok")).RaiseClick();
             });
-            Assert.Equal(("Second", "Second", "127.0.0.1", gateway.Port, "admin", "go1984", 55), (added.Name, added.Text, added.Host, added.Port, added.Username, added.Password, added.Quality));
+            Assert.Equal(("Second", "Second", "127.0.0.1", gateway.Port, "admin", "go1984", 100), (added.Name, added.Text, added.Host, added.Port, added.Username, added.Password, added.Quality));
 
-            // Edit: Cancel keeps the values, OK takes them.
+            // Edit, from the server's menu: Cancel keeps the values (the dialog shows them again, the default
+            // quality too), OK takes them.
             foreach (var button in new[] { "Cancel", "Ok" })
             {
-                Ui.Run(() => added.EditCommand.Execute(null));
+                Ui.Run(() => added.MenuItems.Single(m => m.Command == added.EditCommand).Command.Execute(null));
                 dialog = Overlay<ServerPropertiesDialog>();
                 fields = dialog.Children.OfType<ServerPropertiesDialog>().Single();
-                Assert.Equal(("Second", gateway.Port.ToString(), 55.0), (((TextBox)fields.FindName("AllCheckBox")).Text, ((TextBox)fields.FindName("DescriptionTextBox")).Text, ((Slider)fields.FindName("RecordCheckBox")).Value));
+                Assert.Equal(("Second", gateway.Port.ToString(), 100.0), (((TextBox)fields.FindName("AllCheckBox")).Text, ((TextBox)fields.FindName("DescriptionTextBox")).Text, ((Slider)fields.FindName("RecordCheckBox")).Value));
                 Ui.Run(() =>
                 {
                     ((Slider)fields.FindName("RecordCheckBox")).Value = 70;
                     ((Button)dialog.FindName(button)).RaiseClick();
                 });
-                Assert.Equal(button == "Ok" ? 70 : 55, added.Quality);
+                Assert.Equal(button == "Ok" ? 70 : 100, added.Quality);
                 Assert.Null(Overlay<ServerPropertiesDialog>());
             }
             Assert.True(Wait(() => gateway.Settings != null && gateway.Settings.Contains("Second") && !root.IsModified, 5));

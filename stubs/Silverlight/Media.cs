@@ -533,9 +533,10 @@ namespace System.Windows.Media.Animation
 
         internal override void Finish(DependencyObject target, string path)
         {
-            if (target == null || path == null || (To == null && From == null))
+            // From alone animates back to the property's base value, which the stand-in never left.
+            if (target == null || path == null || To == null)
                 return;
-            PropertySetter.Set(target, path, (double)(To ?? From));
+            PropertySetter.Set(target, path, (double)To);
         }
     }
 

@@ -1,6 +1,7 @@
 /* Stand-in for the native JPEG codec WeldaviaHPC71.dll that 004's HPC class imports: the same
    four exports, done by libjpeg-turbo's TurboJPEG API (Debian's libturbojpeg0-dev). */
 #include <stdint.h>
+#include <string.h>
 #include <turbojpeg.h>
 
 enum { JC_UNKNOWN, JC_GRAY, JC_RGB, JC_BGR, JC_YCBCR, JC_CMYK, JC_YCCK, JC_BGRA, JC_RGBA };
@@ -72,15 +73,19 @@ int JpegEncode(unsigned char *jpeg, int jpegSize, const unsigned char *bitmap, i
                int width, int height, int color, int sampling, int restart, int huffOpt, int quality)
 {
     static const int subsamp[] = { TJSAMP_444, TJSAMP_422, TJSAMP_440, TJSAMP_420, TJSAMP_444 };
-    unsigned long length = (unsigned long)jpegSize;
-    unsigned char *out = jpeg;
+    unsigned long length = 0;
+    unsigned char *out = NULL;
     int ok;
     tjhandle handle = tjInitCompress();
     if (!handle)
         return 0;
+    /* The library allocates: with TJFLAG_NOREALLOC it would write past a buffer smaller than its worst case. */
     ok = tjCompress2(handle, bitmap, width, stride, height, pixel_format(color), &out, &length,
                      color == JC_GRAY ? TJSAMP_GRAY : subsamp[sampling < 0 || sampling > JS_OTHER ? 0 : sampling],
-                     quality, TJFLAG_NOREALLOC | TJFLAG_ACCURATEDCT) == 0;
+                     quality, TJFLAG_ACCURATEDCT) == 0 && length <= (unsigned long)jpegSize;
+    if (ok)
+        memcpy(jpeg, out, length);
+    tjFree(out);
     tjDestroy(handle);
     return ok ? (int)length : 0;
 }

@@ -9,7 +9,7 @@ namespace weldavia.SL.Controls
     /// <summary>
     /// A modal dialog over the application's overlay grid: a caption, the dialog's control and
     /// the buttons of the button set. A parameter's remanent properties are edited through their
-    /// dialog values: taken at the start, applied on OK or Yes.
+    /// dialog values: taken at the start, applied on OK or Yes, reset on Cancel or No.
     /// </summary>
     public class DialogBox<T> : DialogBase where T : FrameworkElement, new()
     {
@@ -72,6 +72,8 @@ namespace weldavia.SL.Controls
                 overlay.Children.Remove(host);
             if (parameter != null && (button == DialogButtonResult.Ok || button == DialogButtonResult.Yes))
                 parameter.DialogOK();
+            else if (parameter != null)
+                parameter.DialogCancel();
             result.TrySetResult(button);
         }
     }

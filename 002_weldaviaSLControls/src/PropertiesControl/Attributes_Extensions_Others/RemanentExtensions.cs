@@ -118,6 +118,15 @@ namespace weldavia.SL.Controls
         item.DialogOK();
     }
 
+    /// <summary>
+    /// Used internaly from <see cref="DialogBoxBase"/> class at Cancel
+    /// </summary>
+    internal static void DialogCancel(this object value)
+    {
+      foreach (var item in value.GetRemanentProperties())
+        item.DialogCancel();
+    }
+
     internal static void SaveEnumTo<T>(this T value, XElement element)
     {
       Save(element, value.ToString());

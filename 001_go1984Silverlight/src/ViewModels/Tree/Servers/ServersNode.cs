@@ -34,7 +34,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers
         protected override Task<ServerNode> AddAsync()
         {
             var names = ChildrenAndFolders.Select(n => n.Text);
-            var server = new ServerNode { MasterParent = this, Text = "Server".MakeUnique(names) };
+            var server = new ServerNode { MasterParent = this, Name = "Server".MakeUnique(names) };
             return Task.FromResult(server);
         }
 

@@ -106,6 +106,7 @@ namespace go1984Silverlight.ViewModels.Tree
         private async void ModifiedTimerTick(object sender, EventArgs e)
         {
             MemoryUsageInfo.Value = GC.GetTotalMemory(false).ToString(System.Globalization.CultureInfo.InvariantCulture);
+            ReplayMemoryUsageInfo.Value = ReplayManager.MemoryUsage.ToString(System.Globalization.CultureInfo.InvariantCulture);
             if (!IsModified || GetIsSaving())
                 return;
             IsModified = false;

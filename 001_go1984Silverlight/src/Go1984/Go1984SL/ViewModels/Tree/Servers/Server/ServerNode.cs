@@ -45,6 +45,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
 			NodeRequestManager = new NodeRequestManager(this);
 
+			AddToMenuItems(EditCommand);
 			AddToMenuItems(ConnectCommand);
 			AddToMenuItems(DisconnectCommand);
 			AddToMenuItems(RemoveCommand);
