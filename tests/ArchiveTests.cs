@@ -83,7 +83,7 @@ namespace go1984Silverlight.Tests
         }
 
         [Fact]
-        public void TheSceneListMakesMonthsAndDaysTheDetailsShowTheDaysWithRecordingsAndATimestampSelectsItsDay()
+        public void TheSceneListMakesMonthsAndDaysTheDetailsShowTheDaysWithRecordingsASelectedDayListsItsScenesInTheTreeAndPlaysThemFromItsDetailAndATimestampSelectsItsDay()
         {
             var stand = host.NewStandIn();
             var server = host.Start(stand);
@@ -105,10 +105,31 @@ namespace go1984Silverlight.Tests
             Func<DayControl, bool> hasScenes = r => ((Path)r.FindName("BarPath")).Data != null || ((Path)r.FindName("OverlayPath")).Data != null;
             Assert.Equal(month.Children.Select(d => d.DayDate.Day).OrderBy(d => d), rows.Select((r, i) => (r, i)).Where(x => hasScenes(x.r)).Select(x => x.i + 1));
 
-            // The day's detail shows its scenes.
-            var firstDay = month.Children[0];
-            var dayDetail = Select<DayDetail>(firstDay);
-            Assert.Equal(firstDay.Scenes, ((ItemsControl)dayDetail.FindName("ViewContainer")).ItemsSource.Cast<Scene>());
+            // The selected day has its scenes under it in the tree; its detail shows them, a thumbnail each.
+            var shownDay = camera.Children.SelectMany(m => m.Children).First(d => d.Scenes.Count > 2);
+            var dayDetail = Select<DayDetail>(shownDay);
+            Assert.Equal(recorded.Count(s => s.Start.Date == shownDay.DayDate), shownDay.Children.Count);
+            var container = (ItemsControl)dayDetail.FindName("ViewContainer");
+            Assert.Equal(shownDay.Scenes, container.ItemsSource.Cast<Scene>());
+            var thumbs = Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(container)).Select(i => VisualTreeHelper.GetChild(container, i)).Cast<ThumbControl>().ToList();
+            Assert.Equal(shownDay.Scenes, thumbs.Select(t => t.DataContext));
+
+            // A click on a thumbnail plays its scene (the stand-in's frames of it); a double click selects the scene in the tree and plays it.
+            Ui.Run(() => thumbs[1].RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(5, 5))));
+            var clicked = Playing(shownDay.Scenes[1]).Scene;
+            Assert.True(ServerTests.Wait(() => Frame(clicked).Time == recorded.Single(s => s.Start == clicked.StartTime).FrameTime(0), 5));
+            Ui.Run(() =>
+            {
+                for (int click = 0; click < 2; click++)
+                {
+                    thumbs[2].RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(5, 5)));
+                    thumbs[2].RaiseMouseLeftButtonUp(new MouseButtonEventArgs(new Point(5, 5)));
+                }
+            });
+            var doubleClicked = Playing(shownDay.Scenes[2]);
+            Assert.Same(doubleClicked, Root.TreeView.SelectedItem);
+            Assert.True(Root.PlayManager.Playing);
+            Assert.True(ServerTests.Wait(() => Frame(doubleClicked.Scene).Position >= 2, 5), "playing");
 
             // A timestamp (seconds since 1970) selects its day; a day without recordings is made for it, in its month.
             var selectTime = typeof(CameraNode).GetMethod("SelectTimeAsync", BindingFlags.Instance | BindingFlags.NonPublic);

@@ -1,7 +1,8 @@
 // Stand-in for Silverlight 5's collection views (System.Windows.Data, System.ComponentModel):
-// a view over a source's items, and a paged view with its page index.
+// a view over a source's items, and a paged view with its page index that tells of its source's changes.
 using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.Linq;
 
 namespace System.ComponentModel
@@ -42,7 +43,7 @@ namespace System.Windows.Data
     }
 
     /// <summary>The items of the current page of a source (all of them while PageSize is 0).</summary>
-    public sealed class PagedCollectionView : ICollectionView
+    public sealed class PagedCollectionView : ICollectionView, INotifyCollectionChanged
     {
         private readonly IEnumerable source;
         private int pageIndex;
@@ -50,7 +51,12 @@ namespace System.Windows.Data
         public PagedCollectionView(IEnumerable source)
         {
             this.source = source;
+            var changing = source as INotifyCollectionChanged;
+            if (changing != null)
+                changing.CollectionChanged += (s, e) => CollectionChanged?.Invoke(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
+
+        public event NotifyCollectionChangedEventHandler CollectionChanged;
 
         public int PageSize { get; set; }
 

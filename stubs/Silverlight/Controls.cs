@@ -1,8 +1,8 @@
 // Stand-in for Silverlight 5's System.Windows.Controls (with .Primitives and the SDK/toolkit
 // controls the project names): the controls' values, children and events are kept; a control's
 // default template (its Style in its assembly's Themes/generic.xaml) is built when it is loaded
-// or ApplyTemplate is called, so that GetTemplateChild finds the named parts. Nothing is laid
-// out or drawn.
+// or ApplyTemplate is called, so that GetTemplateChild finds the named parts; an ItemsControl
+// builds an element per item of its ItemsSource from its ItemTemplate. Nothing is laid out or drawn.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -352,9 +352,10 @@ namespace System.Windows.Controls
 
     public class ItemsControl : Control
     {
-        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(ItemsControl), null);
+        public static readonly DependencyProperty ItemsSourceProperty = DependencyProperty.Register("ItemsSource", typeof(IEnumerable), typeof(ItemsControl), new PropertyMetadata(OnItemsSourceChanged));
 
         private readonly ItemCollection items = new ItemCollection();
+        private readonly List<DependencyObject> generated = new List<DependencyObject>();
 
         public ItemCollection Items => items;
         public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
@@ -364,7 +365,30 @@ namespace System.Windows.Controls
         /// <summary>The items shown: ItemsSource when set, else Items.</summary>
         internal IList View => ItemsSource == null ? (IList)items : ItemsSource.Cast<object>().ToList();
 
-        internal override IEnumerable<DependencyObject> LogicalChildren => base.LogicalChildren.Concat(items.OfType<UIElement>());
+        internal override IEnumerable<DependencyObject> LogicalChildren => base.LogicalChildren.Concat(items.OfType<UIElement>()).Concat(generated);
+
+        private static void OnItemsSourceChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            var control = (ItemsControl)d;
+            if (e.OldValue is INotifyCollectionChanged) ((INotifyCollectionChanged)e.OldValue).CollectionChanged -= control.OnItemsChanged;
+            if (e.NewValue is INotifyCollectionChanged) ((INotifyCollectionChanged)e.NewValue).CollectionChanged += control.OnItemsChanged;
+            control.OnItemsChanged(d, null);
+        }
+
+        /// <summary>One element per item of ItemsSource, built from ItemTemplate, the item its DataContext.</summary>
+        private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
+        {
+            generated.ForEach(Detach);
+            generated.Clear();
+            if (ItemTemplate != null && ItemsSource != null)
+                foreach (object item in ItemsSource)
+                {
+                    var element = (FrameworkElement)ItemTemplate.LoadContent();
+                    element.DataContext = item;
+                    generated.Add(element);
+                    Attach(element, this);
+                }
+        }
     }
 
     public sealed class ItemCollection : ObservableCollection<object>

@@ -2,6 +2,7 @@
 // colours, image sources whose SetSource really decodes JPEG and PNG (StbImageSharp), and a
 // Storyboard that completes at once.
 using System.IO;
+using System.Linq;
 using StbImageSharp;
 
 namespace System.Windows.Media
@@ -299,6 +300,8 @@ namespace System.Windows.Media
     public static class VisualTreeHelper
     {
         public static DependencyObject GetParent(DependencyObject reference) => (reference as FrameworkElement)?.Parent;
+        public static int GetChildrenCount(DependencyObject reference) => ((FrameworkElement)reference).LogicalChildren.Count();
+        public static DependencyObject GetChild(DependencyObject reference, int childIndex) => ((FrameworkElement)reference).LogicalChildren.ElementAt(childIndex);
     }
 
     public sealed class GeometryCollection : System.Collections.ObjectModel.Collection<Geometry>

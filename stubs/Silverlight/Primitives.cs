@@ -287,9 +287,11 @@ namespace System.Windows
     {
         internal System.Xml.Linq.XElement Content { get; set; }
         internal Reflection.Assembly Assembly { get; set; }
+        /// <summary>The root of the XAML the template is in, whose code-behind handles its events.</summary>
+        internal object Owner { get; set; }
 
         internal DependencyObject Build(Dictionary<string, object> names, List<Tuple<object, Reflection.PropertyInfo, string>> templateBindings = null)
-            => Content == null ? null : Markup.XamlLoader.Create(Content, Assembly, names, templateBindings);
+            => Content == null ? null : Markup.XamlLoader.Create(Content, Assembly, names, templateBindings, Owner);
     }
 
     public sealed class DataTemplate : FrameworkTemplate

@@ -43,6 +43,7 @@ namespace System.Windows.Markup
             internal List<Storyboard> Storyboards = new List<Storyboard>();
             internal List<Tuple<object, EventInfo, string>> Handlers = new List<Tuple<object, EventInfo, string>>();
             internal List<Tuple<object, PropertyInfo, string>> TemplateBindings;
+            internal object Root;
         }
 
         /// <summary>The resource dictionary of an assembly's Themes/generic.xaml, null when it has none.</summary>
@@ -92,7 +93,7 @@ namespace System.Windows.Markup
 
         internal static void LoadComponent(object component, XElement root, Assembly assembly)
         {
-            var context = new Context { Assembly = assembly, Names = new Dictionary<string, object>() };
+            var context = new Context { Assembly = assembly, Names = new Dictionary<string, object>(), Root = component };
             Populate(component, root, context);
             var element = component as FrameworkElement;
             if (element != null)
@@ -100,27 +101,28 @@ namespace System.Windows.Markup
             Finish(component, context);
         }
 
-        internal static DependencyObject Create(XElement element, Assembly assembly, Dictionary<string, object> names, List<Tuple<object, PropertyInfo, string>> templateBindings = null)
+        internal static DependencyObject Create(XElement element, Assembly assembly, Dictionary<string, object> names, List<Tuple<object, PropertyInfo, string>> templateBindings = null, object owner = null)
         {
-            var context = new Context { Assembly = assembly, Names = names, TemplateBindings = templateBindings };
+            var context = new Context { Assembly = assembly, Names = names, TemplateBindings = templateBindings, Root = owner };
             object result = Create(element, context);
             Finish(result, context);
             return result as DependencyObject;
         }
 
         /// <summary>Storyboards find their targets from the root; an event named in XAML is
-        /// handled by the method of that name on the root.</summary>
+        /// handled by the method of that name on the root (a template's: on the root of the XAML it is in).</summary>
         private static void Finish(object root, Context context)
         {
             foreach (var storyboard in context.Storyboards)
                 storyboard.NameScopeOwner = root as FrameworkElement;
+            object owner = context.Root ?? root;
             foreach (var item in context.Handlers)
             {
                 int count = item.Item2.EventHandlerType.GetMethod("Invoke").GetParameters().Length;
-                var method = root.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
+                var method = owner.GetType().GetMethods(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance)
                     .FirstOrDefault(m => m.Name == item.Item3 && m.GetParameters().Length == count);
                 if (method != null)
-                    item.Item2.AddEventHandler(item.Item1, Delegate.CreateDelegate(item.Item2.EventHandlerType, root, method));
+                    item.Item2.AddEventHandler(item.Item1, Delegate.CreateDelegate(item.Item2.EventHandlerType, owner, method));
             }
             (root as FrameworkElement)?.RefreshTreeBindings();
         }
@@ -134,6 +136,7 @@ namespace System.Windows.Markup
                 var template = (FrameworkTemplate)Activator.CreateInstance(type);
                 template.Content = element.Elements().FirstOrDefault();
                 template.Assembly = context.Assembly;
+                template.Owner = context.Root;
                 string target = (string)element.Attribute("TargetType");
                 if (target != null && template is ControlTemplate)
                     ((ControlTemplate)template).TargetType = ResolveTypeName(element, target);

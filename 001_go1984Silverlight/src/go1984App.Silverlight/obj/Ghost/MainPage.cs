@@ -69,6 +69,7 @@ namespace go1984Silverlight {
         void NavigationTree_SelectedItemChanged(object e, System.Windows.RoutedPropertyChangedEventArgs<object> h) {
             if (h.NewValue is go1984Silverlight.ViewModels.NodeBase.NodeBase) {
                 this.CurrentNode = h.NewValue as go1984Silverlight.ViewModels.NodeBase.NodeBase;
+                this.CurrentNode.Expand();
                 App.Model.Root.History.TreeNodeSelected(this.CurrentNode);
                 this.RefreshTimer.Stop();
                 this.RefreshTimer.Start();
