@@ -145,23 +145,25 @@ namespace go1984Silverlight.Tests
             var stand = host.NewStandIn();
             var server = host.Start(stand);
             var yard = ServerTests.Camera(server, "Yard PTZ");
-            PtzViewControl ptz = null;
-            PresetViewControl presets = null;
-            Ui.Run(() =>
-            {
-                ptz = new PtzViewControl { CameraID = yard.Id };
-                presets = new PresetViewControl { CameraID = yard.Id };
-            });
+            // In the view, each control's camera is picked in its camera dialog.
+            var view = ViewModels.Model.Instance.Root.ViewsNode.Children.Single();
+            var ptz = ViewTests.AddControl<PtzViewControl>(view, "Ptz Control");
+            var presets = ViewTests.AddControl<PresetViewControl>(view, "Ptz Presets");
+            ServerTests.PickCamera(ptz.CameraIDRemanentProperty, "Yard PTZ");
+            ServerTests.PickCamera(presets.CameraIDRemanentProperty, "Yard PTZ");
             Assert.Same(yard, ptz.Camera);
             Assert.Same(yard, presets.Camera);
+            // The preset buttons offered are Yard PTZ's named presets.
+            var buttons = ((StackPanel)((Grid)presets.FindName("ContentGrid")).Children[1]).Children.OfType<Button>();
+            Assert.Equal(new[] { true, true, true, true, false }, buttons.Select(b => b.Command.CanExecute(null)).Take(5));
             // Their buttons, as the user clicks them.
             Ui.Run(() =>
             {
                 ((RepeatButton)ptz.FindName("LeftButton")).RaiseClick();
                 ((RepeatButton)ptz.FindName("ZoomInButton")).RaiseClick();
             });
-            Assert.Equal(new[] { "PTZ Yard PTZ PTZ=Left", "PTZ Yard PTZ PTZ=ZoomIn" }, Sent(stand, "PTZ", 2));
-            Ui.Run(() => ((StackPanel)((Grid)presets.FindName("ContentGrid")).Children[1]).Children.OfType<Button>().ElementAt(2).RaiseClick());
+            Assert.Equal(new[] { "PTZ Yard PTZ PTZ=Left", "PTZ Yard PTZ PTZ=ZoomIn" }, Sent(stand, "PTZ", 2).OrderBy(c => c)); // sent at once: either may arrive first
+            Ui.Run(() => buttons.ElementAt(2).RaiseClick());
             Assert.Equal(new[] { "Preset Yard PTZ preset=3" }, Sent(stand, "Preset", 1));
         }
     }

@@ -1,8 +1,10 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Imaging;
@@ -12,7 +14,9 @@ using go1984Silverlight.ViewModels.Tree;
 using go1984Silverlight.ViewModels.Tree.Servers.Server;
 using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera;
 using go1984Silverlight.ViewModels.Tree.Servers.Server.Events;
+using go1984Silverlight.ViewModels.Tree.Views.View.ViewControls;
 using go1984Server;
+using weldavia.SL.Controls;
 using weldavia.SL.Core;
 using Xunit;
 
@@ -102,6 +106,32 @@ namespace go1984Silverlight.Tests
         internal static CameraNode Camera(ServerNode server, string name)
         {
             return server.Cameras.Children.Single(c => c.Text == name);
+        }
+
+        /// <summary>
+        /// Answers a view control's camera dialog (its camera's "..." button) as the user does: the tree lists
+        /// the server's cameras under it; selects the named one and presses the button. Returns the camera
+        /// selected when the dialog opened.
+        /// </summary>
+        internal static CameraNode PickCamera(RemanentProperty<string> cameraID, string camera, string button = "Ok")
+        {
+            Task<bool> shown = null;
+            Ui.Run(() => { shown = cameraID.PropertyDialog(); });
+            var box = Overlay<CameraSelectorUserControl>();
+            var tree = (TreeView)box.Children.OfType<CameraSelectorUserControl>().Single().FindName("CameraTree");
+            Func<IEnumerable, IEnumerable<ViewModels.NodeBase.NodeBase>> unfolded = null;
+            unfolded = items => items.Cast<ViewModels.NodeBase.NodeBase>().SelectMany(n => new[] { n }.Concat(unfolded(n.ChildrenAndFolders)));
+            var cameras = unfolded(unfolded(tree.ItemsSource).OfType<ServerNode>().Single().ChildrenAndFolders).OfType<CameraNode>().ToArray();
+            Assert.Equal(new[] { "Entrance", "Yard PTZ", "Garage", "Storage" }, cameras.Select(c => c.Text));
+            Assert.True(Wait(() => tree.SelectedItem != null, 5));
+            var opened = (CameraNode)tree.SelectedItem;
+            Ui.Run(() =>
+            {
+                TreeViewExtensions.SelectItem(tree, cameras.Single(c => c.Text == camera));
+                ((Button)box.FindName(button)).RaiseClick();
+            });
+            Ui.Run(() => shown);
+            return opened;
         }
 
         private static BitmapSource Icon(string name)

@@ -224,7 +224,7 @@ namespace go1984Silverlight.Tests
             Assert.True(ServerTests.Wait(() => stand.Settings != null && stand.Settings.Contains("TextBlockViewControl") && !stand.Settings.Contains("PtzViewControl"), 5));
         }
 
-        private static T AddControl<T>(ViewNode view, string name) where T : ViewControl
+        internal static T AddControl<T>(ViewNode view, string name) where T : ViewControl
         {
             Ui.Run(() =>
             {
@@ -323,9 +323,16 @@ namespace go1984Silverlight.Tests
                 var image = AddControl<ImageViewControl>(view, "Image");
                 var text = AddControl<TextBlockViewControl>(view, "TextBlock");
                 var rectangle = AddControl<RectangleViewControl>(view, "Rectangle");
+                // Each camera control's dialog opens on its first camera; OK takes the camera selected, Cancel keeps it.
+                foreach (var cameraID in new[] { camera.CameraIDRemanentProperty, ptz.CameraIDRemanentProperty, presets.CameraIDRemanentProperty })
+                {
+                    Assert.Equal("Entrance", ServerTests.PickCamera(cameraID, "Yard PTZ").Text);
+                    Assert.Equal("Yard PTZ", ServerTests.PickCamera(cameraID, "Garage", "Cancel").Text);
+                }
+                Assert.Equal(("2", "2", "2"), (camera.CameraID, ptz.CameraID, presets.CameraID));
+                Assert.True(ServerTests.Wait(() => camera.Camera.FullBitmap != null && ((Image)camera.FindName("dimmImage")).Source == camera.Camera.FullBitmap, 5));
                 Ui.Run(() =>
                 {
-                    camera.CameraID = ptz.CameraID = presets.CameraID = "2";
                     camera.Stretch = System.Windows.Media.Stretch.Fill;
                     camera.DimmMode = false;
                     buttonControl.DelegateCommandPath = "go1984/Servers/127.0.0.1/Disconnect";
