@@ -27,6 +27,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             // Required to initialize variables
             InitializeComponent();
+            ViewControlComboBox.ItemsSource = ViewNode.ViewControls.Keys;
 
             IsTabStop = true;
         }
