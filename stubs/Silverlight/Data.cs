@@ -1,8 +1,8 @@
 // Stand-in for Silverlight 5's System.Windows.Data: a binding reads its Path from its Source,
 // the element named by ElementName or the inherited DataContext, follows INotifyPropertyChanged
 // (and dependency property changes) along the path, and a TwoWay one writes the target's changes
-// back. A step may index a list ("Days[3]"). Errors leave the target as it is, as Silverlight's
-// silent binding errors do.
+// back. A step may index a list ("Days[3]"). Errors leave the target (or, written back, the source)
+// as it is, as Silverlight's silent binding errors do.
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Globalization;
@@ -186,8 +186,15 @@ namespace System.Windows.Data
             if (info == null || !info.CanWrite)
                 return;
             object value = target.GetValue(property);
-            if (ParentBinding.Converter != null)
-                value = ParentBinding.Converter.ConvertBack(value, info.PropertyType, ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
+            try
+            {
+                if (ParentBinding.Converter != null)
+                    value = ParentBinding.Converter.ConvertBack(value, info.PropertyType, ParentBinding.ConverterParameter, CultureInfo.CurrentCulture);
+            }
+            catch (Exception)
+            {
+                return; // a value the converter refuses leaves the source as it is
+            }
             object converted;
             if (TryChangeType(value, info.PropertyType, out converted))
                 info.SetValue(owner, converted);

@@ -213,7 +213,7 @@ namespace weldavia.SL.Controls
             {
                 dynamic other = otherProperty;
 
-                if (!firstProperty.Value.Equals(other.Value))
+                if (!Equals(firstProperty.Value, other.Value))
                 {
                     allValuesEqual = false;
                     break;
