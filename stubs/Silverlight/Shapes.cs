@@ -1,13 +1,17 @@
-// Stand-in for Silverlight 5's System.Windows.Shapes: values only, nothing is drawn.
+// Stand-in for Silverlight 5's System.Windows.Shapes: values only (fill and stroke bindable), nothing is drawn.
 using System.Windows.Media;
 
 namespace System.Windows.Shapes
 {
     public abstract class Shape : FrameworkElement
     {
-        public Brush Fill { get; set; }
-        public Brush Stroke { get; set; }
-        public double StrokeThickness { get; set; } = 1;
+        public static readonly DependencyProperty FillProperty = DependencyProperty.Register("Fill", typeof(Brush), typeof(Shape), null);
+        public static readonly DependencyProperty StrokeProperty = DependencyProperty.Register("Stroke", typeof(Brush), typeof(Shape), null);
+        public static readonly DependencyProperty StrokeThicknessProperty = DependencyProperty.Register("StrokeThickness", typeof(double), typeof(Shape), new PropertyMetadata(1d));
+
+        public Brush Fill { get { return (Brush)GetValue(FillProperty); } set { SetValue(FillProperty, value); } }
+        public Brush Stroke { get { return (Brush)GetValue(StrokeProperty); } set { SetValue(StrokeProperty, value); } }
+        public double StrokeThickness { get { return (double)GetValue(StrokeThicknessProperty); } set { SetValue(StrokeThicknessProperty, value); } }
         public Stretch Stretch { get; set; }
     }
 

@@ -1,8 +1,8 @@
 // Stand-in for Silverlight 5's XAML parser (System.Windows.Markup): builds the element tree of
 // a .xaml that is embedded in an assembly, so that the generated InitializeComponent and
 // FindName work. Known element types are created and their plain attributes set; an element
-// type the stand-in lacks becomes a placeholder FrameworkElement; {Binding} becomes a binding;
-// other markup extensions (StaticResource, TemplateBinding) are kept as text, not evaluated; templates keep their XAML
+// type the stand-in lacks becomes a placeholder FrameworkElement; {Binding} becomes a binding (its
+// Converter a {StaticResource}); other markup extensions (StaticResource, TemplateBinding) are kept as text, not evaluated; templates keep their XAML
 // and build a new tree each time they are applied.
 using System.Collections;
 using System.Collections.Generic;
@@ -43,6 +43,7 @@ namespace System.Windows.Markup
             internal List<Storyboard> Storyboards = new List<Storyboard>();
             internal List<Tuple<object, EventInfo, string>> Handlers = new List<Tuple<object, EventInfo, string>>();
             internal List<Tuple<object, PropertyInfo, string>> TemplateBindings;
+            internal List<ResourceDictionary> Resources = new List<ResourceDictionary>();
         }
 
         /// <summary>The resource dictionary of an assembly's Themes/generic.xaml, null when it has none.</summary>
@@ -180,6 +181,8 @@ namespace System.Windows.Markup
                             VisualStateManager.GetVisualStateGroups((FrameworkElement)target).Add(group);
                     else if (!AddTo(GetMember(target, member), values, sources) && values.Count == 1)
                         SetMember(target, element, member, values[0], context);
+                    if (member == "Resources")
+                        context.Resources.Add(GetMember(target, member) as ResourceDictionary);
                 }
                 else
                     AddContent(target, Create(child, context), child);
@@ -299,7 +302,7 @@ namespace System.Windows.Markup
             {
                 var field = target.GetType().GetField(name + "Property", BindingFlags.Public | BindingFlags.Static | BindingFlags.FlattenHierarchy);
                 if (field != null && field.GetValue(null) is DependencyProperty)
-                    ((DependencyObject)target).SetBinding((DependencyProperty)field.GetValue(null), ParseBinding(text));
+                    ((DependencyObject)target).SetBinding((DependencyProperty)field.GetValue(null), ParseBinding(text, context));
                 return;
             }
             if (property != null && property.CanWrite)
@@ -315,8 +318,9 @@ namespace System.Windows.Markup
         }
 
 
-        /// <summary>"{Binding Path, Mode=TwoWay, ElementName=x, ConverterParameter=p}".</summary>
-        private static System.Windows.Data.Binding ParseBinding(string text)
+        /// <summary>"{Binding Path, Mode=TwoWay, ElementName=x, Converter={StaticResource k}, ConverterParameter=p}"; the
+        /// converter is the resource of that key in the resources this XAML has set so far.</summary>
+        private static System.Windows.Data.Binding ParseBinding(string text, Context context)
         {
             var binding = new System.Windows.Data.Binding();
             foreach (var part in text.Substring(8).TrimEnd('}').Split(','))
@@ -327,6 +331,8 @@ namespace System.Windows.Markup
                 else if (key == "Mode") binding.Mode = (System.Windows.Data.BindingMode)Enum.Parse(typeof(System.Windows.Data.BindingMode), value);
                 else if (key == "ElementName") binding.ElementName = value;
                 else if (key == "ConverterParameter") binding.ConverterParameter = value;
+                else if (key == "Converter" && value.StartsWith("{StaticResource "))
+                    binding.Converter = context.Resources.Where(r => r != null && r.Contains(value.Substring(16).Trim())).Select(r => r[value.Substring(16).Trim()]).LastOrDefault() as System.Windows.Data.IValueConverter;
             }
             return binding;
         }

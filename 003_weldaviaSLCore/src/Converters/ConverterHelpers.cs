@@ -88,8 +88,21 @@ namespace weldavia.SL.Core
         }
     }
 
-    internal static class WpfColorBurshConverter
+    /// <summary>
+    /// A colour of the WpfColorsEnum to its brush.
+    /// </summary>
+    public sealed class WpfColorBurshConverter : System.Windows.Data.IValueConverter
     {
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return ((WpfColorsEnum)value).ToSolidColorBrush();
+        }
+
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            throw new NotSupportedException();
+        }
+
         [SecuritySafeCritical]
         internal static long Ⴄ(bool forceFullCollection, int key1, char key2)
         {
