@@ -24,6 +24,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         public override void LoadFrom(XElement element)
         {
             base.LoadFrom(element);
+            RefreshAsync(null, BackgroundImageName); // the saved background: RefreshAsync skipped it while loading
             if (ShowOnStartup)
                 ShowWindowCommand.ExecuteIfCan(null);
             foreach (ViewControl vc in this.AdornableContainer.AdornableControls.Where(it => it.Content is ViewControl).Select(it => it.Content as ViewControl))
