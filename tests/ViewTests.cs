@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Media;
 using go1984Server;
 using go1984Silverlight.Dialogs;
 using go1984Silverlight.ViewModels;
@@ -224,6 +225,82 @@ namespace go1984Silverlight.Tests
             Assert.True(ServerTests.Wait(() => stand.Settings != null && stand.Settings.Contains("TextBlockViewControl") && !stand.Settings.Contains("PtzViewControl"), 5));
         }
 
+        /// <summary>The view's detail as the main page shows it when the view is selected in the tree.</summary>
+        private static ViewDetail Shown(ViewNode view)
+        {
+            Func<ViewDetail> shown = () => ((Grid)App.MainPage.FindName("GridContents")).Children.OfType<ViewDetail>().FirstOrDefault(d => d.Visibility == Visibility.Visible && d.DataContext == view);
+            Ui.Run(() => view.ExpandAndSelect());
+            Assert.True(ServerTests.Wait(() => shown() != null, 5));
+            return shown();
+        }
+
+        [Fact]
+        public void TheViewsPanelChoosesTheKindOfControlAndItsPropertyGridEditsTheSelectedControls()
+        {
+            var stand = host.NewStandIn();
+            host.Start(stand);
+            var view = Root.ViewsNode.Children.Single();
+            var detail = Shown(view);
+
+            // The panel's list offers the tagged kinds; the picked one is what Add Control adds.
+            var kinds = (ComboBox)detail.FindName("ViewControlComboBox");
+            Assert.Equal(ViewNode.ViewControls.Keys, kinds.ItemsSource.Cast<string>());
+            Ui.Run(() =>
+            {
+                kinds.SelectedItem = "TextBlock";
+                view.AddControlCommand.Execute(null);
+            });
+            var text = Assert.IsType<TextBlockViewControl>(view.AdornableContainer.AdornableControls.Last().Content);
+
+            // The new control is selected: the grid edits its text, font size and colour; a font size that is no number is refused.
+            var panel = (FadeInTemplatedControl)detail.FindName("FadeInControl");
+            Assert.Equal((200d, true), (panel.Width, panel.Pinned)); // the root's
+            var grid = (PropertyGrid)detail.FindName("PropertyGrid");
+            Ui.Run(() =>
+            {
+                Editor<TextBox>(grid, "TextRemanentProperty").Text = "Gate 1";
+                Editor<TextBox>(grid, "FontSizeRemanentProperty").Text = "20";
+                Editor<ComboBox>(grid, "ForegroundRemanentProperty").SelectedItem = "Red";
+            });
+            var shown = (TextBlock)text.FindName("TextBlock");
+            Assert.Equal(("Gate 1", 20d, Colors.Red), (shown.Text, shown.FontSize, ((SolidColorBrush)shown.Foreground).Color));
+            Ui.Run(() => Editor<TextBox>(grid, "FontSizeRemanentProperty").Text = "big");
+            Assert.Equal((20d, 20d), (text.FontSize, shown.FontSize));
+
+            // A rectangle gets a blue fill.
+            Ui.Run(() =>
+            {
+                kinds.SelectedItem = "Rectangle";
+                view.AddControlCommand.Execute(null);
+                Editor<ComboBox>(grid, "Fill").SelectedItem = "Blue";
+            });
+            var rectangle = Assert.IsType<RectangleViewControl>(view.AdornableContainer.AdornableControls.Last().Content);
+            Assert.Equal(Colors.Blue, ((SolidColorBrush)((System.Windows.Shapes.Rectangle)rectangle.FindName("Shape")).Fill).Color);
+
+            // Two new text controls, both selected: the grid edits both.
+            Ui.Run(() =>
+            {
+                kinds.SelectedItem = "TextBlock";
+                view.AddControlCommand.Execute(null);
+                view.AddControlCommand.Execute(null);
+                view.AdornableContainer.AdornableControls.Reverse().ElementAt(1).IsAdorned = true;
+            });
+            var both = view.AdornableContainer.SelectedObjects.Cast<TextBlockViewControl>().ToArray();
+            Assert.Equal(2, both.Length);
+            Ui.Run(() => Editor<TextBox>(grid, "TextRemanentProperty").Text = "Gate 2");
+            Assert.Equal(new[] { "Gate 2", "Gate 2" }, both.Select(t => t.Text));
+        }
+
+        /// <summary>The editor in the property grid's row of the named property.</summary>
+        private static T Editor<T>(PropertyGrid grid, string name) where T : FrameworkElement
+        {
+            var rows = ((Grid)grid.FindName("LayoutGrid")).Children.OfType<FrameworkElement>().ToArray();
+            int row = Grid.GetRow(rows.OfType<PropertyLabel>().Single(l => l.Text == name));
+            var value = rows.Single(e => Grid.GetRow(e) == row && Grid.GetColumn(e) == 2);
+            var cell = value as PropertyValue ?? ((Grid)value).Children.OfType<PropertyValue>().Single(); // several objects: with an edit button
+            return ((Grid)cell.Content).Children.OfType<T>().Single();
+        }
+
         private static T AddControl<T>(ViewNode view, string name) where T : ViewControl
         {
             Ui.Run(() =>
@@ -248,7 +325,7 @@ namespace go1984Silverlight.Tests
         }
 
         [Fact]
-        public void ButtonRunsTheNamedCommandAndImagesAndTheBackgroundGoUpToTheServer()
+        public void ButtonRunsTheNamedCommandAndImagesAndTheBackgroundGoUpToTheServerAndTheBackgroundComesBackAfterARestart()
         {
             var stand = host.NewStandIn();
             var server = host.Start(stand);
@@ -294,11 +371,28 @@ namespace go1984Silverlight.Tests
                 Assert.True(ServerTests.Wait(() => stand.Images.ContainsKey("Resources/DayViewImages/Night.jpg"), 5));
                 Assert.Equal(back.Bytes, stand.Images["Resources/DayViewImages/Night.jpg"]);
                 Assert.Equal(("Night.jpg", 64), (view.BackgroundImageName, view.BackgroundImage.PixelWidth));
+                // The view's detail, with the view's stretch, and its own window show it.
+                Ui.Run(() => view.BackgroundStretch = Stretch.Fill);
+                var preview = (Image)Shown(view).FindName("PreviewImage");
+                Assert.Equal(((ImageSource)view.BackgroundImage, Stretch.Fill), (preview.Source, preview.Stretch));
+                Assert.Same(view.BackgroundImage, ((Image)((ViewWindow)view.Window.Content).FindName("PreviewImage")).Source);
             }
             finally
             {
                 Environment.SetEnvironmentVariable("SL_OPEN_FILE", null);
             }
+
+            // After a restart the loaded view downloads its saved background and shows it again.
+            bool exited = false;
+            Application.Current.Exit += (sender, e) => exited = true;
+            Ui.Run(() => Root.ExitCommand.Execute(null));
+            Assert.True(ServerTests.Wait(() => exited, 5));
+            host.Start(stand, false);
+            var loaded = Root.ViewsNode.Children.Single();
+            Assert.True(ServerTests.Wait(() => loaded.BackgroundImage != null, 5));
+            Assert.Contains(stand.Requests, r => r.Url.Contains("/servers/list/Resources/DayViewImages/Night.jpg.srslt"));
+            Assert.Equal(64, loaded.BackgroundImage.PixelWidth);
+            Assert.Same(loaded.BackgroundImage, ((Image)Shown(loaded).FindName("PreviewImage")).Source);
         }
 
         [Fact]
