@@ -46,7 +46,8 @@ namespace go1984Silverlight.Tests
             return ((Grid)App.MainPage.FindName("GridContents")).Children.OfType<T>().FirstOrDefault(d => d.Visibility == Visibility.Visible && d.DataContext == node);
         }
 
-        private static T Select<T>(NodeBase node) where T : NodeControlBase
+        /// <summary>Selects the node in the tree, as the user does, and returns the detail the main page then shows.</summary>
+        internal static T Select<T>(NodeBase node) where T : NodeControlBase
         {
             Ui.Run(() => node.ExpandAndSelect());
             Assert.True(ServerTests.Wait(() => Shown<T>(node) != null, 5), "detail of " + node.Text);

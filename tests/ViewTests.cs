@@ -225,22 +225,13 @@ namespace go1984Silverlight.Tests
             Assert.True(ServerTests.Wait(() => stand.Settings != null && stand.Settings.Contains("TextBlockViewControl") && !stand.Settings.Contains("PtzViewControl"), 5));
         }
 
-        /// <summary>The view's detail as the main page shows it when the view is selected in the tree.</summary>
-        private static ViewDetail Shown(ViewNode view)
-        {
-            Func<ViewDetail> shown = () => ((Grid)App.MainPage.FindName("GridContents")).Children.OfType<ViewDetail>().FirstOrDefault(d => d.Visibility == Visibility.Visible && d.DataContext == view);
-            Ui.Run(() => view.ExpandAndSelect());
-            Assert.True(ServerTests.Wait(() => shown() != null, 5));
-            return shown();
-        }
-
         [Fact]
         public void TheViewsPanelChoosesTheKindOfControlAndItsPropertyGridEditsTheSelectedControls()
         {
             var stand = host.NewStandIn();
             host.Start(stand);
             var view = Root.ViewsNode.Children.Single();
-            var detail = Shown(view);
+            var detail = ArchiveTests.Select<ViewDetail>(view);
 
             // The panel's list offers the tagged kinds; the picked one is what Add Control adds.
             var kinds = (ComboBox)detail.FindName("ViewControlComboBox");
@@ -373,7 +364,7 @@ namespace go1984Silverlight.Tests
                 Assert.Equal(("Night.jpg", 64), (view.BackgroundImageName, view.BackgroundImage.PixelWidth));
                 // The view's detail, with the view's stretch, and its own window show it.
                 Ui.Run(() => view.BackgroundStretch = Stretch.Fill);
-                var preview = (Image)Shown(view).FindName("PreviewImage");
+                var preview = (Image)ArchiveTests.Select<ViewDetail>(view).FindName("PreviewImage");
                 Assert.Equal(((ImageSource)view.BackgroundImage, Stretch.Fill), (preview.Source, preview.Stretch));
                 Assert.Same(view.BackgroundImage, ((Image)((ViewWindow)view.Window.Content).FindName("PreviewImage")).Source);
             }
@@ -392,7 +383,7 @@ namespace go1984Silverlight.Tests
             Assert.True(ServerTests.Wait(() => loaded.BackgroundImage != null, 5));
             Assert.Contains(stand.Requests, r => r.Url.Contains("/servers/list/Resources/DayViewImages/Night.jpg.srslt"));
             Assert.Equal(64, loaded.BackgroundImage.PixelWidth);
-            Assert.Same(loaded.BackgroundImage, ((Image)Shown(loaded).FindName("PreviewImage")).Source);
+            Assert.Same(loaded.BackgroundImage, ((Image)ArchiveTests.Select<ViewDetail>(loaded).FindName("PreviewImage")).Source);
         }
 
         [Fact]
