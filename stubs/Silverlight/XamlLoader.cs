@@ -335,7 +335,10 @@ namespace System.Windows.Markup
                 else if (key == "ElementName") binding.ElementName = value;
                 else if (key == "ConverterParameter") binding.ConverterParameter = value;
                 else if (key == "Converter" && value.StartsWith("{StaticResource "))
-                    binding.Converter = context.Resources.Where(r => r != null && r.Contains(value.Substring(16).Trim())).Select(r => r[value.Substring(16).Trim()]).LastOrDefault() as System.Windows.Data.IValueConverter;
+                {
+                    string resource = value.Substring("{StaticResource ".Length).Trim();
+                    binding.Converter = context.Resources.Where(r => r != null && r.Contains(resource)).Select(r => r[resource]).LastOrDefault() as System.Windows.Data.IValueConverter;
+                }
             }
             return binding;
         }
