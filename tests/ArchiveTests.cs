@@ -54,6 +54,9 @@ namespace go1984Silverlight.Tests
             return Shown<T>(node);
         }
 
+        /// <summary>The picture of a thumbnail.</summary>
+        private static Image Picture(ThumbControl thumb) => ((Grid)thumb.Content).Children.OfType<Image>().Single();
+
         /// <summary>The shown frame's time and position, from the scene's text ("dd.MM.yyyy HH:mm:ss:fff; n / N images").</summary>
         private static (DateTime Time, int Position) Frame(Scene scene)
         {
@@ -114,6 +117,7 @@ namespace go1984Silverlight.Tests
             Assert.Equal(shownDay.Scenes, container.ItemsSource.Cast<Scene>());
             var thumbs = Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(container)).Select(i => VisualTreeHelper.GetChild(container, i)).Cast<ThumbControl>().ToList();
             Assert.Equal(shownDay.Scenes, thumbs.Select(t => t.DataContext));
+            Assert.True(ServerTests.Wait(() => thumbs.All(t => Picture(t).Source == ((Scene)t.DataContext).Bitmap && Picture(t).Source != null), 5), "each thumbnail shows its scene");
 
             // A click on a thumbnail plays its scene (the stand-in's frames of it); a double click selects the scene in the tree and plays it.
             Ui.Run(() => thumbs[1].RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(5, 5))));
@@ -148,6 +152,40 @@ namespace go1984Silverlight.Tests
             Assert.Empty(made.Scenes);
         }
 
+        /// <summary>Selects the scene's month and moves the mouse over the scene's time in its day's row.</summary>
+        private static (MonthDetail Detail, DayControl Row) Hover(CameraNode camera, Scene scene)
+        {
+            var month = camera.Children.Single(m => m.Children.Any(d => d.Scenes.Contains(scene)));
+            var monthDetail = Select<MonthDetail>(month);
+            var row = ((Grid)((MonthControl)monthDetail.FindName("Month")).FindName("grdDaysWrapper")).Children.OfType<DayControl>().ElementAt(scene.StartTime.Day - 1);
+            var bar = (Grid)row.FindName("LayoutGrid");
+            Ui.Run(() =>
+            {
+                bar.Width = 2400; // 100 per hour
+                bar.RaiseMouseMove(new MouseEventArgs(new Point(scene.StartTime.TimeOfDay.TotalHours * 100 + 1, 5)));
+            });
+            Assert.Same(scene, month.HoveredScene);
+            return (monthDetail, row);
+        }
+
+        [Fact]
+        public void TheMonthsThumbShowsTheHoveredSceneAndTheMouseOverItMovesThroughItsFrames()
+        {
+            var stand = host.NewStandIn();
+            var camera = ServerTests.Camera(host.Start(stand), "Entrance");
+            Assert.True(ServerTests.Wait(() => camera.Scenes.Count == stand.FindCamera("Entrance").Scenes.Count, 5));
+            var scene = camera.Scenes[1];
+            var thumb = (ThumbControl)Hover(camera, scene).Detail.FindName("Thumb");
+            Assert.Same(scene, thumb.DataContext);
+            Assert.True(ServerTests.Wait(() => Frame(scene).Position == scene.Count / 2 && Picture(thumb).Source == scene.Bitmap, 5), "the middle frame");
+            Ui.Run(() =>
+            {
+                Picture(thumb).Width = 100;
+                Picture(thumb).RaiseMouseMove(new MouseEventArgs(new Point(10, 5)));
+            });
+            Assert.True(ServerTests.Wait(() => Frame(scene).Position == (int)Math.Round(scene.Count / 10.0) && Picture(thumb).Source == scene.Bitmap, 5), "the frame under the mouse");
+        }
+
         [Fact]
         public void ASceneHoveredInItsMonthLoadsItsInfoADoubleClickPlaysItItsDetailFollowsAndItPausesAndGoesToTheNextAndPreviousScene()
         {
@@ -159,16 +197,7 @@ namespace go1984Silverlight.Tests
             var recorded = stand.FindCamera("Entrance").Scenes.Single(s => s.Start == scene.StartTime);
 
             // The mouse over the scene's time in its day's row: the scene's info and its middle frame are loaded.
-            var month = camera.Children.Single(m => m.Children.Any(d => d.Scenes.Contains(scene)));
-            var monthDetail = Select<MonthDetail>(month);
-            var row = ((Grid)((MonthControl)monthDetail.FindName("Month")).FindName("grdDaysWrapper")).Children.OfType<DayControl>().ElementAt(scene.StartTime.Day - 1);
-            var bar = (Grid)row.FindName("LayoutGrid");
-            Ui.Run(() =>
-            {
-                bar.Width = 2400; // 100 per hour
-                bar.RaiseMouseMove(new MouseEventArgs(new Point(scene.StartTime.TimeOfDay.TotalHours * 100 + 1, 5)));
-            });
-            Assert.Same(scene, month.HoveredScene);
+            var (monthDetail, row) = Hover(camera, scene);
             Assert.True(ServerTests.Wait(() => Frame(scene).Position == recorded.ImageCount / 2, 5));
             Assert.Equal(recorded.ImageCount, scene.Count);
             Assert.Equal(TimeSpan.FromSeconds(Math.Ceiling((recorded.End - recorded.Start).TotalSeconds)), scene.Duration);
@@ -190,6 +219,8 @@ namespace go1984Silverlight.Tests
             Assert.True(Root.PlayManager.Playing);
             Assert.True(ServerTests.Wait(() => Frame(scene).Position == 0, 5), "from the first frame");
             Assert.True(ServerTests.Wait(() => Frame(scene).Position >= 2, 5), "playing");
+            var zoomGrid = ((Grid)Shown<SceneDetail>(node).Content).Children.OfType<ZoomGrid>().Single();
+            Assert.Same(scene.Bitmap, zoomGrid.Children.OfType<Image>().Single().Source); // the frame being played
             var selected = (Path)((SceneProgressControl)Shown<SceneDetail>(node).FindName("SceneProgress")).FindName("TransformedPath");
             Assert.Equal((double)Frame(scene).Position / scene.Count, ((PathGeometry)selected.Data).Figures[0].StartPoint.X, 6);
 

@@ -7,11 +7,14 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
+using System.Windows.Input;
+using System.Windows.Media;
 using System.Windows.Media.Imaging;
 using go1984Silverlight.Dialogs;
 using go1984Silverlight.ViewModels;
 using go1984Silverlight.ViewModels.Tree;
 using go1984Silverlight.ViewModels.Tree.Servers.Server;
+using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras;
 using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera;
 using go1984Silverlight.ViewModels.Tree.Servers.Server.Events;
 using go1984Silverlight.ViewModels.Tree.Views.View.ViewControls;
@@ -314,6 +317,61 @@ namespace go1984Silverlight.Tests
             int answers = stand.LiveAnswerCount;
             Ui.Pump(1500);
             Assert.Equal(answers, stand.LiveAnswerCount);
+        }
+
+        [Fact]
+        public void TheCameraDetailShowsTheCamerasLiveFrame()
+        {
+            var stand = NewStandIn();
+            var entrance = Camera(Start(stand), "Entrance");
+            var image = (Image)ArchiveTests.Select<CameraDetail>(entrance).FindName("image");
+            Assert.True(Wait(() => entrance.FullBitmap != null && entrance.FullBitmap.PixelWidth == 320)); // a frame of the stream
+            Assert.Same(entrance.FullBitmap, image.Source);
+        }
+
+        [Fact]
+        public void TheCameraTreeItemShowsTheCamerasThumbnail()
+        {
+            var stand = NewStandIn();
+            var entrance = Camera(Start(stand), "Entrance");
+            var icon = (Image)((CameraTreeItem)entrance.CustomTreeItemControl).FindName("Icon");
+            Assert.True(Wait(() => entrance.ModelBitmap != null && icon.Source == entrance.ModelBitmap));
+        }
+
+        [Fact]
+        public void TheCamerasDetailShowsEachCamerasThumbnailDimmedWithoutMotionLitByTheMouseAndADoubleClickShowsItsMonthsAnew()
+        {
+            var stand = NewStandIn();
+            var server = Start(stand);
+            var detail = ArchiveTests.Select<CamerasDetail>(server.Cameras);
+            var items = (ItemsControl)detail.FindName("MonthContentPresenter");
+            var images = Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(items)).Select(i => (Image)VisualTreeHelper.GetChild(items, i)).ToList();
+            Assert.Equal(server.Cameras.Children, images.Select(i => i.DataContext));
+            Assert.True(Wait(() => images.All(i => i.Source == ((CameraNode)i.DataContext).ModelBitmap) && images[0].Source != null));
+
+            // No motion on the yard: its image dims, the mouse entering it lights it up, and it dims again.
+            var yard = images[1];
+            var camera = (CameraNode)yard.DataContext;
+            Assert.True(Wait(() => yard.Opacity < 1));
+            Assert.Equal(camera.MotionOpacity, yard.Opacity);
+            Ui.Run(() => detail.RaiseMouseEnter(new MouseEventArgs(new Point(5, 5)) { OriginalSource = yard }));
+            Assert.Equal(1.0, yard.Opacity);
+            Assert.True(Wait(() => yard.Opacity < 1));
+
+            // A double click on it shows its months anew.
+            Assert.True(Wait(() => camera.Children.Count > 0));
+            var refreshed = new List<object>();
+            foreach (var month in camera.Children)
+                month.Refresh += (sender, e) => refreshed.Add(sender);
+            Ui.Run(() =>
+            {
+                for (int click = 0; click < 2; click++)
+                {
+                    yard.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(5, 5)));
+                    yard.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(new Point(5, 5)));
+                }
+            });
+            Assert.Equal(camera.Children, refreshed);
         }
 
         [Fact]

@@ -282,6 +282,39 @@ namespace go1984Silverlight.Tests
             Assert.Equal(new[] { "Gate 2", "Gate 2" }, both.Select(t => t.Text));
         }
 
+        [Fact]
+        public void WithNothingSelectedThePanelEditsTheViewsTitleAndBackgroundWhoseOpacityAndVisibilityThePreviewsFollow()
+        {
+            var stand = host.NewStandIn();
+            host.Start(stand);
+            var view = Root.ViewsNode.Children.Single();
+            var detail = ArchiveTests.Select<ViewDetail>(view);
+            var grid = (PropertyGrid)detail.FindName("PropertyGrid");
+            var previews = new[] { (Image)detail.FindName("PreviewImage"), (Image)((ViewWindow)view.Window.Content).FindName("PreviewImage") };
+            Assert.Empty(view.AdornableContainer.SelectedObjects);
+            try
+            {
+                PickedFile(stand, "Night.jpg");
+                Ui.Run(() =>
+                {
+                    Editor<TextBox>(grid, "ViewNodeTitleRemanentProperty").Text = "Lobby";
+                    Editor<PropertyEditorButton>(grid, "ViewNodeBackgroundImageNameRemanentProperty").RaiseClick(); // its upload dialog
+                    Editor<TextBox>(grid, "BackgroundOpacity").Text = "0.5";
+                });
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("SL_OPEN_FILE", null);
+            }
+            Assert.Equal(("Lobby", "Night.jpg"), (view.Title, view.BackgroundImageName));
+            Assert.True(ServerTests.Wait(() => stand.Images.ContainsKey("Resources/DayViewImages/Night.jpg"), 5));
+            Assert.All(previews, preview => Assert.Equal(((ImageSource)view.BackgroundImage, 0.5, Visibility.Visible), (preview.Source, preview.Opacity, preview.Visibility)));
+
+            // Turned off, the background hides.
+            Ui.Run(() => Editor<CheckBox>(grid, "BackgroundVisible").IsChecked = false);
+            Assert.All(previews, preview => Assert.Equal(Visibility.Collapsed, preview.Visibility));
+        }
+
         /// <summary>The editor in the property grid's row of the named property.</summary>
         private static T Editor<T>(PropertyGrid grid, string name) where T : FrameworkElement
         {

@@ -1,5 +1,6 @@
 // Stand-in for Silverlight 5's System.Windows.Data: a binding reads its Path from its Source,
-// the element named by ElementName or the inherited DataContext, follows INotifyPropertyChanged
+// the element named by ElementName or the inherited DataContext (the parent's, for a binding of
+// DataContext itself), follows INotifyPropertyChanged
 // (and dependency property changes) along the path, and a TwoWay one writes the target's changes
 // back. A step may index a list ("Days[3]"). Errors leave the target (or, written back, the source)
 // as it is, as Silverlight's silent binding errors do.
@@ -87,7 +88,12 @@ namespace System.Windows.Data
                 var element = target as FrameworkElement;
                 if (element == null)
                     return null;
-                return ParentBinding.ElementName != null ? element.FindName(ParentBinding.ElementName) : element.DataContext;
+                if (ParentBinding.ElementName != null)
+                    return element.FindName(ParentBinding.ElementName);
+                // A binding of the DataContext itself reads the parent's, as in Silverlight.
+                if (property == FrameworkElement.DataContextProperty)
+                    element = element.Parent as FrameworkElement;
+                return element == null ? null : element.DataContext;
             }
         }
 
