@@ -115,7 +115,7 @@ namespace go1984Silverlight.Tests
             Assert.Equal(recorded.Count(s => s.Start.Date == shownDay.DayDate), shownDay.Children.Count);
             var container = (ItemsControl)dayDetail.FindName("ViewContainer");
             Assert.Equal(shownDay.Scenes, container.ItemsSource.Cast<Scene>());
-            var thumbs = Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(container)).Select(i => VisualTreeHelper.GetChild(container, i)).Cast<ThumbControl>().ToList();
+            var thumbs = ServerTests.Items<ThumbControl>(container);
             Assert.Equal(shownDay.Scenes, thumbs.Select(t => t.DataContext));
             Assert.True(ServerTests.Wait(() => thumbs.All(t => Picture(t).Source == ((Scene)t.DataContext).Bitmap && Picture(t).Source != null), 5), "each thumbnail shows its scene");
 
@@ -123,14 +123,7 @@ namespace go1984Silverlight.Tests
             Ui.Run(() => thumbs[1].RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(5, 5))));
             var clicked = Playing(shownDay.Scenes[1]).Scene;
             Assert.True(ServerTests.Wait(() => Frame(clicked).Time == recorded.Single(s => s.Start == clicked.StartTime).FrameTime(0), 5));
-            Ui.Run(() =>
-            {
-                for (int click = 0; click < 2; click++)
-                {
-                    thumbs[2].RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(5, 5)));
-                    thumbs[2].RaiseMouseLeftButtonUp(new MouseButtonEventArgs(new Point(5, 5)));
-                }
-            });
+            ServerTests.DoubleClick(thumbs[2], new Point(5, 5));
             var doubleClicked = Playing(shownDay.Scenes[2]);
             Assert.Same(doubleClicked, Root.TreeView.SelectedItem);
             Assert.True(Root.PlayManager.Playing);
@@ -207,14 +200,7 @@ namespace go1984Silverlight.Tests
 
             // A double click plays it: its detail is shown and its progress follows the frames.
             var grid = (ZoomGrid)monthDetail.FindName("Grid");
-            Ui.Run(() =>
-            {
-                for (int click = 0; click < 2; click++)
-                {
-                    grid.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(10, 10)));
-                    grid.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(new Point(10, 10)));
-                }
-            });
+            ServerTests.DoubleClick(grid, new Point(10, 10));
             var node = Playing(scene);
             Assert.True(Root.PlayManager.Playing);
             Assert.True(ServerTests.Wait(() => Frame(scene).Position == 0, 5), "from the first frame");

@@ -106,6 +106,25 @@ namespace go1984Silverlight.Tests
             return Global.Instance.OverlayGrid.Children.OfType<Grid>().LastOrDefault(g => g.Children.OfType<T>().Any());
         }
 
+        /// <summary>The elements an items control built for its items.</summary>
+        internal static List<T> Items<T>(ItemsControl items)
+        {
+            return Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(items)).Select(i => VisualTreeHelper.GetChild(items, i)).Cast<T>().ToList();
+        }
+
+        /// <summary>Two clicks of the left button at the point, as the user's double click.</summary>
+        internal static void DoubleClick(UIElement element, Point at)
+        {
+            Ui.Run(() =>
+            {
+                for (int click = 0; click < 2; click++)
+                {
+                    element.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(at));
+                    element.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(at));
+                }
+            });
+        }
+
         internal static CameraNode Camera(ServerNode server, string name)
         {
             return server.Cameras.Children.Single(c => c.Text == name);
@@ -345,7 +364,7 @@ namespace go1984Silverlight.Tests
             var server = Start(stand);
             var detail = ArchiveTests.Select<CamerasDetail>(server.Cameras);
             var items = (ItemsControl)detail.FindName("MonthContentPresenter");
-            var images = Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(items)).Select(i => (Image)VisualTreeHelper.GetChild(items, i)).ToList();
+            var images = Items<Image>(items);
             Assert.Equal(server.Cameras.Children, images.Select(i => i.DataContext));
             Assert.True(Wait(() => images.All(i => i.Source == ((CameraNode)i.DataContext).ModelBitmap) && images[0].Source != null));
 
@@ -363,14 +382,7 @@ namespace go1984Silverlight.Tests
             var refreshed = new List<object>();
             foreach (var month in camera.Children)
                 month.Refresh += (sender, e) => refreshed.Add(sender);
-            Ui.Run(() =>
-            {
-                for (int click = 0; click < 2; click++)
-                {
-                    yard.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(5, 5)));
-                    yard.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(new Point(5, 5)));
-                }
-            });
+            DoubleClick(yard, new Point(5, 5));
             Assert.Equal(camera.Children, refreshed);
         }
 
