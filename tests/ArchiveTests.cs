@@ -329,8 +329,10 @@ namespace go1984Silverlight.Tests
                 Assert.DoesNotContain(stand.Requests, r => r.Route == "avi");
 
                 // The shown frame: the stand-in's JPEG of it, as received.
+                // Both from the scene detail's context menu.
+                var picture = ServerTests.Below(Shown<SceneDetail>(node)).OfType<Image>().Single(i => i.Source == scene.Bitmap);
                 Environment.SetEnvironmentVariable("SL_SAVE_FILE", jpeg);
-                Ui.Run(() => node.SaveImageCommand.Execute(null));
+                Ui.Run(() => ServerTests.Menu(picture, node.SaveImageCommand).RaiseClick());
                 var frame = FrameMaker.Make(stand.FindCamera("Entrance"), recorded.FrameTime(0), stand.Options.FrameWidth, stand.Options.FrameHeight, server.Quality);
                 byte[] saved = null;
                 Assert.True(ServerTests.Wait(() => (saved = Saved(jpeg)) != null && saved.Length == frame.Length, 5));
@@ -338,7 +340,7 @@ namespace go1984Silverlight.Tests
 
                 // The scene: the stand-in's AVI of it.
                 Environment.SetEnvironmentVariable("SL_SAVE_FILE", avi);
-                Ui.Run(() => node.SaveAviCommand.Execute(null));
+                Ui.Run(() => ServerTests.Menu(picture, node.SaveAviCommand).RaiseClick());
                 Assert.False(node.SaveAviCommand.CanExecute(null)); // while it downloads
                 Assert.True(ServerTests.Wait(() => node.SaveAviCommand.CanExecute(null), 10));
                 var frames = Enumerable.Range(0, recorded.ImageCount).Select(i => FrameMaker.Make(stand.FindCamera("Entrance"), recorded.FrameTime(i), stand.Options.FrameWidth, stand.Options.FrameHeight)).ToList();

@@ -82,9 +82,10 @@ namespace go1984Silverlight.Tests
             return Model.Instance.Root;
         }
 
+        /// <summary>The item of the root's menu, from its tree item.</summary>
         private static MenuItem Menu(Go1984Node root, ICommand command)
         {
-            return root.MenuItems.Single(m => m.Command == command);
+            return ServerTests.Menu(ServerTests.Name(ServerTests.TreeItem(root.TreeView, root)), command);
         }
 
         /// <summary>The text of the message dialog shown, after which its OK is clicked; null when none is shown.</summary>

@@ -112,6 +112,41 @@ namespace go1984Silverlight.Tests
             return Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(items)).Select(i => VisualTreeHelper.GetChild(items, i)).Cast<T>().ToList();
         }
 
+        /// <summary>The element and all those below it.</summary>
+        internal static IEnumerable<DependencyObject> Below(DependencyObject element)
+        {
+            return new[] { element }.Concat(Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(element)).SelectMany(i => Below(VisualTreeHelper.GetChild(element, i))));
+        }
+
+        /// <summary>The items a tree, or an item of it, shows under it.</summary>
+        internal static List<TreeViewItem> TreeItems(ItemsControl items)
+        {
+            return Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(items)).Select(i => VisualTreeHelper.GetChild(items, i)).OfType<TreeViewItem>().ToList();
+        }
+
+        /// <summary>The name a tree item shows: the first text of the element its template made.</summary>
+        internal static TextBlock Name(TreeViewItem item)
+        {
+            return Below(VisualTreeHelper.GetChild(item, 0)).OfType<TextBlock>().First();
+        }
+
+        /// <summary>The tree's item of the node, found as the user finds it: by name, from the top down to the node.</summary>
+        internal static TreeViewItem TreeItem(TreeView tree, ViewModels.NodeBase.NodeBase node)
+        {
+            ItemsControl item = tree;
+            foreach (var step in node.AncestorsToRoot.Reverse())
+                item = TreeItems(item).Single(i => Name(i).Text == step.Text);
+            return (TreeViewItem)item;
+        }
+
+        /// <summary>The menu a right click on the element opens: the context menu of the element or of the nearest one above it.</summary>
+        internal static MenuItem Menu(FrameworkElement element, ICommand command)
+        {
+            while (ContextMenuService.GetContextMenu(element) == null)
+                element = (FrameworkElement)element.Parent;
+            return Items<MenuItem>(ContextMenuService.GetContextMenu(element)).Single(m => m.Command == command);
+        }
+
         /// <summary>Two clicks of the left button at the point, as the user's double click.</summary>
         internal static void DoubleClick(UIElement element, Point at)
         {
@@ -132,7 +167,7 @@ namespace go1984Silverlight.Tests
 
         /// <summary>
         /// Answers a view control's camera dialog (its camera's "..." button) as the user does: the tree lists
-        /// the server's cameras under it; selects the named one and presses the button. Returns the camera
+        /// the server's cameras by name under it; clicks the named one and presses the button. Returns the camera
         /// selected when the dialog opened.
         /// </summary>
         internal static CameraNode PickCamera(RemanentProperty<string> cameraID, string camera, string button = "Ok")
@@ -141,15 +176,13 @@ namespace go1984Silverlight.Tests
             Ui.Run(() => { shown = cameraID.PropertyDialog(); });
             var box = Overlay<CameraSelectorUserControl>();
             var tree = (TreeView)box.Children.OfType<CameraSelectorUserControl>().Single().FindName("CameraTree");
-            Func<IEnumerable, IEnumerable<ViewModels.NodeBase.NodeBase>> unfolded = null;
-            unfolded = items => items.Cast<ViewModels.NodeBase.NodeBase>().SelectMany(n => new[] { n }.Concat(unfolded(n.ChildrenAndFolders)));
-            var cameras = unfolded(unfolded(tree.ItemsSource).OfType<ServerNode>().Single().ChildrenAndFolders).OfType<CameraNode>().ToArray();
-            Assert.Equal(new[] { "Entrance", "Yard PTZ", "Garage", "Storage" }, cameras.Select(c => c.Text));
+            var cameras = TreeItems(TreeItem(tree, Model.Instance.Root.ServersNode.Children.Single().Cameras));
+            Assert.Equal(new[] { "Entrance", "Yard PTZ", "Garage", "Storage" }, cameras.Select(i => Name(i).Text));
             Assert.True(Wait(() => tree.SelectedItem != null, 5));
             var opened = (CameraNode)tree.SelectedItem;
             Ui.Run(() =>
             {
-                TreeViewExtensions.SelectItem(tree, cameras.Single(c => c.Text == camera));
+                Name(cameras.Single(i => Name(i).Text == camera)).RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(1, 1)));
                 ((Button)box.FindName(button)).RaiseClick();
             });
             Ui.Run(() => shown);
@@ -205,7 +238,7 @@ namespace go1984Silverlight.Tests
             // quality too), OK takes them.
             foreach (var button in new[] { "Cancel", "Ok" })
             {
-                Ui.Run(() => added.MenuItems.Single(m => m.Command == added.EditCommand).Command.Execute(null));
+                Ui.Run(() => Menu(Name(TreeItem(root.TreeView, added)), added.EditCommand).RaiseClick());
                 dialog = Overlay<ServerPropertiesDialog>();
                 fields = dialog.Children.OfType<ServerPropertiesDialog>().Single();
                 Assert.Equal(("Second", gateway.Port.ToString(), 100.0), (((TextBox)fields.FindName("AllCheckBox")).Text, ((TextBox)fields.FindName("DescriptionTextBox")).Text, ((Slider)fields.FindName("RecordCheckBox")).Value));
@@ -241,7 +274,7 @@ namespace go1984Silverlight.Tests
             Assert.True(Wait(() => server.ImageSource == Icon("server_connected_16.png")), "icon server_connected_16.png");
             Assert.Single(stand.Sessions);
 
-            Ui.Run(() => server.DisconnectCommand.Execute(null));
+            Ui.Run(() => Menu(Name(TreeItem(root.TreeView, server)), server.DisconnectCommand).RaiseClick()); // the server's tree item's menu
             Assert.True(Wait(() => server.ConnectionState == ConnectionState.Disconnected && stand.Sessions.Count == 0));
             Assert.Empty(server.Cameras.Children);
             Assert.True(Wait(() => server.ImageSource == Icon("server_offline_16.png")), "icon server_offline_16.png");
@@ -346,14 +379,27 @@ namespace go1984Silverlight.Tests
             var image = (Image)ArchiveTests.Select<CameraDetail>(entrance).FindName("image");
             Assert.True(Wait(() => entrance.FullBitmap != null && entrance.FullBitmap.PixelWidth == 320)); // a frame of the stream
             Assert.Same(entrance.FullBitmap, image.Source);
+            // The image's context menu stretches it to fill.
+            Ui.Run(() => Menu(image, entrance.StretchUniformToFillCommand).RaiseClick());
+            Assert.Equal(Stretch.UniformToFill, entrance.Stretch);
         }
 
         [Fact]
-        public void TheCameraTreeItemShowsTheCamerasThumbnail()
+        public void TheTreeShowsTheNodesByNameNestedDownToADaysScenesAndACamerasItemShowsItsThumbnail()
         {
             var stand = NewStandIn();
             var entrance = Camera(Start(stand), "Entrance");
-            var icon = (Image)((CameraTreeItem)entrance.CustomTreeItemControl).FindName("Icon");
+            Assert.True(Wait(() => entrance.Children.Count > 0 && entrance.Children[0].Children.Count > 0));
+            var day = entrance.Children[0].Children[0];
+
+            // A click on the day's name selects it, and its scenes come under it; each item from the top down lists its node's children.
+            Ui.Run(() => Name(TreeItem(root.TreeView, day)).RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(1, 1))));
+            Assert.True(Wait(() => day.Children.Count > 0 && TreeItems(TreeItem(root.TreeView, day)).Count == day.Children.Count, 5));
+            Assert.Equal(new[] { root.Text }, TreeItems(root.TreeView).Select(i => Name(i).Text));
+            foreach (var node in day.AncestorsToRoot)
+                Assert.Equal(node.ChildrenAndFolders.Select(c => c.Text), TreeItems(TreeItem(root.TreeView, node)).Select(i => Name(i).Text));
+
+            var icon = (Image)Below(VisualTreeHelper.GetChild(TreeItem(root.TreeView, entrance), 0)).OfType<CameraTreeItem>().Single().FindName("Icon");
             Assert.True(Wait(() => entrance.ModelBitmap != null && icon.Source == entrance.ModelBitmap));
         }
 

@@ -114,9 +114,9 @@ namespace go1984Silverlight.Tests
             var gate = AddView(folder, "Gate");
             Assert.Same(folder, gate.MasterParent);
 
-            // Delete, from the view's menu; the gateway keeps what is left.
+            // Delete, from the menu of the view's tree item; the gateway keeps what is left.
             var delete = yard.MenuItems.Single(m => (string)m.Header == "Delete Selected Item").Command;
-            Ui.Run(() => delete.Execute(null));
+            Ui.Run(() => ServerTests.Menu(ServerTests.Name(ServerTests.TreeItem(Root.TreeView, yard)), delete).RaiseClick());
             Assert.Equal(new[] { "New View" }, views.Children.Select(v => v.Text));
             Assert.True(ServerTests.Wait(() => stand.Settings != null && stand.Settings.Contains("text=\"Gate\"") && !stand.Settings.Contains("text=\"Yard\""), 5));
         }
@@ -201,13 +201,12 @@ namespace go1984Silverlight.Tests
             }
             Assert.Equal(added.Take(4), view.AdornableContainer.AdornedControls);
 
-            // Align left and to the widest through the controls' context menu, then move one by its centre handle.
-            var menu = view.AdornableContainer.ControlContextMenuItems;
+            // Align left and to the widest through the edit area's context menu, then move one by its centre handle.
             Ui.Run(() =>
             {
-                menu.Single(m => m.Command == view.AdornableContainer.ArrangeLeftCommand).RaiseClick();
+                ServerTests.Menu(area, view.AdornableContainer.ArrangeLeftCommand).RaiseClick();
                 added[1].Width = 200;
-                menu.Single(m => m.Command == view.AdornableContainer.ArrangeWidthMaxCommand).RaiseClick();
+                ServerTests.Menu(area, view.AdornableContainer.ArrangeWidthMaxCommand).RaiseClick();
             });
             Assert.Equal(new[] { (10d, 200d), (10d, 200d), (10d, 200d), (10d, 200d), (50d, 160d) }, added.Take(5).Select(a => (a.Left, a.Width)));
             Ui.Run(() =>
@@ -355,10 +354,14 @@ namespace go1984Silverlight.Tests
             var server = host.Start(stand);
             var view = Root.ViewsNode.Children.Single();
 
-            // Button: its command property's dialog lists the public commands; the user picks the server's Disconnect.
+            // Button: its command property's dialog shows the model's tree by name and lists the public commands; the user picks
+            // the server's Disconnect.
             var button = AddControl<ButtonViewControl>(view, "Button");
             Ui.Run(() => { button.DelegateCommandPathRemanentProperty.PropertyDialog(); });
             var box = ServerTests.Overlay<DelegateCommandSelectorControl>();
+            var serverItem = ServerTests.TreeItem((TreeView)box.Children.OfType<DelegateCommandSelectorControl>().Single().FindName("CameraTreeViewControl"), server);
+            Assert.IsType<UserControls.DelegateCommandSelectorTreeItemControl>(VisualTreeHelper.GetChild(serverItem, 0));
+            Assert.Equal(server.ChildrenAndFolders.Select(n => n.Text), ServerTests.TreeItems(serverItem).Select(i => ServerTests.Name(i).Text));
             Ui.Run(() =>
             {
                 var commands = (ListBox)box.Children.OfType<DelegateCommandSelectorControl>().Single().FindName("CameraSelectedListBox");
@@ -538,20 +541,21 @@ namespace go1984Silverlight.Tests
             Assert.Equal(("ViewControl", Global.Instance.Version, "ViewNode"), (copied.Name.LocalName, (string)copied.Attribute("Type"), (string)copied.Attribute("NodeName")));
             var element = copied.Element("ViewNode");
             Assert.Equal(("New View", 4), ((string)element.Attribute("text"), element.Descendants("Item").Count(i => (string)i.Attribute("ContentType") == "CameraViewControl")));
-            // A copied view is no set of controls: the views' paste refuses it.
+            // A copied view is no set of controls: the paste of the view's edit area (its detail's context menu) refuses it.
             var second = AddView(Root.ViewsNode, "Second");
             int shown = MessageBox.Shown.Count;
-            var paste = second.AdornableContainer.ContextMenuItems.Single(m => m.Command == second.AdornableContainer.PasteCommand);
-            Ui.Run(() => paste.RaiseClick());
+            var area = (ZoomGrid)ArchiveTests.Select<ViewDetail>(second).FindName("ZoomArea");
+            Ui.Run(() => ServerTests.Menu(area, second.AdornableContainer.PasteCommand).RaiseClick());
             Assert.Equal("Kopiervorlage kann nicht in diesem Fenster eingefügt werden.", MessageBox.Shown.Skip(shown).Single());
-            // Controls copied from the controls' menu paste into the other view, selected.
-            var menu = view.AdornableContainer.ControlContextMenuItems;
+            // Controls copied from the first view's edit area paste into the other view, selected.
+            Assert.Same(area, ArchiveTests.Select<ViewDetail>(view).FindName("ZoomArea"));
             Ui.Run(() =>
             {
                 view.AdornableContainer.SelectAllCommand.Execute(null);
-                menu.Single(m => m.Command == view.AdornableContainer.CopyCommand).RaiseClick();
-                paste.RaiseClick();
+                ServerTests.Menu(area, view.AdornableContainer.CopyCommand).RaiseClick();
             });
+            ArchiveTests.Select<ViewDetail>(second);
+            Ui.Run(() => ServerTests.Menu(area, second.AdornableContainer.PasteCommand).RaiseClick());
             Assert.Equal(8, second.AdornableContainer.AdornableControls.Count());
             Assert.Equal(new[] { "1", "2", "3", "4" }, second.AdornableContainer.AdornedControls.Select(a => ((CameraViewControl)a.Content).CameraID));
 
@@ -569,12 +573,12 @@ namespace go1984Silverlight.Tests
             Assert.All(second.CameraViewControls, c => Assert.Same(second, c.ViewNode));
             Assert.False(second.ShowWindowCommand.CanExecute(null));
 
-            // Closing it; its Show Window command opens it again.
-            Ui.Run(() => second.CloseWindowCommand.Execute(null));
+            // Closing it from the window's context menu; a double click on the view's tree item opens it again.
+            Ui.Run(() => ServerTests.Menu((FrameworkElement)content.FindName("ZoomContainer"), second.CloseWindowCommand).RaiseClick());
             Assert.Null(second.Window);
             Assert.False(window.IsVisible);
             Assert.True(second.ShowWindowCommand.CanExecute(null));
-            Ui.Run(() => second.ShowWindowCommand.Execute(null));
+            ServerTests.DoubleClick(ServerTests.Name(ServerTests.TreeItem(Root.TreeView, second)), new Point(1, 1));
             Assert.True(second.Window.IsVisible);
         }
 

@@ -2,7 +2,8 @@
 // controls the project names): the controls' values, children and events are kept; a control's
 // default template (its Style in its assembly's Themes/generic.xaml) is built when it is loaded
 // or ApplyTemplate is called, so that GetTemplateChild finds the named parts; an ItemsControl
-// builds an element per item of its ItemsSource from its ItemTemplate. Nothing is laid out or drawn.
+// builds an element per item of its ItemsSource from its ItemTemplate (a TreeView a TreeViewItem, nested
+// through a HierarchicalDataTemplate; a menu takes its MenuItems as they are). Nothing is laid out or drawn.
 using System.Collections;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -360,6 +361,7 @@ namespace System.Windows.Controls
 
         private readonly ItemCollection items = new ItemCollection();
         private readonly List<DependencyObject> generated = new List<DependencyObject>();
+        private readonly List<object> generatedItems = new List<object>();
 
         public ItemCollection Items => items;
         public IEnumerable ItemsSource { get { return (IEnumerable)GetValue(ItemsSourceProperty); } set { SetValue(ItemsSourceProperty, value); } }
@@ -379,19 +381,45 @@ namespace System.Windows.Controls
             control.OnItemsChanged(d, null);
         }
 
-        /// <summary>One element per item of ItemsSource, built from ItemTemplate, the item its DataContext.</summary>
+        /// <summary>One element per item of ItemsSource: the item itself when it is its own container, else its container;
+        /// an item that was shown before keeps its element.</summary>
         private void OnItemsChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            generated.ForEach(Detach);
+            var elements = new List<DependencyObject>(generated);
+            var shown = new List<object>(generatedItems);
             generated.Clear();
-            if (ItemTemplate != null && ItemsSource != null)
+            generatedItems.Clear();
+            if (ItemsSource != null)
                 foreach (object item in ItemsSource)
                 {
-                    var element = (FrameworkElement)ItemTemplate.LoadContent();
-                    element.DataContext = item;
+                    int kept = shown.FindIndex(i => Equals(i, item));
+                    var element = kept >= 0 ? elements[kept] : IsItemItsOwnContainerOverride(item) ? (FrameworkElement)item : GetContainerForItem(item);
+                    if (element == null)
+                        continue;
+                    if (kept >= 0)
+                    {
+                        elements.RemoveAt(kept);
+                        shown.RemoveAt(kept);
+                    }
+                    else
+                        Attach(element, this);
                     generated.Add(element);
-                    Attach(element, this);
+                    generatedItems.Add(item);
                 }
+            elements.ForEach(Detach);
+        }
+
+        /// <summary>Stand-in: only a menu's items are their own containers.</summary>
+        protected virtual bool IsItemItsOwnContainerOverride(object item) => false;
+
+        /// <summary>Stand-in: the element built from ItemTemplate, the item its DataContext (none without a template).</summary>
+        internal virtual FrameworkElement GetContainerForItem(object item)
+        {
+            if (ItemTemplate == null)
+                return null;
+            var element = (FrameworkElement)ItemTemplate.LoadContent();
+            element.DataContext = item;
+            return element;
         }
     }
 
@@ -444,6 +472,46 @@ namespace System.Windows.Controls
             SelectedItemChanged?.Invoke(this, new RoutedPropertyChangedEventArgs<object>(old, item) { OriginalSource = this });
             return true;
         }
+
+        internal override FrameworkElement GetContainerForItem(object item) => new TreeViewItem(item, ItemTemplate);
+    }
+
+    /// <summary>
+    /// SDK's TreeViewItem: the container of an item, which is its DataContext. It shows the item through the
+    /// tree's template (applied after the DataContext is set); a HierarchicalDataTemplate's ItemsSource binding
+    /// gives its children, built the same way. Nothing is collapsed. A click selects its item in its tree.
+    /// </summary>
+    public class TreeViewItem : ItemsControl
+    {
+        private readonly FrameworkElement header;
+
+        internal TreeViewItem(object item, DataTemplate template)
+        {
+            DataContext = Header = item;
+            var hierarchical = template as HierarchicalDataTemplate;
+            if (hierarchical != null)
+            {
+                ItemTemplate = hierarchical.ItemTemplate ?? hierarchical;
+                if (hierarchical.ItemsSource != null)
+                    SetBinding(ItemsSourceProperty, hierarchical.ItemsSource);
+            }
+            if (template != null)
+                Attach(header = (FrameworkElement)template.LoadContent(), this);
+            MouseLeftButtonDown += (sender, e) =>
+            {
+                DependencyObject tree = Parent;
+                while (tree is FrameworkElement && !(tree is TreeView))
+                    tree = ((FrameworkElement)tree).Parent;
+                e.Handled = tree is TreeView && ((TreeView)tree).Select(Header);
+            };
+        }
+
+        public object Header { get; set; }
+
+        internal override IEnumerable<DependencyObject> LogicalChildren
+            => header == null ? base.LogicalChildren : new DependencyObject[] { header }.Concat(base.LogicalChildren);
+
+        internal override FrameworkElement GetContainerForItem(object item) => new TreeViewItem(item, ItemTemplate);
     }
 
     /// <summary>Toolkit's TreeViewExtensions: nothing is laid out, so every item counts as expanded.</summary>
@@ -549,15 +617,27 @@ namespace System.Windows.Controls
         }
     }
 
-    /// <summary>Toolkit's ContextMenu.</summary>
+    /// <summary>Toolkit's ContextMenu: it takes its owner's DataContext; a MenuItem is its own container.</summary>
     public class ContextMenu : ItemsControl
     {
         public bool IsOpen { get; set; }
+
+        protected override bool IsItemItsOwnContainerOverride(object item) => item is MenuItem;
     }
 
+    /// <summary>Toolkit's ContextMenuService: the element a menu is set on stands as its parent (though the menu is
+    /// none of its children), so the menu inherits its DataContext and is refreshed with it.</summary>
     public static class ContextMenuService
     {
-        public static readonly DependencyProperty ContextMenuProperty = DependencyProperty.RegisterAttached("ContextMenu", typeof(ContextMenu), typeof(ContextMenuService), null);
+        public static readonly DependencyProperty ContextMenuProperty = DependencyProperty.RegisterAttached("ContextMenu", typeof(ContextMenu), typeof(ContextMenuService), new PropertyMetadata(OnContextMenuChanged));
+
+        private static void OnContextMenuChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+        {
+            if (e.OldValue != null)
+                FrameworkElement.Detach((ContextMenu)e.OldValue);
+            if (e.NewValue != null)
+                FrameworkElement.Attach((ContextMenu)e.NewValue, d);
+        }
 
         public static ContextMenu GetContextMenu(DependencyObject element) => (ContextMenu)element.GetValue(ContextMenuProperty);
         public static void SetContextMenu(DependencyObject element, ContextMenu value) => element.SetValue(ContextMenuProperty, value);

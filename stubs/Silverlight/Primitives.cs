@@ -294,9 +294,16 @@ namespace System.Windows
             => Content == null ? null : Markup.XamlLoader.Create(Content, Assembly, names, templateBindings, Owner);
     }
 
-    public sealed class DataTemplate : FrameworkTemplate
+    public class DataTemplate : FrameworkTemplate
     {
         public DependencyObject LoadContent() => Build(new Dictionary<string, object>());
+    }
+
+    /// <summary>SDK's HierarchicalDataTemplate: a TreeViewItem built from it binds its children with ItemsSource.</summary>
+    public sealed class HierarchicalDataTemplate : DataTemplate
+    {
+        public Data.Binding ItemsSource { get; set; }
+        public DataTemplate ItemTemplate { get; set; }
     }
 }
 

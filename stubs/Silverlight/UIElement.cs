@@ -198,6 +198,7 @@ namespace System.Windows
         internal void RefreshTreeBindings()
         {
             RefreshBindings();
+            (GetValue(Controls.ContextMenuService.ContextMenuProperty) as FrameworkElement)?.RefreshTreeBindings();
             foreach (var child in LogicalChildren.ToList())
                 (child as FrameworkElement)?.RefreshTreeBindings();
         }

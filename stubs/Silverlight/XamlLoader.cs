@@ -3,7 +3,7 @@
 // FindName work. Known element types are created and their plain attributes set; an element
 // type the stand-in lacks becomes a placeholder FrameworkElement; {Binding} becomes a binding (its
 // Converter a {StaticResource}); other markup extensions (StaticResource, TemplateBinding) are kept as text, not evaluated; templates keep their XAML
-// and build a new tree each time they are applied.
+// (a HierarchicalDataTemplate its ItemsSource binding) and build a new tree each time they are applied.
 using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
@@ -132,9 +132,12 @@ namespace System.Windows.Markup
         {
             Type type = ResolveType(element, element.Name);
             object result;
-            if (type == typeof(ControlTemplate) || type == typeof(DataTemplate) || type == typeof(ItemsPanelTemplate))
+            if (type != null && typeof(FrameworkTemplate).IsAssignableFrom(type))
             {
                 var template = (FrameworkTemplate)Activator.CreateInstance(type);
+                string items = (string)element.Attribute("ItemsSource");
+                if (items != null && template is HierarchicalDataTemplate)
+                    ((HierarchicalDataTemplate)template).ItemsSource = ParseBinding(items, context);
                 template.Content = element.Elements().FirstOrDefault();
                 template.Assembly = context.Assembly;
                 template.Owner = context.Root;
@@ -183,7 +186,8 @@ namespace System.Windows.Markup
                         foreach (var group in values)
                             VisualStateManager.GetVisualStateGroups((FrameworkElement)target).Add(group);
                     else if (!AddTo(GetMember(target, member), values, sources) && values.Count == 1)
-                        SetMember(target, element, member, values[0], context);
+                        // an attached property (toolkit:ContextMenuService.ContextMenu) keeps its owner's name
+                        SetMember(target, element, target.GetType().GetProperty(member) == null ? local : member, values[0], context);
                     if (member == "Resources")
                         context.Resources.Add(GetMember(target, member) as ResourceDictionary);
                 }
