@@ -121,7 +121,7 @@ namespace go1984Silverlight.Tests
         /// <summary>The items a tree, or an item of it, shows under it.</summary>
         internal static List<TreeViewItem> TreeItems(ItemsControl items)
         {
-            return Enumerable.Range(0, VisualTreeHelper.GetChildrenCount(items)).Select(i => VisualTreeHelper.GetChild(items, i)).OfType<TreeViewItem>().ToList();
+            return Items<DependencyObject>(items).OfType<TreeViewItem>().ToList();
         }
 
         /// <summary>The name a tree item shows: the first text of the element its template made.</summary>
