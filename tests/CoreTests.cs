@@ -139,6 +139,14 @@ namespace go1984Silverlight.Tests
         }
 
         [Fact]
+        public void MakeUniqueNumbersATakenName()
+        {
+            Assert.Equal("New View_2", "New View".MakeUnique(new[] { "New View", "New View_1" }));
+            Assert.Equal("Cam_3", "Cam2".MakeUnique(new[] { "Cam2" }));
+            Assert.Equal("_13", "12".MakeUnique(new[] { "12" }));
+        }
+
+        [Fact]
         public void WpfColorsByName()
         {
             WpfColorsEnum aliceBlue = WpfColors.GetWpfColorEnum("aliceblue");

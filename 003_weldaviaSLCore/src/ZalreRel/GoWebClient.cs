@@ -21,9 +21,15 @@ namespace weldavia.SL.Core
                 WebRequest.Method = "POST";
                 WebRequest.ContentType = "unreadable-content-type";
                 Stream requestStream = await WebRequest.GetRequestStreamAsync();
-                await postStream.CopyToAsync(requestStream);
-                await requestStream.FlushAsync();
-                requestStream.Close();
+                try
+                {
+                    await postStream.CopyToAsync(requestStream);
+                    await requestStream.FlushAsync();
+                }
+                finally
+                {
+                    requestStream.Close();
+                }
             }
             return await WebRequest.GetResponseAsync();
         }
@@ -59,25 +65,35 @@ namespace weldavia.SL.Core
         public static async Task PostAsync(string sUri, string data, WebHeaderCollection requestHeaders = null)
         {
             var oUri = new Uri(sUri);
-            var client = new WebClient();
-            client.Headers["unreadable-header-name"] = "unreadable-header-value";
-            if (requestHeaders != null)
-                foreach (string sHeader in requestHeaders.AllKeys)
-                    client.Headers[sHeader] = requestHeaders[sHeader];
-            await client.UploadStringTaskAsync(oUri, data);
+            using (var client = new WebClient())
+            {
+                client.Headers["unreadable-header-name"] = "unreadable-header-value";
+                if (requestHeaders != null)
+                    foreach (string sHeader in requestHeaders.AllKeys)
+                        client.Headers[sHeader] = requestHeaders[sHeader];
+                await client.UploadStringTaskAsync(oUri, data);
+            }
         }
 
         public static async Task PostDataAsync(string sUri, byte[] data, WebHeaderCollection requestHeaders = null)
         {
             var oUri = new Uri(sUri);
-            var client = new WebClient();
-            client.Headers["unreadable-header-name"] = "unreadable-header-value";
-            if (requestHeaders != null)
-                foreach (string sHeader in requestHeaders.AllKeys)
-                    client.Headers[sHeader] = requestHeaders[sHeader];
-            var stream = await client.OpenWriteTaskAsync(oUri, "POST");
-            await stream.WriteAsync(data, 0, data.Length);
-            stream.Close();
+            using (var client = new WebClient())
+            {
+                client.Headers["unreadable-header-name"] = "unreadable-header-value";
+                if (requestHeaders != null)
+                    foreach (string sHeader in requestHeaders.AllKeys)
+                        client.Headers[sHeader] = requestHeaders[sHeader];
+                var stream = await client.OpenWriteTaskAsync(oUri, "POST");
+                try
+                {
+                    await stream.WriteAsync(data, 0, data.Length);
+                }
+                finally
+                {
+                    stream.Close();
+                }
+            }
         }
 
         private sealed class InlineFollowOnAsyncState<TStatus>

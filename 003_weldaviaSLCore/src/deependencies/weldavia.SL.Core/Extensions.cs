@@ -44,15 +44,8 @@ namespace weldavia.SL.Core
                     CancellationToken ct = cts.Token;
                     Task ret = Task.Factory.StartNew(() =>
                               {
-                                  for (Int32 i = 0; i < millis; i++)
-                                  {
-                                      if (ct.IsCancellationRequested)
-                                      {
-                                          //Cancellation Was Requested
-                                          break;
-                                      }
-                                      System.Threading.Thread.Sleep(1);
-                                  }
+                                  //Returns early when Cancellation Was Requested
+                                  ct.WaitHandle.WaitOne(millis);
                               }, ct);
 
                     await ret;
@@ -295,7 +288,7 @@ namespace weldavia.SL.Core
                 Int32 number = ret.EndingNumber() + 1;
                 Int32 pos = ret.StartPosOfEndingNumber();
 
-                ret = ret.Substring(0, pos - 1).TrimEnd(new[] { ' ' }) + "_" + number;
+                ret = ret.Substring(0, pos).TrimEnd(new[] { ' ', '_' }) + "_" + number;
             }
             return ret;
         }

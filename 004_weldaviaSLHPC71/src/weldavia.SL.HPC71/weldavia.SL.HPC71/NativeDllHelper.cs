@@ -95,6 +95,7 @@ namespace weldavia.SL.HPC71
         private static void copyResNativeDll(StreamResourceInfo stri, string fileName)
         {
             using (FileStream wr = new FileStream(string.Format(System.Globalization.CultureInfo.InvariantCulture, @"{0}{1}{2}", DLLFolder, Path.DirectorySeparatorChar, System.IO.Path.GetFileName(fileName)), FileMode.Create))
+            using (stri.Stream)
             {
                 stri.Stream.CopyTo(wr);
             }

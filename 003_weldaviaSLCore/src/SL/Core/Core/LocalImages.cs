@@ -86,7 +86,7 @@ namespace weldavia.SL.Core {
                 using (IsolatedStorageFileStream stream = (IsolatedStorageFileStream)ZeroBasedCountConverter.Ⴃ<string, IsolatedStorageFile>(store, path, 544, 547)) {
                     using (BinaryWriter writer = new BinaryWriter(stream)) {
                         MonthConverter.Ⴀ<BinaryWriter>(writer, image, 948, 'Ͽ');
-                        if (overwrite) {
+                        if (overwrite && images.ContainsKey(sourceFilename.ToLower())) {
                             GoWebClient.Ⴓ<BitmapSource, Stream>(images[Extensions.Ⴐ<string>(sourceFilename, 407, 435)], new MemoryStream(image), 'ŝ', 329);
                         }
                         else {
