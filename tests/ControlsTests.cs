@@ -28,6 +28,22 @@ namespace go1984Silverlight.Tests
             public RemanentProperty<string> TextRemanentProperty => text ?? (text = new RemanentProperty<string>(this, "Text", "note"));
         }
 
+        /// <summary>A view model with two checks and a command it has not made yet.</summary>
+        public sealed class CheckOwner : weldavia.Core.NotifiableObject
+        {
+            public CheckOwner()
+            {
+                First = new CheckProperty(this, "First", false, "First");
+                Second = new CheckProperty(this, "Second", false, "Second");
+            }
+
+            public CheckProperty First { get; }
+
+            public CheckProperty Second { get; }
+
+            public DelegateCommand Later { get; set; }
+        }
+
         private static AdornableContainer NewContainer(out AdornableControl[] controls, params double[] lefts)
         {
             Global.Instance.Version = "1.0";
@@ -184,6 +200,10 @@ namespace go1984Silverlight.Tests
             ((Rectangle)control.FindName("AdornerNW")).RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(0, 0)));
             control.RaiseMouseMove(new MouseEventArgs(new Point(100, 100)));
             Assert.Equal((100.0, 50.0, 10.0, 10.0), (control.Left, control.Top, control.Width, control.Height));
+
+            ((Rectangle)control.FindName("AdornerCenter")).RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(0, 0)));
+            control.RaiseMouseMove(new MouseEventArgs(new Point(30, 20)));
+            Assert.Equal((130.0, 70.0, 10.0, 10.0), (control.Left, control.Top, control.Width, control.Height));
         }
 
         private enum Mode { Fast, Slow }
@@ -257,6 +277,9 @@ namespace go1984Silverlight.Tests
             Assert.Equal("note", second.TextRemanentProperty.Value);
             first.TextRemanentProperty.Value = "both";
             Assert.Equal("both", second.TextRemanentProperty.Value);
+
+            grid.SelectedObjects = new ObservableCollection<object>();
+            Assert.Equal(new[] { "EditMode", "RasterSize", "SnapToRaster" }, labels().OrderBy(x => x));
         }
 
         [Fact]
@@ -344,16 +367,20 @@ namespace go1984Silverlight.Tests
             Keyboard.Modifiers = ModifierKeys.Control;
             try
             {
-                grid.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(100, 50)));
-                grid.RaiseMouseMove(new MouseEventArgs(new Point(40, 150)));
-                grid.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(new Point(40, 150)));
+                foreach (bool allowZoom in new[] { true, false })
+                {
+                    grid.AllowZoom = allowZoom;
+                    grid.RaiseMouseLeftButtonDown(new MouseButtonEventArgs(new Point(100, 50)));
+                    grid.RaiseMouseMove(new MouseEventArgs(new Point(40, 150)));
+                    grid.RaiseMouseLeftButtonUp(new MouseButtonEventArgs(new Point(40, 150)));
+                }
             }
             finally
             {
                 Keyboard.Modifiers = ModifierKeys.None;
             }
-            var area = areas.Single();
-            Assert.Equal((400.0, 200.0, 40.0, 50.0, 60.0, 100.0), (area.Width, area.Height, area.SelectedRectXPos, area.SelectedRectYPos, area.SelectedRectWidth, area.SelectedRectHeight));
+            Assert.Equal(2, areas.Count);
+            Assert.All(areas, area => Assert.Equal((400.0, 200.0, 40.0, 50.0, 60.0, 100.0), (area.Width, area.Height, area.SelectedRectXPos, area.SelectedRectYPos, area.SelectedRectWidth, area.SelectedRectHeight)));
         }
 
         [Fact]
@@ -372,6 +399,60 @@ namespace go1984Silverlight.Tests
             button.RaiseClick();
             Assert.Equal(new[] { c[1] }, container.Container);
             Assert.False(button.IsEnabled);
+        }
+
+        [Fact]
+        public void CommandCheckButtonFollowsItsCheckProperty()
+        {
+            var owner = new CheckOwner();
+            var button = new CommandCheckButton { CheckProperty = owner.First };
+            Assert.True(button.ApplyTemplate());
+            var toggle = (ToggleButton)button.FindName("ChkToggle");
+            owner.First.DelegateCommand.Execute(null);
+            Assert.Equal((true, true), (owner.First.Value, toggle.IsChecked == true));
+
+            button.CheckProperty = owner.Second;
+            owner.Second.DelegateCommand.Execute(null);
+            owner.First.DelegateCommand.Execute(null);
+            Assert.Equal((false, true), (owner.First.Value, toggle.IsChecked == true));
+        }
+
+        [Fact]
+        public void ZoomVisualizerShowsTheAnimatorsViewport()
+        {
+            var visualizer = new ZoomVisualizerControl();
+            Assert.True(visualizer.ApplyTemplate());
+            var zoom = new ZoomAnimator { Width = 200, Height = 100 };
+            zoom.ZoomTo(50, 25, 100, 50);
+            visualizer.ZoomAnimator = zoom;
+            var viewport = (Rectangle)visualizer.FindName("PART_RectangleViewport");
+            Assert.True(Deployment.Current.Dispatcher.RunUntil(() => Math.Abs(((viewport.RenderTransform as System.Windows.Media.MatrixTransform)?.Matrix.M11 ?? 0) - 0.5) < 0.01, TimeSpan.FromSeconds(10)));
+        }
+
+        [Fact]
+        public void ControlsTakenFromTheScreenAreReleased()
+        {
+            var root = new Grid();
+            (Application.Current ?? new Application()).RootVisual = root;
+            WeakReference[] taken = ShowAndTake(root);
+            Ui.Pump(300);
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
+            GC.Collect();
+            Assert.Equal(new[] { false, false, false }, taken.Select(r => r.IsAlive));
+            Application.Current.RootVisual = null;
+        }
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        private static WeakReference[] ShowAndTake(Grid root)
+        {
+            var fadeIn = new FadeInTemplatedControl { Delay = 50 };
+            var zoom = new ZoomGrid { Width = 100, Height = 50 };
+            root.Children.Add(fadeIn);
+            root.Children.Add(zoom);
+            Ui.Pump(300);
+            root.Children.Clear();
+            return new[] { new WeakReference(fadeIn), new WeakReference(zoom), new WeakReference(zoom.ZoomAnimator) };
         }
 
         [Fact]

@@ -107,14 +107,14 @@ namespace weldavia.SL.Controls
         switch (MouseAdornerKind)
         {
           case AdornerKind.Center:
-            cf = Math.Min(Width - MinWidth, MouseMovePos.X - m.X);
+            cf = MouseMovePos.X - m.X;
             this.AdornableContainer.TranslateX(cf);
             break;
         }
         switch (MouseAdornerKind)
         {
           case AdornerKind.Center:
-            ch = Math.Min(Height - MinHeight, MouseMovePos.Y - m.Y);
+            ch = MouseMovePos.Y - m.Y;
             this.AdornableContainer.TranslateY(ch);
             break;
         }

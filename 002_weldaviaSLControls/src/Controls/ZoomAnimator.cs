@@ -34,7 +34,15 @@ namespace weldavia.SL.Controls
       this.RenderTransform = new CompositeTransform();
       this.RenderTransformAnimated = new CompositeTransform();
       if (DesignerProperties.IsInDesignTool) return;
-      CompositionTarget.Rendering += new EventHandler(this.CompositionTarget_Rendering);
+      WeakReference animator = new WeakReference(this);
+      EventHandler rendering = null;
+      rendering = (sender, e) =>
+      {
+        ZoomAnimator target = animator.Target as ZoomAnimator;
+        if (target == null) CompositionTarget.Rendering -= rendering;
+        else target.CompositionTarget_Rendering(sender, e);
+      };
+      CompositionTarget.Rendering += rendering;
     }
     /// <summary>
     /// Gets or sets the render transform.

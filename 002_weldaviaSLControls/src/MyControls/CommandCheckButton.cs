@@ -70,7 +70,7 @@ namespace weldavia.SL.Controls
       if (!((control = d as CommandCheckButton) is CommandCheckButton)) return;
       if (e.NewValue == null) return;
       CheckProperty property;
-      if ((property = e.NewValue as CheckProperty) is CheckProperty)
+      if ((property = e.OldValue as CheckProperty) is CheckProperty)
         if (property.Changed != null)
           property.Changed -= new Action<bool,bool>(control.OnChanged);
       if (control.CheckProperty != null)

@@ -30,6 +30,8 @@ namespace weldavia.SL.Controls
             _timerClock.Interval = TimeSpan.FromMilliseconds(50);
             _timerClock.Tick += OnTimerClockTick;
             _timerClock.Start();
+            Loaded += (s, e) => _timerClock.Start();
+            Unloaded += (s, e) => _timerClock.Stop();
         }
 
         public FrameworkElement ZoomElement
@@ -55,14 +57,12 @@ namespace weldavia.SL.Controls
 
         private void UpdateZoomMatrix(Matrix matrix)
         {
-            if (_zoomMatrix == matrix)
+            if (_zoomMatrix == matrix || _rectangleViewport == null)
                 return;
 
             _zoomMatrix = matrix;
             MatrixTransform transform = new MatrixTransform();
             transform.Matrix = matrix;
-            if (_rectangleViewport == null)
-                return;
 
             _rectangleViewport.RenderTransform = transform;
             _storyboardZoom.Begin();
@@ -107,7 +107,7 @@ namespace weldavia.SL.Controls
 
         private void UpdateSize()
         {
-            if (_rectangleElement == null)
+            if (_rectangleElement == null || ZoomElement == null)
                 return;
 
             _rectangleElement.Width = ZoomElement.ActualWidth;

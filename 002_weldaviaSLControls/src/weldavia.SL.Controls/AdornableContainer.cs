@@ -109,6 +109,8 @@ namespace weldavia.SL.Controls
 
 					PropertyControlName = description;
 				}
+				else
+					PropertyControlName = null;
 
 				NotifyPropertyChanged(() => SelectedObject);
 			}

@@ -19,8 +19,8 @@ namespace weldavia.SL.Controls
             }
             var propertyes = value.GetType().GetProperties(BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.GetProperty);
 
-            return propertyes.Where(a => a.PropertyType == typeof(DelegateCommand)).Select(a => a.GetValue(value, null) as DelegateCommand)
-                .Concat(propertyes.Where(a => a.PropertyType == typeof(RemanentBase)).Select(a => a.GetValue(value, null) as RemanentBase).Where(a => a.DelegateCommand != null).Select(a => a.DelegateCommand));
+            return propertyes.Where(a => a.PropertyType == typeof(DelegateCommand)).Select(a => a.GetValue(value, null) as DelegateCommand).Where(a => a != null)
+                .Concat(propertyes.Where(a => a.PropertyType == typeof(RemanentBase)).Select(a => a.GetValue(value, null) as RemanentBase).Where(a => a != null && a.DelegateCommand != null).Select(a => a.DelegateCommand));
         }
 
         public static void UpdateDelegateCommands(this object value, object param = null)
@@ -35,7 +35,7 @@ namespace weldavia.SL.Controls
         {
             if (focusControl is TextBox)
             {
-                (focusControl as TextBox).Focus();
+                (focusControl as TextBox).SelectAll();
             }
             else if (focusControl is PasswordBox)
             {

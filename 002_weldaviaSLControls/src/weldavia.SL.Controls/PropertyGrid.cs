@@ -86,6 +86,8 @@ namespace weldavia.SL.Controls
 
                 if (propertyGrid.SelectedObjects != null)
                     propertyGrid.SelectedObjects.CollectionChanged += propertyGrid.SelectedObjects_CollectionChanged;
+
+                propertyGrid.RefreshPropertyGrid();
             }
         }
 

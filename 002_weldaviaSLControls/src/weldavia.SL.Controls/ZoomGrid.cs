@@ -32,7 +32,8 @@ namespace weldavia.SL.Controls
 			Grid = grid;
 			Children.Add(Grid);
 
-			CompositionTarget.Rendering += ZoomGrid_Rendering;
+			Loaded += (s, e) => CompositionTarget.Rendering += ZoomGrid_Rendering;
+			Unloaded += (s, e) => CompositionTarget.Rendering -= ZoomGrid_Rendering;
 
 			if (!DesignerProperties.IsInDesignTool)
 			{
@@ -115,8 +116,8 @@ namespace weldavia.SL.Controls
 				if (zoomGrid == null) return;
 				if (zoomGrid.ZoomAnimator == null) return;
 				zoomGrid.RenderTransform = zoomGrid.ZoomAnimator.RenderTransformAnimated;
-				zoomGrid.ZoomAnimator.Width = zoomGrid.Width;
-				zoomGrid.ZoomAnimator.Height = zoomGrid.Height;
+				zoomGrid.ZoomAnimator.Width = zoomGrid.ActualWidth;
+				zoomGrid.ZoomAnimator.Height = zoomGrid.ActualHeight;
 				zoomGrid.ZoomAnimator.ZoomMax = zoomGrid.ZoomMax;
 				zoomGrid.ZoomAnimator.ZoomMin = zoomGrid.ZoomMin;
 			}));
@@ -428,7 +429,7 @@ namespace weldavia.SL.Controls
 			if (RasterSize <= 0)
 				return;
 			var brush = new SolidColorBrush(Color.FromArgb(0xFF, 0x00, 0, 0));
-			RasterScaled = 1*ZoomAnimator.RenderTransformAnimated.ScaleX;
+			RasterScaled = 1/ZoomAnimator.RenderTransformAnimated.ScaleX;
 			var path = new Path {Fill = brush, StrokeThickness = 1, Stroke = brush, IsHitTestVisible = false};
 			Raster = new GeometryCollection();
 			for (var x = 0; x < ActualWidth / RasterSize; x++)
@@ -692,7 +693,7 @@ namespace weldavia.SL.Controls
 		
 		void OnMouseMove(object a, MouseEventArgs b)
 		{
-			if (!AllowZoom) 
+			if (!AllowZoom && !IsAreaSelecting) 
 				return;
 			
 			LastMouseEventArgs = b;

@@ -32,11 +32,11 @@ namespace weldavia.SL.Controls
         part.RenderTransform = transform;
         transform.TranslateX = AnimatedLogo.ActualWidth / 2;
         transform.TranslateY = AnimatedLogo.ActualHeight / 2;
-        Storyboard.Children.Add(CreateAnimation(part, "(RenderTransform).(TranslateTransform.X)", 200*(random.NextDouble() - 0.5)));
-        Storyboard.Children.Add(CreateAnimation(part, "(RenderTransform).(TranslateTransform.Y)", 200*(random.NextDouble() - 0.5)));
+        Storyboard.Children.Add(CreateAnimation(part, "(RenderTransform).(CompositeTransform.TranslateX)", 200*(random.NextDouble() - 0.5)));
+        Storyboard.Children.Add(CreateAnimation(part, "(RenderTransform).(CompositeTransform.TranslateY)", 200*(random.NextDouble() - 0.5)));
         Storyboard.Children.Add(CreateAnimation(part, "(Opacity)", 0));
-        Storyboard.Children.Add(CreateAnimation(part, "(RenderTransform).(RotateTransform.Angle)", 0));
-        Storyboard.Children.Add(CreateAnimation(part, "(RenderTransform).(RotateTransform.Angle)", (random.NextDouble() - 0.5)*360));
+        Storyboard.Children.Add(CreateAnimation(part, "(RenderTransform).(CompositeTransform.Rotation)", 0));
+        Storyboard.Children.Add(CreateAnimation(part, "(RenderTransform).(CompositeTransform.Rotation)", (random.NextDouble() - 0.5)*360));
       }
 
       var staticAnimation = new DoubleAnimation {BeginTime = TimeSpan.FromSeconds(1), Duration = TimeSpan.FromMilliseconds(100), From = 1, To = 1};

@@ -42,7 +42,8 @@ namespace weldavia.SL.Controls
 
             if (DesignerProperties.IsInDesignTool) return;
 
-            CompositionTarget.Rendering += KnightRider;
+            Loaded += (s, e) => CompositionTarget.Rendering += KnightRider;
+            Unloaded += (s, e) => CompositionTarget.Rendering -= KnightRider;
             DataContextChanged += OnDataContextChanged;
 
         }
@@ -357,6 +358,7 @@ namespace weldavia.SL.Controls
                 return;
             }
             (sender as FadeInTemplatedControl).ApplyDock((sender as FadeInTemplatedControl).Dock);
+            (sender as FadeInTemplatedControl).ApplyPull((sender as FadeInTemplatedControl).Pull);
         }
 
         private static void PullPropertyChanged(DependencyObject sender,DependencyPropertyChangedEventArgs e)

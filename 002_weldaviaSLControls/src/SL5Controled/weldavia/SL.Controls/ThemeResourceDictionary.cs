@@ -54,7 +54,8 @@ namespace weldavia.SL.Controls
             if (!(resourceStreamResult is StreamResourceInfo))
                 return null;
 
-            return ThemeResourceLoader.Load((resourceStreamResult as StreamResourceInfo).Stream);
+            using (System.IO.Stream stream = (resourceStreamResult as StreamResourceInfo).Stream)
+                return ThemeResourceLoader.Load(stream);
         }
 
         private void RemoveLastThemeMergedDictionary()
@@ -62,6 +63,8 @@ namespace weldavia.SL.Controls
             if (m_ThemeMergedDictionary == null)
                 return;
 
+            foreach (var kvp in m_ThemeMergedDictionary.Where(kvp => kvp.Key is Type && kvp.Value is Style).ToList())
+                Remove(((Type)kvp.Key).AssemblyQualifiedName);
             MergedDictionaries.Remove(m_ThemeMergedDictionary);
             m_ThemeMergedDictionary = null;
         }

@@ -225,7 +225,9 @@ namespace weldavia.SL.Controls
                         var e = element.Element(PropertyName);
                         if (e == null)
                         {
-                            if (ResetOnLoadFailure)
+                            if (dialogValue)
+                                DialogValue = DefaultValue;
+                            else if (ResetOnLoadFailure)
                                 Reset();
                         }
                         else
@@ -426,6 +428,7 @@ namespace weldavia.SL.Controls
             {
                 OverlayGrid.Children.Remove(OverlayContentControl);
                 OverlayGrid.IsHitTestVisible = false;
+                OverlayGrid.KeyDown -= OverlayGridKeyDown;
             }
             OverlayRectangle = null;
             OverlayContentControl = null;
