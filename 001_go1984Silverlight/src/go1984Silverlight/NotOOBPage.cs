@@ -77,6 +77,7 @@ namespace go1984Silverlight
 
         private void InstallButton(object sender, RoutedEventArgs e)
         {
+            Application.Current.InstallStateChanged -= Application_Install;
             Application.Current.InstallStateChanged += Application_Install;
             Application.Current.Install();
         }

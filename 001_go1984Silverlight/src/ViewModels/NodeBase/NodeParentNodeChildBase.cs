@@ -139,7 +139,7 @@ namespace go1984Silverlight.ViewModels.NodeBase
             add.DialogControl.InputTextBox.SelectionLength = Text.Length;
             if (await add.ShowAsync() != DialogButtonResult.OK) return;
             var newText = add.DialogControl.InputTextBox.Text;
-            var existing = ResolveFolderNode().ChildrenAndFolders.FirstOrDefault(n => n.Text == newText);
+            var existing = ResolveFolderNode().ChildrenAndFolders.FirstOrDefault(n => n != this && n.Text == newText);
             if (existing != null)
             {
                 MessageBox.Show(newText + Localization.ExistsWithThisName);

@@ -8,7 +8,7 @@ namespace go1984Silverlight.ViewModels.NodeBase
     {
         protected override void SetItem(int index, T item)
         {
-            if (Items.Where(e => e.Id == item.Id).FirstOrDefault() != null) throw new Exception("SetItem => Id " + item.Id + " is not unique !!!");
+            if (Items.Where((e, i) => i != index && e.Id == item.Id).FirstOrDefault() != null) throw new Exception("SetItem => Id " + item.Id + " is not unique !!!");
             base.SetItem(index, item);
         }
 

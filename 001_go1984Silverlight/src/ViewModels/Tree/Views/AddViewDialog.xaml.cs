@@ -28,11 +28,11 @@ namespace go1984Silverlight.ViewModels.Tree.Views
 
 			this.Resolutions = new Dictionary<string, Size>
 			{
-				{ "16:9 320x180", new Size(320, 200) }, 
+				{ "16:9 320x180", new Size(320, 180) }, 
 				{ "4:3 320x240", new Size(320, 240) }, 
 				{ "4:3 640x480", new Size(640, 480) },
 				{ "3:2 720x480", new Size(720, 480) },  
-				{ "16:9 854x480", new Size(854, 450) }, 
+				{ "16:9 854x480", new Size(854, 480) }, 
 				{ "16:9 800x480", new Size(800, 480) }, 
 				{ "4:3 768x576", new Size(768, 576) }, 
 				{ "4:3 800x600", new Size(800, 600) }, 

@@ -160,7 +160,7 @@ namespace go1984Silverlight.ViewModels.NodeBase
 
 			if (node is TChild)
 			{
-				ret = DeleteChild<TChild>((TChild)node);
+				ret |= DeleteChild<TChild>((TChild)node);
 			}
 
 			if (ret)

@@ -58,9 +58,12 @@ namespace go1984Silverlight.ViewModels.Tree
                             XAttribute versionAttribute = config.Attribute(NodeDelegateCommand.DecodeString(1, null, null, 1542340261));
 
                             if (versionAttribute != null
-                                && string.Compare(versionAttribute.Value, SceneNodeControl.GetVersion(ViewsNodeControl.GetGlobalInstance('\u0362', '\u0331'), 823, '\u0346')) > 0)
+                                && Version.TryParse(versionAttribute.Value, out Version configVersion)
+                                && configVersion > new Version(SceneNodeControl.GetVersion(ViewsNodeControl.GetGlobalInstance('\u0362', '\u0331'), 823, '\u0346')))
                             {
                                 await this.Model.ShowMessageBoxAsync(ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u00FB', 1385595836, 1), CameraSelectorUserControl.DecodeString(0, 3L, 2147295280) + versionAttribute.Value, null);
+                                ConnectionState = ConnectionState.Disconnected;
+                                SetConnecting(false);
                                 return;
                             }
 

@@ -403,6 +403,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                                     stream.Read(bytes, 0, (int) stream.Length);
                                 }
                                 string fileName = string.Empty;
+                                string previousImageName = BackgroundImageName;
                                 IsUploading = true;
 
                                 try
@@ -419,6 +420,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                                 (
                                     uploadTask =>
                                     {
+                                        if (uploadTask.IsFaulted)
+                                            Dispatcher.BeginInvoke(() => BackgroundImageName = previousImageName);
                                     }
                                 );
                                 return null;
@@ -454,8 +457,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             BitmapImage image = new BitmapImage();
             image.SetSource(imageStream);
             BackgroundImage = image;
-            if (App.Model.Root.RemoteImages.ContainsKey(imageID) == false)
-                App.Model.Root.RemoteImages.Add(imageID, BackgroundImage);
+            App.Model.Root.RemoteImages[imageID] = BackgroundImage;
         }
     }
 }

@@ -241,7 +241,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                     return;
 
                 windowAdornableContainer = value;
-                NotifyPropertyChanged(() => ShowWindowCommand);
+                NotifyPropertyChanged(() => WindowAdornableContainer);
             }
         }
 

@@ -54,9 +54,15 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
             var xml = new XDocument(new XDeclaration("1.0", null, null), rootElement);
 
             BuildUrl(ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u009D', 1385596646, 1));
-            await ReadStream(xml.ToString(), 856, 837).CopyToAsync(requestStream);
-            await requestStream.FlushAsync();
-            requestStream.Close();
+            try
+            {
+                await ReadStream(xml.ToString(), 856, 837).CopyToAsync(requestStream);
+                await requestStream.FlushAsync();
+            }
+            finally
+            {
+                requestStream.Close();
+            }
             var webResponse = await request.GetResponseAsync();
             
             if (NodeBase.NodeBase.Exited) return tasks;

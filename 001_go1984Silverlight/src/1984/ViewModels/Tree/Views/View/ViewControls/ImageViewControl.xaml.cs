@@ -124,7 +124,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 
                                 App.Model.Root.UploadImageAsync("Images/" + remoteClassName, bytes).ContinueWith(task =>
                                     {
-                                        if (!ReplayEntry.ParseFlag(remoteClassName, 236, '\u009F'))
+                                        if (!task.IsFaulted && !ReplayEntry.ParseFlag(remoteClassName, 236, '\u009F'))
                                         {
                                             this.Dispatcher.BeginInvoke(() =>
                                                 {
@@ -165,10 +165,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
             var bitmap = new BitmapImage();
             bitmap.SetSource(stream);
             this.Image = bitmap;
-            if (!App.Model.Root.RemoteImages.ContainsKey(imageName))
-            {
-                App.Model.Root.RemoteImages.Add(imageName, this.Image);
-            }
+            App.Model.Root.RemoteImages[imageName] = this.Image;
         }
 
         private BitmapImage image;

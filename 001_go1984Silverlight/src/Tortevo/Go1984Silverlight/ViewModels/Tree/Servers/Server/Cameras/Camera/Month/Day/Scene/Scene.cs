@@ -563,7 +563,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
                         Bitmap = new WriteableBitmap(thumbImage, st);
                     }
                 }
-                SelectedPosition = Position;
+                SelectedPosition = index;
             });
         }
         
