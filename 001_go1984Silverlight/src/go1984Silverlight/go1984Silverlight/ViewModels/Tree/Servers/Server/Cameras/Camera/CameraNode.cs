@@ -75,6 +75,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             
             try
             {
+                GetSnapshotStream().Seek(0, SeekOrigin.Begin);
                 await GetSnapshotStream().CopyToAsync(fileStream);
             }
             finally { if (fileStream != null) fileStream.Dispose(); }
