@@ -230,6 +230,7 @@ namespace go1984Silverlight.Tests
             Ui.Run(() => root.ClearLocalCacheCommand.Execute(null));
             Ui.Pump(300);
             long usage = root.ReplayManager.MemoryUsage;
+            Assert.Equal(0, usage);
             int answers = stand.LiveAnswerCount;
             Assert.True(ServerTests.Wait(() => stand.LiveAnswerCount > answers + 2, 5));
             Assert.Equal(usage, root.ReplayManager.MemoryUsage);

@@ -73,6 +73,9 @@ namespace go1984Silverlight.ViewModels.Tree
 
     private void StartOrEndModifiedTimerTick(object sender, EventArgs e)
     {
+      if (!StartOrEndModified)
+        return;
+
       StartOrEndModified = false;
       RaiseStartOrEndChanged(new StartOrEndChangedEventArgs(StartTime, EndTime));
 

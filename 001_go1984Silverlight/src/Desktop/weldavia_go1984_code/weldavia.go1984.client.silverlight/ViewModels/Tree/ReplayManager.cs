@@ -78,15 +78,18 @@ namespace go1984Silverlight.ViewModels.Tree
             await System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
                     AddReplayEntry(cameraNode, timeStamp, stream);
-                }, ReplayManager.Cts.Token);
+                }, ReplayManager.Cts.Token, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());
         }
 
         public async void ClearCacheAsync()
         {
             await System.Threading.Tasks.Task.Factory.StartNew(() =>
                 {
+                    foreach (var entry in GetReplaysByCamera().Values.SelectMany(entries => entries))
+                        entry.Stream.Close();
                     GetReplaysByCamera().Clear();
-                }, ReplayManager.Cts.Token);       
+                    MemoryUsage = 0;
+                }, ReplayManager.Cts.Token, TaskCreationOptions.None, TaskScheduler.FromCurrentSynchronizationContext());       
         }
         
 
@@ -138,7 +141,7 @@ namespace go1984Silverlight.ViewModels.Tree
                     foreach (var cacheEntry in figure.Value)
                     {
                         var pos = cacheEntry.TimeStamp.Subtract(startTime);
-                        double xPos = pos.TotalMilliseconds / diff;
+                        double xPos = diff > 0 ? pos.TotalMilliseconds / diff : 0;
                         PathFigure pathFigure = new PathFigure();
                         pathFigure.StartPoint = new Point(xPos, yPos / pathCount);
                         pathFigure.Segments.Add(new LineSegment { Point = new Point(xPos, (yPos + 1) / pathCount) });
