@@ -145,6 +145,20 @@ namespace go1984Silverlight.Tests
             Assert.Empty(made.Scenes);
         }
 
+        [Fact]
+        public void ASceneRecordedLaterComesWithTheUpdateOfTheListAndItsDaysDetailShowsItOnce()
+        {
+            var stand = host.NewStandIn();
+            var camera = ServerTests.Camera(host.Start(stand), "Entrance");
+            Assert.True(ServerTests.Wait(() => camera.Scenes.Count == stand.FindCamera("Entrance").Scenes.Count, 5));
+            var later = new StandInScene(DateTime.Now.AddSeconds(-5), 3, 500);
+            lock (stand.Sync)
+                stand.FindCamera("Entrance").Scenes.Add(later);
+            Assert.True(ServerTests.Wait(() => camera.Scenes.Any(s => s.StartTime == later.Start), 15));
+            var day = camera.Children.SelectMany(m => m.Children).Single(d => d.DayDate == later.Start.Date);
+            Assert.Equal(day.Scenes, ((ItemsControl)Select<DayDetail>(day).FindName("ViewContainer")).ItemsSource.Cast<Scene>());
+        }
+
         /// <summary>Selects the scene's month and moves the mouse over the scene's time in its day's row.</summary>
         private static (MonthDetail Detail, DayControl Row) Hover(CameraNode camera, Scene scene)
         {
@@ -177,6 +191,18 @@ namespace go1984Silverlight.Tests
                 Picture(thumb).RaiseMouseMove(new MouseEventArgs(new Point(10, 5)));
             });
             Assert.True(ServerTests.Wait(() => Frame(scene).Position == (int)Math.Round(scene.Count / 10.0) && Picture(thumb).Source == scene.Bitmap, 5), "the frame under the mouse");
+
+            // Once the server has deleted the scene, the frames the mouse moves over fail; another scene's frames still load.
+            lock (stand.Sync)
+                stand.FindCamera("Entrance").Scenes.RemoveAll(s => s.Start == scene.StartTime);
+            for (int x = 12; x < 100; x += 4)
+            {
+                Ui.Run(() => Picture(thumb).RaiseMouseMove(new MouseEventArgs(new Point(x, 5))));
+                Ui.Pump(100);
+            }
+            var other = camera.Scenes[2];
+            Hover(camera, other);
+            Assert.True(ServerTests.Wait(() => Frame(other).Position == other.Count / 2, 5), "the other scene's middle frame");
         }
 
         [Fact]
@@ -209,6 +235,10 @@ namespace go1984Silverlight.Tests
             Assert.Same(scene.Bitmap, zoomGrid.Children.OfType<Image>().Single().Source); // the frame being played
             var selected = (Path)((SceneProgressControl)Shown<SceneDetail>(node).FindName("SceneProgress")).FindName("TransformedPath");
             Assert.Equal((double)Frame(scene).Position / scene.Count, ((PathGeometry)selected.Data).Figures[0].StartPoint.X, 6);
+            // The received frames in green, those downloading in blue, those queued in grey, the missing in red (the paths of SceneProgressControl.xaml).
+            var progress = (SceneProgressControl)Shown<SceneDetail>(node).FindName("SceneProgress");
+            Assert.NotNull(((Path)progress.FindName("DescriptionTextBox")).Data);
+            Assert.Equal(new[] { "#FF80A480", "#FF8080A4", "#FFC4C4C4", "#FFA48080" }, new[] { "DescriptionTextBox", "CameraListBox", "RecordCheckBox", "ResolutionComboBox" }.Select(name => ((SolidColorBrush)((Path)progress.FindName(name)).Fill).Color.ToString()));
 
             // Pause holds the frame.
             Ui.Run(() => Root.PauseCommand.Execute(null));
@@ -228,6 +258,11 @@ namespace go1984Silverlight.Tests
             Playing(scene);
             Ui.Run(() => ((SceneNode)Root.SelectedNode).PreviousSceneCommand.Execute(null));
             Playing(camera.Scenes[index + 1]);
+
+            // The oldest day of a month (the last of its days) offers the next scene of its own too.
+            var last = camera.Children.Select(m => m.Children.Last()).First(d => d.Scenes.Count > 1);
+            Ui.Run(() => camera.SelectScene(last.Scenes.Last()));
+            Assert.True(Playing(last.Scenes.Last()).NextSceneCommand.CanExecute(null));
         }
 
         [Fact]
@@ -489,6 +524,25 @@ namespace go1984Silverlight.Tests
             Assert.Equal(new[] { true, false, false }, frames.Select(f => f.Closed));
             Assert.InRange(manager.MemoryUsage, 80L << 20, 100L << 20);
             Assert.Equal(start.AddSeconds(1), manager.StartTime);
+        }
+
+        [Fact]
+        public void FramesKeptAtOnceAreAllCountedAndTheReplayStartAndEndAreToldOnlyWhenTheyChange()
+        {
+            var stand = host.NewStandIn();
+            stand.Cameras.ForEach(c => c.Active = false); // no live frames
+            var garage = ServerTests.Camera(host.Start(stand), "Garage");
+            var manager = Root.ReplayManager;
+            int told = 0;
+            manager.StartOrEndChanged += (s, e) => told++;
+            var start = DateTime.Now.AddHours(-1);
+
+            Ui.Run(() => System.Threading.Tasks.Task.WhenAll(Enumerable.Range(0, 200).Select(i => manager.AddCachedImageStreamAsync(garage, start.AddMilliseconds(i), new MemoryStream(new byte[100])))));
+            Assert.Equal(200 * 100, manager.MemoryUsage);
+            Assert.Equal((start, start.AddMilliseconds(199)), (manager.StartTime, manager.EndTime));
+            Assert.True(ServerTests.Wait(() => told == 1, 3));
+            Ui.Pump(2500);
+            Assert.Equal(1, told);
         }
     }
 }

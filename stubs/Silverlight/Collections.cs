@@ -62,6 +62,9 @@ namespace System.Windows.Data
 
         public int ItemCount => source.Cast<object>().Count();
 
+        /// <summary>The items of the current page.</summary>
+        public int Count => this.Cast<object>().Count();
+
         public int PageCount => PageSize <= 0 ? 1 : Math.Max(1, (ItemCount + PageSize - 1) / PageSize);
 
         public int PageIndex => pageIndex;

@@ -124,7 +124,7 @@ namespace go1984Silverlight.UserControls
                 return;
             }
 
-            sceneProgressControl._queued.Fill = sceneProgressControl.DownloadingBrush;
+            sceneProgressControl._downloading.Fill = sceneProgressControl.DownloadingBrush;
         }
 
         private Brush ReceivedBrush
@@ -140,7 +140,7 @@ namespace go1984Silverlight.UserControls
                 return;
             }
 
-            sceneProgressControl._downloading.Fill = sceneProgressControl.ReceivedBrush;
+            sceneProgressControl._pathPair.FirstPath.Fill = sceneProgressControl.ReceivedBrush;
         }
 
         private Brush PendingBrush
@@ -156,7 +156,7 @@ namespace go1984Silverlight.UserControls
                 return;
             }
 
-            sceneProgressControl._pathPair.FirstPath.Fill = sceneProgressControl.PendingBrush;
+            sceneProgressControl._queued.Fill = sceneProgressControl.PendingBrush;
         }
 
         private Brush SelectedBrush

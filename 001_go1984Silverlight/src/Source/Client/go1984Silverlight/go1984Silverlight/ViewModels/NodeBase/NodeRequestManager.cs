@@ -82,6 +82,9 @@ namespace go1984Silverlight.ViewModels.NodeBase
                 catch (Exception exc)
                 {
                     _Node.Log(LogLevel.Error, "NodeRequest is failed:" + _NodeRequest.Path + " - " + exc.Message);
+                    ActiveRequests.Remove(_NodeRequest);
+                    if (!_NodeRequest.Canceled)
+                        _NodeRequest.ResponseAction(_NodeRequest, null, null, exc);
                 }
             }
         }

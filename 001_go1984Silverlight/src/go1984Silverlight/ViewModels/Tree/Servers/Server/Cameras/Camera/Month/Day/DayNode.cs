@@ -72,13 +72,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         internal void AddScene(Scene.Scene scene)
         {
             Scenes.Add(scene);
+            if (observableScenes != null) observableScenes.Add(scene);
             if (Children.Count != 0) AddToTree(scene);
         }
 
         internal void InsertScene(Scene.Scene scene)
         {
             Scenes.Insert(0, scene);
-            ObservableScenes.Insert(0, scene);
+            if (observableScenes != null) observableScenes.Insert(0, scene);
         }
 
         ObservableCollection<Scene.Scene> ObservableScenes
@@ -140,7 +141,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             node = new SceneNode(scene) { MasterParent = this };
             int i = 0;
             int j = 0;
-            while (j < Children.Count && node.Scene.StartTime > Children[0].Scene.StartTime)
+            while (j < Children.Count && node.Scene.StartTime > Children[j].Scene.StartTime)
             {
                 i++;
                 j++;
@@ -154,7 +155,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             get
             {
                 if (Pages.PageIndex < Pages.PageCount - 1) return true;
-                else if (Pages.CurrentPosition < Pages.PageCount - 1) return true;
+                else if (Pages.CurrentPosition < Pages.Count - 1) return true;
                 else if (NextSibling() != null) return true;
                 return false;
             }
