@@ -324,6 +324,14 @@ namespace go1984Silverlight.Tests
             Assert.False(entrance.IsPtz || entrance.CanPreset || entrance.CanPan);
             Assert.True(Wait(() => server.Cameras.Children.All(c => c.Scenes.Count > 0 && c.Children.Count > 0)));
             Assert.DoesNotContain(root.LogsWithChildren, e => e.Level >= LogLevel.Warning && !e.Message.StartsWith("Loading configuration from"));
+
+            // A camera the server no longer lists leaves with the next reload of the list; the cameras' row count follows.
+            var told = new List<string>();
+            server.Cameras.PropertyChanged += (s, e) => told.Add(e.PropertyName);
+            lock (stand.Sync)
+                stand.Cameras.RemoveAll(c => c.Name == "Garage");
+            Assert.True(Wait(() => server.Cameras.Children.Count == 3, 8));
+            Assert.Equal((1, true), (server.Cameras.RowCount, told.Contains("RowCount")));
         }
 
         [Fact]

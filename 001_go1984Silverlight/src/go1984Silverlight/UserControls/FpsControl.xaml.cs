@@ -37,7 +37,8 @@ namespace go1984Silverlight.UserControls
         {
             InitializeComponent();
 
-            CompositionTarget.Rendering += new EventHandler(CompositionTarget_Rendering);
+            Loaded += (sender, e) => CompositionTarget.Rendering += new EventHandler(CompositionTarget_Rendering);
+            Unloaded += (sender, e) => CompositionTarget.Rendering -= new EventHandler(CompositionTarget_Rendering);
 
             for (var i = 0; i < 30; i++)
             {

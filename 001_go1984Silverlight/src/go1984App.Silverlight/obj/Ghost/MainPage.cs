@@ -74,7 +74,7 @@ namespace go1984Silverlight {
                 this.RefreshTimer.Stop();
                 this.RefreshTimer.Start();
             }
-            else {
+            else if (h.NewValue != null) {
                 throw new System.InvalidOperationException(go1984Silverlight.ViewModels.NodeBase.NodeDelegateCommand.DecodeString(3, null, null, 1542339599));
             }
         }

@@ -171,8 +171,7 @@ namespace go1984Silverlight.ViewModels.Tree
         private Task SetupAllTheServersAndCamerasNodes()
         {
             SetConnecting(true);
-            RefreshAsync();
-            return Task.CompletedTask;
+            return RefreshAsync();
         }
 
         /// <summary>
@@ -220,7 +219,7 @@ namespace go1984Silverlight.ViewModels.Tree
             if (string.IsNullOrEmpty(Source))
                 await LoginAndSetup();
             else
-                RefreshAsync();
+                await RefreshAsync();
         }
 
         private void ExitAsync(object parameter)

@@ -18,7 +18,7 @@ namespace go1984Silverlight.ViewModels.Tree
 {
     public sealed partial class Go1984Node : NodeWithChildren<Go1984Node, NodeBase.NodeBase>
     {
-        public async void RefreshAsync()
+        public async System.Threading.Tasks.Task RefreshAsync()
         {
             bool unauthorized = false;
             string statusText = CameraSelectorUserControl.DecodeString(4, 0L, 2147295444);

@@ -107,7 +107,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
                         string serverTime = c.Attribute(DecodeString(12, 622503759, 7)).Value;
                         var cameraNode = GetCamerasNode().Children.Where(filter.MatchesId).FirstOrDefault();
                         if (!(cameraNode is CameraNode))
+                        {
+                            reader.ReadBytes(reader.ReadInt32());
                             continue;
+                        }
                         bool changed = cameraNode.GetTimeText() != motionTime;
                         cameraNode.LiveImageTimeString = liveImageTime;
                         cameraNode.SetMotionTimeText(motionTime);

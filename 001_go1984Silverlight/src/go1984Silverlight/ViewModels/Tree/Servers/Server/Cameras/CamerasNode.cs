@@ -113,7 +113,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
                 _rowCount = value;
                 ViewsNode.UpdateCommands<object, object>(this, null,
                     '\u0160', 369);
-                NotifyPropertyChanged("ColumnCount");
+                NotifyPropertyChanged("RowCount");
             }
         }
 

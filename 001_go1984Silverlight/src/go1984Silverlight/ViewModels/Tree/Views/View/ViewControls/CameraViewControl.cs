@@ -387,11 +387,12 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                             }
 
                             System.Action decode = null;
+                            int[] pixels = ReplayBitmap.Pixels;
 
                             decode = delegate
                             {
-                                int buffer_size = ReplayBitmap.Pixels.Length / height * 4;
-                                GCHandle pixelHandle = GCHandle.Alloc(ReplayBitmap.Pixels, GCHandleType.Pinned);
+                                int buffer_size = pixels.Length / height * 4;
+                                GCHandle pixelHandle = GCHandle.Alloc(pixels, GCHandleType.Pinned);
                                 try
                                 {
                                     HPC.JpegDecode(
