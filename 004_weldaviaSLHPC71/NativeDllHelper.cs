@@ -72,8 +72,7 @@ namespace weldavia.SL.HPC71
             {
                 try
                 {
-                    var res = Application.GetResourceStream(CreatePackUri(path));
-                    copyResNativeDll(res, path);
+                    copyResNativeDll(Application.GetResourceStream(CreatePackUri(path)), path);
                 }
                 catch (NullReferenceException)
                 {
