@@ -23,7 +23,7 @@ namespace weldavia.SL.Core
         }
 
         [SecuritySafeCritical]
-        internal static int ႨႰ<T0>(T0 stream, byte[] buffer, int offset, int count, char key1, int key2) where T0 : Stream
+        internal static int Read<T0>(T0 stream, byte[] buffer, int offset, int count, char key1, int key2) where T0 : Stream
         {
             return (key1 ^ key2) == 110 ? stream.Read(buffer, offset, count) : 0;
         }
@@ -32,19 +32,19 @@ namespace weldavia.SL.Core
     internal static class MonthConverter
     {
         [SecuritySafeCritical]
-        internal static object Ⴐ<T0, T1, T2, T3>(T0 format, T1 arg0, T2 arg1, T3 arg2, int key1, int key2)
+        internal static object Format<T0, T1, T2, T3>(T0 format, T1 arg0, T2 arg1, T3 arg2, int key1, int key2)
         {
             return (key1 ^ key2) == 88 ? string.Format(format as string, arg0, arg1, arg2) : null;
         }
 
         [SecuritySafeCritical]
-        internal static MessageBoxResult Ⴃ<T0, T1>(T0 text, T1 caption, MessageBoxButton button, int key1, int key2)
+        internal static MessageBoxResult ShowMessageBox<T0, T1>(T0 text, T1 caption, MessageBoxButton button, int key1, int key2)
         {
             return (key1 ^ key2) == 47 ? MessageBox.Show(text as string, caption as string, button) : MessageBoxResult.None;
         }
 
         [SecuritySafeCritical]
-        internal static void Ⴀ<T0>(T0 writer, byte[] buffer, int key1, char key2) where T0 : BinaryWriter
+        internal static void Write<T0>(T0 writer, byte[] buffer, int key1, char key2) where T0 : BinaryWriter
         {
             if ((key1 ^ key2) == 75)
             {
@@ -64,7 +64,7 @@ namespace weldavia.SL.Core
         }
 
         [SecuritySafeCritical]
-        internal static void Ⴈ<T0>(T0 timer, TimeSpan interval, int key1, int key2) where T0 : DispatcherTimer
+        internal static void SetInterval<T0>(T0 timer, TimeSpan interval, int key1, int key2) where T0 : DispatcherTimer
         {
             if ((key1 ^ key2) == 23)
             {
@@ -73,7 +73,7 @@ namespace weldavia.SL.Core
         }
 
         [SecuritySafeCritical]
-        internal static object Ⴓ<T0>(T0 uri, int key1, int key2) where T0 : Uri
+        internal static object GetResourceStream<T0>(T0 uri, int key1, int key2) where T0 : Uri
         {
             return (key1 ^ key2) == 17 ? Application.GetResourceStream(uri) : null;
         }
@@ -82,7 +82,7 @@ namespace weldavia.SL.Core
     internal static class VisibilityMonthHasDayConverter
     {
         [SecuritySafeCritical]
-        internal static TimeSpan Ⴈ(double milliseconds, char key1, char key2)
+        internal static TimeSpan FromMilliseconds(double milliseconds, char key1, char key2)
         {
             return (key1 ^ key2) == 8 ? TimeSpan.FromMilliseconds(milliseconds) : TimeSpan.Zero;
         }
@@ -104,7 +104,7 @@ namespace weldavia.SL.Core
         }
 
         [SecuritySafeCritical]
-        internal static long Ⴄ(bool forceFullCollection, int key1, char key2)
+        internal static long GetTotalMemory(bool forceFullCollection, int key1, char key2)
         {
             return (key1 ^ key2) == 65 ? GC.GetTotalMemory(forceFullCollection) : 0L;
         }
@@ -113,7 +113,7 @@ namespace weldavia.SL.Core
     internal static class IntTextConverter
     {
         [SecuritySafeCritical]
-        internal static Stream Ⴐ<T0>(T0 resource, int key1, int key2) where T0 : StreamResourceInfo
+        internal static Stream GetStream<T0>(T0 resource, int key1, int key2) where T0 : StreamResourceInfo
         {
             return (key1 ^ key2) == 81 ? resource.Stream : null;
         }
@@ -122,7 +122,7 @@ namespace weldavia.SL.Core
     internal static class IsNullOrEmptyConverter
     {
         [SecuritySafeCritical]
-        internal static bool Ⴃ(char key1, int key2)
+        internal static bool IsEnabled(char key1, int key2)
         {
             return (key1 ^ key2) == 81 && IsolatedStorageFile.IsEnabled;
         }
@@ -131,7 +131,7 @@ namespace weldavia.SL.Core
     internal static class WpfColorConverter
     {
         [SecuritySafeCritical]
-        internal static bool Ⴄ<T0, T1>(T1 store, T0 path, char key1, int key2)
+        internal static bool DirectoryOrFileExists<T0, T1>(T1 store, T0 path, char key1, int key2)
         {
             switch ((key1 ^ key2) - 39)
             {
@@ -148,7 +148,7 @@ namespace weldavia.SL.Core
     internal static class DateTimeOffsetConverter
     {
         [SecuritySafeCritical]
-        internal static object Ⴅ<T0, T1>(T1 store, T0 searchPattern, char key1, char key2)
+        internal static object GetFileNames<T0, T1>(T1 store, T0 searchPattern, char key1, char key2)
         {
             return (key1 ^ key2) == 114 ? (store as IsolatedStorageFile).GetFileNames(searchPattern as string) : null;
         }
@@ -157,7 +157,7 @@ namespace weldavia.SL.Core
     internal static class StampConverter
     {
         [SecuritySafeCritical]
-        internal static string Ⴍ<T0, T1>(T0 path1, T1 path2, int key1, int key2)
+        internal static string Combine<T0, T1>(T0 path1, T1 path2, int key1, int key2)
         {
             return (key1 ^ key2) == 81 ? Path.Combine(path1 as string, path2 as string) : null;
         }
@@ -166,7 +166,7 @@ namespace weldavia.SL.Core
     internal static class ZeroBasedCountConverter
     {
         [SecuritySafeCritical]
-        internal static object Ⴃ<T0, T1>(T1 store, T0 path, int key1, int key2)
+        internal static object CreateFile<T0, T1>(T1 store, T0 path, int key1, int key2)
         {
             return (key1 ^ key2) == 3 ? (store as IsolatedStorageFile).CreateFile(path as string) : null;
         }

@@ -78,7 +78,7 @@ namespace weldavia.SL.Core
         }
 
         [SecuritySafeCritical]
-        internal static string ႣႠ<T0, T1>(T0 first, T1 second, int key1, char key2)
+        internal static string Concat<T0, T1>(T0 first, T1 second, int key1, char key2)
         {
             return (key1 ^ key2) == 103 ? string.Concat(first, second) : null;
         }

@@ -64,7 +64,7 @@ namespace weldavia.SL.Core
 		}
 
 		[System.Security.SecuritySafeCritical]
-		internal static object Ⴐ<T0, T1>(T0 store, T1 path, System.IO.FileMode mode, int key1, int key2)
+		internal static object OpenFile<T0, T1>(T0 store, T1 path, System.IO.FileMode mode, int key1, int key2)
 		{
 			return (key1 ^ key2) == 51 ? (store as System.IO.IsolatedStorage.IsolatedStorageFile).OpenFile(path as string, mode) : null;
 		}

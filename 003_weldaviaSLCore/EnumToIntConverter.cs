@@ -23,13 +23,13 @@ namespace weldavia.SL.Core
 		}
 
 		[System.Security.SecuritySafeCritical]
-		internal static object Ⴈ(int key1, int key2)
+		internal static object GetUserStoreForApplication(int key1, int key2)
 		{
 			return (key1 ^ key2) == 107 ? System.IO.IsolatedStorage.IsolatedStorageFile.GetUserStoreForApplication() : null;
 		}
 
 		[System.Security.SecuritySafeCritical]
-		internal static void Ⴍ<T0, T1>(T1 store, T0 dir, int key1, int key2)
+		internal static void CreateDirectory<T0, T1>(T1 store, T0 dir, int key1, int key2)
 		{
 			if ((key1 ^ key2) == 123)
 			{

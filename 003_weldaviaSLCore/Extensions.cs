@@ -361,7 +361,7 @@ namespace weldavia.SL.Core
         }
 
         [System.Security.SecuritySafeCritical]
-        internal static String Ⴐ<T0>(T0 value, int key1, int key2) where T0 : class
+        internal static String ToLower<T0>(T0 value, int key1, int key2) where T0 : class
         {
             return (key1 ^ key2) == 36 ? (value as String).ToLower() : null;
         }

@@ -32,7 +32,7 @@ namespace weldavia.SL.Core
         }
 
         [SecuritySafeCritical]
-        internal static void Ⴓ<T0, T1>(T0 image, T1 stream, char key1, int key2) where T0 : BitmapSource where T1 : Stream
+        internal static void SetSource<T0, T1>(T0 image, T1 stream, char key1, int key2) where T0 : BitmapSource where T1 : Stream
         {
             if ((key1 ^ key2) == 20)
             {

@@ -21,25 +21,25 @@ namespace weldavia.SL.Core {
         private LocalImages() {
             imageState = new BoolBrushConverter.Ⴄ();
             images = new Dictionary<string, BitmapImage>();
-            if (!IsNullOrEmptyConverter.Ⴃ('ļ', 365)) {
+            if (!IsNullOrEmptyConverter.IsEnabled('ļ', 365)) {
                 return;
             }
-            using (IsolatedStorageFile store = (IsolatedStorageFile)EnumToIntConverter.Ⴈ(876, 775)) {
-                if (!WpfColorConverter.Ⴄ<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(3, 18, null, 1442822520), 'ó', 212)) {
-                    EnumToIntConverter.Ⴍ<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(2, 7, null, 1442822521), 981, 942);
+            using (IsolatedStorageFile store = (IsolatedStorageFile)EnumToIntConverter.GetUserStoreForApplication(876, 775)) {
+                if (!WpfColorConverter.DirectoryOrFileExists<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(3, 18, null, 1442822520), 'ó', 212)) {
+                    EnumToIntConverter.CreateDirectory<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(2, 7, null, 1442822521), 981, 942);
                 }
-                string[] fileNames = (string[])DateTimeOffsetConverter.Ⴅ<string, IsolatedStorageFile>(store, StampConverter.Ⴍ<string, string>(DelegateCommand.Ⴓ(8, 16, null, 1442822515), DelegateCommand.Ⴓ(7, 1, null, 1442822507), 553, 632), '˹', 'ʋ');
+                string[] fileNames = (string[])DateTimeOffsetConverter.GetFileNames<string, IsolatedStorageFile>(store, StampConverter.Combine<string, string>(DelegateCommand.Ⴓ(8, 16, null, 1442822515), DelegateCommand.Ⴓ(7, 1, null, 1442822507), 553, 632), '˹', 'ʋ');
                 for (int index = 0; index < fileNames.Length; index++) {
                     string fileName = fileNames[index];
                     try {
-                        IsolatedStorageFileStream stream = EnumToIEnumerableConverter.Ⴐ<IsolatedStorageFile, string>(store, StampConverter.Ⴍ<string, string>(DelegateCommand.Ⴓ(7, 13, null, 1442822524), fileName, 161, 240), FileMode.Open, 202, 249) as IsolatedStorageFileStream;
+                        IsolatedStorageFileStream stream = EnumToIEnumerableConverter.OpenFile<IsolatedStorageFile, string>(store, StampConverter.Combine<string, string>(DelegateCommand.Ⴓ(7, 13, null, 1442822524), fileName, 161, 240), FileMode.Open, 202, 249) as IsolatedStorageFileStream;
                         try {
                             if (Helpers.CoreHelper.GetLength<Stream>(stream, 138, 'Ó') > 0L) {
                                 byte[] buffer = new byte[Helpers.CoreHelper.GetLength<Stream>(stream, 315, 'Ţ')];
-                                BoolBrushConverter.ႨႰ<Stream>(stream, buffer, 0, (int)Helpers.CoreHelper.GetLength<Stream>(stream, 41, 'p'), 'ŕ', 315);
+                                BoolBrushConverter.Read<Stream>(stream, buffer, 0, (int)Helpers.CoreHelper.GetLength<Stream>(stream, 41, 'p'), 'ŕ', 315);
 
                                 BitmapImage image = new BitmapImage();
-                                GoWebClient.Ⴓ<BitmapSource, Stream>(image, new MemoryStream(buffer), 'Ȍ', 536);
+                                GoWebClient.SetSource<BitmapSource, Stream>(image, new MemoryStream(buffer), 'Ȍ', 536);
                                 images.Add(fileName.ToLower(), image);
                                 ImageNames.Add(fileName.ToLower());
                             }
@@ -69,25 +69,25 @@ namespace weldavia.SL.Core {
 
         public bool Add(string sourceFilename, byte[] image) {
             bool overwrite = false;
-            using (IsolatedStorageFile store = (IsolatedStorageFile)EnumToIntConverter.Ⴈ(833, 810)) {
-                if (!WpfColorConverter.Ⴄ<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(0, 18, null, 1442822523), 'ɿ', 600)) {
-                    EnumToIntConverter.Ⴍ<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(8, 7, null, 1442822515), 314, 321);
+            using (IsolatedStorageFile store = (IsolatedStorageFile)EnumToIntConverter.GetUserStoreForApplication(833, 810)) {
+                if (!WpfColorConverter.DirectoryOrFileExists<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(0, 18, null, 1442822523), 'ɿ', 600)) {
+                    EnumToIntConverter.CreateDirectory<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(8, 7, null, 1442822515), 314, 321);
                 }
 
-                string path = (string)StampConverter.Ⴍ<string, string>(DelegateCommand.Ⴓ(7, 3, null, 1442822524), sourceFilename, 508, 429);
+                string path = (string)StampConverter.Combine<string, string>(DelegateCommand.Ⴓ(7, 3, null, 1442822524), sourceFilename, 508, 429);
 
-                if (WpfColorConverter.Ⴄ<string, IsolatedStorageFile>(store, path, 'ǭ', 453)) {
-                    if (MonthConverter.Ⴃ<string, string>(DelegateCommand.ႣႠ<string, string>(path, DelegateCommand.Ⴓ(5, 2, null, 1442822511), 216, '¿'), DelegateCommand.Ⴓ(2, 2, null, 1442822404), System.Windows.MessageBoxButton.OKCancel, 251, 212) != System.Windows.MessageBoxResult.OK) {
+                if (WpfColorConverter.DirectoryOrFileExists<string, IsolatedStorageFile>(store, path, 'ǭ', 453)) {
+                    if (MonthConverter.ShowMessageBox<string, string>(DelegateCommand.Concat<string, string>(path, DelegateCommand.Ⴓ(5, 2, null, 1442822511), 216, '¿'), DelegateCommand.Ⴓ(2, 2, null, 1442822404), System.Windows.MessageBoxButton.OKCancel, 251, 212) != System.Windows.MessageBoxResult.OK) {
                         return false;
                     }
                     overwrite = true;
                 }
 
-                using (IsolatedStorageFileStream stream = (IsolatedStorageFileStream)ZeroBasedCountConverter.Ⴃ<string, IsolatedStorageFile>(store, path, 544, 547)) {
+                using (IsolatedStorageFileStream stream = (IsolatedStorageFileStream)ZeroBasedCountConverter.CreateFile<string, IsolatedStorageFile>(store, path, 544, 547)) {
                     using (BinaryWriter writer = new BinaryWriter(stream)) {
-                        MonthConverter.Ⴀ<BinaryWriter>(writer, image, 948, 'Ͽ');
+                        MonthConverter.Write<BinaryWriter>(writer, image, 948, 'Ͽ');
                         if (overwrite && images.ContainsKey(sourceFilename.ToLower())) {
-                            GoWebClient.Ⴓ<BitmapSource, Stream>(images[Extensions.Ⴐ<string>(sourceFilename, 407, 435)], new MemoryStream(image), 'ŝ', 329);
+                            GoWebClient.SetSource<BitmapSource, Stream>(images[Extensions.ToLower<string>(sourceFilename, 407, 435)], new MemoryStream(image), 'ŝ', 329);
                         }
                         else {
                             BitmapImage bitmap = new BitmapImage();

@@ -30,10 +30,10 @@ namespace weldavia.SL.Core {
 
             BitmapImage result;
             try {
-                string path = (string)MonthConverter.Ⴐ<string, string, string, string>(BoolBrushConverter.Ⴐ(null, 1185042892, 7, null), Global.Instance.ExeName, DelegateCommand.Ⴓ(7, 6, null, 1442822953), name, 768, 856);
-                StreamResourceInfo resource = (StreamResourceInfo)TextMonthHasDayConverter.Ⴓ<Uri>(new Uri(path, UriKind.Relative), 960, 977);
+                string path = (string)MonthConverter.Format<string, string, string, string>(BoolBrushConverter.Ⴐ(null, 1185042892, 7, null), Global.Instance.ExeName, DelegateCommand.Ⴓ(7, 6, null, 1442822953), name, 768, 856);
+                StreamResourceInfo resource = (StreamResourceInfo)TextMonthHasDayConverter.GetResourceStream<Uri>(new Uri(path, UriKind.Relative), 960, 977);
                 BitmapImage image = new BitmapImage();
-                GoWebClient.Ⴓ<BitmapSource, Stream>(image, IntTextConverter.Ⴐ<StreamResourceInfo>(resource, 555, 634), '\u031D', 777);
+                GoWebClient.SetSource<BitmapSource, Stream>(image, IntTextConverter.GetStream<StreamResourceInfo>(resource, 555, 634), '\u031D', 777);
                 Cache.Add(name, image);
                 result = image;
             }

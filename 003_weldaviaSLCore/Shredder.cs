@@ -34,16 +34,16 @@ namespace weldavia.SL.Core {
         private Shredder() {
             Items = new List<IShredable>();
             DispatcherTimer newTimer = new DispatcherTimer();
-            TextMonthHasDayConverter.Ⴈ<DispatcherTimer>(newTimer, VisibilityMonthHasDayConverter.Ⴈ(100d, 'Ɲ', 'ƕ'), 306, 293);
+            TextMonthHasDayConverter.SetInterval<DispatcherTimer>(newTimer, VisibilityMonthHasDayConverter.FromMilliseconds(100d, 'Ɲ', 'ƕ'), 306, 293);
             Timer = newTimer;
             Timer.Tick += new EventHandler(this.OnTimerTick);
             Timer.Start();
         }
 
         private void OnTimerTick(object sender, EventArgs e) {
-            Megabytes = WpfColorBurshConverter.Ⴄ(false, 55, 'v') / 1024L / 1024L;
+            Megabytes = WpfColorBurshConverter.GetTotalMemory(false, 55, 'v') / 1024L / 1024L;
             if (Megabytes > MaxMegabytes) {
-                Megabytes = WpfColorBurshConverter.Ⴄ(true, 963, '\u0382') / 1024L / 1024L;
+                Megabytes = WpfColorBurshConverter.GetTotalMemory(true, 963, '\u0382') / 1024L / 1024L;
                 CollectCount += 1L;
                 if (Megabytes > MaxMegabytes && Items.Count > 0) {
                     int shredTotal = Items.Count / 4;
