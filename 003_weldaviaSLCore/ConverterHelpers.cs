@@ -12,9 +12,9 @@ namespace weldavia.SL.Core
 {
     internal static class BoolBrushConverter
     {
-        internal sealed class Ⴄ
+        internal sealed class LocalImagesState
         {
-            internal ObservableCollection<string> Ⴍ;
+            internal ObservableCollection<string> imageNames;
         }
 
         internal static string Ⴐ(object state, int id, int key, object tag)
@@ -55,12 +55,12 @@ namespace weldavia.SL.Core
 
     internal static class TextMonthHasDayConverter
     {
-        internal struct Ⴃ
+        internal struct ShredderStatistics
         {
-            internal long Ⴍ;
-            internal int Ⴗ;
-            internal long Ⴓ;
-            internal long Ⴐ;
+            internal long megabytes;
+            internal int count;
+            internal long shredCount;
+            internal long collectCount;
         }
 
         [SecuritySafeCritical]

@@ -14,12 +14,12 @@ namespace weldavia.SL.Core {
 
         private readonly Dictionary<string, BitmapImage> images;
 
-        private BoolBrushConverter.Ⴄ imageState;
+        private BoolBrushConverter.LocalImagesState imageState;
 
         private static readonly object syncRoot = new object();
 
         private LocalImages() {
-            imageState = new BoolBrushConverter.Ⴄ();
+            imageState = new BoolBrushConverter.LocalImagesState();
             images = new Dictionary<string, BitmapImage>();
             if (!IsNullOrEmptyConverter.IsEnabled('ļ', 365)) {
                 return;
@@ -109,10 +109,10 @@ namespace weldavia.SL.Core {
 
         public ObservableCollection<string> ImageNames {
             get {
-                if (imageState.Ⴍ == null) {
-                    imageState.Ⴍ = new ObservableCollection<string>();
+                if (imageState.imageNames == null) {
+                    imageState.imageNames = new ObservableCollection<string>();
                 }
-                return imageState.Ⴍ;
+                return imageState.imageNames;
             }
         }
 

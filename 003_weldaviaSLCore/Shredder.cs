@@ -11,7 +11,7 @@ namespace weldavia.SL.Core {
 
         private DispatcherTimer timer;
 
-        private TextMonthHasDayConverter.Ⴃ statistics;
+        private TextMonthHasDayConverter.ShredderStatistics statistics;
 
         private List<IShredable> Items {
             get {
@@ -72,52 +72,52 @@ namespace weldavia.SL.Core {
 
         public long Megabytes {
             get {
-                return statistics.Ⴍ;
+                return statistics.megabytes;
             }
             private set {
                 if (value == Megabytes) {
                     return;
                 }
-                statistics.Ⴍ = value;
+                statistics.megabytes = value;
                 base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044360, 6, null));
             }
         }
 
         public int Count {
             get {
-                return statistics.Ⴗ;
+                return statistics.count;
             }
             private set {
                 if (value == Count) {
                     return;
                 }
-                statistics.Ⴗ = value;
+                statistics.count = value;
                 base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044357, 7, null));
             }
         }
 
         public long ShredCount {
             get {
-                return statistics.Ⴓ;
+                return statistics.shredCount;
             }
             private set {
                 if (value == ShredCount) {
                     return;
                 }
-                statistics.Ⴓ = value;
+                statistics.shredCount = value;
                 base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044379, 1, null));
             }
         }
 
         public long CollectCount {
             get {
-                return statistics.Ⴐ;
+                return statistics.collectCount;
             }
             private set {
                 if (value == CollectCount) {
                     return;
                 }
-                statistics.Ⴐ = value;
+                statistics.collectCount = value;
                 base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044328, 5, null));
             }
         }
