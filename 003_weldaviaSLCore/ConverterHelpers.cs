@@ -79,7 +79,7 @@ namespace weldavia.SL.Core
         }
     }
 
-    internal static class VisibilityMonthHasDayConverter
+    internal static class TimeSpanProxy
     {
         [SecuritySafeCritical]
         internal static TimeSpan FromMilliseconds(double milliseconds, char key1, char key2)
@@ -110,7 +110,7 @@ namespace weldavia.SL.Core
         }
     }
 
-    internal static class IntTextConverter
+    internal static class StreamResourceInfoProxy
     {
         [SecuritySafeCritical]
         internal static Stream GetStream<T0>(T0 resource, int key1, int key2) where T0 : StreamResourceInfo
@@ -119,7 +119,7 @@ namespace weldavia.SL.Core
         }
     }
 
-    internal static class IsNullOrEmptyConverter
+    internal static class StorageEnabledProxy
     {
         [SecuritySafeCritical]
         internal static bool IsEnabled(char key1, int key2)
@@ -128,7 +128,7 @@ namespace weldavia.SL.Core
         }
     }
 
-    internal static class WpfColorConverter
+    internal static class StorageExistsProxy
     {
         [SecuritySafeCritical]
         internal static bool DirectoryOrFileExists<T0, T1>(T1 store, T0 path, char key1, int key2)
@@ -145,7 +145,7 @@ namespace weldavia.SL.Core
         }
     }
 
-    internal static class DateTimeOffsetConverter
+    internal static class StorageFileNamesProxy
     {
         [SecuritySafeCritical]
         internal static object GetFileNames<T0, T1>(T1 store, T0 searchPattern, char key1, char key2)
@@ -154,7 +154,7 @@ namespace weldavia.SL.Core
         }
     }
 
-    internal static class StampConverter
+    internal static class PathProxy
     {
         [SecuritySafeCritical]
         internal static string Combine<T0, T1>(T0 path1, T1 path2, int key1, int key2)
@@ -163,7 +163,7 @@ namespace weldavia.SL.Core
         }
     }
 
-    internal static class ZeroBasedCountConverter
+    internal static class StorageCreateFileProxy
     {
         [SecuritySafeCritical]
         internal static object CreateFile<T0, T1>(T1 store, T0 path, int key1, int key2)

@@ -34,7 +34,7 @@ namespace weldavia.SL.Core {
         private Shredder() {
             Items = new List<IShredable>();
             DispatcherTimer newTimer = new DispatcherTimer();
-            TextMonthHasDayConverter.SetInterval<DispatcherTimer>(newTimer, VisibilityMonthHasDayConverter.FromMilliseconds(100d, 'Ɲ', 'ƕ'), 306, 293);
+            TextMonthHasDayConverter.SetInterval<DispatcherTimer>(newTimer, TimeSpanProxy.FromMilliseconds(100d, 'Ɲ', 'ƕ'), 306, 293);
             Timer = newTimer;
             Timer.Tick += new EventHandler(this.OnTimerTick);
             Timer.Start();
