@@ -124,6 +124,6 @@ namespace weldavia.SL.Core
 				mousePosition = value;
 			}
 		}
-		private static readonly System.TimeSpan clickInterval = System.TimeSpan.FromMilliseconds (333.0);
+		private static readonly System.TimeSpan clickInterval = System.TimeSpan.FromMilliseconds (ClickIntervalMilliseconds);
 	}
 }
