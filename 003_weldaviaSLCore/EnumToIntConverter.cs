@@ -12,14 +12,12 @@ namespace weldavia.SL.Core
 	{
 		public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			var result = (int)value;
-			return result;
+			return (int)value;
 		}
 
 		public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
 		{
-			var result = Enum.Parse(targetType, value.ToString(), true);
-			return result;
+			return Enum.Parse(targetType, value.ToString(), true);
 		}
 
 		[System.Security.SecuritySafeCritical]

@@ -45,7 +45,7 @@ namespace weldavia.SL.Core {
                             }
                         } finally {
                             if (stream != null) {
-                                ((IDisposable)stream).Dispose();
+                                stream.Dispose();
                             }
                         }
                     } catch (Exception) {
@@ -74,7 +74,7 @@ namespace weldavia.SL.Core {
                     EnumToIntConverter.CreateDirectory<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(8, 7, null, 1442822515), 314, 321);
                 }
 
-                string path = (string)PathProxy.Combine<string, string>(DelegateCommand.Ⴓ(7, 3, null, 1442822524), sourceFilename, 508, 429);
+                string path = PathProxy.Combine<string, string>(DelegateCommand.Ⴓ(7, 3, null, 1442822524), sourceFilename, 508, 429);
 
                 if (StorageExistsProxy.DirectoryOrFileExists<string, IsolatedStorageFile>(store, path, 'ǭ', 453)) {
                     if (MonthConverter.ShowMessageBox<string, string>(DelegateCommand.Concat<string, string>(path, DelegateCommand.Ⴓ(5, 2, null, 1442822511), 216, '¿'), DelegateCommand.Ⴓ(2, 2, null, 1442822404), System.Windows.MessageBoxButton.OKCancel, 251, 212) != System.Windows.MessageBoxResult.OK) {
