@@ -53,13 +53,7 @@ namespace weldavia.SL.Core
                 status = status,
                 dispatch = dispatch
             };
-            return oStatus.WebRequest.BeginGetResponse(Service_GettingResponse<TStatus>, new InlineFollowOnAsyncState<TStatus>
-            {
-                WebRequest = oStatus.WebRequest,
-                doResponse = doResponse,
-                status = status,
-                dispatch = dispatch
-            });
+            return oStatus.WebRequest.BeginGetResponse(Service_GettingResponse<TStatus>, oStatus);
         }
 
         public static async Task PostAsync(string sUri, string data, WebHeaderCollection requestHeaders = null)
