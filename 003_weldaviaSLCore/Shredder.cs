@@ -11,7 +11,7 @@ namespace weldavia.SL.Core {
 
         private DispatcherTimer timer;
 
-        private TextMonthHasDayConverter.Ⴃ statistics;
+        private TextMonthHasDayConverter.ShredderStatistics statistics;
 
         private List<IShredable> Items {
             get {
@@ -34,16 +34,16 @@ namespace weldavia.SL.Core {
         private Shredder() {
             Items = new List<IShredable>();
             DispatcherTimer newTimer = new DispatcherTimer();
-            TextMonthHasDayConverter.Ⴈ<DispatcherTimer>(newTimer, VisibilityMonthHasDayConverter.Ⴈ(100d, 'Ɲ', 'ƕ'), 306, 293);
+            TextMonthHasDayConverter.SetInterval<DispatcherTimer>(newTimer, TimeSpanProxy.FromMilliseconds(100d, 'Ɲ', 'ƕ'), 306, 293);
             Timer = newTimer;
             Timer.Tick += new EventHandler(this.OnTimerTick);
             Timer.Start();
         }
 
         private void OnTimerTick(object sender, EventArgs e) {
-            Megabytes = WpfColorBurshConverter.Ⴄ(false, 55, 'v') / 1024L / 1024L;
+            Megabytes = WpfColorBurshConverter.GetTotalMemory(false, 55, 'v') / 1024L / 1024L;
             if (Megabytes > MaxMegabytes) {
-                Megabytes = WpfColorBurshConverter.Ⴄ(true, 963, '\u0382') / 1024L / 1024L;
+                Megabytes = WpfColorBurshConverter.GetTotalMemory(true, 963, '\u0382') / 1024L / 1024L;
                 CollectCount += 1L;
                 if (Megabytes > MaxMegabytes && Items.Count > 0) {
                     int shredTotal = Items.Count / 4;
@@ -72,52 +72,52 @@ namespace weldavia.SL.Core {
 
         public long Megabytes {
             get {
-                return statistics.Ⴍ;
+                return statistics.megabytes;
             }
             private set {
                 if (value == Megabytes) {
                     return;
                 }
-                statistics.Ⴍ = value;
+                statistics.megabytes = value;
                 base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044360, 6, null));
             }
         }
 
         public int Count {
             get {
-                return statistics.Ⴗ;
+                return statistics.count;
             }
             private set {
                 if (value == Count) {
                     return;
                 }
-                statistics.Ⴗ = value;
+                statistics.count = value;
                 base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044357, 7, null));
             }
         }
 
         public long ShredCount {
             get {
-                return statistics.Ⴓ;
+                return statistics.shredCount;
             }
             private set {
                 if (value == ShredCount) {
                     return;
                 }
-                statistics.Ⴓ = value;
+                statistics.shredCount = value;
                 base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044379, 1, null));
             }
         }
 
         public long CollectCount {
             get {
-                return statistics.Ⴐ;
+                return statistics.collectCount;
             }
             private set {
                 if (value == CollectCount) {
                     return;
                 }
-                statistics.Ⴐ = value;
+                statistics.collectCount = value;
                 base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044328, 5, null));
             }
         }
