@@ -124,11 +124,6 @@ namespace System.Windows
         {
             System.Reflection.Assembly assembly;
             var root = Markup.XamlLoader.Find(resourceLocator, out assembly);
-            if (root == null && component != null)
-            {
-                assembly = component.GetType().Assembly;
-                root = Markup.XamlLoader.FindByClass(component.GetType());
-            }
             if (root == null)
                 throw new ArgumentException("No XAML resource " + resourceLocator, nameof(resourceLocator));
             Markup.XamlLoader.LoadComponent(component, root, assembly);

@@ -11,12 +11,6 @@ namespace System.ComponentModel
     {
     }
 
-}
-
-namespace System.Windows.Data
-{
-    using System.ComponentModel;
-
     public sealed class PageChangingEventArgs : CancelEventArgs
     {
         public PageChangingEventArgs(int newPageIndex)
@@ -26,6 +20,11 @@ namespace System.Windows.Data
 
         public int NewPageIndex { get; private set; }
     }
+}
+
+namespace System.Windows.Data
+{
+    using System.ComponentModel;
 
     public sealed class CollectionViewSource : DependencyObject
     {

@@ -33,8 +33,3 @@ namespace System.Windows.Controls.Theming
         }
     }
 }
-
-namespace System.Windows.Controls.Theming.Toolkit
-{
-    internal sealed class ToolkitNamespace { }
-}

@@ -64,32 +64,18 @@ namespace System.Windows.Markup
             }
         }
 
-        /// <summary>The XAML resource that a pack URI names: its path, else its file name.</summary>
+        /// <summary>The XAML resource that a pack URI names.</summary>
         internal static XElement Find(Uri uri, out Assembly assembly)
         {
             string path = Application.ResolveResource(uri, out assembly);
             if (assembly == null)
                 return null;
             string[] names = assembly.GetManifestResourceNames();
-            string name = names.FirstOrDefault(n => string.Equals(n.Replace('\\', '/'), path, StringComparison.OrdinalIgnoreCase))
-                ?? names.FirstOrDefault(n => string.Equals(Path.GetFileName(n.Replace('\\', '/')), Path.GetFileName(path), StringComparison.OrdinalIgnoreCase));
+            string name = names.FirstOrDefault(n => string.Equals(n.Replace('\\', '/'), path, StringComparison.OrdinalIgnoreCase));
             if (name == null)
                 return null;
             using (var stream = assembly.GetManifestResourceStream(name))
                 return XElement.Load(stream);
-        }
-
-        /// <summary>The embedded .xaml whose x:Class is the type, null when there is none.</summary>
-        internal static XElement FindByClass(Type type)
-        {
-            foreach (string name in type.Assembly.GetManifestResourceNames().Where(n => n.EndsWith(".xaml", StringComparison.OrdinalIgnoreCase)))
-                using (var stream = type.Assembly.GetManifestResourceStream(name))
-                {
-                    XElement root = XElement.Load(stream);
-                    if ((string)root.Attribute(XName.Get("Class", XamlNs)) == type.FullName)
-                        return root;
-                }
-            return null;
         }
 
         internal static void LoadComponent(object component, XElement root, Assembly assembly)

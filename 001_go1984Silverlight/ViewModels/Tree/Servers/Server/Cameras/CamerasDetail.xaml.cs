@@ -64,7 +64,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
             _isInitialized = true;
 
             #region Uri for InitializeComponent
-            Uri resourceLocater = new Uri("/go1984;component/ViewModels/Tree/Servers/Server/Cameras/CamerasDetail.xaml", UriKind.Relative);
+            Uri resourceLocater = new Uri("/go1984Silverlight;component/ViewModels/Tree/Servers/Server/Cameras/CamerasDetail.xaml", UriKind.Relative);
             #endregion
             Application.LoadComponent(this, resourceLocater);
 

@@ -3,7 +3,6 @@ using System.Windows.Controls;
 using System.Windows.Ink;
 using System.Windows.Media.Animation;
 using go1984Silverlight.UserControls;
-using System.Windows.Controls.Theming.Toolkit;
 using System.Windows.Browser;
 using System.Security.Cryptography;
 using System.Windows.Controls.Primitives;

@@ -27,7 +27,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events
 		{
 			if (this._isOpened) { return; }
 			this._isOpened = true;
-			Application.LoadComponent(this, new Uri("/1984;component/Resources/Styles/Cameras/SceneDetailStyles.xaml", UriKind.Relative));
+			Application.LoadComponent(this, new Uri("/go1984Silverlight;component/ViewModels/Tree/Servers/Server/Events/EventsDetail.xaml", UriKind.Relative));
 		}
 		#endregion
 	}

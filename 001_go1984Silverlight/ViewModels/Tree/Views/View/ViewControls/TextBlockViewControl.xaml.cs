@@ -105,7 +105,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
             if (this.IsActive)
                 return;
             this.IsActive = true;
-            System.Windows.Application.LoadComponent(this, new System.Uri("/go1984Silverlight;component/ViewModels/Tree/Views/View/Controls/TextBlockViewControl.xaml", System.UriKind.Relative));
+            System.Windows.Application.LoadComponent(this, new System.Uri("/go1984Silverlight;component/ViewModels/Tree/Views/View/ViewControls/TextBlockViewControl.xaml", System.UriKind.Relative));
         }
 
         internal sealed class RectangleState

@@ -18,7 +18,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event
         {
             if (this.isActive) return;
             this.isActive = true;
-            Application.LoadComponent(this, new Uri("/Settings;component/ViewModels/Tree/Servers/Server/Events/Event/EventTreeItem.Xaml", UriKind.Relative));
+            Application.LoadComponent(this, new Uri("/go1984Silverlight;component/ViewModels/Tree/Servers/Server/Events/Event/EventTreeItem.xaml", UriKind.Relative));
         }
     }
 }
