@@ -1,3 +1,0 @@
-namespace weldavia.SL.Controls
-{
-}
