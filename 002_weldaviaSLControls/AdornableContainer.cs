@@ -1087,7 +1087,7 @@ namespace weldavia.SL.Controls
 	
 
 		[System.Security.SecuritySafeCritical]
-		internal static object ႷႤ(int key1, int key2)
+		internal static object GetSystemColor(int key1, int key2)
 		{
 			switch ((key1 ^ key2) - 57)
 			{

@@ -67,7 +67,7 @@ namespace weldavia.SL.Controls
     
 
         [System.Security.SecuritySafeCritical]
-        internal static System.Windows.Media.Color Ⴗ(char key1, int key2)
+        internal static System.Windows.Media.Color GetSystemColor(char key1, int key2)
         {
             switch ((key1 ^ key2) - 80)
             {

@@ -11,127 +11,127 @@ namespace weldavia.SL.Controls
     {
         public static Color ActiveBorderColor
         {
-            get { return (Color)FocusUserControl.Ⴗ('Ə', 479); }
+            get { return (Color)FocusUserControl.GetSystemColor('Ə', 479); }
         }
 
         public static Color ActiveCaptionColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(298, 275); }
+            get { return (Color)AdornableContainer.GetSystemColor(298, 275); }
         }
 
         public static Color ActiveCaptionTextColor
         {
-            get { return (Color)FocusUserControl.Ⴗ('ͬ', 829); }
+            get { return (Color)FocusUserControl.GetSystemColor('ͬ', 829); }
         }
 
         public static Color AppWorkspaceColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(1012, 974); }
+            get { return (Color)AdornableContainer.GetSystemColor(1012, 974); }
         }
 
         public static Color DesktopColor
         {
-            get { return FocusUserControl.Ⴗ('ά', 1022); }
+            get { return FocusUserControl.GetSystemColor('ά', 1022); }
         }
 
         public static Color ControlColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(820, 776); }
+            get { return (Color)AdornableContainer.GetSystemColor(820, 776); }
         }
 
         public static Color ControlDarkColor
         {
-            get { return FocusUserControl.Ⴗ('\u0098', 203); }
+            get { return FocusUserControl.GetSystemColor('\u0098', 203); }
         }
 
         public static Color ControlDarkDarkColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(962, 1023); }
+            get { return (Color)AdornableContainer.GetSystemColor(962, 1023); }
         }
 
         public static Color ControlLightColor
         {
-            get { return FocusUserControl.Ⴗ('˼', 680); }
+            get { return FocusUserControl.GetSystemColor('˼', 680); }
         }
 
         public static Color ControlLightLightColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(182, 137); }
+            get { return (Color)AdornableContainer.GetSystemColor(182, 137); }
         }
 
         public static Color ControlTextColor
         {
-            get { return FocusUserControl.Ⴗ('Ǡ', 437); }
+            get { return FocusUserControl.GetSystemColor('Ǡ', 437); }
         }
 
         public static Color GrayTextColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(429, 493); }
+            get { return (Color)AdornableContainer.GetSystemColor(429, 493); }
         }
 
         public static Color HighlightColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(682, 747); }
+            get { return (Color)AdornableContainer.GetSystemColor(682, 747); }
         }
 
         public static Color HighlightTextColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(572, 638); }
+            get { return (Color)AdornableContainer.GetSystemColor(572, 638); }
         }
 
         public static Color InactiveBorderColor
         {
-            get { return FocusUserControl.Ⴗ('È', 158); }
+            get { return FocusUserControl.GetSystemColor('È', 158); }
         }
 
         public static Color InactiveCaptionColor
         {
-            get { return FocusUserControl.Ⴗ('̪', 893); }
+            get { return FocusUserControl.GetSystemColor('̪', 893); }
         }
 
         public static Color InactiveCaptionTextColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(435, 496); }
+            get { return (Color)AdornableContainer.GetSystemColor(435, 496); }
         }
 
         public static Color InfoColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(952, 1020); }
+            get { return (Color)AdornableContainer.GetSystemColor(952, 1020); }
         }
 
         public static Color InfoTextColor
         {
-            get { return FocusUserControl.Ⴗ('ɢ', 570); }
+            get { return FocusUserControl.GetSystemColor('ɢ', 570); }
         }
 
         public static Color MenuColor
         {
-            get { return FocusUserControl.Ⴗ('Ű', 297); }
+            get { return FocusUserControl.GetSystemColor('Ű', 297); }
         }
 
         public static Color MenuTextColor
         {
-            get { return FocusUserControl.Ⴗ('Ŷ', 301); }
+            get { return FocusUserControl.GetSystemColor('Ŷ', 301); }
         }
 
         public static Color ScrollBarColor
         {
-            get { return (Color)FocusUserControl.Ⴗ('̐', 844); }
+            get { return (Color)FocusUserControl.GetSystemColor('̐', 844); }
         }
 
         public static Color WindowColor
         {
-            get { return (Color)FocusUserControl.Ⴗ('ſ', 290); }
+            get { return (Color)FocusUserControl.GetSystemColor('ſ', 290); }
         }
 
         public static Color WindowFrameColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(1016, 957); }
+            get { return (Color)AdornableContainer.GetSystemColor(1016, 957); }
         }
 
         public static Color WindowTextColor
         {
-            get { return (Color)AdornableContainer.ႷႤ(422, 480); }
+            get { return (Color)AdornableContainer.GetSystemColor(422, 480); }
         }
     }
 }
