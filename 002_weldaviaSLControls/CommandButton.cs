@@ -10,7 +10,7 @@ namespace weldavia.SL.Controls
   {
     public CommandButton()
     {
-      this.DefaultStyleKey = (object) typeof (CommandButton);
+      this.DefaultStyleKey = typeof (CommandButton);
     }
 
     public DelegateCommand DelegateCommand
@@ -21,7 +21,7 @@ namespace weldavia.SL.Controls
       }
       set
       {
-        this.SetValue(CommandButton.DelegateCommandProperty, (object) value);
+        this.SetValue(CommandButton.DelegateCommandProperty, value);
       }
     }
 

@@ -27,7 +27,7 @@ namespace weldavia.SL.Controls
         {
             foreach (var item in value.GetDelegateCommands())
             {
-                (item as DelegateCommand).CanExecute(param);
+                item.CanExecute(param);
             }
         }
 

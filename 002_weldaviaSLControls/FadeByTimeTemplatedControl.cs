@@ -45,12 +45,12 @@ namespace weldavia.SL.Controls
                     var binding_2 = new Binding(@"Scale");
                     binding_2.Source = (this);
                     binding_2.Mode = (BindingMode.OneWay);
-                    compositeTransform.SetBinding(CompositeTransform.ScaleXProperty, (BindingBase)binding_2);
+                    compositeTransform.SetBinding(CompositeTransform.ScaleXProperty, binding_2);
 
                     var binding_3 = new Binding(@"Scale");
                     binding_3.Source = (this);
                     binding_3.Mode = (BindingMode.OneWay);
-                    compositeTransform.SetBinding(CompositeTransform.ScaleYProperty, (BindingBase)binding_3);
+                    compositeTransform.SetBinding(CompositeTransform.ScaleYProperty, binding_3);
 
                     var binding_4 = new Binding(@"Translate");
                     binding_4.Source = (this);

@@ -593,11 +593,11 @@ namespace weldavia.SL.Controls
             if (!IsResizing) return;
 	        StartPoint = mouseButtonEventArgs.GetPosition(Application.Current.RootVisual);
 	        CurrentPoint = StartPoint;
-	        var publisher = this.GetParent<ContentControl>() as FrameworkElement;
-	        if (publisher is FrameworkElement)
+	        var publisher = this.GetParent<ContentControl>();
+	        if (publisher != null)
 	        {
-	            StartWidth = (publisher as FrameworkElement).ActualWidth;
-	            StartHeight = (publisher as FrameworkElement).ActualHeight;
+	            StartWidth = publisher.ActualWidth;
+	            StartHeight = publisher.ActualHeight;
 	        }
 	        mouseButtonEventArgs.Handled = true;
 	    }
@@ -622,24 +622,24 @@ namespace weldavia.SL.Controls
                 return;
             }
             CurrentPoint = e.GetPosition(Application.Current.RootVisual);
-            var publisher = this.GetParent<ContentControl>() as FrameworkElement;
-            if (!(publisher is FrameworkElement))
+            var publisher = this.GetParent<ContentControl>();
+            if (publisher == null)
             {
                 return;
             }
             switch (Dock)
             {
                 case Dock.Left:
-                    (publisher as FrameworkElement).Width = Math.Min(Math.Max((publisher as FrameworkElement).MinWidth, this.StartWidth + this.CurrentPoint.X - this.StartPoint.X), (publisher as FrameworkElement).MaxWidth);
+                    publisher.Width = Math.Min(Math.Max(publisher.MinWidth, this.StartWidth + this.CurrentPoint.X - this.StartPoint.X), publisher.MaxWidth);
                     return;
                 case Dock.Top:
-                    (publisher as FrameworkElement).Height = Math.Min(Math.Max((publisher as FrameworkElement).MinHeight, this.StartHeight + this.CurrentPoint.Y - this.StartPoint.Y), (publisher as FrameworkElement).MaxHeight);
+                    publisher.Height = Math.Min(Math.Max(publisher.MinHeight, this.StartHeight + this.CurrentPoint.Y - this.StartPoint.Y), publisher.MaxHeight);
                     return;
                 case Dock.Right:
-                    (publisher as FrameworkElement).Width = Math.Min(Math.Max((publisher as FrameworkElement).MinWidth, this.StartWidth - this.CurrentPoint.X + this.StartPoint.X), (publisher as FrameworkElement).MaxWidth);
+                    publisher.Width = Math.Min(Math.Max(publisher.MinWidth, this.StartWidth - this.CurrentPoint.X + this.StartPoint.X), publisher.MaxWidth);
                     return;
                 case Dock.Bottom:
-                    (publisher as FrameworkElement).Height = Math.Min(Math.Max((publisher as FrameworkElement).MinHeight, this.StartHeight - this.CurrentPoint.Y + this.StartPoint.Y), (publisher as FrameworkElement).MaxHeight);
+                    publisher.Height = Math.Min(Math.Max(publisher.MinHeight, this.StartHeight - this.CurrentPoint.Y + this.StartPoint.Y), publisher.MaxHeight);
                     return;
             }
             throw new ArgumentOutOfRangeException();

@@ -56,7 +56,7 @@ namespace weldavia.SL.Controls
         /// <summary>Gets or sets the object whose properties are edited when no objects are selected.</summary>
         public object PropertyContainer
         {
-            get { return (object)GetValue(PropertyContainerProperty); }
+            get { return GetValue(PropertyContainerProperty); }
             set { SetValue(PropertyContainerProperty, value); }
         }
 
@@ -152,13 +152,13 @@ namespace weldavia.SL.Controls
             {
                 List<RemanentBase> properties2 = new List<RemanentBase>();
                 
-                properties2.Add(property as RemanentBase);
+                properties2.Add(property);
 
                 var listProperties = properties2 as List<RemanentBase>;
 
                 bool isAvailable = true;
 
-                foreach (var obj in objects as List<object>)
+                foreach (var obj in objects)
                 {
                     var remanentProperties = obj.GetRemanentProperties();
                     bool hasProperty = false;
@@ -169,8 +169,8 @@ namespace weldavia.SL.Controls
                         {
                             hasProperty = true;
 
-                            if ((property as RemanentBase) != (listProperty as RemanentBase))
-                                listProperties.Add(listProperty as RemanentBase);
+                            if (property != listProperty)
+                                listProperties.Add(listProperty);
 
                             break;
                         }
@@ -395,7 +395,7 @@ namespace weldavia.SL.Controls
 
             foreach (var item in RowToRemanentPropertiesMap[startBase])
             {
-                dynamic target = item as RemanentBase;
+                dynamic target = item;
                 target.Value = remBase.Value;
             }
 

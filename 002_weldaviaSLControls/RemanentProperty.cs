@@ -309,14 +309,14 @@ namespace weldavia.SL.Controls
                 {
                     ItemsSource = b.Select(value => value.ToString())
                 };
-                comb.SelectedItem = ((object)Value).ToStringEx();
+                comb.SelectedItem = Value.ToStringEx();
                 comb.SetBinding(Selector.SelectedItemProperty, new Binding("Value") { Source = this, Mode = BindingMode.TwoWay, Converter = new EnumStringConverter<T>() });
                 fe = comb;
             }
             else if (typeof(T) == typeof(double))
             {
                 var txt1 = new TextBox();
-                txt1.Text = ((T)Value).ToString();
+                txt1.Text = Value.ToString();
                 txt1.Foreground = new SolidColorBrush(Colors.DarkBlue);
                 var txt = txt1;
                 txt.KeyUp += TextBox_KeyUp;

@@ -33,7 +33,7 @@ namespace weldavia.SL.Controls
                 return;
 
             //If Uri is not null, enumerate Resource Dictionary
-            ResourceDictionary resourceDictionary = AquireAndAddMergedDictionaries(newUri) as ResourceDictionary;
+            ResourceDictionary resourceDictionary = AquireAndAddMergedDictionaries(newUri);
             if (resourceDictionary != null)
                 ParseDictionary(resourceDictionary);
         }

@@ -11,7 +11,7 @@ namespace weldavia.SL.Controls
     {
         public static Color ActiveBorderColor
         {
-            get { return (Color)FocusUserControl.GetSystemColor('Ə', 479); }
+            get { return FocusUserControl.GetSystemColor('Ə', 479); }
         }
 
         public static Color ActiveCaptionColor
@@ -21,7 +21,7 @@ namespace weldavia.SL.Controls
 
         public static Color ActiveCaptionTextColor
         {
-            get { return (Color)FocusUserControl.GetSystemColor('ͬ', 829); }
+            get { return FocusUserControl.GetSystemColor('ͬ', 829); }
         }
 
         public static Color AppWorkspaceColor
@@ -116,12 +116,12 @@ namespace weldavia.SL.Controls
 
         public static Color ScrollBarColor
         {
-            get { return (Color)FocusUserControl.GetSystemColor('̐', 844); }
+            get { return FocusUserControl.GetSystemColor('̐', 844); }
         }
 
         public static Color WindowColor
         {
-            get { return (Color)FocusUserControl.GetSystemColor('ſ', 290); }
+            get { return FocusUserControl.GetSystemColor('ſ', 290); }
         }
 
         public static Color WindowFrameColor
