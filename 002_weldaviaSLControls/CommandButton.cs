@@ -25,7 +25,7 @@ namespace weldavia.SL.Controls
       }
     }
 
-    public static readonly DependencyProperty DelegateCommandProperty = DependencyProperty.Register(Ⴅ.ႣႳ.Ⴈ(1774388995, 2, null), typeof (DelegateCommand), typeof (CommandButton), new PropertyMetadata(new PropertyChangedCallback(CommandButton.OnDelegateCommandChanged)));
+    public static readonly DependencyProperty DelegateCommandProperty = DependencyProperty.Register(Strings.Decoder.DecodeString(1774388995, 2, null), typeof (DelegateCommand), typeof (CommandButton), new PropertyMetadata(new PropertyChangedCallback(CommandButton.OnDelegateCommandChanged)));
 
     private static void OnDelegateCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {

@@ -99,13 +99,13 @@ namespace weldavia.SL.Controls
         }
     }
 
-    internal static class Ⴅ
+    internal static class Strings
     {
-        internal static class ႣႳ
+        internal static class Decoder
         {
-            internal static string Ⴈ(int id, int key, object state)
+            internal static string DecodeString(int id, int key, object state)
             {
-                return weldavia.SL.Core.Internal.StringTable.Lookup("Ⴅ.ႣႳ.Ⴈ", id ^ key);
+                return weldavia.SL.Core.Internal.StringTable.Lookup("Strings.Decoder.DecodeString", id ^ key);
             }
         }
     }
