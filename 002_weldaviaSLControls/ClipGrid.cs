@@ -22,15 +22,7 @@ namespace weldavia.SL.Controls
 
     private void OnSizeChanged(object sender, SizeChangedEventArgs e)
     {
-      RectangleGeometry rectangleGeometry = this.ClipGeometry;
-      double x = 0.0;
-      double y = 0.0;
-      Size s = e.NewSize;
-      double width = s.Width;
-      Size size = e.NewSize;
-      double height = size.Height;
-      Rect rect = new Rect(x, y, width, height);
-      rectangleGeometry.Rect = rect;
+      this.ClipGeometry.Rect = new Rect(0.0, 0.0, e.NewSize.Width, e.NewSize.Height);
     }
 
     private RectangleGeometry ClipGeometry

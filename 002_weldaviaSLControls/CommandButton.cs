@@ -29,8 +29,6 @@ namespace weldavia.SL.Controls
 
     private static void OnDelegateCommandChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      Control c = d as CommandButton;
-      CommandButton cb = (c as CommandButton);
     }
   }
 }

@@ -91,10 +91,8 @@ namespace weldavia.SL.Controls
     
     private static void VisualStyleProperty_Changed(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      Control element;
-      if (!((element = d as CommandCheckButton) is Control)) return;
       CommandCheckButton control;
-      if (!((control = element as CommandCheckButton) is CommandCheckButton)) return;
+      if (!((control = d as CommandCheckButton) is CommandCheckButton)) return;
       VisualStateManager.GoToState(control, control.VisualStyle, false);
     }
   }

@@ -150,11 +150,9 @@ namespace weldavia.SL.Controls
             
             foreach (RemanentBase property in properties)
             {
-                List<RemanentBase> properties2 = new List<RemanentBase>();
+                List<RemanentBase> listProperties = new List<RemanentBase>();
                 
-                properties2.Add(property);
-
-                var listProperties = properties2 as List<RemanentBase>;
+                listProperties.Add(property);
 
                 bool isAvailable = true;
 

@@ -95,9 +95,8 @@ namespace weldavia.SL.Controls
     internal static IEnumerable<RemanentBase> GetRemanentProperties(this object value)
     {
       var properties = value.GetType().GetProperties(BindingFlags.GetProperty | BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-      var ret = properties.Where(remanentProperty => remanentProperty.PropertyType.IsSubclassOf(typeof(RemanentBase))).
+      return properties.Where(remanentProperty => remanentProperty.PropertyType.IsSubclassOf(typeof(RemanentBase))).
         Select(remanentProperty => remanentProperty.GetValue(value, null) as RemanentBase);
-      return ret;
     }
 
     /// <summary>

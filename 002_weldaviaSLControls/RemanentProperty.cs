@@ -315,19 +315,17 @@ namespace weldavia.SL.Controls
             }
             else if (typeof(T) == typeof(double))
             {
-                var txt1 = new TextBox();
-                txt1.Text = Value.ToString();
-                txt1.Foreground = new SolidColorBrush(Colors.DarkBlue);
-                var txt = txt1;
+                var txt = new TextBox();
+                txt.Text = Value.ToString();
+                txt.Foreground = new SolidColorBrush(Colors.DarkBlue);
                 txt.KeyUp += TextBox_KeyUp;
                 txt.SetBinding(TextBox.TextProperty, new Binding("Value") { Source = this, Mode = BindingMode.TwoWay, Converter = new StructStringConverter<double>() });
                 fe = txt;
             }
             else if (typeof(T) == typeof(string))
             {
-                var txt1 = new TextBox();
-                txt1.Foreground = new SolidColorBrush(Colors.DarkGreen);
-                var txt = txt1;
+                var txt = new TextBox();
+                txt.Foreground = new SolidColorBrush(Colors.DarkGreen);
                 txt.KeyUp += TextBox_KeyUp;
                 var v = Value as string;
                 if (v != null)
@@ -356,8 +354,7 @@ namespace weldavia.SL.Controls
             }
             else
             {
-                var txt = new TextBox { Text = "No Editor" };
-                return txt;
+                return new TextBox { Text = "No Editor" };
             }
         }
 

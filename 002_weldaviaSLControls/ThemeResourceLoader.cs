@@ -12,8 +12,7 @@ namespace weldavia.SL.Controls
             public GenericThemeResourceLoader(Stream data) :
                 base(data)
             {
-                var packUri = Resources.MergedDictionaries[0];
-                m_Return = packUri;
+                m_Return = Resources.MergedDictionaries[0];
                 Resources.MergedDictionaries.Clear();
             }
 
