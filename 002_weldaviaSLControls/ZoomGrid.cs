@@ -346,29 +346,29 @@ namespace weldavia.SL.Controls
 			IsRightButtonCaptured = false;
 		}
 
-		private void ZoomGrid_SizeChanged(object a, SizeChangedEventArgs b)
+		private void ZoomGrid_SizeChanged(object sender, SizeChangedEventArgs e)
 		{
 			DrawPath();
 			if (ZoomAnimator == null) return;
-			ZoomAnimator.Width = b.NewSize.Width;
-			ZoomAnimator.Height = b.NewSize.Height;
+			ZoomAnimator.Width = e.NewSize.Width;
+			ZoomAnimator.Height = e.NewSize.Height;
 		}
 
-		private void MouseRightButtonDownHandler(object a, MouseButtonEventArgs b)
+		private void MouseRightButtonDownHandler(object sender, MouseButtonEventArgs e)
 		{
-			LastMouseEventArgs = b;
+			LastMouseEventArgs = e;
 			if (CaptureMouse())
 				IsRightButtonCaptured = true;
 		}
 
-		private void MouseLeftButtonDownHandler(object a, MouseButtonEventArgs b)
+		private void MouseLeftButtonDownHandler(object sender, MouseButtonEventArgs e)
 		{
-			LastMouseEventArgs = b;
+			LastMouseEventArgs = e;
 			if (AdornableContainer != null && !this.IsCtrlOnWinOrIsAltOnMac() && AdornableContainer.AdornedControls.Any())
 				AdornableContainer.UnselectAllCommand.Execute(null);
 			if (!CaptureMouse())
 				return;
-			AreaSelectStartPosition = b.GetPosition(this);
+			AreaSelectStartPosition = e.GetPosition(this);
 			MousePosition = AreaSelectStartPosition;
 			IsMouseDown = true;
 			HasMoved = false;
@@ -462,11 +462,11 @@ namespace weldavia.SL.Controls
 			RestoreMatrix();
 		}
 
-		private void OnMouseUp(object a, MouseButtonEventArgs b)
+		private void OnMouseUp(object sender, MouseButtonEventArgs e)
 		{
 			try
 			{
-				LastMouseEventArgs = b;
+				LastMouseEventArgs = e;
 				if (!IsMouseDown)
 					return;
 				IsMouseDown = false;
@@ -476,7 +476,7 @@ namespace weldavia.SL.Controls
 				var yPos = Math.Min(AreaSelectStartPosition.Y, MousePosition.Y);
 				var width = Math.Abs(AreaSelectStartPosition.X - MousePosition.X);
 				var height = Math.Abs(AreaSelectStartPosition.Y - MousePosition.Y);
-				var position = b.GetPosition(this);
+				var position = e.GetPosition(this);
 				if (position.DistanceTo(AreaSelectStartPosition) < Math.Sqrt(ActualWidth * ActualWidth) / 200)
 					return;
 				OnAreaSelected(new AreaSelectedEventArgs(ActualWidth, ActualHeight, xPos, yPos, width, height));
@@ -488,9 +488,9 @@ namespace weldavia.SL.Controls
 			}
 		}
 
-		private void ZoomGrid_MouseLeftButtonUp(object a, MouseButtonEventArgs b)
+		private void ZoomGrid_MouseLeftButtonUp(object sender, MouseButtonEventArgs e)
 		{
-			LastMouseEventArgs = b;
+			LastMouseEventArgs = e;
 		}
 
 		#region DoubleClick
@@ -554,7 +554,7 @@ namespace weldavia.SL.Controls
 
 		#endregion				
 
-		private void ClickGlobal(FrameworkElement a, Point b, MouseButtonEventArgs d)
+		private void ClickGlobal(FrameworkElement uiElement, Point position, MouseButtonEventArgs e)
 		{
 			var isFit = false;
 			var matrixTransform = ZoomAnimator.RenderTransform;
@@ -563,7 +563,7 @@ namespace weldavia.SL.Controls
 				isFit = true;
 			if (HasMoved)
 				return;
-			OnClick(new ClickEventArgs(a, b, d, isFit));
+			OnClick(new ClickEventArgs(uiElement, position, e, isFit));
 		}
 
 		public event ClickHandler Click;
@@ -573,9 +573,9 @@ namespace weldavia.SL.Controls
 		}
 
 		public event AreaSelectedHandler AreaSelected;
-		private void OnAreaSelected(AreaSelectedEventArgs a)
+		private void OnAreaSelected(AreaSelectedEventArgs e)
 		{
-			if (AreaSelected != null) AreaSelected(this, a);
+			if (AreaSelected != null) AreaSelected(this, e);
 		}
 
 		#region Clicks
@@ -655,23 +655,23 @@ namespace weldavia.SL.Controls
 		#endregion
 
 		#region Move
-		void Zoom(MouseEventArgs a, bool b, double d = 0.1)
+		void Zoom(MouseEventArgs e, bool zoomIn, double step = 0.1)
 		{
 			if (!AllowZoom)
 				return;
 
-			var mousePosition = a.GetPosition(this);
+			var mousePosition = e.GetPosition(this);
 			var translation = new Point(mousePosition.X - ActualWidth / 2, mousePosition.Y - ActualHeight / 2);
 			var transform = ZoomAnimator.RenderTransform;
-			if (b)
-				transform.ScaleX = Math.Max(ZoomMin, Math.Min(ZoomMax, transform.ScaleX * (1 + d)));
+			if (zoomIn)
+				transform.ScaleX = Math.Max(ZoomMin, Math.Min(ZoomMax, transform.ScaleX * (1 + step)));
 			else
-				transform.ScaleX = Math.Max(ZoomMin, Math.Min(ZoomMax, transform.ScaleX * (1 - d)));
+				transform.ScaleX = Math.Max(ZoomMin, Math.Min(ZoomMax, transform.ScaleX * (1 - step)));
 			transform.ScaleY = transform.ScaleX;
 			ZoomAnimator.RenderTransformAnimated.ScaleX = transform.ScaleX;
 			ZoomAnimator.RenderTransformAnimated.ScaleY = transform.ScaleY;
 
-			var newMousePosition = a.GetPosition(this);
+			var newMousePosition = e.GetPosition(this);
 			var newTranslation = new Point(newMousePosition.X - ActualWidth / 2, newMousePosition.Y - ActualHeight / 2);
 			var deltaX = (newTranslation.X - translation.X) * transform.ScaleX;
 			var deltaY = (newTranslation.Y - translation.Y) * transform.ScaleY;
@@ -681,24 +681,24 @@ namespace weldavia.SL.Controls
 			ZoomAnimator.RenderTransformAnimated.TranslateY = transform.TranslateY;
 		}
 
-		void OnMouseWheel(object a, MouseWheelEventArgs b)
+		void OnMouseWheel(object sender, MouseWheelEventArgs e)
 		{
 			if (!AllowZoom)
 				return;
 			if (this.IsCtrlOnWinOrIsAltOnMac())
 				return;
-			Zoom(b, b.Delta > 0, 0.1);
-		    b.Handled = true;
+			Zoom(e, e.Delta > 0, 0.1);
+		    e.Handled = true;
 		}
 		
-		void OnMouseMove(object a, MouseEventArgs b)
+		void OnMouseMove(object sender, MouseEventArgs e)
 		{
 			if (!AllowZoom && !IsAreaSelecting) 
 				return;
 			
-			LastMouseEventArgs = b;
+			LastMouseEventArgs = e;
 			var prevMouseMoveStart = MousePosition;
-			MousePosition = b.GetPosition(this);
+			MousePosition = e.GetPosition(this);
 
 			if (!IsMouseDown) 
 				return;
