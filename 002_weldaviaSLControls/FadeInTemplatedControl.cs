@@ -29,7 +29,7 @@ namespace weldavia.SL.Controls
             DefaultStyleKey = typeof(FadeInTemplatedControl);
 
             CollapsedTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(200) };
-            CollapsedTimer.Tick += InterfaceTimerTick;
+            CollapsedTimer.Tick += CollapsedTimerTick;
 
             ExpandTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(200) };
             ExpandTimer.Tick += ExpandTimerTick;
@@ -99,7 +99,7 @@ namespace weldavia.SL.Controls
             {
                 KnightRiderValue = 0.0;
             }
-            double num = DateTime.Now.TimeOfDay.TotalSeconds / 3.0 * System.Math.PI * 2.0;
+            double phase = DateTime.Now.TimeOfDay.TotalSeconds / 3.0 * System.Math.PI * 2.0;
             switch (Dock)
             {
                 case Dock.Left:
@@ -108,7 +108,7 @@ namespace weldavia.SL.Controls
                         ExpandMargin = new Thickness(ActualWidth + Overlap.X, 0, 0, 0);
                     }
                     CompositeTransform.TranslateX = 0.0;
-                    CompositeTransform.TranslateY = System.Math.Sin(num);
+                    CompositeTransform.TranslateY = System.Math.Sin(phase);
                     break;
                 case Dock.Top:
                     if (!Overlapped)
@@ -116,7 +116,7 @@ namespace weldavia.SL.Controls
                         ExpandMargin = new Thickness(0, ActualHeight + Overlap.Y, 0, 0);
                     }
                     CompositeTransform.TranslateY = 0.0;
-                    CompositeTransform.TranslateX = System.Math.Sin(num);
+                    CompositeTransform.TranslateX = System.Math.Sin(phase);
                     break;
                 case Dock.Right:
                     if (!Overlapped)
@@ -124,7 +124,7 @@ namespace weldavia.SL.Controls
                         ExpandMargin = new Thickness(0, 0, ActualWidth - Overlap.X, 0);
                     }
                     CompositeTransform.TranslateX = 0.0;
-                    CompositeTransform.TranslateY = System.Math.Sin(num);
+                    CompositeTransform.TranslateY = System.Math.Sin(phase);
                     break;
                 case Dock.Bottom:
                     if (!Overlapped)
@@ -132,7 +132,7 @@ namespace weldavia.SL.Controls
                         ExpandMargin = new Thickness(0, 0, 0, ActualHeight - Overlap.Y);
                     }
                     CompositeTransform.TranslateY = 0.0;
-                    CompositeTransform.TranslateX = System.Math.Sin(num);
+                    CompositeTransform.TranslateX = System.Math.Sin(phase);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
@@ -571,7 +571,7 @@ namespace weldavia.SL.Controls
                     {
                         DoubleAnimationCollapsing = animation;
                     }
-                    if (Storyboard.GetTargetName(animation) == "ContentGrid" && Storyboard.GetTargetProperty(animation).Path == PropertyPath1)
+                    if (Storyboard.GetTargetName(animation) == "ContentGrid" && Storyboard.GetTargetProperty(animation).Path == PropertyPathY)
                     {
                         DoubleAnimationCollapsed = animation;
                     }
@@ -579,8 +579,8 @@ namespace weldavia.SL.Controls
             }
             DispatcherTimerRendering = true;
             ApplyHasSplitter(HasSplitter);
-            var delayBinding = new Binding("Pinned") { Source = this, Mode = BindingMode.TwoWay};
-            BindingOperations.SetBinding(PinCheckBox, System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, delayBinding);
+            var pinnedBinding = new Binding("Pinned") { Source = this, Mode = BindingMode.TwoWay};
+            BindingOperations.SetBinding(PinCheckBox, System.Windows.Controls.Primitives.ToggleButton.IsCheckedProperty, pinnedBinding);
             ApplyDock(Dock);
             ApplyPull(Pull);
             if (!DesignerProperties.IsInDesignTool)
@@ -593,11 +593,11 @@ namespace weldavia.SL.Controls
             if (!IsResizing) return;
 	        StartPoint = mouseButtonEventArgs.GetPosition(Application.Current.RootVisual);
 	        CurrentPoint = StartPoint;
-	        var publisher = this.GetParent<ContentControl>();
-	        if (publisher != null)
+	        var parent = this.GetParent<ContentControl>();
+	        if (parent != null)
 	        {
-	            StartWidth = publisher.ActualWidth;
-	            StartHeight = publisher.ActualHeight;
+	            StartWidth = parent.ActualWidth;
+	            StartHeight = parent.ActualHeight;
 	        }
 	        mouseButtonEventArgs.Handled = true;
 	    }
@@ -622,24 +622,24 @@ namespace weldavia.SL.Controls
                 return;
             }
             CurrentPoint = e.GetPosition(Application.Current.RootVisual);
-            var publisher = this.GetParent<ContentControl>();
-            if (publisher == null)
+            var parent = this.GetParent<ContentControl>();
+            if (parent == null)
             {
                 return;
             }
             switch (Dock)
             {
                 case Dock.Left:
-                    publisher.Width = Math.Min(Math.Max(publisher.MinWidth, this.StartWidth + this.CurrentPoint.X - this.StartPoint.X), publisher.MaxWidth);
+                    parent.Width = Math.Min(Math.Max(parent.MinWidth, this.StartWidth + this.CurrentPoint.X - this.StartPoint.X), parent.MaxWidth);
                     return;
                 case Dock.Top:
-                    publisher.Height = Math.Min(Math.Max(publisher.MinHeight, this.StartHeight + this.CurrentPoint.Y - this.StartPoint.Y), publisher.MaxHeight);
+                    parent.Height = Math.Min(Math.Max(parent.MinHeight, this.StartHeight + this.CurrentPoint.Y - this.StartPoint.Y), parent.MaxHeight);
                     return;
                 case Dock.Right:
-                    publisher.Width = Math.Min(Math.Max(publisher.MinWidth, this.StartWidth - this.CurrentPoint.X + this.StartPoint.X), publisher.MaxWidth);
+                    parent.Width = Math.Min(Math.Max(parent.MinWidth, this.StartWidth - this.CurrentPoint.X + this.StartPoint.X), parent.MaxWidth);
                     return;
                 case Dock.Bottom:
-                    publisher.Height = Math.Min(Math.Max(publisher.MinHeight, this.StartHeight - this.CurrentPoint.Y + this.StartPoint.Y), publisher.MaxHeight);
+                    parent.Height = Math.Min(Math.Max(parent.MinHeight, this.StartHeight - this.CurrentPoint.Y + this.StartPoint.Y), parent.MaxHeight);
                     return;
             }
             throw new ArgumentOutOfRangeException();
@@ -755,7 +755,7 @@ namespace weldavia.SL.Controls
 	    /// <summary>
 		/// CollapsedTimerTick
 		/// </summary>
-		private void InterfaceTimerTick(object sender, EventArgs e)
+		private void CollapsedTimerTick(object sender, EventArgs e)
         {
             CollapsedTimer.Stop();
 			if(Pinned) return;
@@ -772,7 +772,7 @@ namespace weldavia.SL.Controls
 		#endregion
 
         #region Constants
-        private const string PropertyPath1 = "(UIElement.RenderTransform).(TranslateTransform.Y)";
+        private const string PropertyPathY = "(UIElement.RenderTransform).(TranslateTransform.Y)";
         private const string PropertyPathX = "(UIElement.RenderTransform).(TranslateTransform.X)";
         #endregion
 	}
