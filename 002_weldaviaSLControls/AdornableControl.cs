@@ -74,15 +74,15 @@ namespace weldavia.SL.Controls
     {
       if (IsMouseCaptured)
       {
-        var m = MouseMovePos;
+        var lastPos = MouseMovePos;
         MouseMovePos = e.GetPosition(this).SnapToRaster(AdornableContainer.RasterSize, AdornableContainer.SnapToRaster);
 
         var ct = RenderTransform as CompositeTransform;
         if (ct == null)
           return;
 
-        var cf = 0.0;
-        var ch = 0.0;
+        var dx = 0.0;
+        var dy = 0.0;
 
         // handle single adorner movements
         switch (MouseAdornerKind)
@@ -90,8 +90,8 @@ namespace weldavia.SL.Controls
           case AdornerKind.NorthWest:
           case AdornerKind.West:
           case AdornerKind.SouthWest:
-            cf = Math.Min(Width - MinWidth, MouseMovePos.X - m.X);
-            ct.TranslateX = ct.TranslateX + cf;
+            dx = Math.Min(Width - MinWidth, MouseMovePos.X - lastPos.X);
+            ct.TranslateX = ct.TranslateX + dx;
             break;
         }
         switch (MouseAdornerKind)
@@ -99,23 +99,23 @@ namespace weldavia.SL.Controls
           case AdornerKind.NorthWest:
           case AdornerKind.North:
           case AdornerKind.NorthEast:
-            ch = Math.Min(Height - MinHeight, MouseMovePos.Y - m.Y);
-            ct.TranslateY = ct.TranslateY + ch;
+            dy = Math.Min(Height - MinHeight, MouseMovePos.Y - lastPos.Y);
+            ct.TranslateY = ct.TranslateY + dy;
             break;
         }
 
         switch (MouseAdornerKind)
         {
           case AdornerKind.Center:
-            cf = MouseMovePos.X - m.X;
-            this.AdornableContainer.TranslateX(cf);
+            dx = MouseMovePos.X - lastPos.X;
+            this.AdornableContainer.TranslateX(dx);
             break;
         }
         switch (MouseAdornerKind)
         {
           case AdornerKind.Center:
-            ch = MouseMovePos.Y - m.Y;
-            this.AdornableContainer.TranslateY(ch);
+            dy = MouseMovePos.Y - lastPos.Y;
+            this.AdornableContainer.TranslateY(dy);
             break;
         }
         switch (MouseAdornerKind)
@@ -123,7 +123,7 @@ namespace weldavia.SL.Controls
           case AdornerKind.NorthEast:
           case AdornerKind.East:
           case AdornerKind.SouthEast:
-            Width = Math.Max(MinWidth, Width + (MouseMovePos.X - m.X));
+            Width = Math.Max(MinWidth, Width + (MouseMovePos.X - lastPos.X));
             break;
         }
         switch (MouseAdornerKind)
@@ -131,7 +131,7 @@ namespace weldavia.SL.Controls
           case AdornerKind.SouthWest:
           case AdornerKind.South:
           case AdornerKind.SouthEast:
-            Height = Math.Max(MinHeight, Height + (MouseMovePos.Y - m.Y));
+            Height = Math.Max(MinHeight, Height + (MouseMovePos.Y - lastPos.Y));
             break;
         }
         switch (MouseAdornerKind)
@@ -139,7 +139,7 @@ namespace weldavia.SL.Controls
           case AdornerKind.West:
           case AdornerKind.SouthWest:
           case AdornerKind.NorthWest:
-            Width = Math.Max(MinWidth, Width - (MouseMovePos.X - m.X));
+            Width = Math.Max(MinWidth, Width - (MouseMovePos.X - lastPos.X));
             break;
         }
         switch (MouseAdornerKind)
@@ -147,7 +147,7 @@ namespace weldavia.SL.Controls
           case AdornerKind.North:
           case AdornerKind.NorthEast:
           case AdornerKind.NorthWest:
-            Height = Math.Max(MinHeight, Height - (MouseMovePos.Y - m.Y));
+            Height = Math.Max(MinHeight, Height - (MouseMovePos.Y - lastPos.Y));
             break;
         }
         MouseMovePos = e.GetPosition(this).SnapToRaster(AdornableContainer.RasterSize, AdornableContainer.SnapToRaster);
