@@ -57,7 +57,7 @@ namespace weldavia.SL.Controls
                 if (ZoomObject.OpacityRemanentProperty == null)
                 {
                     base.Opacity = 1.0D;
-                    ZoomObject.OpacityRemanentProperty = new RemanentProperty<double>(this, Dynamic.Property<PropertyControl>(a => a.Opacity), 1.0D, true, 0, false, (op_op, op_op_Value) => Math.Min(1.0D, Math.Max(0.0D, op_op_Value)), (op_op, op_op_Value) => base.Opacity = op_op_Value, true);
+                    ZoomObject.OpacityRemanentProperty = new RemanentProperty<double>(this, Dynamic.Property<PropertyControl>(a => a.Opacity), 1.0D, true, 0, false, (oldValue, newValue) => Math.Min(1.0D, Math.Max(0.0D, newValue)), (oldValue, newValue) => base.Opacity = newValue, true);
                 }
 
                 return ZoomObject.OpacityRemanentProperty;

@@ -27,16 +27,16 @@ namespace weldavia.SL.Controls
         private bool ResetOnLoadFailure { get; set; }
         private bool Encrypted { get; set; }
 
-        public RemanentProperty(object owner, [CallerMemberName] string propertyName = null, T defaultValue = default(T), bool isAutoLoadStore = true, int priority = 0, bool encrypted = false, Func<T, T, T> upperValueTransform = null, Action<T, T> whenChangedValueAction = null, bool editable = true)
+        public RemanentProperty(object owner, [CallerMemberName] string propertyName = null, T defaultValue = default(T), bool resetOnLoadFailure = true, int priority = 0, bool encrypted = false, Func<T, T, T> validate = null, Action<T, T> whenChangedValueAction = null, bool editable = true)
             : base(owner, propertyName, priority, editable)
         {
-            ResetOnLoadFailure = isAutoLoadStore;
+            ResetOnLoadFailure = resetOnLoadFailure;
             Encrypted = encrypted;
             DefaultValue = defaultValue;
             _value = defaultValue;
             DialogValue = defaultValue;
 
-            Validate = upperValueTransform;
+            Validate = validate;
             Changed = whenChangedValueAction;
         }
 
@@ -304,10 +304,10 @@ namespace weldavia.SL.Controls
             if (GetCustomInplacePropertyEditor != null) fe = GetCustomInplacePropertyEditor();
             else if (typeof(T).IsEnum)
             {
-                var b = EnumHelper.GetValuesWrapped(typeof(T));
+                var values = EnumHelper.GetValuesWrapped(typeof(T));
                 var comb = new ComboBox
                 {
-                    ItemsSource = b.Select(value => value.ToString())
+                    ItemsSource = values.Select(value => value.ToString())
                 };
                 comb.SelectedItem = Value.ToStringEx();
                 comb.SetBinding(Selector.SelectedItemProperty, new Binding("Value") { Source = this, Mode = BindingMode.TwoWay, Converter = new EnumStringConverter<T>() });

@@ -47,10 +47,10 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                     this.__ForegroundRemanentProperty =
                         new RemanentProperty<WpfColorsEnum>(
                             this, "ForegroundRemanentProperty", WpfColorsEnum.White,
-                            isAutoLoadStore: true,
+                            resetOnLoadFailure: true,
                             priority: 0,
                             whenChangedValueAction: (o, n) => base.Foreground = n.ToSolidColorBrush(),
-                            upperValueTransform: null);
+                            validate: null);
                 }
                 return this.__ForegroundRemanentProperty;
             }
@@ -70,10 +70,10 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                     this.__FontSizeRemanentProperty =
                         new RemanentProperty<double>(
                             this, "FontSizeRemanentProperty", 14,
-                            isAutoLoadStore: true,
+                            resetOnLoadFailure: true,
                             priority: 0,
                             whenChangedValueAction: (o, n) => base.FontSize = n,
-                            upperValueTransform: null);
+                            validate: null);
                 return this.__FontSizeRemanentProperty;
             }
         }
@@ -89,7 +89,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
             {
                 if (this.AlignmentProperty == null)
                     this.AlignmentProperty = new RemanentProperty<TextAlignment>(
-                        this, "TextAlignmentRemanentProperty", TextAlignment.Center, upperValueTransform: (o, n) =>
+                        this, "TextAlignmentRemanentProperty", TextAlignment.Center, validate: (o, n) =>
                         n == TextAlignment.Justify ? TextAlignment.Center : n);
                 return this.AlignmentProperty;
             }
