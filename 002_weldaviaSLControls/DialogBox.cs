@@ -26,8 +26,8 @@ namespace weldavia.SL.Controls
             DialogControl = new T();
         }
 
-        public DialogBox(string text, object ok)
-            : this(text, DialogButton.OkCancel, ok)
+        public DialogBox(string text, object parameter)
+            : this(text, DialogButton.OkCancel, parameter)
         {
         }
 
