@@ -33,7 +33,7 @@ namespace weldavia.SL.Controls
                 return;
 
             //If Uri is not null, enumerate Resource Dictionary
-            ResourceDictionary resourceDictionary = AquireAndAddMergedDictionaries(newUri);
+            ResourceDictionary resourceDictionary = LoadThemeDictionary(newUri);
             if (resourceDictionary != null)
                 ParseDictionary(resourceDictionary);
         }
@@ -48,7 +48,7 @@ namespace weldavia.SL.Controls
             m_ThemeMergedDictionary = source;
         }
 
-        private static ResourceDictionary AquireAndAddMergedDictionaries(Uri newUri)
+        private static ResourceDictionary LoadThemeDictionary(Uri newUri)
         {
             object resourceStreamResult = Application.GetResourceStream(newUri);
             if (!(resourceStreamResult is StreamResourceInfo))
