@@ -37,30 +37,30 @@ namespace weldavia.SL.Controls
             {
                 if (compositeTransform is CompositeTransform)
                 {
-                    var binding_1 = new Binding(@"Rotate");
-                    binding_1.Source = (this);
-                    binding_1.Mode = (BindingMode.OneWay);
-                    planeProjection.SetBinding(PlaneProjection.RotationYProperty, binding_1);
+                    var rotateBinding = new Binding(@"Rotate");
+                    rotateBinding.Source = (this);
+                    rotateBinding.Mode = (BindingMode.OneWay);
+                    planeProjection.SetBinding(PlaneProjection.RotationYProperty, rotateBinding);
 
-                    var binding_2 = new Binding(@"Scale");
-                    binding_2.Source = (this);
-                    binding_2.Mode = (BindingMode.OneWay);
-                    compositeTransform.SetBinding(CompositeTransform.ScaleXProperty, binding_2);
+                    var scaleXBinding = new Binding(@"Scale");
+                    scaleXBinding.Source = (this);
+                    scaleXBinding.Mode = (BindingMode.OneWay);
+                    compositeTransform.SetBinding(CompositeTransform.ScaleXProperty, scaleXBinding);
 
-                    var binding_3 = new Binding(@"Scale");
-                    binding_3.Source = (this);
-                    binding_3.Mode = (BindingMode.OneWay);
-                    compositeTransform.SetBinding(CompositeTransform.ScaleYProperty, binding_3);
+                    var scaleYBinding = new Binding(@"Scale");
+                    scaleYBinding.Source = (this);
+                    scaleYBinding.Mode = (BindingMode.OneWay);
+                    compositeTransform.SetBinding(CompositeTransform.ScaleYProperty, scaleYBinding);
 
-                    var binding_4 = new Binding(@"Translate");
-                    binding_4.Source = (this);
-                    binding_4.Mode = (BindingMode.OneWay);
-                    compositeTransform.SetBinding(CompositeTransform.TranslateXProperty, binding_4);
+                    var translateXBinding = new Binding(@"Translate");
+                    translateXBinding.Source = (this);
+                    translateXBinding.Mode = (BindingMode.OneWay);
+                    compositeTransform.SetBinding(CompositeTransform.TranslateXProperty, translateXBinding);
 
-                    var binding_5 = new Binding(@"Opacity");
-                    binding_5.Source = (this);
-                    binding_5.Mode = (BindingMode.OneWay);
-                    grid_Faded.SetBinding(UIElement.OpacityProperty, binding_5);
+                    var opacityBinding = new Binding(@"Opacity");
+                    opacityBinding.Source = (this);
+                    opacityBinding.Mode = (BindingMode.OneWay);
+                    grid_Faded.SetBinding(UIElement.OpacityProperty, opacityBinding);
                 }
             }
         }

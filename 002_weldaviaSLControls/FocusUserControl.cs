@@ -28,10 +28,10 @@ namespace weldavia.SL.Controls
             var n = FocusElements.Find(c);
             if (n == null)
                 return false;
-            var nn = n.Next;
-            if (nn == null)
+            var next = n.Next;
+            if (next == null)
                 return false;
-            var e = nn.Value;
+            var e = next.Value;
 
             Extensions.BeforeFocus(e);
 
@@ -51,10 +51,10 @@ namespace weldavia.SL.Controls
             var n = FocusElements.Find(c);
             if(n == null)
                 return false;
-            var nS = n.Previous;
-            if(nS == null)
+            var previous = n.Previous;
+            if(previous == null)
                 return false;
-            var e = nS.Value;
+            var e = previous.Value;
 
             Extensions.BeforeFocus(e);
 
