@@ -21,8 +21,7 @@ namespace weldavia.SL.Controls
 
         public bool FocusNext()
         {
-            var fe = FocusManager.GetFocusedElement();
-            var c = fe as Control;
+            var c = FocusManager.GetFocusedElement() as Control;
             if (c == null)
                 return false;
             var n = FocusElements.Find(c);
@@ -44,8 +43,7 @@ namespace weldavia.SL.Controls
 
         public bool FocusPrevious()
         {
-            var fe = FocusManager.GetFocusedElement();
-            var c = fe as Control;
+            var c = FocusManager.GetFocusedElement() as Control;
             if (c == null)
                 return false;
             var n = FocusElements.Find(c);
