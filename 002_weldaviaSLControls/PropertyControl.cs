@@ -25,8 +25,8 @@ namespace weldavia.SL.Controls
         }
 
         #region Zoom
-        public AdornableContainer AdornableContainer { get { return ZoomObject.AdornableContainer; } set { if (value != AdornableContainer) { ZoomObject.AdornableContainer = value; NotifyPropertyChanged(Dynamic.Property<PropertyEditorButton>(null, a => a.AdornableContainer)); } } }
-        public AdornableControl AdornableControl { get { return m_AdornableControl; } set { if (value != AdornableControl) { m_AdornableControl = value; NotifyPropertyChanged(Dynamic.Property<PropertyEditorButton>(null, a => a.AdornableControl)); } } }
+        public AdornableContainer AdornableContainer { get { return ZoomObject.AdornableContainer; } set { if (value != AdornableContainer) { ZoomObject.AdornableContainer = value; NotifyPropertyChanged(Dynamic.Property<PropertyControl>(null, a => a.AdornableContainer)); } } }
+        public AdornableControl AdornableControl { get { return m_AdornableControl; } set { if (value != AdornableControl) { m_AdornableControl = value; NotifyPropertyChanged(Dynamic.Property<PropertyControl>(null, a => a.AdornableControl)); } } }
         #endregion
 
         #region Load/Save/Notification
