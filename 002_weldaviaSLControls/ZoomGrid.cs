@@ -15,7 +15,7 @@ namespace weldavia.SL.Controls
 	{
 		public ZoomGrid()
 		{
-			Background = new SolidColorBrush(Color.FromArgb(255,255,255,255));
+			Background = new SolidColorBrush(Colors.White);
 
 			ZoomAnimator = new ZoomAnimator();
 			RenderTransform = ZoomAnimator.RenderTransformAnimated;
@@ -428,7 +428,7 @@ namespace weldavia.SL.Controls
 				return;
 			if (RasterSize <= 0)
 				return;
-			var brush = new SolidColorBrush(Color.FromArgb(0xFF, 0x00, 0, 0));
+			var brush = new SolidColorBrush(Colors.Black);
 			RasterScaled = 1/ZoomAnimator.RenderTransformAnimated.ScaleX;
 			var path = new Path {Fill = brush, StrokeThickness = 1, Stroke = brush, IsHitTestVisible = false};
 			Raster = new GeometryCollection();
