@@ -24,12 +24,10 @@ namespace weldavia.SL.Controls
 
 			SizeChanged += ZoomGrid_SizeChanged;
 
-			var rectangle = new Rectangle {Fill = new SolidColorBrush(Color.FromArgb(255, 200, 200, 200)), Stretch = Stretch.Fill};
-			Rectangle = rectangle;
+			Rectangle = new Rectangle {Fill = new SolidColorBrush(Color.FromArgb(255, 200, 200, 200)), Stretch = Stretch.Fill};
 
-			var grid = new Grid { IsHitTestVisible = false, VerticalAlignment = VerticalAlignment.Top, 
+			Grid = new Grid { IsHitTestVisible = false, VerticalAlignment = VerticalAlignment.Top, 
 				HorizontalAlignment = HorizontalAlignment.Left, Opacity = 0.7 };
-			Grid = grid;
 			Children.Add(Grid);
 
 			Loaded += (s, e) => CompositionTarget.Rendering += ZoomGrid_Rendering;
