@@ -317,7 +317,7 @@ namespace weldavia.SL.Controls
             {
                 var txt = new TextBox();
                 txt.Text = Value.ToString();
-                txt.Foreground = new SolidColorBrush(Colors.DarkBlue);
+                txt.Foreground = WpfColorsEnum.DarkBlue.ToSolidColorBrush();
                 txt.KeyUp += TextBox_KeyUp;
                 txt.SetBinding(TextBox.TextProperty, new Binding("Value") { Source = this, Mode = BindingMode.TwoWay, Converter = new StructStringConverter<double>() });
                 fe = txt;
@@ -325,7 +325,7 @@ namespace weldavia.SL.Controls
             else if (typeof(T) == typeof(string))
             {
                 var txt = new TextBox();
-                txt.Foreground = new SolidColorBrush(Colors.DarkGreen);
+                txt.Foreground = WpfColorsEnum.DarkGreen.ToSolidColorBrush();
                 txt.KeyUp += TextBox_KeyUp;
                 var v = Value as string;
                 if (v != null)

@@ -36,8 +36,6 @@ namespace System.Windows.Media
         public static Color DarkGray => Color.FromArgb(255, 169, 169, 169);
         public static Color Yellow => Color.FromArgb(255, 255, 255, 0);
         public static Color Orange => Color.FromArgb(255, 255, 165, 0);
-        public static Color DarkBlue => Color.FromArgb(255, 0, 0, 139);
-        public static Color DarkGreen => Color.FromArgb(255, 0, 100, 0);
     }
 
     public abstract class Brush : DependencyObject
