@@ -65,7 +65,7 @@ namespace go1984Silverlight.ViewModels.Tree
     {
       get
       {
-        return this.exitRelay ?? (this.exitRelay = new NodeDelegateCommand(this, false, new Action<object>(this.NormalScreen), new Func<object, bool>(this.CanNormalScreen), ServerNode.DecodeString(6, 622502181, 7), ServerNode.DecodeString(15, 622503846, 4)));
+        return this.normalScreenCommand ?? (this.normalScreenCommand = new NodeDelegateCommand(this, false, new Action<object>(this.NormalScreen), new Func<object, bool>(this.CanNormalScreen), ServerNode.DecodeString(6, 622502181, 7), ServerNode.DecodeString(15, 622503846, 4)));
       }
     }
 
@@ -183,13 +183,13 @@ namespace go1984Silverlight.ViewModels.Tree
     {
       get
       {
-        return this.installStateText;
+        return this.unhandledExceptionText;
       }
       set
       {
         if (!EventNode.CheckStringSuffix<string, string>(value, this.UnhandledExceptionText, 998, 993))
           return;
-        this.installStateText = value;
+        this.unhandledExceptionText = value;
         this.NotifyPropertyChanged(Pairs.LocalizedStrings.ResolveString(3, 1437369650, null));
       }
     }

@@ -31,8 +31,8 @@ namespace go1984Silverlight.ViewModels.Tree
             {
                 if (value == sourceUrl) return;
                 sourceUrl = value;
-                if (GetSelectedInfo() != null)
-                    GetSelectedInfo().Value = value;
+                if (GetSourceInfo() != null)
+                    GetSourceInfo().Value = value;
                 NotifyPropertyChanged("Source");
             }
         }

@@ -55,8 +55,8 @@ namespace go1984Silverlight.ViewModels.Tree {
     }
     public ObservableCollection<string> RemoteImageNames {
       get {
-        messages = (messages ?? new ObservableCollection<string>());
-        return messages;
+        remoteImageNames = (remoteImageNames ?? new ObservableCollection<string>());
+        return remoteImageNames;
       }
     }
     public Dictionary<string, BitmapImage> RemoteImages {

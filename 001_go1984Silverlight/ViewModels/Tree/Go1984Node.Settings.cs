@@ -22,17 +22,17 @@ namespace go1984Silverlight.ViewModels.Tree
             [global::System.Diagnostics.DebuggerStepThrough()]
             get
             {
-                return this.cachePath;
+                return this.username;
             }
             [global::System.Diagnostics.DebuggerStepThrough()]
             set
             {
                 if (value != this.Username)
                 {
-                    this.cachePath = value;
-                    if (this.GetEventInfo() != null)
+                    this.username = value;
+                    if (this.GetUsernameInfo() != null)
                     {
-                        this.GetEventInfo().Value = value;
+                        this.GetUsernameInfo().Value = value;
                     }
                     base.NotifyPropertyChanged(PlayManager.DecodeString(6, 464567047, 12L));
                 }
@@ -63,11 +63,11 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.playbackSpeed == null)
+                if (this.treeWidth == null)
                 {
-                    this.playbackSpeed = new RemanentProperty<double>(this, NotOOBPage.DecodeString(1578373965, 6L, 5), 320, true, 0, false, null, null, true);
+                    this.treeWidth = new RemanentProperty<double>(this, NotOOBPage.DecodeString(1578373965, 6L, 5), 320, true, 0, false, null, null, true);
                 }
-                return this.playbackSpeed;
+                return this.treeWidth;
             }
         }
 
@@ -180,11 +180,11 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.isFullScreen == null)
+                if (this.monthPtzPinned == null)
                 {
-                    this.isFullScreen = new RemanentProperty<bool>(this, ServerNode.DecodeString(4, 622502207, 4), false, true, 0, false, null, null, true);
+                    this.monthPtzPinned = new RemanentProperty<bool>(this, ServerNode.DecodeString(4, 622502207, 4), false, true, 0, false, null, null, true);
                 }
-                return this.isFullScreen;
+                return this.monthPtzPinned;
             }
         }
 
@@ -267,12 +267,12 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.isSelected != null)
+                if (this.nextPinned != null)
                 {
-                    return this.isSelected;
+                    return this.nextPinned;
                 }
-                this.isSelected = new RemanentProperty<bool>(this, ServersNode.DecodeString(2002152142, typeof(ServerNode.RefreshTimerState), 4), true, true, 0, false, null, null, true);
-                return this.isSelected;
+                this.nextPinned = new RemanentProperty<bool>(this, ServersNode.DecodeString(2002152142, typeof(ServerNode.RefreshTimerState), 4), true, true, 0, false, null, null, true);
+                return this.nextPinned;
             }
         }
 
@@ -299,12 +299,12 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.isVisible != null)
+                if (this.previousPinned != null)
                 {
-                    return this.isVisible;
+                    return this.previousPinned;
                 }
-                this.isVisible = new RemanentProperty<bool>(this, global::Pairs.LocalizedStrings.ResolveString(1, 1437369641, null), true, true, 0, false, null, null, true);
-                return this.isVisible;
+                this.previousPinned = new RemanentProperty<bool>(this, global::Pairs.LocalizedStrings.ResolveString(1, 1437369641, null), true, true, 0, false, null, null, true);
+                return this.previousPinned;
             }
         }
 

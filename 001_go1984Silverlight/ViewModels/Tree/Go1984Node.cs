@@ -45,19 +45,19 @@ namespace go1984Silverlight.ViewModels.Tree
         private int refreshLevel = 5;
         private long memoryLimit;
         private string sourceUrl = string.Empty;
-        private string cachePath = string.Empty;
-        private RemanentProperty<double> playbackSpeed;
-        private RemanentProperty<bool> isFullScreen;
+        private string username = string.Empty;
+        private RemanentProperty<double> treeWidth;
+        private RemanentProperty<bool> monthPtzPinned;
         private RemanentProperty<bool> camerasPtzPinnedRemanentProperty;
-        private RemanentProperty<bool> isSelected;
-        private RemanentProperty<bool> isVisible;
+        private RemanentProperty<bool> nextPinned;
+        private RemanentProperty<bool> previousPinned;
         private RemanentProperty<SceneEndBehaviour> sceneEndBehaviour;
         private RemanentProperty<ScenePlayMode> scenePlayMode;
         private ExitHandler exitHandler;
-        private NodeDelegateCommand exitRelay;
-        private string installStateText;
-        private ObservableCollection<string> messages;
-        private InfoRow selectedInfo;
+        private NodeDelegateCommand normalScreenCommand;
+        private string unhandledExceptionText;
+        private ObservableCollection<string> remoteImageNames;
+        private InfoRow sourceInfo;
         private string selectedName;
         private PlayManager playManager;
         private ReplayManager replayManager;
@@ -195,10 +195,10 @@ namespace go1984Silverlight.ViewModels.Tree
             ClientInfosView = l_CollectionViewSource.View;
 
             var l_ServerViewItems = new ObservableCollection<InfoRow>();
-            SetSelectedInfo(new InfoRow { Caption = CameraSelectorUserControl.DecodeString(3, 2L, 2147297142), Value = Source });
-            l_ServerViewItems.Add(GetSelectedInfo());
-            SetEventInfo(new InfoRow { Caption = PlayManager.DecodeString(0, 464567041, 13L), Value = Username });
-            l_ServerViewItems.Add(GetEventInfo());
+            SetSourceInfo(new InfoRow { Caption = CameraSelectorUserControl.DecodeString(3, 2L, 2147297142), Value = Source });
+            l_ServerViewItems.Add(GetSourceInfo());
+            SetUsernameInfo(new InfoRow { Caption = PlayManager.DecodeString(0, 464567041, 13L), Value = Username });
+            l_ServerViewItems.Add(GetUsernameInfo());
 
             var l_ServerItemSource = new CollectionViewSource { Source = l_ServerViewItems };
             ServerInfosView = l_ServerItemSource.View;
@@ -229,24 +229,24 @@ namespace go1984Silverlight.ViewModels.Tree
             }
         }
 
-        private InfoRow GetEventInfo()
+        private InfoRow GetUsernameInfo()
         {
             return commands.RowHeader;
         }
 
-        private void SetEventInfo(InfoRow value)
+        private void SetUsernameInfo(InfoRow value)
         {
             commands.RowHeader = value;
         }
 
-        private InfoRow GetSelectedInfo()
+        private InfoRow GetSourceInfo()
         {
-            return selectedInfo;
+            return sourceInfo;
         }
 
-        private void SetSelectedInfo(InfoRow value)
+        private void SetSourceInfo(InfoRow value)
         {
-            selectedInfo = value;
+            sourceInfo = value;
         }
 
         private string GetSelectedName()
