@@ -118,7 +118,7 @@ namespace go1984Silverlight.ViewModels.Tree
     private void HandleInstallStateChanged(object e, EventArgs h)
     {
       ViewsNode.UpdateCommands<object, object>(this, null, 'Ū', 379);
-      this.GetInstallStateInfo().Value = this.InstallState;
+      this.InstallStateInfo.Value = this.InstallState;
       this.NotifyPropertyChanged(NotOOBPage.DecodeString(1578373918, 2L, 7));
     }
 

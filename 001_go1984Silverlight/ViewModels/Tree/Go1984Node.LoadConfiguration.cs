@@ -130,7 +130,7 @@ namespace go1984Silverlight.ViewModels.Tree
             }
 
             if (ConnectionState == ConnectionState.Disconnected)
-                await PrepareAsync();
+                await LoginAndSetup();
         }
     }
 }

@@ -79,11 +79,6 @@ namespace go1984Silverlight.ViewModels.Tree
         public InfoRow RuntimeInfo { get; private set; }
         public InfoRow PageInfo { get; private set; }
 
-        private InfoRow GetInstallStateInfo()
-        {
-            return InstallStateInfo;
-        }
-
         public long CacheQuota { get; private set; }
         public long CacheUsedSize { get; private set; }
         public ICollectionView ClientInfosView { get; private set; }
@@ -144,25 +139,9 @@ namespace go1984Silverlight.ViewModels.Tree
             get { return isConnecting; }
         }
 
-        /// <summary>
-        /// Without a configuration the user logs in again.
-        /// </summary>
-        private Task PrepareAsync()
-        {
-            return LoginAndSetup();
-        }
-
         private bool ShouldReportError()
         {
             return ConnectionState == ConnectionState.Disconnected;
-        }
-
-        /// <summary>
-        /// Posts the settings before the program exits.
-        /// </summary>
-        private Task RequestAsync()
-        {
-            return SaveSettingsAsync();
         }
 
         /// <summary>

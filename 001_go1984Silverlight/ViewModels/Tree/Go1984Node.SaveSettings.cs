@@ -24,7 +24,7 @@ namespace go1984Silverlight.ViewModels.Tree
                 return;
             }
 
-            await RequestAsync();
+            await SaveSettingsAsync();
             OnExit(new ExitEventArgs());
         }
 
