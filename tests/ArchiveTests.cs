@@ -514,12 +514,12 @@ namespace go1984Silverlight.Tests
 
             Ui.Run(async () =>
             {
-                await manager.CameraMouseDown(garage, start, frames[0]);
-                await manager.CameraMouseDown(garage, start.AddSeconds(1), frames[1]);
+                await manager.AddReplayEntryAsync(garage, start, frames[0]);
+                await manager.AddReplayEntryAsync(garage, start.AddSeconds(1), frames[1]);
             });
             Assert.Equal(start, manager.StartTime);
             Assert.True(manager.MemoryUsage >= 80 << 20);
-            Ui.Run(() => manager.CameraMouseDown(garage, start.AddSeconds(2), frames[2]));
+            Ui.Run(() => manager.AddReplayEntryAsync(garage, start.AddSeconds(2), frames[2]));
             // Past 100 MB the oldest frame goes (and is closed); the next one is the start.
             Assert.Equal(new[] { true, false, false }, frames.Select(f => f.Closed));
             Assert.InRange(manager.MemoryUsage, 80L << 20, 100L << 20);

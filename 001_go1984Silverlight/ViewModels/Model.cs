@@ -169,7 +169,7 @@ namespace go1984Silverlight.ViewModels
             {
             }
 
-            WebRequest.RegisterPrefix(ReplayManager.StartOrEndChangedEventArgs.MpegPeeGeeAmp, WebRequestCreator.ClientHttp);
+            WebRequest.RegisterPrefix(ReplayManager.StartOrEndChangedEventArgs.HttpPrefix, WebRequestCreator.ClientHttp);
             WebRequest.RegisterPrefix(ServersNode.MpegPeeGee2, WebRequestCreator.ClientHttp);
 
             Children.CollectionChanged += new NotifyCollectionChangedEventHandler(Children_CollectionChanged);

@@ -10,9 +10,9 @@ namespace go1984Silverlight.ViewModels.Tree
             public const string Pn_StartOrEndChanged = "StartOrEndChanged";
 
             /// <summary>
-            /// The plain address prefix that goes through the client HTTP stack (ServersNode.MpegPeeGee2 is the secure one).
+            /// The plain address prefix that goes through the client HTTP stack (the secure one is ServersNode's).
             /// </summary>
-            public static string MpegPeeGeeAmp
+            public static string HttpPrefix
             {
                 get { return "http://"; }
             }

@@ -52,7 +52,7 @@ namespace go1984Silverlight.ViewModels.Tree
             }
         }
 
-        public async Task CameraMouseDown(CameraNode camera, DateTime timeStamp, Stream stream)
+        public async Task AddReplayEntryAsync(CameraNode camera, DateTime timeStamp, Stream stream)
         {
             AddReplayEntry(camera, timeStamp, stream);
         }

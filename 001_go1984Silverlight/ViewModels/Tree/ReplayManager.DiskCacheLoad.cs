@@ -38,7 +38,7 @@ namespace go1984Silverlight.ViewModels.Tree
         private sealed class ReplayLoader
         {
             public CameraContext Context;
-            public string PageName;
+            public string FileName;
 
             public MemoryStream LoadReplayStream()
             {
@@ -46,7 +46,7 @@ namespace go1984Silverlight.ViewModels.Tree
                 {
                     using (IsolatedStorageFile isolatedStorageFile = IsolatedStorageFile.GetUserStoreForApplication())
                     {
-                        using (IsolatedStorageFileStream isolatedStorageFileStream = isolatedStorageFile.OpenFile(PageName, FileMode.Open))
+                        using (IsolatedStorageFileStream isolatedStorageFileStream = isolatedStorageFile.OpenFile(FileName, FileMode.Open))
                         {
                             MemoryStream memoryStream = new MemoryStream();
                             isolatedStorageFileStream.CopyTo(memoryStream);
@@ -62,7 +62,7 @@ namespace go1984Silverlight.ViewModels.Tree
             }
         }
 
-        public async Task Start(CameraNode cameraNode)
+        public async Task LoadCameraFromCacheAsync(CameraNode cameraNode)
         {
             CameraContext cameraContext = new CameraContext();
             cameraContext.Node = cameraNode;
@@ -86,9 +86,9 @@ namespace go1984Silverlight.ViewModels.Tree
                 }
             }
 
-            string[] cameraNames = await Task.Factory.StartNew<string[]>(cameraContext.GetSortedFileNames);
+            string[] fileNames = await Task.Factory.StartNew<string[]>(cameraContext.GetSortedFileNames);
 
-            foreach (string cameraName in cameraNames)
+            foreach (string fileName in fileNames)
             {
                 if (ReplayManager.Cts.Token.IsCancellationRequested)
                 {
@@ -96,29 +96,29 @@ namespace go1984Silverlight.ViewModels.Tree
                 }
                 try
                 {
-                    DateTime day = DateTime.ParseExact(Path.GetFileNameWithoutExtension(cameraName), "yyyyMMddHHmmss.fffffff", null);
-                    if (day < DateTime.Now.AddDays(-1d))
+                    DateTime timeStamp = DateTime.ParseExact(Path.GetFileNameWithoutExtension(fileName), "yyyyMMddHHmmss.fffffff", null);
+                    if (timeStamp < DateTime.Now.AddDays(-1d))
                     {
                         try
                         {
                             StorageJob storageJob = new StorageJob();
                             storageJob.Context = cameraContext;
-                            storageJob.FileName = "replay-" + cameraContext.Node.Id + "/" + cameraName;
+                            storageJob.FileName = "replay-" + cameraContext.Node.Id + "/" + fileName;
                             await Task.Factory.StartNew(new Action(storageJob.Run), ReplayManager.Cts.Token);
-                            App.Model.Root.Log(LogLevel.Info, cameraName + " removed from cache.", null);
+                            App.Model.Root.Log(LogLevel.Info, fileName + " removed from cache.", null);
                         }
                         catch (Exception)
                         {
-                            App.Model.Root.Log(LogLevel.Info, "Could not remove from cache: " + cameraName, null);
+                            App.Model.Root.Log(LogLevel.Info, "Could not remove from cache: " + fileName, null);
                         }
                     }
                     else
                     {
                         ReplayLoader replayLoader = new ReplayLoader();
                         replayLoader.Context = cameraContext;
-                        replayLoader.PageName = "replay-" + cameraContext.Node.Id + "/" + cameraName;
+                        replayLoader.FileName = "replay-" + cameraContext.Node.Id + "/" + fileName;
                         MemoryStream replayStream = await Task.Factory.StartNew<MemoryStream>(replayLoader.LoadReplayStream, ReplayManager.Cts.Token);
-                        AddReplayEntry(cameraContext.Node, day, replayStream);
+                        AddReplayEntry(cameraContext.Node, timeStamp, replayStream);
                     }
                 }
                 catch (Exception)

@@ -62,13 +62,13 @@ namespace go1984Silverlight.ViewModels.Tree
             return null;
         }
 
-        private void RemoveReplayEntry(ReplayEntry _returnValue)
+        private void RemoveReplayEntry(ReplayEntry entry)
         {
-            if (!GetReplaysByCamera()[_returnValue.CameraNode].Remove(_returnValue))
+            if (!GetReplaysByCamera()[entry.CameraNode].Remove(entry))
                 throw new InvalidOperationException(StartOrEndChangedEventArgs.DecodeString(null, '!', 1385596516, 0));
 
-            MemoryUsage -= _returnValue.Stream.Length;
-            _returnValue.Stream.Close();
+            MemoryUsage -= entry.Stream.Length;
+            entry.Stream.Close();
         }
 
         public async Task AddCachedImageStreamAsync(Tree.Servers.Server.Cameras.Camera.CameraNode cameraNode,

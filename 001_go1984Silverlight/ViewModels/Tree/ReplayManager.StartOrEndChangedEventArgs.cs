@@ -14,8 +14,8 @@ namespace go1984Silverlight.ViewModels.Tree
     {
         public partial class StartOrEndChangedEventArgs : EventArgs
         {
-            SceneImageInfo.TimestampHolder imageInfo;
-            public DateTime StartTime { get { return imageInfo.Stamp; } set { imageInfo.Stamp = value; } }
+            SceneImageInfo.TimestampHolder startTime;
+            public DateTime StartTime { get { return startTime.Stamp; } set { startTime.Stamp = value; } }
             DateTime endTime;
             public DateTime EndTime { get { return endTime; } set { endTime = value; } }
 

@@ -201,11 +201,6 @@ namespace go1984Silverlight.ViewModels.Tree
         GetReplaysByCamera().Add(cameraNode, new List<ReplayEntry>());
     }
 
-    public async Task LoadCameraFromCacheAsync(CameraNode cameraNode)
-    {
-      await Start(cameraNode);
-    }
-
     public void RemoveCameraFromMemory(CameraNode cameraNode)
     {
       if (GetReplaysByCamera().ContainsKey(cameraNode) == false)
