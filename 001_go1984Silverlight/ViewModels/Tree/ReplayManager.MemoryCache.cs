@@ -27,8 +27,6 @@ namespace go1984Silverlight.ViewModels.Tree
             if (null == stream)
                 throw new ArgumentNullException(Views.View.ViewControls.CameraSelectorUserControl.DecodeString(4, 8L, 2147295715));
 
-            object _returnValue = null;
-
             if (GetReplaysByCamera().ContainsKey(cameraNode))
             {
                 var entry = new ReplayEntry();
@@ -36,19 +34,16 @@ namespace go1984Silverlight.ViewModels.Tree
                 entry.Stream = stream;
                 entry.TimeStamp = timeStamp;
 
-                _returnValue = entry;
-
-                GetReplaysByCamera()[cameraNode].Add(_returnValue as ReplayEntry);
+                GetReplaysByCamera()[cameraNode].Add(entry);
 
                 //stream memory report quick and dirty
                 MemoryUsage += stream.Length;
-                while (MemoryUsage > 104857600)
+                while (MemoryUsage > MaxMemoryUsage)
                 {
                     if (!HasReplayEntries())
                         break;
                     //remove the oldest item
-                    var obj = this.GetEarliestEntry();
-                    RemoveReplayEntry(obj);
+                    RemoveReplayEntry(this.GetEarliestEntry());
                 }
                 if (HasReplayEntries())
                 {
@@ -56,7 +51,7 @@ namespace go1984Silverlight.ViewModels.Tree
                     EndTime = this.GetLatestEntry().TimeStamp;
                 }
 
-                return _returnValue as ReplayEntry;
+                return entry;
             }
 
             return null;
@@ -163,10 +158,9 @@ namespace go1984Silverlight.ViewModels.Tree
                 Cts.Cancel(false);
             }
 
-            private static Pair<string, string> CreatePair(string e, string h)
+            private static Pair<string, string> CreatePair(string first, string second)
             {
-                var _returnValue = new Pair<string, string>(e, h);
-                return _returnValue;
+                return new Pair<string, string>(first, second);
             }
 
             private static string GetValue(Pair<string, string> e)

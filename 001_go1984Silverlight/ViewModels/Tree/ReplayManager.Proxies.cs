@@ -136,13 +136,12 @@ namespace go1984Silverlight.ViewModels.Tree
 
         internal static Task PostAsyncRequest<T0, T1, T2>(T2 url, T0 data, T1 headers, int unused1, short unused2) where T0 : class where T1 : WebHeaderCollection where T2 : class
         {
-            return GoWebClient.PostAsync((string)(object)url, (string)(object)data, headers) as Task;
+            return GoWebClient.PostAsync((string)(object)url, (string)(object)data, headers);
         }
 
         internal static Task PostDataRequest<T0, T1>(T1 url, byte[] data, T0 headers, short unused1, int unused2) where T0 : WebHeaderCollection where T1 : class
         {
-            object result = GoWebClient.PostDataAsync((string)(object)url, data, headers);
-            return result as Task;
+            return GoWebClient.PostDataAsync((string)(object)url, data, headers);
         }
 
         internal static Content GetHostContent<T0>(T0 host, int unused1, short unused2) where T0 : SilverlightHost

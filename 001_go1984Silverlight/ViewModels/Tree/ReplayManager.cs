@@ -135,9 +135,8 @@ namespace go1984Silverlight.ViewModels.Tree
         return (null);
 
       var allEntries = GetReplaysByCamera().Where(kvp => kvp.Value.Count > 0).Select(kvp => kvp.Value[0]).OrderBy(re => re.TimeStamp);
-      var oldest = allEntries.Select(re => re as ReplayEntry);
 
-      return (oldest.First());
+      return (allEntries.First());
     }
 
     private ReplayEntry GetLatestEntry()
@@ -146,9 +145,8 @@ namespace go1984Silverlight.ViewModels.Tree
         return (null);
 
       var allEntries = GetReplaysByCamera().Where(kvp => kvp.Value.Count > 0).Select(kvp => kvp.Value[kvp.Value.Count - 1]).OrderBy(re => re.TimeStamp);
-      var oldest = allEntries.Select(re => re as ReplayEntry);
 
-      return (oldest.Last());
+      return (allEntries.Last());
     }
 
     #endregion
