@@ -430,16 +430,6 @@ namespace go1984Silverlight.ViewModels.NodeBase
             get { return AncestorsToRoot.Select(node => node.NodeRequestManager).FirstOrDefault(manager => manager != null); }
         }
 
-        public NodeRequestManager Requests
-        {
-            get { return RequestManager; }
-        }
-
-        public List<NodeRequest> GetRequests()
-        {
-            return RequestManager.Requests;
-        }
-
         public NodeRequest RequestStream(string path, Action<NodeRequest, Stream, WebHeaderCollection, Exception> responseAction, Action<NodeRequest> startAction, Action<NodeRequest> cancelAction, object source, bool first, WebHeaderCollection headers)
         {
             var request = new NodeRequest(this, path, responseAction, startAction, cancelAction, source, headers);

@@ -44,7 +44,7 @@ namespace go1984Silverlight.ViewModels.NodeBase
 		{
 			Canceled = true;
 			Node.Log(LogLevel.Debug, String.Format("Request for {0} canceled.", Path), null);
-			if (Node.Requests.Remove(this))
+			if (Node.RequestManager.Remove(this))
 				if (CancelAction != null)
 					CancelAction(this);
 		}

@@ -73,9 +73,9 @@ namespace go1984Silverlight.ViewModels.NodeBase
                     if (!_NodeRequest.Canceled)
                         _NodeRequest.ResponseAction(_NodeRequest, _Stream, _Response.Headers, null);
 
-                    lock (_NodeRequest.Node.GetRequests())
+                    lock (_NodeRequest.Node.RequestManager.Requests)
                     {
-                        _Node.GetRequests().Remove(_NodeRequest);
+                        _Node.RequestManager.Requests.Remove(_NodeRequest);
                     }
                     _Node.RequestManager.RemoveActiveRequest(_NodeRequest);
                 }
