@@ -8,14 +8,14 @@ namespace go1984Silverlight.ViewModels.NodeBase
     /// </summary>
     public sealed class NodeDelegateCommand : DelegateCommand
     {
-        private IModified node;
+        private NodeBase node;
         private bool isPublic;
         /// <summary>
         /// Bound Node<see cref="NodeBase"/>
         /// </summary>
         public NodeBase Node
         {
-            get { return (NodeBase)node; }
+            get { return node; }
             private set { node = value; }
         }
 

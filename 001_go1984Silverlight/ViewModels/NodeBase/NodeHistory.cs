@@ -88,10 +88,10 @@ namespace go1984Silverlight.ViewModels.NodeBase
                         if (ForwardEnabled)
                         {
                             if (Forward.Peek() != tmpCurrentNode)
-                                Forward.Push(tmpCurrentNode as NodeBase);
+                                Forward.Push(tmpCurrentNode);
                         }
                         else
-                            Forward.Push(tmpCurrentNode as NodeBase);
+                            Forward.Push(tmpCurrentNode);
                     }
                 }
             }
@@ -123,10 +123,10 @@ namespace go1984Silverlight.ViewModels.NodeBase
                         if (BackwardEnabled)
                         {
                             if (Backward.Peek() != tmpCurrentNode)
-                                Backward.Push(tmpCurrentNode as NodeBase);
+                                Backward.Push(tmpCurrentNode);
                         }
                         else
-                            Backward.Push(tmpCurrentNode as NodeBase);
+                            Backward.Push(tmpCurrentNode);
                     }
                 }
             }

@@ -135,7 +135,7 @@ namespace go1984Silverlight.ViewModels.NodeBase
         }
         public NodeRequest SetPriorityHigh(string path)
         {
-            object _Request;
+            NodeRequest _Request;
             var _ActiveRequest = ActiveRequests.Where(s=>s.Path == path).FirstOrDefault();
             if (_ActiveRequest != null)
                 return _ActiveRequest;
@@ -145,9 +145,9 @@ namespace go1984Silverlight.ViewModels.NodeBase
                 return null;
             }
             else
-                Requests.Remove(_Request as NodeRequest);
-            Requests.Insert(0, _Request as NodeRequest);
-            return _Request as NodeRequest;
+                Requests.Remove(_Request);
+            Requests.Insert(0, _Request);
+            return _Request;
         }
 
         [SecuritySafeCritical]

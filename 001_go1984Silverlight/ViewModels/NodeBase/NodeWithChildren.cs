@@ -87,15 +87,15 @@ namespace go1984Silverlight.ViewModels.NodeBase
 			var node = base.GetNodeWidthId(id);
 			if (node is NodeBase)
 			{
-				return (NodeBase)node;
+				return node;
 			}
 
 			foreach (var nd in Children)
 			{
-				node = ((NodeBase) nd).GetNodeWidthId(id);
+				node = nd.GetNodeWidthId(id);
 				if (node is NodeBase)
 				{
-					return (NodeBase) node;
+					return node;
 				}
 			}
 
@@ -107,7 +107,7 @@ namespace go1984Silverlight.ViewModels.NodeBase
 					continue;
 				}
 
-				return node as NodeBase;
+				return node;
 			}
 			return null;
 		}
@@ -271,12 +271,9 @@ namespace go1984Silverlight.ViewModels.NodeBase
 
 					if (AllowDelayLoad && ChildrenElement != null)
 					{
-						var ids = new
-						          {
-							          ids = Children.Select(child => child.Id),
-						          };
+						var ids = Children.Select(child => child.Id);
 
-						var nodes = ChildrenElement.Elements().Select(node => new {Node = node, IdAttribute = node.Attribute("id")}).Where(obj => obj.IdAttribute != null && ids.ids.Contains(obj.IdAttribute.Value) == false).Select(obj => obj.Node);
+						var nodes = ChildrenElement.Elements().Select(node => new {Node = node, IdAttribute = node.Attribute("id")}).Where(obj => obj.IdAttribute != null && ids.Contains(obj.IdAttribute.Value) == false).Select(obj => obj.Node);
 
 						childrenElement.Add(nodes);
 					}
@@ -308,12 +305,9 @@ namespace go1984Silverlight.ViewModels.NodeBase
 
 					if (AllowDelayLoad && FoldersElement != null)
 					{
-						var ids = new
-						          {
-							          ids = Folders.Select(child => child.Id),
-						          };
+						var ids = Folders.Select(child => child.Id);
 
-						var nodes = FoldersElement.Elements().Select(node => new {Node = node, IdAttribute = node.Attribute("id")}).Where(obj => obj.IdAttribute != null && ids.ids.Contains(obj.IdAttribute.Value) == false).Select(obj => obj.Node);
+						var nodes = FoldersElement.Elements().Select(node => new {Node = node, IdAttribute = node.Attribute("id")}).Where(obj => obj.IdAttribute != null && ids.Contains(obj.IdAttribute.Value) == false).Select(obj => obj.Node);
 
 						foldersElement.Add(nodes);
 					}
@@ -411,18 +405,9 @@ namespace go1984Silverlight.ViewModels.NodeBase
 			{
 				lock (LockLog)
 				{
-					IEnumerable<LogEntry> ar;
+					var nodesWithChildren = DescendantsAndSelf.ToList();
 
-					{
-						var nodesWithChildren = new
-						                        {
-							                        Nodes = DescendantsAndSelf.ToList()
-						                        };
-
-						ar = LogEntries.Where(e => nodesWithChildren.Nodes.Contains(e.Node) && MatchesLogFilter(e)).Take(100).ToArray();
-					}
-
-					return ar;
+					return LogEntries.Where(e => nodesWithChildren.Contains(e.Node) && MatchesLogFilter(e)).Take(100).ToArray();
 				}
 			}
 		}
