@@ -51,11 +51,11 @@ namespace go1984Silverlight.ViewModels
             {
                 if (instance == null)
                 {
-                    bool first = false;
+                    bool lockTaken = false;
 
                     try
                     {
-                        Monitor.Enter(lockobj, ref first);
+                        Monitor.Enter(lockobj, ref lockTaken);
 
                         if (instance == null)
                         {
@@ -65,7 +65,7 @@ namespace go1984Silverlight.ViewModels
                     }
                     finally
                     {
-                        if (first)
+                        if (lockTaken)
                             Monitor.Exit(lockobj);
                     }
                 }
@@ -120,10 +120,10 @@ namespace go1984Silverlight.ViewModels
 
             Global.Instance.Version = version;
 
-            var s = typeof(Model).Assembly
+            var propertyControlTypes = typeof(Model).Assembly
                   .GetTypes()
                   .Where(type => type.IsSubclassOf(typeof(PropertyControl)));
-            foreach (Type propertyControlType in s)
+            foreach (Type propertyControlType in propertyControlTypes)
             {
                 AdornableControl.KnownTypes.Add(propertyControlType.Name, propertyControlType);
             }
@@ -196,30 +196,30 @@ namespace go1984Silverlight.ViewModels
 
         public async Task<DialogButtonResult> ShowMessageDialogAsync(string caption, string text, DialogButton dialogButtons, string iconname = "symbol_questionmark.png")
         {
-            var x = new DialogBox<MessageDialog>(caption, dialogButtons);
-            x.DialogControl.MessageText.Text = text;
+            var dialog = new DialogBox<MessageDialog>(caption, dialogButtons);
+            dialog.DialogControl.MessageText.Text = text;
             if (false == string.IsNullOrEmpty(iconname))
             {
                 BitmapSource bi = ImageResources.GetImage(iconname);
-                x.DialogControl.IconImage.Width = bi.PixelWidth;
-                x.DialogControl.IconImage.Height = bi.PixelHeight;
-                x.DialogControl.IconImage.Source = ImageResources.GetImage(iconname);
+                dialog.DialogControl.IconImage.Width = bi.PixelWidth;
+                dialog.DialogControl.IconImage.Height = bi.PixelHeight;
+                dialog.DialogControl.IconImage.Source = ImageResources.GetImage(iconname);
             }
-            return await x.ShowAsync();
+            return await dialog.ShowAsync();
         }
 
         public async Task ShowMessageBoxAsync(string caption, string text, string iconname  = null)
         {
-            var x = new DialogBox<MessageDialog>(caption, DialogButton.OK);
-            x.DialogControl.MessageText.Text = text;
+            var dialog = new DialogBox<MessageDialog>(caption, DialogButton.OK);
+            dialog.DialogControl.MessageText.Text = text;
             if (false == string.IsNullOrEmpty(iconname))
             {
                 BitmapSource bi = ImageResources.GetImage(iconname);
-                x.DialogControl.IconImage.Width = bi.PixelWidth;
-                x.DialogControl.IconImage.Height = bi.PixelHeight;
-                x.DialogControl.IconImage.Source = ImageResources.GetImage(iconname);
+                dialog.DialogControl.IconImage.Width = bi.PixelWidth;
+                dialog.DialogControl.IconImage.Height = bi.PixelHeight;
+                dialog.DialogControl.IconImage.Source = ImageResources.GetImage(iconname);
             }
-            await x.ShowAsync();
+            await dialog.ShowAsync();
         }
 
         public async void CurrentInstallStateChanged(object sender, System.EventArgs e)
@@ -315,7 +315,7 @@ namespace go1984Silverlight.ViewModels
         {
             get
             {
-                return Root.DescendantsAndSelf.SelectMany((NodeBase.NodeBase e) => e.PublicNodeDelegateCommands, (NodeBase.NodeBase e, NodeDelegateCommand h) => h);
+                return Root.DescendantsAndSelf.SelectMany((NodeBase.NodeBase node) => node.PublicNodeDelegateCommands, (NodeBase.NodeBase node, NodeDelegateCommand command) => command);
             }
         }
 
@@ -325,7 +325,7 @@ namespace go1984Silverlight.ViewModels
         {
             get
             {
-                return Root.DescendantsAndSelf.SelectMany((NodeBase.NodeBase e) => e.PublicNodeDelegateCommands, (NodeBase.NodeBase e, NodeDelegateCommand h) => h.FullText);
+                return Root.DescendantsAndSelf.SelectMany((NodeBase.NodeBase node) => node.PublicNodeDelegateCommands, (NodeBase.NodeBase node, NodeDelegateCommand command) => command.FullText);
             }
         }
 
@@ -336,16 +336,15 @@ namespace go1984Silverlight.ViewModels
         {
             get
             {
-                var installState = Application.Current.InstallState;
-                return installState == InstallState.Installed;
+                return Application.Current.InstallState == InstallState.Installed;
             }
         }
 
         public void ApplicationExit()
         {
-            foreach (var x in Root.DescendantsAndSelf)
+            foreach (var node in Root.DescendantsAndSelf)
             {
-                x.ApplicationExit();
+                node.ApplicationExit();
             }
         }
 

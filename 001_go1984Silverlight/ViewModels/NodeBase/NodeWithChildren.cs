@@ -117,9 +117,9 @@ namespace go1984Silverlight.ViewModels.NodeBase
 			get
 			{
 				IEnumerable<NodeBase> nodes = ChildrenAndFolders;
-				foreach (var xxx in ChildrenAndFolders)
+				foreach (var child in ChildrenAndFolders)
 				{
-					NodeWithChildrenBase nwc = xxx as NodeWithChildrenBase;
+					NodeWithChildrenBase nwc = child as NodeWithChildrenBase;
 					if (nwc == null)
 					{
 						continue;
