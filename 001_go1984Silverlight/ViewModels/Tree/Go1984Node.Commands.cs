@@ -38,9 +38,9 @@ namespace go1984Silverlight.ViewModels.Tree
       return this.isActive;
     }
 
-    private void SetIsActive(bool e)
+    private void SetIsActive(bool value)
     {
-      this.isActive = e;
+      this.isActive = value;
     }
 
     public NodeDelegateCommand FullScreenCommand
@@ -115,7 +115,7 @@ namespace go1984Silverlight.ViewModels.Tree
       this.PlayManager.Playing = false;
     }
 
-    private void HandleInstallStateChanged(object e, EventArgs h)
+    private void HandleInstallStateChanged(object sender, EventArgs e)
     {
       ViewsNode.UpdateCommands<object, object>(this, null, 'Ū', 379);
       this.InstallStateInfo.Value = this.InstallState;

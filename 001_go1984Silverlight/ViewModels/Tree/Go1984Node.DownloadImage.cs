@@ -17,8 +17,8 @@ namespace go1984Silverlight.ViewModels.Tree
         public delegate void ExitHandler(object sender, ExitEventArgs e);
         public async Task<Stream> DownloadImageAsync(string address)
         {
-            string soa = this.Source + "/servers/list/" + address + ".srslt" + System.DateTime.Now.ToString("yyyyMMddHHmmssfff");
-            string uri = Uri.EscapeUriString(soa);
+            string url = this.Source + "/servers/list/" + address + ".srslt" + System.DateTime.Now.ToString("yyyyMMddHHmmssfff");
+            string uri = Uri.EscapeUriString(url);
 
             WebHeaderCollection headers = new WebHeaderCollection();
             string encodedUser = Convert.ToBase64String(Encoding.UTF8.GetBytes(this.Username));

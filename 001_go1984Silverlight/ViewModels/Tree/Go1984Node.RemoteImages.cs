@@ -37,20 +37,20 @@ namespace go1984Silverlight.ViewModels.Tree {
       }
       weldavia.SL.Core.GoWebClient.GetStream<Action<Exception, string[]>>(requested, OnImageDirStreamReceived, imageDirReceived, true, headers);
     }
-    private void OnImageDirStreamReceived(IAsyncResult r, Stream s, WebHeaderCollection h, Action<Exception, string[]> i, Exception ex) {
-      if (i != null) {
+    private void OnImageDirStreamReceived(IAsyncResult asyncResult, Stream stream, WebHeaderCollection headers, Action<Exception, string[]> imageDirReceived, Exception ex) {
+      if (imageDirReceived != null) {
         string[] result = null;
-        if (s != null) {
-          result = new StreamReader(s).ReadToEnd().Split(new string[] { ServerNodeControl.DecodeString(5, 4, 27, 1706829069) }, StringSplitOptions.RemoveEmptyEntries);
+        if (stream != null) {
+          result = new StreamReader(stream).ReadToEnd().Split(new string[] { ServerNodeControl.DecodeString(5, 4, 27, 1706829069) }, StringSplitOptions.RemoveEmptyEntries);
         }
-        i(ex, result);
+        imageDirReceived(ex, result);
       }
     }
-    private void AddRemoteImageNames(Exception ex, string[] cameraDirs) {
+    private void AddRemoteImageNames(Exception ex, string[] imageNames) {
       RemoteImageNames.Clear();
       RemoteImageNames.Add(ServerNodeControl.DecodeString(2, 12, 3, 1706829580));
-      foreach (var i in cameraDirs) {
-        RemoteImageNames.Add(i);
+      foreach (var imageName in imageNames) {
+        RemoteImageNames.Add(imageName);
       }
     }
     public ObservableCollection<string> RemoteImageNames {

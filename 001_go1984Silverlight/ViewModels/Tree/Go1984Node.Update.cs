@@ -23,8 +23,8 @@ namespace go1984Silverlight.ViewModels.Tree
             {
                 try
                 {
-                    var name = await RequestStringAsync(path, null);
-                    if (MonthDetail.CompareStrings(name,
+                    var buildStamp = await RequestStringAsync(path, null);
+                    if (MonthDetail.CompareStrings(buildStamp,
                             MonthNode.RefreshEventArgs.ReadBuildStamp(ViewsNodeControl.GetGlobalInstance('ƙ', 'Ǌ'), 154, 221),
                             '7', 6) > 0)
                     {
@@ -32,7 +32,7 @@ namespace go1984Silverlight.ViewModels.Tree
                             this.Model.ShowMessageBoxAsync(global::Pairs.LocalizedStrings.ResolveString(4, 1437369457, null),
                                 NotOOBPage.ConcatStrings(
                                     NotOOBPage.DecodeString(1578374243, 4L, 7),
-                                    name,
+                                    buildStamp,
                                     NodeDelegateCommand.DecodeString(7, null, null, 1542339275),
                                     MonthNode.RefreshEventArgs.ReadBuildStamp(ViewsNodeControl.GetGlobalInstance('Ʌ', 'Ȗ'), 364, 299),
                                     '¿', 210),
@@ -67,14 +67,14 @@ namespace go1984Silverlight.ViewModels.Tree
             await CheckForUpdateAsync(payload != null);
         }
 
-        public async Task UploadImageAsync(string detail, byte[] payload)
+        public async Task UploadImageAsync(string path, byte[] payload)
         {
             DateTime now = Home.CurrentTimestamp(434, 477);
             string url = ReplayManager.JoinArguments(new object[]
             {
                 Source,
                 ServerNode.DecodeString(2, 622503884, 0),
-                detail,
+                path,
                 CamerasNodeControl.DecryptString(3709807, null, 4),
                 go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.SceneImageInfo.ComputeTicksKey(ref now, 114, 21)
             }, 84, 'e');
