@@ -31,11 +31,9 @@ namespace go1984Silverlight.ViewModels.Tree
             if (!string.IsNullOrEmpty(encodedPassword))
                 headers["X-WBCLOUD-PASSWORD"] = encodedPassword;
 
-            var response = await GoWebClient.GetResponseAsync(uri, headers, (Stream)null);
+            var response = await GoWebClient.GetResponseAsync(uri, headers, null);
 
-            var streamData = response.GetResponseStream();
-
-            return streamData;
+            return response.GetResponseStream();
         }
     }
 }

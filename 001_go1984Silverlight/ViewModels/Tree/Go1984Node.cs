@@ -203,9 +203,7 @@ namespace go1984Silverlight.ViewModels.Tree
             var l_ServerItemSource = new CollectionViewSource { Source = l_ServerViewItems };
             ServerInfosView = l_ServerItemSource.View;
 
-            DispatcherTimer l_ModifiedTimer = new DispatcherTimer();
-            l_ModifiedTimer.Interval = TimeSpan.FromMilliseconds(1000);
-            ModifiedTimer = l_ModifiedTimer;
+            ModifiedTimer = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(1000) };
             ModifiedTimer.Tick += new EventHandler(ModifiedTimerTick);
             ModifiedTimer.Start();
 

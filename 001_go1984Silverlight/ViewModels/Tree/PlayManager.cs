@@ -42,11 +42,7 @@ namespace go1984Silverlight.ViewModels.Tree
             PlayTime                                                = DateTime.Now;
             LastTime                                                = PlayTime;
 
-            {    
-                var @this                                           = new DispatcherTimer();
-                @this.Interval                                      = TimeSpan.FromMilliseconds(50);
-                DispatcherTimer                                     = @this;
-            }
+            DispatcherTimer                                         = new DispatcherTimer { Interval = TimeSpan.FromMilliseconds(50) };
             _dispatcherTimer.Tick                                      += DispatcherTimer_Tick;
             _dispatcherTimer.Start();
         }
