@@ -103,15 +103,15 @@ namespace go1984Silverlight.ViewModels.Tree
             {
                 var figureCollection = new PathFigureCollection();
 
-                var pathFigures = GetReplaysByCamera().Where(n => cameras.Contains(n.Key));
-                var pathFigureByTime = from pathFigureItem in pathFigures
-                                       orderby GetWebIndex(pathFigureItem) ascending
-                                       select pathFigureItem;
-                var pathCount = pathFigureByTime.Count();
-                var pathFigureTimeStamps = from figures in GetReplaysByCamera()
-                                           from timestamp in figures.Value
-                                           orderby timestamp.TimeStamp ascending
-                                           select timestamp.TimeStamp;
+                var cameraReplays = GetReplaysByCamera().Where(n => cameras.Contains(n.Key));
+                var cameraReplaysInOrder = from cameraReplay in cameraReplays
+                                           orderby GetWebIndex(cameraReplay) ascending
+                                           select cameraReplay;
+                var pathCount = cameraReplaysInOrder.Count();
+                var pathFigureTimeStamps = from replays in GetReplaysByCamera()
+                                           from entry in replays.Value
+                                           orderby entry.TimeStamp ascending
+                                           select entry.TimeStamp;
                 var array = pathFigureTimeStamps.ToArray();
 
                 if (array.Any())
@@ -131,9 +131,9 @@ namespace go1984Silverlight.ViewModels.Tree
 
                 //draw a line segment for each image, split by camera
                 double yPos = 0;
-                foreach (KeyValuePair<go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.CameraNode, List<ReplayEntry>> figure in pathFigureByTime)
+                foreach (KeyValuePair<go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.CameraNode, List<ReplayEntry>> cameraReplay in cameraReplaysInOrder)
                 {
-                    foreach (var cacheEntry in figure.Value)
+                    foreach (var cacheEntry in cameraReplay.Value)
                     {
                         var pos = cacheEntry.TimeStamp.Subtract(startTime);
                         double xPos = diff > 0 ? pos.TotalMilliseconds / diff : 0;
