@@ -27,13 +27,13 @@ namespace go1984Silverlight.ViewModels.Tree {
     public void RemoteImageDir(Action<Exception, string[]> imageDirReceived) {
       var requested = Uri.EscapeUriString(string.Concat(Source, CamerasNodeControl.DecryptString(3710045, null, 7), DateTime.Now.Ticks));
       WebHeaderCollection headers = new WebHeaderCollection();
-      var userHash = Convert.ToBase64String(Encoding.UTF8.GetBytes(Username));
-      if (!string.IsNullOrEmpty(userHash)) {
-        headers[CameraSelectorUserControl.DecodeString(3, 5L, 2147295412)] = userHash;
+      var encodedUsername = Convert.ToBase64String(Encoding.UTF8.GetBytes(Username));
+      if (!string.IsNullOrEmpty(encodedUsername)) {
+        headers[CameraSelectorUserControl.DecodeString(3, 5L, 2147295412)] = encodedUsername;
       }
-      var loginHash = Convert.ToBase64String(Encoding.UTF8.GetBytes(Password));
-      if (!string.IsNullOrEmpty(loginHash)) {
-        headers[ServerNodeControl.DecodeString(4, 5, 30, 1706829094)] = loginHash;
+      var encodedPassword = Convert.ToBase64String(Encoding.UTF8.GetBytes(Password));
+      if (!string.IsNullOrEmpty(encodedPassword)) {
+        headers[ServerNodeControl.DecodeString(4, 5, 30, 1706829094)] = encodedPassword;
       }
       weldavia.SL.Core.GoWebClient.GetStream<Action<Exception, string[]>>(requested, OnImageDirStreamReceived, imageDirReceived, true, headers);
     }
