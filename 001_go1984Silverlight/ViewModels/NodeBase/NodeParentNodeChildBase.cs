@@ -77,13 +77,13 @@ namespace go1984Silverlight.ViewModels.NodeBase
             ));
 
 
-        private async void AddEvent(object sender)
+        private async void AddEvent(object parameter)
         {
             var newChild = await AddAsync() as TChild;
             if (newChild == null) return;
             Children.Add(newChild);
             newChild.ExpandAndSelect();
-            if (sender == null)
+            if (parameter == null)
                 AddCommandExecuted(newChild);
             Modified();
         }
@@ -132,13 +132,13 @@ namespace go1984Silverlight.ViewModels.NodeBase
 
         protected async void RenameText()
         {
-            var add = new DialogBox<InputBoxDialog>("Rename");
-            add.DialogControl.TitleText.Text = Localization.EnterNewName;
-            add.DialogControl.InputTextBox.Text = Text;
-            add.DialogControl.InputTextBox.SelectionStart = 0;
-            add.DialogControl.InputTextBox.SelectionLength = Text.Length;
-            if (await add.ShowAsync() != DialogButtonResult.OK) return;
-            var newText = add.DialogControl.InputTextBox.Text;
+            var dialog = new DialogBox<InputBoxDialog>("Rename");
+            dialog.DialogControl.TitleText.Text = Localization.EnterNewName;
+            dialog.DialogControl.InputTextBox.Text = Text;
+            dialog.DialogControl.InputTextBox.SelectionStart = 0;
+            dialog.DialogControl.InputTextBox.SelectionLength = Text.Length;
+            if (await dialog.ShowAsync() != DialogButtonResult.OK) return;
+            var newText = dialog.DialogControl.InputTextBox.Text;
             var existing = ResolveFolderNode().ChildrenAndFolders.FirstOrDefault(n => n != this && n.Text == newText);
             if (existing != null)
             {
