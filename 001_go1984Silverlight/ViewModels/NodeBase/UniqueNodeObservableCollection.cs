@@ -27,7 +27,7 @@ namespace go1984Silverlight.ViewModels.NodeBase
 
         protected override void ClearItems()
         {
-            var old = Items.Select(e => e).ToArray();
+            var old = Items.ToArray();
             base.ClearItems();
             foreach (var item in old)
                 item.Deleted();
