@@ -27,36 +27,36 @@ namespace go1984Silverlight.ViewModels.Tree {
     public void RemoteImageDir(Action<Exception, string[]> imageDirReceived) {
       var requested = Uri.EscapeUriString(string.Concat(Source, CamerasNodeControl.DecryptString(3710045, null, 7), DateTime.Now.Ticks));
       WebHeaderCollection headers = new WebHeaderCollection();
-      var userHash = Convert.ToBase64String(Encoding.UTF8.GetBytes(Username));
-      if (!string.IsNullOrEmpty(userHash)) {
-        headers[CameraSelectorUserControl.DecodeString(3, 5L, 2147295412)] = userHash;
+      var encodedUsername = Convert.ToBase64String(Encoding.UTF8.GetBytes(Username));
+      if (!string.IsNullOrEmpty(encodedUsername)) {
+        headers[CameraSelectorUserControl.DecodeString(3, 5L, 2147295412)] = encodedUsername;
       }
-      var loginHash = Convert.ToBase64String(Encoding.UTF8.GetBytes(Password));
-      if (!string.IsNullOrEmpty(loginHash)) {
-        headers[ServerNodeControl.DecodeString(4, 5, 30, 1706829094)] = loginHash;
+      var encodedPassword = Convert.ToBase64String(Encoding.UTF8.GetBytes(Password));
+      if (!string.IsNullOrEmpty(encodedPassword)) {
+        headers[ServerNodeControl.DecodeString(4, 5, 30, 1706829094)] = encodedPassword;
       }
       weldavia.SL.Core.GoWebClient.GetStream<Action<Exception, string[]>>(requested, OnImageDirStreamReceived, imageDirReceived, true, headers);
     }
-    private void OnImageDirStreamReceived(IAsyncResult r, Stream s, WebHeaderCollection h, Action<Exception, string[]> i, Exception ex) {
-      if (i != null) {
+    private void OnImageDirStreamReceived(IAsyncResult asyncResult, Stream stream, WebHeaderCollection headers, Action<Exception, string[]> imageDirReceived, Exception ex) {
+      if (imageDirReceived != null) {
         string[] result = null;
-        if (s != null) {
-          result = new StreamReader(s).ReadToEnd().Split(new string[] { ServerNodeControl.DecodeString(5, 4, 27, 1706829069) }, StringSplitOptions.RemoveEmptyEntries);
+        if (stream != null) {
+          result = new StreamReader(stream).ReadToEnd().Split(new string[] { ServerNodeControl.DecodeString(5, 4, 27, 1706829069) }, StringSplitOptions.RemoveEmptyEntries);
         }
-        i(ex, result);
+        imageDirReceived(ex, result);
       }
     }
-    private void AddRemoteImageNames(Exception ex, string[] cameraDirs) {
+    private void AddRemoteImageNames(Exception ex, string[] imageNames) {
       RemoteImageNames.Clear();
       RemoteImageNames.Add(ServerNodeControl.DecodeString(2, 12, 3, 1706829580));
-      foreach (var i in cameraDirs) {
-        RemoteImageNames.Add(i);
+      foreach (var imageName in imageNames) {
+        RemoteImageNames.Add(imageName);
       }
     }
     public ObservableCollection<string> RemoteImageNames {
       get {
-        messages = (messages ?? new ObservableCollection<string>());
-        return messages;
+        remoteImageNames = (remoteImageNames ?? new ObservableCollection<string>());
+        return remoteImageNames;
       }
     }
     public Dictionary<string, BitmapImage> RemoteImages {

@@ -27,8 +27,6 @@ namespace go1984Silverlight.ViewModels.Tree
             if (null == stream)
                 throw new ArgumentNullException(Views.View.ViewControls.CameraSelectorUserControl.DecodeString(4, 8L, 2147295715));
 
-            object _returnValue = null;
-
             if (GetReplaysByCamera().ContainsKey(cameraNode))
             {
                 var entry = new ReplayEntry();
@@ -36,19 +34,16 @@ namespace go1984Silverlight.ViewModels.Tree
                 entry.Stream = stream;
                 entry.TimeStamp = timeStamp;
 
-                _returnValue = entry;
-
-                GetReplaysByCamera()[cameraNode].Add(_returnValue as ReplayEntry);
+                GetReplaysByCamera()[cameraNode].Add(entry);
 
                 //stream memory report quick and dirty
                 MemoryUsage += stream.Length;
-                while (MemoryUsage > 104857600)
+                while (MemoryUsage > MaxMemoryUsage)
                 {
                     if (!HasReplayEntries())
                         break;
                     //remove the oldest item
-                    var obj = this.GetEarliestEntry();
-                    RemoveReplayEntry(obj);
+                    RemoveReplayEntry(this.GetEarliestEntry());
                 }
                 if (HasReplayEntries())
                 {
@@ -56,19 +51,19 @@ namespace go1984Silverlight.ViewModels.Tree
                     EndTime = this.GetLatestEntry().TimeStamp;
                 }
 
-                return _returnValue as ReplayEntry;
+                return entry;
             }
 
             return null;
         }
 
-        private void RemoveReplayEntry(ReplayEntry _returnValue)
+        private void RemoveReplayEntry(ReplayEntry entry)
         {
-            if (!GetReplaysByCamera()[_returnValue.CameraNode].Remove(_returnValue))
+            if (!GetReplaysByCamera()[entry.CameraNode].Remove(entry))
                 throw new InvalidOperationException(StartOrEndChangedEventArgs.DecodeString(null, '!', 1385596516, 0));
 
-            MemoryUsage -= _returnValue.Stream.Length;
-            _returnValue.Stream.Close();
+            MemoryUsage -= entry.Stream.Length;
+            entry.Stream.Close();
         }
 
         public async Task AddCachedImageStreamAsync(Tree.Servers.Server.Cameras.Camera.CameraNode cameraNode,
@@ -108,15 +103,15 @@ namespace go1984Silverlight.ViewModels.Tree
             {
                 var figureCollection = new PathFigureCollection();
 
-                var pathFigures = GetReplaysByCamera().Where(n => cameras.Contains(n.Key));
-                var pathFigureByTime = from pathFigureItem in pathFigures
-                                       orderby GetWebIndex(pathFigureItem) ascending
-                                       select pathFigureItem;
-                var pathCount = pathFigureByTime.Count();
-                var pathFigureTimeStamps = from figures in GetReplaysByCamera()
-                                           from timestamp in figures.Value
-                                           orderby timestamp.TimeStamp ascending
-                                           select timestamp.TimeStamp;
+                var cameraReplays = GetReplaysByCamera().Where(n => cameras.Contains(n.Key));
+                var cameraReplaysInOrder = from cameraReplay in cameraReplays
+                                           orderby GetWebIndex(cameraReplay) ascending
+                                           select cameraReplay;
+                var pathCount = cameraReplaysInOrder.Count();
+                var pathFigureTimeStamps = from replays in GetReplaysByCamera()
+                                           from entry in replays.Value
+                                           orderby entry.TimeStamp ascending
+                                           select entry.TimeStamp;
                 var array = pathFigureTimeStamps.ToArray();
 
                 if (array.Any())
@@ -136,9 +131,9 @@ namespace go1984Silverlight.ViewModels.Tree
 
                 //draw a line segment for each image, split by camera
                 double yPos = 0;
-                foreach (KeyValuePair<go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.CameraNode, List<ReplayEntry>> figure in pathFigureByTime)
+                foreach (KeyValuePair<go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.CameraNode, List<ReplayEntry>> cameraReplay in cameraReplaysInOrder)
                 {
-                    foreach (var cacheEntry in figure.Value)
+                    foreach (var cacheEntry in cameraReplay.Value)
                     {
                         var pos = cacheEntry.TimeStamp.Subtract(startTime);
                         double xPos = diff > 0 ? pos.TotalMilliseconds / diff : 0;
@@ -163,10 +158,9 @@ namespace go1984Silverlight.ViewModels.Tree
                 Cts.Cancel(false);
             }
 
-            private static Pair<string, string> CreatePair(string e, string h)
+            private static Pair<string, string> CreatePair(string first, string second)
             {
-                var _returnValue = new Pair<string, string>(e, h);
-                return _returnValue;
+                return new Pair<string, string>(first, second);
             }
 
             private static string GetValue(Pair<string, string> e)
