@@ -141,9 +141,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 		{
 			get
 			{
-				if (focusNearCommand == null)
-					focusNearCommand = new NodeDelegateCommand(this, true, ExecutePreset8, CanExecutePreset8, global::Pairs.LocalizedStrings.ResolveString(1, 1437369741, null), null);
-				return focusNearCommand;
+				if (preset8Command == null)
+					preset8Command = new NodeDelegateCommand(this, true, ExecutePreset8, CanExecutePreset8, global::Pairs.LocalizedStrings.ResolveString(1, 1437369741, null), null);
+				return preset8Command;
 			}
 		}
 
@@ -161,9 +161,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 		{
 			get
 			{
-				if (focusFarCommand == null)
-					focusFarCommand = new NodeDelegateCommand(this, true, ExecutePreset9, CanExecutePreset9, ServerNodeControl.DecodeString(4, 11, 28, 1706828005), null);
-				return focusFarCommand;
+				if (preset9Command == null)
+					preset9Command = new NodeDelegateCommand(this, true, ExecutePreset9, CanExecutePreset9, ServerNodeControl.DecodeString(4, 11, 28, 1706828005), null);
+				return preset9Command;
 			}
 		}
 

@@ -6,11 +6,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
     public sealed partial class CameraNode : NodeParentNodeChildBase<CamerasNode, CameraNode, MonthNode> {
         public bool CanManualIris {
             get {
-                return isLoaded;
+                return canManualIris;
             }
             set {
                 if (value != CanManualIris) {
-                    isLoaded = value;
+                    canManualIris = value;
                     NotifyPropertyChanged("CanManualIris");
                 }
             }
@@ -18,11 +18,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public bool CanPan {
             get {
-                return isSelected;
+                return canPan;
             }
             set {
                 if (value != CanPan) {
-                    isSelected = value;
+                    canPan = value;
                     NotifyPropertyChanged("CanPan");
                 }
             }
@@ -30,11 +30,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public bool CanTilt {
             get {
-                return isOverlapped;
+                return canTilt;
             }
             set {
                 if (value != CanTilt) {
-                    isOverlapped = value;
+                    canTilt = value;
                     NotifyPropertyChanged("CanTilt");
                 }
             }
@@ -54,11 +54,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public bool CanSliderZoom {
             get {
-                return isEnabled;
+                return canSliderZoom;
             }
             set {
                 if (value != CanSliderZoom) {
-                    isEnabled = value;
+                    canSliderZoom = value;
                     NotifyPropertyChanged("CanSliderZoom");
                 }
             }
@@ -66,11 +66,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public bool CanPreset {
             get {
-                return isBusy;
+                return canPreset;
             }
             set {
                 if (value != CanPreset) {
-                    isBusy = value;
+                    canPreset = value;
                     NotifyPropertyChanged("CanPreset");
                 }
             }
@@ -102,11 +102,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public bool CanStop {
             get {
-                return isRecording;
+                return canStop;
             }
             set {
                 if (value != CanStop) {
-                    isRecording = value;
+                    canStop = value;
                     NotifyPropertyChanged("CanStop");
                 }
             }
@@ -186,11 +186,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public String Preset2 {
             get {
-                return baseUrl;
+                return preset2Text;
             }
             set {
                 if (!string.Equals(value, Preset2)) {
-                    baseUrl = value;
+                    preset2Text = value;
                     NotifyPropertyChanged("Preset2");
                 }
             }
@@ -246,11 +246,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public String Preset7 {
             get {
-                return password;
+                return preset7Text;
             }
             set {
                 if (!string.Equals(value, Preset7)) {
-                    password = value;
+                    preset7Text = value;
                     NotifyPropertyChanged("Preset7");
                 }
             }
@@ -330,11 +330,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public String Preset14 {
             get {
-                return errorMessage;
+                return preset14Text;
             }
             set {
                 if (!string.Equals(value, Preset14)) {
-                    errorMessage = value;
+                    preset14Text = value;
                     NotifyPropertyChanged("Preset14");
                 }
             }

@@ -67,13 +67,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                if (replayCommand == null)
-                    replayCommand = new NodeDelegateCommand(this, true,
+                if (ptzRightDownCommand == null)
+                    ptzRightDownCommand = new NodeDelegateCommand(this, true,
                         OnPtzRightDown,
                         CanPtzRightDown,
                         ServersNode.DecodeString(2002152748, typeof(ScenePlayMode), 7),
                         null);
-                return replayCommand;
+                return ptzRightDownCommand;
             }
         }
 
@@ -138,13 +138,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                if (nextCommand == null)
-                    nextCommand = new NodeDelegateCommand(this, true,
+                if (zoomOutCommand == null)
+                    zoomOutCommand = new NodeDelegateCommand(this, true,
                         OnZoomOut,
                         CanZoomOut,
                         go1984Silverlight.ViewModels.Tree.Views.View.ViewControls.CameraSelectorUserControl.DecodeString(3, 0L, 2147297227),
                         null);
-                return nextCommand;
+                return zoomOutCommand;
             }
         }
         private bool CanZoomOut(object parameter)

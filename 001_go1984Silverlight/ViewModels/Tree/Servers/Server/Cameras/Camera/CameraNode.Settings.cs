@@ -431,9 +431,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        if (playCommand == null)
+        if (ptzLeftCommand == null)
         {
-          playCommand = new NodeDelegateCommand(
+          ptzLeftCommand = new NodeDelegateCommand(
             this,
             true,
             ExecutePtzLeft,
@@ -441,7 +441,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             Properties.Resources.p_PTZ_LEFT,
             null);
         } //  if
-        return playCommand;
+        return ptzLeftCommand;
       }
     }
 

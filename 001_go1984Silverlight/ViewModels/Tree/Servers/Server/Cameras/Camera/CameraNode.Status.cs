@@ -21,9 +21,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
   {
     #region Preset16
     public string Preset16 {
-      get { return this.lastFrameKey; }
+      get { return this.preset16Text; }
       set {
-        if (this.lastFrameKey != value) { this.lastFrameKey = value; this.NotifyPropertyChanged("Preset16"); }
+        if (this.preset16Text != value) { this.preset16Text = value; this.NotifyPropertyChanged("Preset16"); }
       }
     }
     #endregion
@@ -71,10 +71,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region int WebIndex
     public int WebIndex {
-      get { return this.frameCount; }
+      get { return this.webIndex; }
       set {
         if (value != this.WebIndex) {
-          this.frameCount = value;
+          this.webIndex = value;
           this.NotifyPropertyChanged("WebIndex"); 
           base.ResolveFolderNode().NotifyPropertyChanged("WebIndex");
           this.ResolveFolderNode().NotifyPropertyChanged("WebIndex2");
@@ -97,10 +97,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region bool IsMotionMode
     public bool IsMotionMode {
-      get { return this.isRefreshing; }
+      get { return this.isMotionMode; }
       set {
-        if (value != this.isRefreshing) {
-          this.isRefreshing = value;
+        if (value != this.isMotionMode) {
+          this.isMotionMode = value;
           this.RequestRefresh();
           this.NotifyPropertyChanged("IsMotionMode");
         }
@@ -128,23 +128,23 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region bool SuppressDimm
     public bool SuppressDimm {
-      get { return this.isFpsStarted; }
+      get { return this.suppressDimm; }
       set {
-        if (this.isFpsStarted != value) {
+        if (this.suppressDimm != value) {
           MotionOpacity = 1;
-          this.isFpsStarted = value;
+          this.suppressDimm = value;
         }
       }
     }
     #endregion
 
 
-    internal string GetTimeText() { return this.displayText; }
+    internal string GetTimeText() { return this.motionTimeText; }
     internal void SetMotionTimeText(string value) {
-      if (this.displayText != value) {
-        this.displayText = value;
-        if (!string.IsNullOrEmpty(displayText)) {
-          MotionDateTime = DateTime.ParseExact(displayText, "yyyyMMdd HH:mm:ss", (System.IFormatProvider) null);
+      if (this.motionTimeText != value) {
+        this.motionTimeText = value;
+        if (!string.IsNullOrEmpty(motionTimeText)) {
+          MotionDateTime = DateTime.ParseExact(motionTimeText, "yyyyMMdd HH:mm:ss", (System.IFormatProvider) null);
         }
       }
     }

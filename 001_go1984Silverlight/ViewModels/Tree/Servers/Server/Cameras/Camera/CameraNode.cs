@@ -20,32 +20,32 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     public sealed partial class CameraNode : NodeParentNodeChildBase<CamerasNode, CameraNode, MonthNode>
     {
         private double aspectRatio;
-        private bool isLoaded;
-        private bool isSelected;
-        private bool isOverlapped;
-        private bool isEnabled;
-        private bool isBusy;
+        private bool canManualIris;
+        private bool canPan;
+        private bool canTilt;
+        private bool canSliderZoom;
+        private bool canPreset;
         private bool diagonalMoveEnabled;
-        private bool isRecording;
+        private bool canStop;
         private bool focusValueDisplayed;
         private bool irisValueDisplayed;
         private bool clickPtEnabled;
         private string preset1Text;
-        private string baseUrl;
+        private string preset2Text;
         private string preset3Text;
         private string preset6Text;
-        private string password;
+        private string preset7Text;
         private string preset8Text;
         private string preset9Text;
         private string preset10Text;
         private string preset11Text;
-        private string errorMessage;
+        private string preset14Text;
         private string preset15Text;
-        private string lastFrameKey;
+        private string preset16Text;
         private bool activeFlag;
-        private int frameCount;
-        private bool isRefreshing;
-        private string displayText;
+        private int webIndex;
+        private bool isMotionMode;
+        private string motionTimeText;
         private Stream imageStream;
         private string fpsText;
         private WriteableBitmap fullBitmapValue;
@@ -53,22 +53,22 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         private RemanentProperty<bool> clientRecordingPtzPinnedProperty;
         private NodeDelegateCommand ptzLeftUpCommand;
         private NodeDelegateCommand ptzRightUpCommand;
-        private NodeDelegateCommand playCommand;
+        private NodeDelegateCommand ptzLeftCommand;
         private NodeDelegateCommand ptzRightCommand;
-        private NodeDelegateCommand replayCommand;
-        private NodeDelegateCommand nextCommand;
+        private NodeDelegateCommand ptzRightDownCommand;
+        private NodeDelegateCommand zoomOutCommand;
         private PtzCommandSentHandler ptzCommandSentHandler;
         private NodeDelegateCommand preset1Command;
         private DelegateCommand preset3Command;
         private NodeDelegateCommand preset4Command;
         private DelegateCommand preset5Command;
         private NodeDelegateCommand preset6Command;
-        private NodeDelegateCommand focusNearCommand;
-        private NodeDelegateCommand focusFarCommand;
+        private NodeDelegateCommand preset8Command;
+        private NodeDelegateCommand preset9Command;
         private NodeDelegateCommand preset12Command;
         private NodeDelegateCommand preset14Command;
         private NodeDelegateCommand preset16Command;
-        private bool isFpsStarted;
+        private bool suppressDimm;
         private List<string> frameLog;
         private DispatcherTimer fpsTimer;
         private DispatcherTimer motionTimer;
@@ -124,7 +124,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             controlState = new ViewsNodeControl.ViewState();
             controlState.Scenes = new List<Scene>();
             controlState.ScaleFactor = 1;
-            displayText = string.Empty;
+            motionTimeText = string.Empty;
             controlState.StartTime = DateTime.Now;
             controlState.TimeText = string.Empty;
             controlState.LastUpdated = DateTime.Now;
@@ -139,7 +139,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             AddToMenuItems(StretchUniformToFillCommand, StretchMenuItems);
             AddToMenuItems(SaveImageCommand, null);
 
-            isRefreshing = true;
+            isMotionMode = true;
 
             LoadSnapshotAsync(go1984Silverlight.ViewModels.Model.NoImageStream, false);
 
