@@ -45,10 +45,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
                 var e = new XElement("Camera");
                 e.Add(new XAttribute("id", cameraNode.Id),
                       new XAttribute("itimestamp", cameraNode.LiveImageTimeString),
-                      new XAttribute("rtimestamp", cameraNode.GetTimeText()),
+                      new XAttribute("rtimestamp", cameraNode.GetMotionTimeText()),
                       new XAttribute("quality", Quality.ToString(CultureInfo.InvariantCulture)),
                       new XAttribute("tilemode", ServersNode.DecodeString(2002152525, typeof(MonthNodeControl), 0)),
-                      new XAttribute("active", !cameraNode.IsPaused() && !Model.EnforceLive && (cameraNode != camera)));
+                      new XAttribute("active", !cameraNode.GetShowsRecordingThumbs() && !Model.EnforceLive && (cameraNode != camera)));
                 cameraElement.Add(e);
             }
             var xml = new XDocument(new XDeclaration("1.0", null, null), rootElement);
@@ -117,7 +117,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
                             reader.ReadBytes(reader.ReadInt32());
                             continue;
                         }
-                        bool changed = cameraNode.GetTimeText() != motionTime;
+                        bool changed = cameraNode.GetMotionTimeText() != motionTime;
                         cameraNode.LiveImageTimeString = liveImageTime;
                         cameraNode.SetMotionTimeText(motionTime);
                         

@@ -11,15 +11,6 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         }
 
         /// <summary>
-        /// The live images of the camera pause while a day of its recordings is open in the tree
-        /// (DayNode.Expand/Collapse): the live request then asks the server not to send them.
-        /// </summary>
-        internal bool IsPaused()
-        {
-            return GetIsEnabled();
-        }
-
-        /// <summary>
         /// Whether the full bitmap has the pixels of its dimensions (after the native decoding).
         /// </summary>
         private bool AreDimensionsCorrect

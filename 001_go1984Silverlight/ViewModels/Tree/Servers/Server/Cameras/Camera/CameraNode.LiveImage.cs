@@ -96,7 +96,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             imageStream = sourceStream;
             if(GetSnapshotStream() != null && GetSnapshotStream().Length > 0)
             {
-                SetPriority(GetPriority() + 1);
+                SetFrameCount(GetFrameCount() + 1);
             }
             // Tell listeners
             NotifyPropertyChanged(PlayManager.DecodeString(2, 464567605, 0L));

@@ -13,7 +13,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     #region Protocol
     public async System.Threading.Tasks.Task LoadImageAsync()
     {
-      using (var stream = await RequestStreamAsync(GetDisplayText(), null, null))
+      using (var stream = await RequestStreamAsync(GetImageUrl(), null, null))
       {
         if (stream == null || stream.Length == 0)
           return;
@@ -32,7 +32,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     public async void RefreshScenesAsync()
     {
-      if (GetIsExpanded())
+      if (GetScenesLoaded())
         return;
       try
       {
@@ -41,7 +41,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
         using (stream)
         {
-          SetIsExpanded(true);
+          SetScenesLoaded(true);
           using (var binaryReader = new BinaryReader(stream))
           {
             var isFirst = true;

@@ -48,14 +48,19 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       return node;
     }
 
-    internal bool GetIsEnabled()
+    /// <summary>
+    /// True while the camera's recorded scenes show as thumbnails (a day of them open in the tree,
+    /// DayNode.Expand/Collapse; full size while the mouse is over a preview, Scene.SetCameraPreview):
+    /// the live images of the camera pause then, the live request asks the server not to send them.
+    /// </summary>
+    internal bool GetShowsRecordingThumbs()
     {
-      return isEnabled2;
+      return showsRecordingThumbs;
     }
 
-    internal void SetIsEnabled(bool value)
+    internal void SetShowsRecordingThumbs(bool value)
     {
-      isEnabled2 = value;
+      showsRecordingThumbs = value;
     }
 
     #region StretchRemanentProperty property

@@ -139,7 +139,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     #endregion
 
 
-    internal string GetTimeText() { return this.motionTimeText; }
+    internal string GetMotionTimeText() { return this.motionTimeText; }
     internal void SetMotionTimeText(string value) {
       if (this.motionTimeText != value) {
         this.motionTimeText = value;
@@ -233,8 +233,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     internal System.IO.Stream GetSnapshotStream() { return this.imageStream; }
 
-    private int GetPriority() { return this.controlState.MenuVersion; }
-    private void SetPriority(int value) { this.controlState.MenuVersion = value; }
+    private int GetFrameCount() { return this.controlState.MenuVersion; }
+    private void SetFrameCount(int value) { this.controlState.MenuVersion = value; }
 
     public string FPS {
       get { return this.fpsText; }

@@ -72,15 +72,15 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         private List<string> frameLog;
         private DispatcherTimer fpsTimer;
         private DispatcherTimer motionTimer;
-        private bool isEnabled2;
+        private bool showsRecordingThumbs;
         private bool isExiting;
         private ViewsNodeControl.ViewState controlState;
 
         #region FPS
         void OnFpsTick(object sender, EventArgs e)
         {
-            FPS = GetPriority().ToString();
-            SetPriority(0);
+            FPS = GetFrameCount().ToString();
+            SetFrameCount(0);
         }
 
         protected DispatcherTimer FPSTimer
@@ -336,13 +336,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         }
         #endregion
 
-        #region IsExpanded
-        private bool GetIsExpanded()
+        #region ScenesLoaded
+        private bool GetScenesLoaded()
         {
             return controlState.HasContextMenu;
         }
 
-        private void SetIsExpanded(bool value)
+        private void SetScenesLoaded(bool value)
         {
             controlState.HasContextMenu = value;
         }
@@ -423,9 +423,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
         #endregion
 
-        #region DisplayText
+        #region ImageUrl
 
-        private string GetDisplayText()
+        private string GetImageUrl()
         {
             return Server.BuildRequestUrl("camera=" + Text);
         }

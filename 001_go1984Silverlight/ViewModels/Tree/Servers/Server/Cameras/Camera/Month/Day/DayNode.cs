@@ -114,7 +114,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         internal override void Expand()
         {
             base.Expand();
-            CameraNode.SetIsEnabled(true);
+            CameraNode.SetShowsRecordingThumbs(true);
             AddAllScenesToTree();
         }
 
@@ -126,7 +126,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         internal override void Collapse()
         {
             base.Collapse();
-            CameraNode.SetIsEnabled(false);
+            CameraNode.SetShowsRecordingThumbs(false);
             foreach (var scene in Scenes) scene.UnselectIfSelected();
         }
 

@@ -521,12 +521,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             {
                 if (Bitmap.PixelWidth == HighlightedPosition)
                 {
-                    if (!Camera.GetIsEnabled())
+                    if (!Camera.GetShowsRecordingThumbs())
                         return;
                 }
                 else if (Bitmap.PixelWidth == Camera.RecordingThumbWidth)
                 {
-                    if (Camera.GetIsEnabled())
+                    if (Camera.GetShowsRecordingThumbs())
                         return;
                 }
             }
@@ -539,7 +539,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
                     return;
                 stream.Seek(0, SeekOrigin.Begin);
                 image.SetSource(stream);
-                if (!Camera.GetIsEnabled())
+                if (!Camera.GetShowsRecordingThumbs())
                 {
                     Bitmap = new WriteableBitmap(image);
                 }
@@ -902,7 +902,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         /// </summary>
         internal void SetCameraThumb()
         {
-            Camera.SetIsEnabled(true);
+            Camera.SetShowsRecordingThumbs(true);
             UpdateBitmap();
         }
         
@@ -911,7 +911,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         /// </summary>
         internal void SetCameraPreview()
         {
-            Camera.SetIsEnabled(false);
+            Camera.SetShowsRecordingThumbs(false);
             UpdateBitmap();
         }
     }
