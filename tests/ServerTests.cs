@@ -448,9 +448,9 @@ namespace go1984Silverlight.Tests
             var yard = Camera(server, "Yard PTZ");
             Ui.Run(() =>
             {
-                yard.RefreshAsync(1.5);
-                yard.ReloadAsync(3);
-                Camera(server, "Entrance").ReloadAsync(4);
+                yard.SetFpsAsync(1.5);
+                yard.SetSliderZoomAsync(3);
+                Camera(server, "Entrance").SetSliderZoomAsync(4);
             });
             Assert.True(Wait(() => stand.Commands.Count(c => c.Kind == "FPS" || c.Kind == "Mode") == 2, 5));
             Ui.Pump(200);

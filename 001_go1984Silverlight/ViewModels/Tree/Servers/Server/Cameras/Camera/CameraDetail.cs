@@ -39,7 +39,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             if (this.Node.CanClickPT)
             {
                 this.FadeStoryboard.Begin();
-                this.Node.RefreshAsync(Convert.ToInt32(p.X), Convert.ToInt32(p.Y), Convert.ToInt32(this.Thumbnail.ActualWidth), Convert.ToInt32(this.Thumbnail.ActualHeight));
+                this.Node.ClickPtAsync(Convert.ToInt32(p.X), Convert.ToInt32(p.Y), Convert.ToInt32(this.Thumbnail.ActualWidth), Convert.ToInt32(this.Thumbnail.ActualHeight));
                 e.Handled = true;
             }
         }
@@ -53,13 +53,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                 this.zoomGrid.ZoomAnimator.Reset();
                 if (this.Node.CanSliderZoom)
                 {
-                    this.Node.ReloadAsync(0);
+                    this.Node.SetSliderZoomAsync(0);
                     this.FadeStoryboard.Begin();
                     e.Handled = true;
                 }
                 else if (this.Node.CanZoom)
                 {
-                    this.Node.RefreshAsync(0.1);
+                    this.Node.SetFpsAsync(0.1);
                     this.FadeStoryboard.Begin();
                     e.Handled = true;
                 }
@@ -82,7 +82,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             if (DayDetail.IsCtrlOrAltPressed(this, '\u02A6', '\u02CA') == false) return;
 
             FadeStoryboard.Begin();
-            this.Node.UpdateAsync(
+            this.Node.AreaZoomAsync(
                 Convert.ToInt32(e.Width),
                 Convert.ToInt32(e.Height),
                 Convert.ToInt32(e.SelectedRectXPos),

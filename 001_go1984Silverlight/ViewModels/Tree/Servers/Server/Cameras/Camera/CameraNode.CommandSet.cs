@@ -22,7 +22,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 {
     public sealed partial class CameraNode : NodeParentNodeChildBase<CamerasNode, CameraNode, MonthNode> { 
 
-        public async void RefreshAsync(double fpsLevel)
+        public async void SetFpsAsync(double fpsLevel)
         {
             int newFpsLevel = Convert.ToInt32(100d * Math.Pow(0.01, Math.Max(-0.01, fpsLevel - 1d)));
             Log(LogLevel.Debug, fpsLevel + " - < " + newFpsLevel, null);
@@ -39,7 +39,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             }
         }
 
-		public async void ReloadAsync(int value)
+		public async void SetSliderZoomAsync(int value)
 		{
             if(!CanSliderZoom)
                 return;

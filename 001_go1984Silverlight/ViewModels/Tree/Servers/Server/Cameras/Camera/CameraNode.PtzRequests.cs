@@ -30,7 +30,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       }
     }
 
-    public async void RefreshAsync(int pan, int tilt, int zoom, int preset)
+    public async void ClickPtAsync(int pan, int tilt, int zoom, int preset)
     {
       Log(LogLevel.Information, string.Concat(new object[]
       {
@@ -74,7 +74,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       }
     }
 
-    public async void UpdateAsync(int channel, int stream, int width, int height, int bitrate, int framerate)
+    public async void AreaZoomAsync(int channel, int stream, int width, int height, int bitrate, int framerate)
     {
       var index = width + bitrate;
       var mode = height + framerate;
