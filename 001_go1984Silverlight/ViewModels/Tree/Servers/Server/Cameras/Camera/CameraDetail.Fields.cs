@@ -26,15 +26,15 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
         internal System.Windows.Controls.Image Thumbnail;
 
-        internal System.Windows.Controls.TextBlock TitleText;
+        internal System.Windows.Controls.TextBlock ResolutionText;
 
         internal System.Windows.Media.CompositeTransform ZoomTransform;
 
-        internal weldavia.SL.Controls.FadeInTemplatedControl StatusPanel;
+        internal weldavia.SL.Controls.FadeInTemplatedControl PresetPanel;
 
         internal System.Windows.Controls.Grid ContentGrid;
 
-        internal weldavia.SL.Controls.FadeInTemplatedControl CollapsedPanel;
+        internal weldavia.SL.Controls.FadeInTemplatedControl PtzPanel;
 
         internal System.Windows.Controls.Grid PtzGrid;
 
@@ -46,21 +46,21 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
         internal System.Windows.Controls.Primitives.RepeatButton PanRightButton;
 
-        internal System.Windows.Controls.Primitives.RepeatButton TiltUpButton;
-
-        internal System.Windows.Controls.Primitives.RepeatButton TiltDownButton;
-
         internal System.Windows.Controls.Primitives.RepeatButton ZoomInButton;
 
         internal System.Windows.Controls.Primitives.RepeatButton ZoomOutButton;
 
-        internal System.Windows.Controls.Button BackButton;
+        internal System.Windows.Controls.Primitives.RepeatButton ResetZoomButton;
 
-        internal System.Windows.Controls.Primitives.RepeatButton PresetButton;
+        internal System.Windows.Controls.Primitives.RepeatButton ZoomStepButton;
+
+        internal System.Windows.Controls.Button FitButton;
+
+        internal System.Windows.Controls.Primitives.RepeatButton ZoomButton;
 
         internal System.Windows.Controls.Primitives.RepeatButton HomeButton;
 
-        internal weldavia.SL.Controls.FadeInTemplatedControl ToolbarPanel;
+        internal weldavia.SL.Controls.FadeInTemplatedControl ZoomPanel;
 
         #endregion
     }

@@ -35,24 +35,24 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             this.FadeStoryboard = ((System.Windows.Media.Animation.Storyboard)(this.FindName("timeBigChangeEvent")));
             this.zoomGrid = ((weldavia.SL.Controls.ZoomGrid)(this.FindName("zoomGrid")));
             this.Thumbnail = ((System.Windows.Controls.Image)(this.FindName("image")));
-            this.TitleText = ((System.Windows.Controls.TextBlock)(this.FindName("resolutionTextBlock")));
+            this.ResolutionText = ((System.Windows.Controls.TextBlock)(this.FindName("resolutionTextBlock")));
             this.ZoomTransform = ((System.Windows.Media.CompositeTransform)(this.FindName("compositeTransform")));
-            this.StatusPanel = ((FadeInTemplatedControl)(this.FindName("PresetControlsExpandCanvas")));
+            this.PresetPanel = ((FadeInTemplatedControl)(this.FindName("PresetControlsExpandCanvas")));
             this.ContentGrid = ((System.Windows.Controls.Grid)(this.FindName("gridPreset")));
-            this.CollapsedPanel = ((FadeInTemplatedControl)(this.FindName("PtzExpandCanvas")));
+            this.PtzPanel = ((FadeInTemplatedControl)(this.FindName("PtzExpandCanvas")));
             this.PtzGrid = ((System.Windows.Controls.Grid)(this.FindName("gridPtz")));
             this.UpButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonUp")));
             this.DownButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonDown")));
             this.PanLeftButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonLeft")));
             this.PanRightButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonRight")));
-            this.TiltUpButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonZoomIn")));
-            this.TiltDownButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonZoomOut")));
-            this.ZoomInButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonResetZoom")));
-            this.ZoomOutButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonZoomStep")));
-            this.BackButton = ((System.Windows.Controls.Button)(this.FindName("buttonFit")));
-            this.PresetButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonZoom")));
+            this.ZoomInButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonZoomIn")));
+            this.ZoomOutButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonZoomOut")));
+            this.ResetZoomButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonResetZoom")));
+            this.ZoomStepButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonZoomStep")));
+            this.FitButton = ((System.Windows.Controls.Button)(this.FindName("buttonFit")));
+            this.ZoomButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("buttonZoom")));
             this.HomeButton = ((System.Windows.Controls.Primitives.RepeatButton)(this.FindName("ResetZoom")));
-            this.ToolbarPanel = ((FadeInTemplatedControl)(this.FindName("ZoomRectangleExpandCanvas")));
+            this.ZoomPanel = ((FadeInTemplatedControl)(this.FindName("ZoomRectangleExpandCanvas")));
         }
     }
 }

@@ -105,9 +105,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                 (newNode as CameraNode).PtzCommandSent += new CameraNode.PtzCommandSentHandler(CameraDetail_PtzCommandSent);
             }
 
-            this.StatusPanel.CollapsedTimer.Start();
-            this.ToolbarPanel.CollapsedTimer.Start();
-            this.CollapsedPanel.CollapsedTimer.Start();
+            this.PresetPanel.CollapsedTimer.Start();
+            this.ZoomPanel.CollapsedTimer.Start();
+            this.PtzPanel.CollapsedTimer.Start();
         }
 
         private void DelegateCommandSelectorControl_Click(object sender, RoutedEventArgs e)
