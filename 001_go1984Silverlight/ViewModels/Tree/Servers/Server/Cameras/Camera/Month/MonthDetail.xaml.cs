@@ -27,12 +27,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
             InitializeComponent();
         }
 
-        private void GridMouseRightButtonDown(object e, MouseEventArgs h)
+        private void GridMouseRightButtonDown(object sender, MouseEventArgs e)
         {
-            var Grid = e as Grid;
+            var Grid = sender as Grid;
             if (Grid != null)
             {
-                var oMouse = h.GetPosition((UIElement)Grid);
+                var oMouse = e.GetPosition((UIElement)Grid);
 
                 if (oMouse.X + ServerNode.MeasureElement(Thumb, 141, 157) + 30 > ServerNode.MeasureElement(Grid, 973, 989))
                 {
@@ -69,7 +69,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
         }
 
         // doubleclick
-        private void ZoomGridDoubleClick(object e, ZoomGrid.DoubleClickEventArgs h)
+        private void ZoomGridDoubleClick(object sender, ZoomGrid.DoubleClickEventArgs e)
         {
             if (Node.HoveredScene != null)
             {
@@ -79,32 +79,32 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
 
                 App.Model.Root.PlayManager.Playing = true;
 
-                h.Handled = true;
+                e.Handled = true;
             }
         }
 
-        private void DisplayChanged(object e, DependencyPropertyChangedEventArgs h)
+        private void DisplayChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             MonthNode.StartTimer(ServerDetail.GetCollapsedTimer(FadeInControl, 804, '\u0345'), 196, 216);
             ZoomContainer.ZoomAnimator.Reset();
         }
 
-        private void NodeChanged(object e, DependencyPropertyChangedEventArgs h)
+        private void NodeChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            MonthNode oMonthNode_Old = h.OldValue as MonthNode, oMonthNode_New;
+            MonthNode oMonthNode_Old = e.OldValue as MonthNode, oMonthNode_New;
 
             if (oMonthNode_Old is MonthNode)
             {
                 oMonthNode_Old.Refresh -= MonthNodeRefresh;
             }
 
-            if ((oMonthNode_New = h.NewValue as MonthNode) is MonthNode)
+            if ((oMonthNode_New = e.NewValue as MonthNode) is MonthNode)
             {
                 oMonthNode_New.Refresh += MonthNodeRefresh;
             }
         }
 
-        private void MonthNodeRefresh(object e, MonthNode.RefreshEventArgs h)
+        private void MonthNodeRefresh(object sender, MonthNode.RefreshEventArgs e)
         {
             MonthView.Refresh();
         }
