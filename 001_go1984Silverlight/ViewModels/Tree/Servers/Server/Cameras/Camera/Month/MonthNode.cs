@@ -76,36 +76,36 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
 
         internal DayNode FindOrAddDay(DateTime date)
         {
-            NodeParentNodeChildBase<MonthNode, DayNode, SceneNode> obj = Children.Where(x => x.DayDate == date.Date).FirstOrDefault();
-            if (obj == null)
+            DayNode day = Children.Where(x => x.DayDate == date.Date).FirstOrDefault();
+            if (day == null)
             {
-                obj = new DayNode(date.Date);
-                obj.MasterParent = this;
-                Children.Add(obj as DayNode);
+                day = new DayNode(date.Date);
+                day.MasterParent = this;
+                Children.Add(day);
             }
-            return obj as DayNode;
+            return day;
         }
 
         internal void ClearDays()
         {
-            foreach (DayNode obj in Children)
+            foreach (DayNode day in Children)
             {
-                obj.Clear();
+                day.Clear();
             }
             Children.Clear();
         }
         public SceneNode AddToTree(Scene scene)
         {
-            NodeParentNodeChildBase<MonthNode, DayNode, SceneNode> obj = Children.Where(x => x.DayDate == scene.DayDate).FirstOrDefault();
-            if (obj == null)
+            DayNode day = Children.Where(x => x.DayDate == scene.DayDate).FirstOrDefault();
+            if (day == null)
             {
                 return null;
             }
             else
             {
-                (obj as DayNode).AddAllScenesToTree();
+                day.AddAllScenesToTree();
             }
-            return (obj as DayNode).GetSceneNode(scene);
+            return day.GetSceneNode(scene);
         }
 
         internal override void Reset()
