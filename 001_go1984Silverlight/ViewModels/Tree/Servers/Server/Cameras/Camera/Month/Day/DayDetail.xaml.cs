@@ -10,10 +10,6 @@ using go1984Silverlight.ViewModels.NodeBase;
 using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene;
 using weldavia.SL.Core;
 
-// User-defined aliases
-using AppEvents = go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.Scene;
-using DayNodeBase = go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.DayNode;
-
 #endregion
 
 
@@ -89,26 +85,26 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         {
 
             // find the scene
-            var appEvents = senderAsFrameworkElement.DataContext as AppEvents;
-            if (appEvents == null)
+            var scene = senderAsFrameworkElement.DataContext as Scene.Scene;
+            if (scene == null)
                 return;
-            var dayNone = DataContext as DayNodeBase;
-            if (dayNone == null)
+            var dayNode = DataContext as DayNode;
+            if (dayNode == null)
             {
                 return;
             }
-            appEvents.Play();
+            scene.Play();
 
         }
 
         private void DoubleLeftMouseDown(Object sender, DoubleClickEventArgs e)
         {
-            var parent = DataContext as DayNodeBase;
-            var event1 = e.OriginalSource.As<FrameworkElement>().DataContext as AppEvents;
-            if (parent == null || event1 == null)
+            var parent = DataContext as DayNode;
+            var scene = e.OriginalSource.As<FrameworkElement>().DataContext as Scene.Scene;
+            if (parent == null || scene == null)
                 return;
-            var ret = parent.AddToTree(event1);
-            ret.Play();
+            var sceneNode = parent.AddToTree(scene);
+            sceneNode.Play();
             App.Model.Root.PlayManager.Playing = true;
         }
         #endregion
