@@ -644,7 +644,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             return geometry;
         }
         
-        private int GeeetPostionForTime(DateTime forTime)
+        private int GetPositionForTime(DateTime forTime)
         {
             if (state.Scenes == null)
                 return -1;
@@ -679,7 +679,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         {
             if (!InfosReceived)
                 return null;
-            int position = GeeetPostionForTime(playTime);
+            int position = GetPositionForTime(playTime);
             if (position == -1)
                 return null;
             RequestImage(position);
@@ -690,16 +690,16 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             if (requestFuturePositions)
             {
                 DateTime positionTime = state.Scenes[Position].Timestamp;
-                int futurePosition = GeeetPostionForTime(positionTime.AddSeconds(1));
+                int futurePosition = GetPositionForTime(positionTime.AddSeconds(1));
                 if (futurePosition != -1)
                     RequestImage(futurePosition);
-                futurePosition = GeeetPostionForTime(positionTime.AddSeconds(2));
+                futurePosition = GetPositionForTime(positionTime.AddSeconds(2));
                 if (futurePosition != -1)
                     RequestImage(futurePosition);
-                futurePosition = GeeetPostionForTime(positionTime.AddSeconds(4));
+                futurePosition = GetPositionForTime(positionTime.AddSeconds(4));
                 if (futurePosition != -1)
                     RequestImage(futurePosition);
-                futurePosition = GeeetPostionForTime(positionTime);
+                futurePosition = GetPositionForTime(positionTime);
                 if (futurePosition != -1)
                     RequestImage(futurePosition);
             }

@@ -24,7 +24,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             this.InitializeComponent();
         }
 
-        private ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.Scene Scenes
+        private ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.Scene Scene
         {
             get
             {
@@ -52,15 +52,15 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
 
         private void ProgressPointChanged(Point p)
         {
-            double value = p.X / this.SceneProgress.ActualWidth * this.Scenes.Count;
+            double value = p.X / this.SceneProgress.ActualWidth * this.Scene.Count;
             int index = (int)value;
 
             if (index < 0)
                 return;
-            if (index >= this.Scenes.Count)
+            if (index >= this.Scene.Count)
                 return;
 
-            this.Scenes.GotoPosition(index, true);
+            this.Scene.GotoPosition(index, true);
         }
 
         private void ZoomGrid_DoubleClick(object sender, ZoomGrid.DoubleClickEventArgs e)

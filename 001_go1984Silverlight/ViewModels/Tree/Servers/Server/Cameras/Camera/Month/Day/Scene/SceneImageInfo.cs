@@ -21,15 +21,15 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
 
         public Int32 Duration { get; private set; }
 
-        private bool gs;
+        private bool selected;
 
         public bool Selected
         {
-            private get { return gs; }
+            private get { return selected; }
             set
             {
                 if (value == Selected) return;
-                gs = value;
+                selected = value;
                 NotifyPropertyChanged("Selected");
             }
         }

@@ -14,7 +14,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
 
         private DelegateCommand _saveAviCommand;
         private DelegateCommand _saveImageCommand;
-        private bool _isLoading;
+        private bool _isWorking;
         private ObservableCollection<MenuItem> _detailMenuItems;
         private Scene _scene;
         private NodeDelegateCommand _nextSceneCommand;
@@ -252,8 +252,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
 
         private bool IsWorking
         {
-            get { return _isLoading; }
-            set { _isLoading = value; }
+            get { return _isWorking; }
+            set { _isWorking = value; }
         }
 
         public DelegateCommand SaveImageCommand
