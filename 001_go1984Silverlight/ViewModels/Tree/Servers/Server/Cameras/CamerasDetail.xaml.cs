@@ -15,7 +15,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
         internal ZoomGrid CameraGrid;
         internal ItemsControl ItemsList;
         internal ZoomVisualizerControl ZoomVisualizer;
-        internal FadeInTemplatedControl FadeIn2;
+        internal FadeInTemplatedControl FrozenText;
         private bool _isInitialized;
 
         public CamerasDetail()
@@ -27,10 +27,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
         {
             if (!e.IsFit) return;
 
-            var menuItem = e.OriginalEventArgs.OriginalSource as Image;
-            if (!(menuItem is Image)) return;
+            var image = e.OriginalEventArgs.OriginalSource as Image;
+            if (!(image is Image)) return;
 
-            var item = menuItem.DataContext as CameraNode;
+            var item = image.DataContext as CameraNode;
             if (item == null) return;
 
             item.RefreshMonths();
@@ -40,7 +40,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
         private void UserControlDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
             CameraGrid.ClearCache();
-            ServerDetail.GetCollapsedTimer(FadeIn2, 804, '\u0345').Start();
+            ServerDetail.GetCollapsedTimer(FrozenText, 804, '\u0345').Start();
         }
 
         private void MouseEnter(object sender, MouseEventArgs e)
@@ -71,7 +71,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
             this.CameraGrid = (ZoomGrid)this.FindName("ImageGrid");
             this.ItemsList = (ItemsControl)this.FindName("MonthContentPresenter");
             this.ZoomVisualizer = (ZoomVisualizerControl)this.FindName("ZoomVisualizer1");
-            this.FadeIn2 = (FadeInTemplatedControl)this.FindName("FrozenText");
+            this.FrozenText = (FadeInTemplatedControl)this.FindName("FrozenText");
         }
         #endregion
     }

@@ -89,7 +89,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
                             },
                             (o, n) =>
                             {
-                                ColOffsetChanged1();
+                                UpdateRowCount();
                                 ViewsNode.UpdateCommands<object, object>(
                                     this, null, '\u02FF', 750);
                             }, true);
@@ -189,7 +189,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
             }
         }
 
-        private void ColOffsetChanged1()
+        private void UpdateRowCount()
         {
             if (ColumnCount == 0)
             {
@@ -208,7 +208,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
         void ChildrenCollectionChanged(object sender,
             System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            ColOffsetChanged1();
+            UpdateRowCount();
             NotifyPropertyChanged("CamerasByWebIndex");
             Model.Root.RefreshCameras();
         }
