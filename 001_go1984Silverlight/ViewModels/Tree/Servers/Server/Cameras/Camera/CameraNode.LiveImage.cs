@@ -37,7 +37,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             {
                 return;
             }
-            bool isActive = true;
+            bool useBitmapImage = true;
             JpegDateTime = go1984Silverlight.Pages.Home.CurrentTimestamp(151, 248);
             if(EventsNodeControl.IsServiceAvailable(893, '̿') && Model.Root.HPCActive)
             {
@@ -48,29 +48,29 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                 var handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
                 try
                 {
-                    int offset = 0;
+                    int width = 0;
                     int height = 0;
                     int depth = 0;
                     JCOLOR colorFormat = default(JCOLOR);
                     JSS jpegSettings = default(JSS);
-                    int quality = 0;
-                    ServerNode.ReadJpegHeader(handle.AddrOfPinnedObject(), buffer.Length, ref offset, ref height, ref depth, ref colorFormat, ref jpegSettings, ref quality, 458, 494);
+                    int precision = 0;
+                    ServerNode.ReadJpegHeader(handle.AddrOfPinnedObject(), buffer.Length, ref width, ref height, ref depth, ref colorFormat, ref jpegSettings, ref precision, 458, 494);
                     jpegSettings = default(JSS);
-                    if(offset > 0 && height > 0)
+                    if(width > 0 && height > 0)
                     {
-                        if(FullBitmap == null || FullBitmap.PixelWidth != offset || FullBitmap.PixelHeight != height)
+                        if(FullBitmap == null || FullBitmap.PixelWidth != width || FullBitmap.PixelHeight != height)
                         {
-                            FullBitmap = new System.Windows.Media.Imaging.WriteableBitmap(offset, height);
+                            FullBitmap = new System.Windows.Media.Imaging.WriteableBitmap(width, height);
                         }
                         // Revise image in the background
                         await Task.Factory.StartNew(delegate
                         {
-                            new JpegDecodeContext { PinnedBuffer = new CameraListStateMachine { Buffer = buffer, Handle = handle }, Flag = new FlagHolder(), Offset = offset, Height = height, JpegSettings = jpegSettings, Quality = quality, Node = this }.DecodeJpeg();
+                            new JpegDecodeContext { PinnedBuffer = new PinnedBuffer { Buffer = buffer, Handle = handle }, Flag = new FlagHolder(), Width = width, Height = height, JpegSettings = jpegSettings, Precision = precision, Node = this }.DecodeJpeg();
                             if(AreDimensionsCorrect == false)
                             {
                                 return;
                             }
-                            isActive = false;
+                            useBitmapImage = false;
                         });
                         // When done
                         if(NodeBase.NodeBase.Exited)
@@ -85,7 +85,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                     handle.Free();
                 }
             }
-            if(isActive)
+            if(useBitmapImage)
             {
                 BitmapImage bitmap;
                 bitmap = new BitmapImage();

@@ -46,7 +46,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
           NodeDelegateCommand.DecodeString(3, null, null, 1542339094), Text,
           ServerNode.DecodeString(7, 622503915, 3), pan,
-          ServersNode.DecodeString(2002152939, typeof(CameraListStateMachine), 3), tilt,
+          ServersNode.DecodeString(2002152939, typeof(PinnedBuffer), 3), tilt,
           CameraSelectorUserControl.DecodeString(0, 7L, 2147296894), zoom,
           NotOOBPage.DecodeString(1578374217, 4L, 5), preset
         }));

@@ -42,7 +42,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                             + "'"
                             + stampString, null, null)))
                 {
-                    var num = 0;
+                    var count = 0;
                     using (var binaryReader = new BinaryReader(stream))
                     {
                         var past = true;
@@ -50,15 +50,15 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                         {
                             var from = DateTime.FromOADate(binaryReader.ReadDouble());
                             var to = DateTime.FromOADate(binaryReader.ReadDouble());
-                            var oov = binaryReader.ReadInt32();
-                            var scene = InsertScene(from, to, oov, past);
+                            var eventCount = binaryReader.ReadInt32();
+                            var scene = InsertScene(from, to, eventCount, past);
                             AddToTree((Scene)scene);
                             past = false;
-                            ++num;
+                            ++count;
                         }
                     }
 
-                    Log(LogLevel.Detail, "Loaded Scene x " + num, null);
+                    Log(LogLevel.Detail, "Loaded Scene x " + count, null);
                 }
             }
             catch (Exception)
@@ -80,7 +80,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             public bool IsActive;
         }
 
-        private sealed class CameraListStateMachine
+        private sealed class PinnedBuffer
         {
             public byte[] Buffer;
             public GCHandle Handle;
@@ -88,12 +88,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
         private sealed class JpegDecodeContext
         {
-            public CameraListStateMachine PinnedBuffer;
+            public PinnedBuffer PinnedBuffer;
             public FlagHolder Flag;
-            public int Offset;
+            public int Width;
             public int Height;
             public JSS JpegSettings;
-            public int Quality;
+            public int Precision;
             public CameraNode Node;
 
             public void DecodeJpeg()
@@ -102,7 +102,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                 var targetHandle = GCHandle.Alloc(Node.FullBitmap.Pixels, GCHandleType.Pinned);
                 try
                 {
-                    HPC.JpegDecode(PinnedBuffer.Handle.AddrOfPinnedObject(), PinnedBuffer.Buffer.Length, targetHandle.AddrOfPinnedObject(), buffersize, Offset, Height, 3, JCOLOR.JC_BGRA, JpegSettings, Quality, 0);
+                    HPC.JpegDecode(PinnedBuffer.Handle.AddrOfPinnedObject(), PinnedBuffer.Buffer.Length, targetHandle.AddrOfPinnedObject(), buffersize, Width, Height, 3, JCOLOR.JC_BGRA, JpegSettings, Precision, 0);
                     Flag.IsActive = false;
                 }
                 finally
