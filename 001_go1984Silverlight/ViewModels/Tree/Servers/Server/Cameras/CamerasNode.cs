@@ -83,9 +83,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
                                 Cameras_ColumnCountKey, 0, true, 0, false,
                             (o, n) =>
                             {
-                                int i = Math.Max(1, n);
-
-                                return i;
+                                return Math.Max(1, n);
                             },
                             (o, n) =>
                             {
@@ -145,7 +143,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
                       ResourcesLanguage.Cameras_ColumnCountIncreaseKey,
                   Properties.
                       ResourcesLanguage.
-                      Cameras_ColumnCountIncreaseKey) as NodeDelegateCommand);
+                      Cameras_ColumnCountIncreaseKey));
             }
         }
 
@@ -160,8 +158,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
                         go1984Silverlight.Properties.
                             ResourcesLanguage.Cameras_ColumnCountDecreaseKey,
                         go1984Silverlight.Properties.ResourcesLanguage.
-                            Cameras_ColumnCountDecreaseKey) as
-                    NodeDelegateCommand);
+                            Cameras_ColumnCountDecreaseKey));
             }
         }
 

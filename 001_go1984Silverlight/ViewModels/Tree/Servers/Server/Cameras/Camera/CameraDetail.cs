@@ -96,13 +96,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             CameraNode pastNode = e.OldValue as CameraNode;
             if (pastNode != null)
             {
-                (pastNode as CameraNode).PtzCommandSent -= new CameraNode.PtzCommandSentHandler(CameraDetail_PtzCommandSent);
+                pastNode.PtzCommandSent -= new CameraNode.PtzCommandSentHandler(CameraDetail_PtzCommandSent);
             }
 
             CameraNode newNode = e.NewValue as CameraNode;
             if (newNode is CameraNode)
             {
-                (newNode as CameraNode).PtzCommandSent += new CameraNode.PtzCommandSentHandler(CameraDetail_PtzCommandSent);
+                newNode.PtzCommandSent += new CameraNode.PtzCommandSentHandler(CameraDetail_PtzCommandSent);
             }
 
             this.PresetPanel.CollapsedTimer.Start();

@@ -214,7 +214,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
             }
             set {
                 if (!string.Equals(value, Preset4)) {
-                    controlState.TitleText = value as String;
+                    controlState.TitleText = value;
                     NotifyPropertyChanged("Preset4");
                 }
             }
@@ -226,7 +226,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
             }
             set {
                 if (!string.Equals(value, Preset5)) {
-                    controlState.SubtitleText = value as String;
+                    controlState.SubtitleText = value;
                     NotifyPropertyChanged("Preset5");
                 }
             }
@@ -310,7 +310,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
             }
             set {
                 if (!string.Equals(value, Preset12)) {
-                    controlState.DescriptionText = value as String;
+                    controlState.DescriptionText = value;
                     NotifyPropertyChanged("Preset12");
                 }
             }
@@ -322,7 +322,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
             }
             set {
                 if (!string.Equals(value, Preset13)) {
-                    controlState.StatusText = value as String;
+                    controlState.StatusText = value;
                     NotifyPropertyChanged("Preset13");
                 }
             }

@@ -207,12 +207,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                          select dn).FirstOrDefault();
                     if (getDayNode is DayNode)
                     {
-                        (getDayNode as DayNode).AddAllScenesToTree();
-                        var getSceneNode = (getDayNode as DayNode).GetSceneNode(scene);
+                        getDayNode.AddAllScenesToTree();
+                        var getSceneNode = getDayNode.GetSceneNode(scene);
                         if (getSceneNode is SceneNode)
                         {
-                            (getSceneNode as SceneNode).Play();
-                            (getSceneNode as SceneNode).Scene.GotoPosition(0, true);
+                            getSceneNode.Play();
+                            getSceneNode.Scene.GotoPosition(0, true);
 
                         }
                     }
@@ -223,14 +223,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
         public Scene GetBestScene(DateTime playTime)
         {
-            Object scene = Scenes[0];
+            Scene scene = Scenes[0];
             for (int i = 1; i < Scenes.Count; i++)
             {
-                TimeSpan tsCurrent = (Scenes[i] as Scene).StartTime - playTime;
-                if (Math.Abs(tsCurrent.TotalMilliseconds) < Math.Abs((((Scene)scene).StartTime - playTime).TotalMilliseconds))
+                TimeSpan tsCurrent = Scenes[i].StartTime - playTime;
+                if (Math.Abs(tsCurrent.TotalMilliseconds) < Math.Abs((scene.StartTime - playTime).TotalMilliseconds))
                     scene = Scenes[i];
             }
-            return (Scene)scene;
+            return scene;
         }
 
         public void SceneAccess()

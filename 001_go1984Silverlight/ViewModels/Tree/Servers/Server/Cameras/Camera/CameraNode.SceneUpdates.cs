@@ -52,7 +52,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                             var to = DateTime.FromOADate(binaryReader.ReadDouble());
                             var eventCount = binaryReader.ReadInt32();
                             var scene = InsertScene(from, to, eventCount, past);
-                            AddToTree((Scene)scene);
+                            AddToTree(scene);
                             past = false;
                             ++count;
                         }

@@ -88,8 +88,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        var stretch = StretchRemanentProperty.Value;
-        return stretch;
+        return StretchRemanentProperty.Value;
       }
       set
       {
@@ -225,8 +224,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        var pinnedClientRecordingPtz = ClientRecordingPtzPinnedRemanentProperty.Value;
-        return pinnedClientRecordingPtz;
+        return ClientRecordingPtzPinnedRemanentProperty.Value;
       }
       set
       {

@@ -144,7 +144,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       if (this.motionTimeText != value) {
         this.motionTimeText = value;
         if (!string.IsNullOrEmpty(motionTimeText)) {
-          MotionDateTime = DateTime.ParseExact(motionTimeText, "yyyyMMdd HH:mm:ss", (System.IFormatProvider) null);
+          MotionDateTime = DateTime.ParseExact(motionTimeText, "yyyyMMdd HH:mm:ss", null);
         }
       }
     }
@@ -154,7 +154,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       set {
         try {
           if (this.controlState.LabelText != value) {
-            this.controlState.LabelText = value as string; 
+            this.controlState.LabelText = value; 
             if (!string.IsNullOrEmpty(this.controlState.LabelText)) {
               var dx = DateTime.ParseExact(this.controlState.LabelText, "yyyy-MM-dd HH:mm:ss", null) - MotionDateTime;
               if (dx.TotalMilliseconds > 10000) {
@@ -202,9 +202,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       get { return this.controlState.TimeText; }
       set {
         if (this.controlState.TimeText != value) {
-          this.controlState.TimeText = value as string;
+          this.controlState.TimeText = value;
           if (!string.IsNullOrEmpty(this.controlState.TimeText)) {
-            LiveImageDateTime = DateTime.ParseExact(this.controlState.TimeText, "yyyy-MM-dd HH:mm:ss", (System.IFormatProvider) null);
+            LiveImageDateTime = DateTime.ParseExact(this.controlState.TimeText, "yyyy-MM-dd HH:mm:ss", null);
           }
         }
       }

@@ -44,7 +44,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         [System.Security.SecuritySafeCriticalAttribute]
         internal static string GetVersion<T0>(T0 e, short h, char w) where T0 : weldavia.SL.Core.Global
         {
-            return (string)(object)e.Version;
+            return e.Version;
         }
 
         [System.Security.SecuritySafeCriticalAttribute]
@@ -63,8 +63,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         internal static System.Windows.Media.Imaging.BitmapImage GetImageSource<T0>(T0 e, short h, char w)
             where T0 : weldavia.SL.Core.DelegateCommand
         {
-            object y = e.Image;
-            return y as System.Windows.Media.Imaging.BitmapImage;
+            return e.Image as System.Windows.Media.Imaging.BitmapImage;
         }
     }
 }
