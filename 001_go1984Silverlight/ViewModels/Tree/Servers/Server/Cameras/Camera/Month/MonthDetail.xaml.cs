@@ -39,12 +39,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
                     if (oMouse.Y + ServerNode.MeasureElement(Thumb, 424, 441) + 30 > ServerNode.MeasureElement(Grid, 23, 6))
                     {
                         SlideAnimation.To = oMouse.X - ServerNode.MeasureElement(Thumb, 938, 954) - 30;
-                        FadeAnimation.To = oMouse.Y - ServerNode.MeasureElement(Thumb, 168, 185) - 30;
+                        VerticalSlideAnimation.To = oMouse.Y - ServerNode.MeasureElement(Thumb, 168, 185) - 30;
                     }
                     else
                     {
                         SlideAnimation.To = oMouse.X - ServerNode.MeasureElement(Thumb, 268, 284) - 30;
-                        FadeAnimation.To = oMouse.Y + 30;
+                        VerticalSlideAnimation.To = oMouse.Y + 30;
                     }
                 }
                 else
@@ -52,12 +52,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
                     if (oMouse.Y + ServerNode.MeasureElement(Thumb, 502, 487) + 30 > ServerNode.MeasureElement(Grid, 2, 19))
                     {
                         SlideAnimation.To = oMouse.X + 30;
-                        FadeAnimation.To = oMouse.Y - Thumb.ActualHeight - 30;
+                        VerticalSlideAnimation.To = oMouse.Y - Thumb.ActualHeight - 30;
                     }
                     else
                     {
                         SlideAnimation.To = oMouse.X + 30;
-                        FadeAnimation.To = oMouse.Y + 30;
+                        VerticalSlideAnimation.To = oMouse.Y + 30;
                     }
                 }
 
@@ -118,7 +118,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
 
             OpenAnimation = (Storyboard)FindName("ScenePlayModeStoryboard");
             SlideAnimation = (DoubleAnimation)FindName("MonthTransformDoubleAnimation");
-            FadeAnimation = (DoubleAnimation)FindName("MonthTransformDoubleAnimation2");
+            VerticalSlideAnimation = (DoubleAnimation)FindName("MonthTransformDoubleAnimation2");
 
             ZoomContainer = (ZoomGrid)FindName("Grid");
             MonthView = (MonthControl)FindName("Month");

@@ -10,7 +10,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
     {
     public class MonthNodeControl : NodeControl<MonthNode>
         {
-        internal DoubleAnimation FadeAnimation;
+        internal DoubleAnimation VerticalSlideAnimation;
         internal ThumbControl Thumb;
         
         public MonthNodeControl()
