@@ -163,9 +163,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             get { return duration; }
             private set
             {
-                TimeSpan? a = value;
-                TimeSpan? b = Duration;
-                if ((a.HasValue != b.HasValue) || ((a.HasValue && b.HasValue) && (a.GetValueOrDefault() != b.GetValueOrDefault())))
+                if (value != Duration)
                 {
                     duration = value;
                     this.NotifyPropertyChanged("Duration");
@@ -178,9 +176,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             get { return currentPosition; }
             set
             {
-                int? a = value;
-                int? b = CurrentPosition;
-                if (a.GetValueOrDefault() != b.GetValueOrDefault() || a.HasValue != b.HasValue)
+                if (value != CurrentPosition)
                 {
                     currentPosition = value;
                     this.NotifyPropertyChanged(NotOOBPage.DecodeString(1578374862, 4L, 2));
@@ -194,9 +190,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             get { return highlightedPosition; }
             set
             {
-                int? a = value;
-                int? b = HighlightedPosition;
-                if (a.GetValueOrDefault() != b.GetValueOrDefault() || a.HasValue != b.HasValue)
+                if (value != HighlightedPosition)
                 {
                     highlightedPosition = value;
                     this.NotifyPropertyChanged(ServersNode.DecodeString(2002152971, typeof(Match<,>), 3));
@@ -210,9 +204,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             get { return playbackPosition; }
             set
             {
-                int? a = value;
-                int? b = PlaybackPosition;
-                if (a.GetValueOrDefault() != b.GetValueOrDefault() || a.HasValue != b.HasValue)
+                if (value != PlaybackPosition)
                 {
                     playbackPosition = value;
                     this.NotifyPropertyChanged(NodeDelegateCommand.DecodeString(2, null, null, 1542340566));
