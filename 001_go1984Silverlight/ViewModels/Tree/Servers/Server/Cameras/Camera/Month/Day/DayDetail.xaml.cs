@@ -22,10 +22,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         public DayDetail()
         {
             InitializeComponent();
-            DispatcherTimer timer;
-            timer = new DispatcherTimer();
-            timer.Interval = TimeSpan.FromMilliseconds(100.0);
-            Timer = timer;
+            Timer = new DispatcherTimer();
+            Timer.Interval = TimeSpan.FromMilliseconds(100.0);
             Timer.Tick += TimerOnTick;
         }
         #endregion
