@@ -83,13 +83,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
                                 Cameras_ColumnCountKey, 0, true, 0, false,
                             (o, n) =>
                             {
-                                int i = Math.Max(1, n);
-
-                                return i;
+                                return Math.Max(1, n);
                             },
                             (o, n) =>
                             {
-                                ColOffsetChanged1();
+                                UpdateRowCount();
                                 ViewsNode.UpdateCommands<object, object>(
                                     this, null, '\u02FF', 750);
                             }, true);
@@ -145,7 +143,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
                       ResourcesLanguage.Cameras_ColumnCountIncreaseKey,
                   Properties.
                       ResourcesLanguage.
-                      Cameras_ColumnCountIncreaseKey) as NodeDelegateCommand);
+                      Cameras_ColumnCountIncreaseKey));
             }
         }
 
@@ -160,8 +158,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
                         go1984Silverlight.Properties.
                             ResourcesLanguage.Cameras_ColumnCountDecreaseKey,
                         go1984Silverlight.Properties.ResourcesLanguage.
-                            Cameras_ColumnCountDecreaseKey) as
-                    NodeDelegateCommand);
+                            Cameras_ColumnCountDecreaseKey));
             }
         }
 
@@ -189,7 +186,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
             }
         }
 
-        private void ColOffsetChanged1()
+        private void UpdateRowCount()
         {
             if (ColumnCount == 0)
             {
@@ -208,7 +205,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras
         void ChildrenCollectionChanged(object sender,
             System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
-            ColOffsetChanged1();
+            UpdateRowCount();
             NotifyPropertyChanged("CamerasByWebIndex");
             Model.Root.RefreshCameras();
         }

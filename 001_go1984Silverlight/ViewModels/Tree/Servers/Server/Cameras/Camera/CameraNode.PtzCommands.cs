@@ -67,13 +67,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                if (replayCommand == null)
-                    replayCommand = new NodeDelegateCommand(this, true,
+                if (ptzRightDownCommand == null)
+                    ptzRightDownCommand = new NodeDelegateCommand(this, true,
                         OnPtzRightDown,
                         CanPtzRightDown,
                         ServersNode.DecodeString(2002152748, typeof(ScenePlayMode), 7),
                         null);
-                return replayCommand;
+                return ptzRightDownCommand;
             }
         }
 
@@ -138,13 +138,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                if (nextCommand == null)
-                    nextCommand = new NodeDelegateCommand(this, true,
+                if (zoomOutCommand == null)
+                    zoomOutCommand = new NodeDelegateCommand(this, true,
                         OnZoomOut,
                         CanZoomOut,
                         go1984Silverlight.ViewModels.Tree.Views.View.ViewControls.CameraSelectorUserControl.DecodeString(3, 0L, 2147297227),
                         null);
-                return nextCommand;
+                return zoomOutCommand;
             }
         }
         private bool CanZoomOut(object parameter)
@@ -207,12 +207,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                          select dn).FirstOrDefault();
                     if (getDayNode is DayNode)
                     {
-                        (getDayNode as DayNode).AddAllScenesToTree();
-                        var getSceneNode = (getDayNode as DayNode).GetSceneNode(scene);
+                        getDayNode.AddAllScenesToTree();
+                        var getSceneNode = getDayNode.GetSceneNode(scene);
                         if (getSceneNode is SceneNode)
                         {
-                            (getSceneNode as SceneNode).Play();
-                            (getSceneNode as SceneNode).Scene.GotoPosition(0, true);
+                            getSceneNode.Play();
+                            getSceneNode.Scene.GotoPosition(0, true);
 
                         }
                     }
@@ -223,14 +223,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
         public Scene GetBestScene(DateTime playTime)
         {
-            Object scene = Scenes[0];
+            Scene scene = Scenes[0];
             for (int i = 1; i < Scenes.Count; i++)
             {
-                TimeSpan tsCurrent = (Scenes[i] as Scene).StartTime - playTime;
-                if (Math.Abs(tsCurrent.TotalMilliseconds) < Math.Abs((((Scene)scene).StartTime - playTime).TotalMilliseconds))
+                TimeSpan tsCurrent = Scenes[i].StartTime - playTime;
+                if (Math.Abs(tsCurrent.TotalMilliseconds) < Math.Abs((scene.StartTime - playTime).TotalMilliseconds))
                     scene = Scenes[i];
             }
-            return (Scene)scene;
+            return scene;
         }
 
         public void SceneAccess()

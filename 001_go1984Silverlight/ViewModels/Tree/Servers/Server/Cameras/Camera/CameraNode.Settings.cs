@@ -48,14 +48,19 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       return node;
     }
 
-    internal bool GetIsEnabled()
+    /// <summary>
+    /// True while the camera's recorded scenes show as thumbnails (a day of them open in the tree,
+    /// DayNode.Expand/Collapse; full size while the mouse is over a preview, Scene.SetCameraPreview):
+    /// the live images of the camera pause then, the live request asks the server not to send them.
+    /// </summary>
+    internal bool GetShowsRecordingThumbs()
     {
-      return isEnabled2;
+      return showsRecordingThumbs;
     }
 
-    internal void SetIsEnabled(bool value)
+    internal void SetShowsRecordingThumbs(bool value)
     {
-      isEnabled2 = value;
+      showsRecordingThumbs = value;
     }
 
     #region StretchRemanentProperty property
@@ -83,8 +88,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        var stretch = StretchRemanentProperty.Value;
-        return stretch;
+        return StretchRemanentProperty.Value;
       }
       set
       {
@@ -220,8 +224,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        var pinnedClientRecordingPtz = ClientRecordingPtzPinnedRemanentProperty.Value;
-        return pinnedClientRecordingPtz;
+        return ClientRecordingPtzPinnedRemanentProperty.Value;
       }
       set
       {
@@ -431,9 +434,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        if (playCommand == null)
+        if (ptzLeftCommand == null)
         {
-          playCommand = new NodeDelegateCommand(
+          ptzLeftCommand = new NodeDelegateCommand(
             this,
             true,
             ExecutePtzLeft,
@@ -441,7 +444,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             Properties.Resources.p_PTZ_LEFT,
             null);
         } //  if
-        return playCommand;
+        return ptzLeftCommand;
       }
     }
 

@@ -21,9 +21,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
   {
     #region Preset16
     public string Preset16 {
-      get { return this.lastFrameKey; }
+      get { return this.preset16Text; }
       set {
-        if (this.lastFrameKey != value) { this.lastFrameKey = value; this.NotifyPropertyChanged("Preset16"); }
+        if (this.preset16Text != value) { this.preset16Text = value; this.NotifyPropertyChanged("Preset16"); }
       }
     }
     #endregion
@@ -71,10 +71,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region int WebIndex
     public int WebIndex {
-      get { return this.frameCount; }
+      get { return this.webIndex; }
       set {
         if (value != this.WebIndex) {
-          this.frameCount = value;
+          this.webIndex = value;
           this.NotifyPropertyChanged("WebIndex"); 
           base.ResolveFolderNode().NotifyPropertyChanged("WebIndex");
           this.ResolveFolderNode().NotifyPropertyChanged("WebIndex2");
@@ -97,10 +97,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region bool IsMotionMode
     public bool IsMotionMode {
-      get { return this.isRefreshing; }
+      get { return this.isMotionMode; }
       set {
-        if (value != this.isRefreshing) {
-          this.isRefreshing = value;
+        if (value != this.isMotionMode) {
+          this.isMotionMode = value;
           this.RequestRefresh();
           this.NotifyPropertyChanged("IsMotionMode");
         }
@@ -128,23 +128,23 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region bool SuppressDimm
     public bool SuppressDimm {
-      get { return this.isFpsStarted; }
+      get { return this.suppressDimm; }
       set {
-        if (this.isFpsStarted != value) {
+        if (this.suppressDimm != value) {
           MotionOpacity = 1;
-          this.isFpsStarted = value;
+          this.suppressDimm = value;
         }
       }
     }
     #endregion
 
 
-    internal string GetTimeText() { return this.displayText; }
+    internal string GetMotionTimeText() { return this.motionTimeText; }
     internal void SetMotionTimeText(string value) {
-      if (this.displayText != value) {
-        this.displayText = value;
-        if (!string.IsNullOrEmpty(displayText)) {
-          MotionDateTime = DateTime.ParseExact(displayText, "yyyyMMdd HH:mm:ss", (System.IFormatProvider) null);
+      if (this.motionTimeText != value) {
+        this.motionTimeText = value;
+        if (!string.IsNullOrEmpty(motionTimeText)) {
+          MotionDateTime = DateTime.ParseExact(motionTimeText, "yyyyMMdd HH:mm:ss", null);
         }
       }
     }
@@ -154,7 +154,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       set {
         try {
           if (this.controlState.LabelText != value) {
-            this.controlState.LabelText = value as string; 
+            this.controlState.LabelText = value; 
             if (!string.IsNullOrEmpty(this.controlState.LabelText)) {
               var dx = DateTime.ParseExact(this.controlState.LabelText, "yyyy-MM-dd HH:mm:ss", null) - MotionDateTime;
               if (dx.TotalMilliseconds > 10000) {
@@ -202,9 +202,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       get { return this.controlState.TimeText; }
       set {
         if (this.controlState.TimeText != value) {
-          this.controlState.TimeText = value as string;
+          this.controlState.TimeText = value;
           if (!string.IsNullOrEmpty(this.controlState.TimeText)) {
-            LiveImageDateTime = DateTime.ParseExact(this.controlState.TimeText, "yyyy-MM-dd HH:mm:ss", (System.IFormatProvider) null);
+            LiveImageDateTime = DateTime.ParseExact(this.controlState.TimeText, "yyyy-MM-dd HH:mm:ss", null);
           }
         }
       }
@@ -233,8 +233,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     internal System.IO.Stream GetSnapshotStream() { return this.imageStream; }
 
-    private int GetPriority() { return this.controlState.MenuVersion; }
-    private void SetPriority(int value) { this.controlState.MenuVersion = value; }
+    private int GetFrameCount() { return this.controlState.MenuVersion; }
+    private void SetFrameCount(int value) { this.controlState.MenuVersion = value; }
 
     public string FPS {
       get { return this.fpsText; }

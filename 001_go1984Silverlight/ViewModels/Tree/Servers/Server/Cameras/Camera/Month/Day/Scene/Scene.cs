@@ -163,9 +163,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             get { return duration; }
             private set
             {
-                TimeSpan? a = value;
-                TimeSpan? b = Duration;
-                if ((a.HasValue != b.HasValue) || ((a.HasValue && b.HasValue) && (a.GetValueOrDefault() != b.GetValueOrDefault())))
+                if (value != Duration)
                 {
                     duration = value;
                     this.NotifyPropertyChanged("Duration");
@@ -178,9 +176,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             get { return currentPosition; }
             set
             {
-                int? a = value;
-                int? b = CurrentPosition;
-                if (a.GetValueOrDefault() != b.GetValueOrDefault() || a.HasValue != b.HasValue)
+                if (value != CurrentPosition)
                 {
                     currentPosition = value;
                     this.NotifyPropertyChanged(NotOOBPage.DecodeString(1578374862, 4L, 2));
@@ -194,9 +190,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             get { return highlightedPosition; }
             set
             {
-                int? a = value;
-                int? b = HighlightedPosition;
-                if (a.GetValueOrDefault() != b.GetValueOrDefault() || a.HasValue != b.HasValue)
+                if (value != HighlightedPosition)
                 {
                     highlightedPosition = value;
                     this.NotifyPropertyChanged(ServersNode.DecodeString(2002152971, typeof(Match<,>), 3));
@@ -210,9 +204,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             get { return playbackPosition; }
             set
             {
-                int? a = value;
-                int? b = PlaybackPosition;
-                if (a.GetValueOrDefault() != b.GetValueOrDefault() || a.HasValue != b.HasValue)
+                if (value != PlaybackPosition)
                 {
                     playbackPosition = value;
                     this.NotifyPropertyChanged(NodeDelegateCommand.DecodeString(2, null, null, 1542340566));
@@ -521,12 +513,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             {
                 if (Bitmap.PixelWidth == HighlightedPosition)
                 {
-                    if (!Camera.GetIsEnabled())
+                    if (!Camera.GetShowsRecordingThumbs())
                         return;
                 }
                 else if (Bitmap.PixelWidth == Camera.RecordingThumbWidth)
                 {
-                    if (Camera.GetIsEnabled())
+                    if (Camera.GetShowsRecordingThumbs())
                         return;
                 }
             }
@@ -539,7 +531,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
                     return;
                 stream.Seek(0, SeekOrigin.Begin);
                 image.SetSource(stream);
-                if (!Camera.GetIsEnabled())
+                if (!Camera.GetShowsRecordingThumbs())
                 {
                     Bitmap = new WriteableBitmap(image);
                 }
@@ -644,7 +636,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             return geometry;
         }
         
-        private int GeeetPostionForTime(DateTime forTime)
+        private int GetPositionForTime(DateTime forTime)
         {
             if (state.Scenes == null)
                 return -1;
@@ -679,7 +671,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         {
             if (!InfosReceived)
                 return null;
-            int position = GeeetPostionForTime(playTime);
+            int position = GetPositionForTime(playTime);
             if (position == -1)
                 return null;
             RequestImage(position);
@@ -690,16 +682,16 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             if (requestFuturePositions)
             {
                 DateTime positionTime = state.Scenes[Position].Timestamp;
-                int futurePosition = GeeetPostionForTime(positionTime.AddSeconds(1));
+                int futurePosition = GetPositionForTime(positionTime.AddSeconds(1));
                 if (futurePosition != -1)
                     RequestImage(futurePosition);
-                futurePosition = GeeetPostionForTime(positionTime.AddSeconds(2));
+                futurePosition = GetPositionForTime(positionTime.AddSeconds(2));
                 if (futurePosition != -1)
                     RequestImage(futurePosition);
-                futurePosition = GeeetPostionForTime(positionTime.AddSeconds(4));
+                futurePosition = GetPositionForTime(positionTime.AddSeconds(4));
                 if (futurePosition != -1)
                     RequestImage(futurePosition);
-                futurePosition = GeeetPostionForTime(positionTime);
+                futurePosition = GetPositionForTime(positionTime);
                 if (futurePosition != -1)
                     RequestImage(futurePosition);
             }
@@ -902,7 +894,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         /// </summary>
         internal void SetCameraThumb()
         {
-            Camera.SetIsEnabled(true);
+            Camera.SetShowsRecordingThumbs(true);
             UpdateBitmap();
         }
         
@@ -911,7 +903,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         /// </summary>
         internal void SetCameraPreview()
         {
-            Camera.SetIsEnabled(false);
+            Camera.SetShowsRecordingThumbs(false);
             UpdateBitmap();
         }
     }
