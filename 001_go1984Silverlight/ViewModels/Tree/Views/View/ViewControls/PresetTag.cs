@@ -16,13 +16,3 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
         }
     }
 }
-
-namespace go1984Silverlight
-{
-    internal static class Ⴅ
-    {
-        internal sealed class PresetTag : ViewModels.Tree.Views.View.ViewControls.PresetTag
-        {
-        }
-    }
-}
