@@ -38,9 +38,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
             }
             set
             {
-                ViewControl h = this;
-                weldavia.Core.NotifiableObject e = value;
-                h.cameraSelection.CurrentModel = (Object)e as Model;
+                cameraSelection.CurrentModel = value;
             }
         }
         public ViewNode ViewNode
@@ -52,9 +50,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
             }
             set
             {
-                ViewControl h = this;
-                Object e = value;
-                h.cameraSelection.CurrentViewNode = e as ViewNode;
+                cameraSelection.CurrentViewNode = value;
             }
         }
         public virtual void AddedManual()
