@@ -54,16 +54,16 @@ namespace go1984Silverlight.ViewModels.Tree.Views
                  if (cameraAccessor.LockAspectCheckBox.IsChecked.HasValue)
                      viewNode.AllowZoom = cameraAccessor.LockAspectCheckBox.IsChecked.Value;
                  var maxX = view.Value.Select(gr => gr.x + gr.w).Max();
-                 var maxY = (view.Value as List<GridRect>).Select(gr => gr.y + gr.h).Max();
+                 var maxY = view.Value.Select(gr => gr.y + gr.h).Max();
                  var cameras = Model.Root.Cameras.ToArray();
                  var cameraIndex = 0;
-                 foreach (var viewport in view.Value as List<GridRect>)
+                 foreach (var viewport in view.Value)
                  {
                      var cameraControl = new CameraViewControl {ViewNode = viewNode};
                      if (cameraIndex >= cameras.Count())
                          cameraIndex = 0;
                      if (cameraIndex < cameras.Count())
-                         cameraControl.CameraID = (cameras as CameraNode[])[cameraIndex].Id;
+                         cameraControl.CameraID = cameras[cameraIndex].Id;
                      cameraControl.Stretch = System.Windows.Media.Stretch.UniformToFill;
                      if (cameraAccessor.RecordCheckBox.IsChecked.HasValue)
                          cameraControl.DimmMode = cameraAccessor.RecordCheckBox.IsChecked.Value;

@@ -40,7 +40,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         void ViewDetail_KeyUp(object sender, KeyEventArgs e)
         {
 
-            if ((Key)e.Key == Key.Escape)
+            if (e.Key == Key.Escape)
             {
                 if (Node.AdornableContainer.SelectedObjects.Any())
                 {
@@ -52,7 +52,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                     ZoomArea.ZoomAnimator.Reset();
                 }
             }
-            if ((Key)e.Key == Key.Delete)
+            if (e.Key == Key.Delete)
             {
                 if (Node.AdornableContainer.SelectedObjects.Any())
                 {
@@ -87,7 +87,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
             // Create New Adorner
 
-            ViewControl viewControl = Node.CreateSelectedViewControl() as ViewControl;
+            ViewControl viewControl = Node.CreateSelectedViewControl();
 
             viewControl.AddedManual();
 
@@ -100,7 +100,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             adorner.MinHeight = 10;
             adorner.MinWidth = 10;
 
-            ( adorner as AdornableControl ).Content = viewControl as ViewControl;
+            ( adorner as AdornableControl ).Content = viewControl;
             var adornableContainer = ( adorner as AdornableControl );
 
             Node.AdornableContainer.AddAdornerControl( adornableContainer );

@@ -89,17 +89,16 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       }
       ZoomAnimator.Reset();
       var cc = CreateSelectedViewControl();
-      ((ViewControl)cc).AddedManual();
+      cc.AddedManual();
       var ra = new AdornableControl (cp.AnchorPoint.X, cp.AnchorPoint.Y);
       ra.Width = 160;
       ra.Height = 80;
       ra.MinHeight = 10;
       ra.MinWidth = 10;
-      ra.Content = cc as ViewControl;
-      var vra = ra as AdornableControl;
-      AdornableContainer.AddAdornerControl (vra);
+      ra.Content = cc;
+      AdornableContainer.AddAdornerControl (ra);
       AdornableContainer.UnselectAllCommand.Execute (null);
-      (vra).IsAdorned = true;
+      ra.IsAdorned = true;
     }
 
     #endregion

@@ -89,9 +89,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
                                             if (replayEntry != null)
                                             {
-                                                if (cameraViewControl.ReplayStream != (replayEntry as ReplayEntry).Stream)
+                                                if (cameraViewControl.ReplayStream != replayEntry.Stream)
                                                 {
-                                                    tasks.Add(cameraViewControl.SetReplayStreamAsync((replayEntry as ReplayEntry).Stream));
+                                                    tasks.Add(cameraViewControl.SetReplayStreamAsync(replayEntry.Stream));
                                                 }
 
                                                 cameraViewControl.ReplayDistanceInSeconds = (this.ReplayTime - replayEntry.TimeStamp).TotalSeconds;

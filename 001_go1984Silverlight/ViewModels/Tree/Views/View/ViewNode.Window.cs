@@ -58,7 +58,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
             Go1984TreeDetail.SetWindowContent(window,GetViewWindow());
             
-            Window=window as Window;
+            Window=window;
 
             if(HasBorder)
                 Window.WindowStyle=WindowStyle.SingleBorderWindow;
