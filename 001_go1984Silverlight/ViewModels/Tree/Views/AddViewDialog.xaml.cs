@@ -616,8 +616,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views
 				new GridRect{x = 5, y=  5, w= 1, h= 1 },
 			});
 			SetGridRows(grids);
-			var newGrids = GetGridRows();
-			SetGridRows(newGrids.OrderBy<List<GridRect>, int>(CountRows).ToList());
+			SetGridRows(GetGridRows().OrderBy<List<GridRect>, int>(CountRows).ToList());
 			GetGridRows().Add(BuildGridRects(4, 5, 7, 7));
 			GetGridRows().Add(BuildGridRects(6, 6, 6, 6));
 			GetGridRows().Add(BuildGridRects(6, 6, 6, 7));
@@ -664,8 +663,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views
 			GetGridRows().Add(BuildGridRects(16, 16, 16, 16));
 			GetGridRows().Add(BuildGridRects(4, 4, 28, 28));
 			GetGridRows().Add(BuildGridRects(6, 9, 25, 25));
-			var newGrids2 = GetGridRows();
-			SetGridRows(newGrids2.OrderBy<List<GridRect>, int>(CountItems).ToList());
+			SetGridRows(GetGridRows().OrderBy<List<GridRect>, int>(CountItems).ToList());
 			ViewGrids = new Dictionary<Grid, List<GridRect>>();
 			
 			foreach (var list in GetGridRows())

@@ -45,13 +45,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                 get { return this.sceneInfo.Stamp; }
                 set
                 {
-                    ViewNode
-                        .ReplayTimeBigChangeEventArgs
-                        e = this;
-                    DateTime
-                        value1 = value;
-                    e.sceneInfo.Stamp
-                        = value1;
+                    this.sceneInfo.Stamp = value;
                 }
             }
 
@@ -109,10 +103,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         private static double GetAdornableRight(CameraViewControl e)
         {
-            double value
-                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, '\u009C', '\u008F') +
-                   ((FrameworkElement)e.AdornableControl).Width);
-            return value;
+            return SceneNodeControl.GetAdornablePosition(e.AdornableControl, '\u009C', '\u008F') +
+                   e.AdornableControl.Width;
         }
 
         private static double GetPropertyTop(CameraViewControl e)
@@ -122,10 +114,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         private static double GetAdornableBottom(CameraViewControl e)
         {
-            double value
-                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ɍ', 'ɘ') +
-                   ((FrameworkElement)e.AdornableControl).Height);
-            return value;
+            return SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ɍ', 'ɘ') +
+                   e.AdornableControl.Height;
         }
 
         private static double GetControlLeft(CameraViewControl e)
@@ -135,10 +125,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         private static double GetAdornableWidthSpan(CameraViewControl e)
         {
-            double value
-                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, '̣', '̰') +
-                   ((FrameworkElement)e.AdornableControl).Width);
-            return value;
+            return SceneNodeControl.GetAdornablePosition(e.AdornableControl, '̣', '̰') +
+                   e.AdornableControl.Width;
         }
 
         private static double GetControlTop(CameraViewControl e)
@@ -148,10 +136,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         private static double GetAdornableHeightSpan(CameraViewControl e)
         {
-            double value
-                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ț', 'Ȏ') +
-                   ((FrameworkElement)e.AdornableControl).Height);
-            return value;
+            return SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ț', 'Ȏ') +
+                   e.AdornableControl.Height;
         }
 
         private async void ReplayManagerStartOrEndChanged(object sender, ReplayManager.StartOrEndChangedEventArgs e)

@@ -174,9 +174,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 
                 if (_cameraID == null)
                 {
-                    string newValue = null;
-
-                    _cameraID = new RemanentProperty<string>(this, "CameraID", newValue, true, whenChangedValueAction: CameraIDChanged);
+                    _cameraID = new RemanentProperty<string>(this, "CameraID", null, true, whenChangedValueAction: CameraIDChanged);
 
                     _cameraID.GetCustomInplacePropertyEditor = CameraIdInplaceEditor;
                     _cameraID.PropertyDialog = ShowCameraDialog;
@@ -349,11 +347,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 
                 if (MainPageDetail.DimmerActive && Model.Root.HPCActive)
                 {
-                    var sourcestream = value;
-
-                    byte[] jpegbuffer = new byte[sourcestream.Length];
-                    sourcestream.Read(jpegbuffer, 0, jpegbuffer.Length);
-                    sourcestream.Seek(0, SeekOrigin.Begin);
+                    byte[] jpegbuffer = new byte[value.Length];
+                    value.Read(jpegbuffer, 0, jpegbuffer.Length);
+                    value.Seek(0, SeekOrigin.Begin);
                     GCHandle jpegHandle = GCHandle.Alloc(jpegbuffer, GCHandleType.Pinned);
 
                     try
