@@ -22,7 +22,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
         internal CameraNode Camera2;
         internal bool IsLoaded;
         internal CameraNode PreviousCamera;
-        private PtzViewControl.RefreshCameraSelection cameraSelection = new PtzViewControl.RefreshCameraSelection();
+        private PtzViewControl.ModelAndViewNode modelAndViewNode = new PtzViewControl.ModelAndViewNode();
         public ViewControl()
         {
             if (!DelegateCommandSelectorControl.CheckEnvironment(245, 161))
@@ -34,23 +34,23 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
         {
             get
             {
-                return cameraSelection.CurrentModel;
+                return modelAndViewNode.CurrentModel;
             }
             set
             {
-                cameraSelection.CurrentModel = value;
+                modelAndViewNode.CurrentModel = value;
             }
         }
         public ViewNode ViewNode
         {
             get
             {
-                return cameraSelection.CurrentViewNode;
+                return modelAndViewNode.CurrentViewNode;
 
             }
             set
             {
-                cameraSelection.CurrentViewNode = value;
+                modelAndViewNode.CurrentViewNode = value;
             }
         }
         public virtual void AddedManual()
