@@ -61,17 +61,17 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
         {
             get
             {
-                if (TitleProperty == null)
+                if (ButtonCommandPathProperty == null)
                 {
                     RemanentProperty<string> property = new RemanentProperty<string>(this,
                         "C6E54C81CC8F3B4988AA51E5E305A95F",
                         string.Empty, true, 0, false, null, OnDelegateCommandPathChanged, true);
                     property.GetCustomInplacePropertyEditor = CreateInplaceEditor;
                     property.PropertyDialog = ShowDelgateCommandDialog;
-                    TitleProperty = property;
+                    ButtonCommandPathProperty = property;
                 }
 
-                return TitleProperty;
+                return ButtonCommandPathProperty;
             }
         }
 
@@ -113,7 +113,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 
         public NodeDelegateCommand DelegateCommand
         {
-            get { return SelectCommand; }
+            get { return ButtonCommand; }
             set
             {
                 object previousText = default(object);
@@ -121,9 +121,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                 if (value == DelegateCommand) return;
 
                 previousText = String.Empty;
-                if (SelectCommand != null) previousText = SelectCommand.Text;
+                if (ButtonCommand != null) previousText = ButtonCommand.Text;
 
-                SelectCommand = value;
+                ButtonCommand = value;
 
                 if (value == null) DelegateCommandPath = String.Empty;
                 else DelegateCommandPath = DelegateCommand.FullText;

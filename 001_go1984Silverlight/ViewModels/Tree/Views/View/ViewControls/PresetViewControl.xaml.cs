@@ -81,11 +81,11 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls {
 			=> this.SetCamera();
 
 		public CameraNode? Camera {
-			get => this.PreviousCamera;
+			get => this.PresetsCamera;
 			set {
 				if (value != this.Camera) {
 					if (this.Camera is not null) this.Camera.PtzCommandSent -= this.Camera_PtzCommandSent;
-					this.PreviousCamera = value;
+					this.PresetsCamera = value;
 					if (this.Camera is not null) {
 						this.Camera.PtzCommandSent += this.Camera_PtzCommandSent;
 						this.CameraID = this.Camera.Id;

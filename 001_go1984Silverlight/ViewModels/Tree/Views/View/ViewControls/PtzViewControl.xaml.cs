@@ -66,7 +66,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
         {
             get
             {
-                if (this.DescriptionProperty == null)
+                if (this.PtzCameraIDProperty == null)
                 {
                     var camera = new RemanentProperty<string>(this, "CameraID", String.Empty, true, 0, false, null, this.CameraRemanentPropertyChanged, true)
                                      {
@@ -84,10 +84,10 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                                          PropertyDialog = this.ShowCameraDialog
                                      };
 
-                    this.DescriptionProperty = camera;
+                    this.PtzCameraIDProperty = camera;
                 }
 
-                return this.DescriptionProperty;
+                return this.PtzCameraIDProperty;
             }
         }
         #endregion
@@ -120,7 +120,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
         {
             get
             {
-                return this.Camera2;
+                return this.PtzCamera;
             }
             set
             {
@@ -129,16 +129,16 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                     return;
                 }
 
-                if (this.Camera2 != null)
+                if (this.PtzCamera != null)
                 {
-                    this.Camera2.PtzCommandSent -= this.CameraOnPtzCommandSent;
+                    this.PtzCamera.PtzCommandSent -= this.CameraOnPtzCommandSent;
                 }
 
-                this.Camera2 = value;
-                if (this.Camera2 != null)
+                this.PtzCamera = value;
+                if (this.PtzCamera != null)
                 {
-                    this.Camera2.PtzCommandSent += this.CameraOnPtzCommandSent;
-                    this.CameraID = this.Camera2.Id;
+                    this.PtzCamera.PtzCommandSent += this.CameraOnPtzCommandSent;
+                    this.CameraID = this.PtzCamera.Id;
                     if (this.ViewNode != null)
                     {
                         this.ViewNode.Modified();

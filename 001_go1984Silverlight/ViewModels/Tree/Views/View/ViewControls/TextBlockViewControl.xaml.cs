@@ -102,9 +102,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 
         public void InitializeComponent()
         {
-            if (this.IsActive)
+            if (this.TextBlockContentLoaded)
                 return;
-            this.IsActive = true;
+            this.TextBlockContentLoaded = true;
             System.Windows.Application.LoadComponent(this, new System.Uri("/go1984Silverlight;component/ViewModels/Tree/Views/View/ViewControls/TextBlockViewControl.xaml", System.UriKind.Relative));
         }
 

@@ -15,13 +15,13 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
     public class ViewControl : PropertyControl
     {
         internal RemanentProperty<TextAlignment> AlignmentProperty;
-        internal bool IsActive;
-        internal RemanentProperty<string> TitleProperty;
-        internal NodeDelegateCommand SelectCommand;
-        internal RemanentProperty<string> DescriptionProperty;
-        internal CameraNode Camera2;
+        internal bool TextBlockContentLoaded;
+        internal RemanentProperty<string> ButtonCommandPathProperty;
+        internal NodeDelegateCommand ButtonCommand;
+        internal RemanentProperty<string> PtzCameraIDProperty;
+        internal CameraNode PtzCamera;
         internal bool IsLoaded;
-        internal CameraNode PreviousCamera;
+        internal CameraNode PresetsCamera;
         private PtzViewControl.ModelAndViewNode modelAndViewNode = new PtzViewControl.ModelAndViewNode();
         public ViewControl()
         {
