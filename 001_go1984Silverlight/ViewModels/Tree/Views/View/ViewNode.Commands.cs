@@ -30,7 +30,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
     /// </summary>
     public NodeDelegateCommand ReplayFasterCommand {
       get {
-        return addControlCommandField ?? (addControlCommandField = new NodeDelegateCommand (this, true, ReplayFaster, CanReplayFaster, Properties.Resources.ReplayFasterCommandTextSource, null));
+        return replayFasterCommandField ?? (replayFasterCommandField = new NodeDelegateCommand (this, true, ReplayFaster, CanReplayFaster, Properties.Resources.ReplayFasterCommandTextSource, null));
       }
     }
 

@@ -191,7 +191,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return closeWindowRemanent ?? (closeWindowRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u000C', 1385596574, 7), true, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, true));
+                return zoomVisualizerVisibleRemanent ?? (zoomVisualizerVisibleRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u000C', 1385596574, 7), true, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, true));
             }
         }
 
@@ -211,7 +211,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return copyRemanent ?? (copyRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, go1984Silverlight.ViewModels.Tree.PlayManager.DecodeString(2, 464566973, 3L), false, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, false));
+                return replayPinnedRemanent ?? (replayPinnedRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, go1984Silverlight.ViewModels.Tree.PlayManager.DecodeString(2, 464566973, 3L), false, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, false));
             }
         }
 

@@ -38,14 +38,14 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         public class ReplayTimeBigChangeEventArgs : EventArgs
         {
-            private SceneImageInfo.TimestampHolder sceneInfo;
+            private SceneImageInfo.TimestampHolder oldTime;
 
             public DateTime OldReplayTime
             {
-                get { return this.sceneInfo.Stamp; }
+                get { return this.oldTime.Stamp; }
                 set
                 {
-                    this.sceneInfo.Stamp = value;
+                    this.oldTime.Stamp = value;
                 }
             }
 

@@ -27,13 +27,13 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         }
         public DateTime EndTime
         {
-            get { return replayTimestamp; }
+            get { return endTime; }
             set
             {
                 if (value == EndTime)
                     return;
 
-                replayTimestamp = value;
+                endTime = value;
                 NotifyPropertyChanged(() => EndTime);
             }
         }
@@ -97,13 +97,13 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         public string ReplayTimeText
         {
-            get { return liveReplayText; }
+            get { return replayTimeText; }
             set
             {
                 if (value == ReplayTimeText)
                     return;
 
-                liveReplayText = value;
+                replayTimeText = value;
                 NotifyPropertyChanged(() => ReplayTimeText);
             }
         }

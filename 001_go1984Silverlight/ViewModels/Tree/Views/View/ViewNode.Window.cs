@@ -175,12 +175,12 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         public bool ReplayPaused
         {
-            get { return(replayModeFromAutomatic); }
+            get { return(replayPaused); }
             set
 				{
                 if(value!=ReplayPaused)
                     { 
-                    replayModeFromAutomatic=value;
+                    replayPaused=value;
 
                     NotifyPropertyChanged("ReplayPaused");
                     }
@@ -189,7 +189,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         public RemanentProperty<double> ReplaySpeedRatioRemanentProperty
         {
-            get { return(replayTimeRemanent??(replayTimeRemanent=new RemanentProperty<double>(this,"ReplaySpeedRatio",4d,true,0,false,null,OnReplaySpeedRatioChanged,false))); }
+            get { return(replaySpeedRatioRemanent??(replaySpeedRatioRemanent=new RemanentProperty<double>(this,"ReplaySpeedRatio",4d,true,0,false,null,OnReplaySpeedRatioChanged,false))); }
         }
 
         private void OnReplaySpeedRatioChanged(double oldValue,double newValue)

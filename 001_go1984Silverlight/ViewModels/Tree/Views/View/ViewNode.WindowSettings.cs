@@ -167,8 +167,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                if (replayZoomRemanent == null)
-                    replayZoomRemanent =
+                if (topProperty == null)
+                    topProperty =
                         new RemanentProperty<double>
                         (
                             this,
@@ -181,7 +181,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                             null,
                             true
                         );
-                return replayZoomRemanent;
+                return topProperty;
             }
         }
         public double Top
@@ -233,8 +233,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                if (allowReplayModeRemanent == null)
-                    allowReplayModeRemanent =
+                if (topMostProperty == null)
+                    topMostProperty =
                         new RemanentProperty<bool>
                         (
                             this,
@@ -247,7 +247,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                             null,
                             true
                         );
-                return allowReplayModeRemanent;
+                return topMostProperty;
             }
         }
         public bool TopMost
@@ -266,8 +266,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                if (autoReplayModeRemanent == null)
-                    autoReplayModeRemanent =
+                if (hasBorderProperty == null)
+                    hasBorderProperty =
                         new RemanentProperty<bool>
                         (
                             this,
@@ -280,7 +280,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                             null,
                             true
                         );
-                return autoReplayModeRemanent;
+                return hasBorderProperty;
             }
         }
         public bool HasBorder
