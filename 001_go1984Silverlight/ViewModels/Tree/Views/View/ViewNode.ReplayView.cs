@@ -182,12 +182,12 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             private set { viewState.replayModeFromAutomatic = value; }
         }
 
-        private DispatcherTimer GetReplayTimer2()
+        private DispatcherTimer GetViewUpdateTimer()
         {
             return viewState.replayTimer;
         }
 
-        private void SetReplayTimer(DispatcherTimer timer)
+        private void SetViewUpdateTimer(DispatcherTimer timer)
         {
             viewState.replayTimer = timer;
         }

@@ -78,9 +78,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             AdornableContainer.AddCommandToPopupMenu(AddControlCommand, AdornableContainer.ControlContextMenuItems);
             var x = new DispatcherTimer();
             x.Interval = Tree.PlayManager.ToTimeSpan(300d, 'ŷ', 'œ');
-            SetReplayTimer(x);
-            GetReplayTimer2().Tick += UpdateReplayView;
-            GetReplayTimer2().Start();
+            SetViewUpdateTimer(x);
+            GetViewUpdateTimer().Tick += UpdateReplayView;
+            GetViewUpdateTimer().Start();
             var y = new DispatcherTimer();
             y.Interval = Tree.PlayManager.ToTimeSpan(50d, 'ɸ', 'ɜ');
             SetPlaybackTimer(y);
@@ -89,7 +89,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             RequestNodesAsync();
             var z = new DispatcherTimer();
             z.Interval = TimeSpan.FromSeconds(10);
-            SetReplayTimer2(z);
+            SetReplayTimer(z);
             GetReplayTimer().Tick += OnReplayTimerTick;
             ZoomAnimator = new ZoomAnimator();
             LiveReplayText = CameraSelectorUserControl.DecodeString(8, 11L, 2147295728);
@@ -121,7 +121,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         private DispatcherTimer GetReplayTimer() => viewState.HideTimer;
 
-        private void SetReplayTimer2(DispatcherTimer x) => viewState.HideTimer = x;
+        private void SetReplayTimer(DispatcherTimer x) => viewState.HideTimer = x;
 
         public IEnumerable<CameraViewControl> CamerasViewControls
         {
