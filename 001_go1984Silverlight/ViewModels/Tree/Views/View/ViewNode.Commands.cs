@@ -144,7 +144,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       return e.IsSubclassOf (typeof (PropertyControl));
     }
 
-    static IEnumerable <object> GetMemberInfos (Type e) {
+    static IEnumerable <object> GetAttributes (Type e) {
       return e.GetCustomAttributes (false);
     }
 

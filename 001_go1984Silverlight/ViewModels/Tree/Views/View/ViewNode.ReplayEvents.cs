@@ -63,7 +63,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         #region RefreshStartTimeAndEndTime
 
-        private async Task RequestNodesAsync()
+        private async Task RefreshStartTimeAndEndTimeAsync()
         {
             DateTime
                 value118,
@@ -142,7 +142,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         private async void ReplayManagerStartOrEndChanged(object sender, ReplayManager.StartOrEndChangedEventArgs e)
         {
-            await this.RequestNodesAsync();
+            await this.RefreshStartTimeAndEndTimeAsync();
         }
 
         private static bool IsViewControl

@@ -91,12 +91,12 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         #region Windows
 
         public NodeDelegateCommand CloseWindowCommand
-        { get { return(closeWindowCommandField??(closeWindowCommandField=new NodeDelegateCommand(this,true,ActivateWindow,CanCloseWindow,"CloseWindowCommand"))); } }
+        { get { return(closeWindowCommandField??(closeWindowCommandField=new NodeDelegateCommand(this,true,CloseWindow,CanCloseWindow,"CloseWindowCommand"))); } }
         
         private bool CanCloseWindow(object e)
         { return(Window!=null); }
 
-        private void ActivateWindow(object e)
+        private void CloseWindow(object e)
         { Window.Close(); }
 
         public Window Window { get { return(window); } private set { window=value; } }

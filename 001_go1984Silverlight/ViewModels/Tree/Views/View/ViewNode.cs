@@ -55,7 +55,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             var entries = Assembly.GetExecutingAssembly().GetTypes()
                 .Where(IsPropertyControlType)
-                .SelectMany(GetMemberInfos, CreateTypeObjectPair)
+                .SelectMany(GetAttributes, CreateTypeObjectPair)
                 .Where(IsPresetMatch)
                 .Select(CreatePairWithPresetTag)
                 .Select(ToTypeNameKeyValue);
@@ -86,7 +86,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             SetPlaybackTimer(y);
             GetPlaybackTimer().Tick += OnTimerTickAsync;
             GetReplayManager().StartOrEndChanged += ReplayManagerStartOrEndChanged;
-            RequestNodesAsync();
+            RefreshStartTimeAndEndTimeAsync();
             var z = new DispatcherTimer();
             z.Interval = TimeSpan.FromSeconds(10);
             SetReplayTimer(z);
