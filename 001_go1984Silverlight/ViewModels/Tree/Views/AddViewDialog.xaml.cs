@@ -668,14 +668,14 @@ namespace go1984Silverlight.ViewModels.Tree.Views
 			
 			foreach (var list in GetGridRows())
 			{
-				var h = list.Select<GridRect, int>(RightEdge).Max();
-				var w = list.Select<GridRect, int>(BottomEdge).Max();
+				var columns = list.Select<GridRect, int>(RightEdge).Max();
+				var rows = list.Select<GridRect, int>(BottomEdge).Max();
 
 				// build a new grid control
 				var grid = new Grid { Width = 80, Height = 60 };
-				for (var i = 0; i < h; i++)
+				for (var i = 0; i < columns; i++)
 					grid.ColumnDefinitions.Add(new ColumnDefinition());
-				for (var i = 0; i < w; i++)
+				for (var i = 0; i < rows; i++)
 					grid.RowDefinitions.Add(new RowDefinition());
 
 				foreach (var v in list)

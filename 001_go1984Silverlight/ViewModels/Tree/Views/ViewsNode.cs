@@ -32,32 +32,32 @@ namespace go1984Silverlight.ViewModels.Tree.Views
              dialog.DialogControl.PtzTextBox.Text = String.IsNullOrEmpty(ViewName) ? "New View".MakeUnique(names) : ViewName;
              if (IsTopLevel || await dialog.ShowAsync() == DialogButtonResult.Ok)
              {
-                 var cameraAccessor = dialog.DialogControl;
-                 var view = cameraAccessor.ViewGrid;
-                 var resolution = cameraAccessor.Resolutions[cameraAccessor.SelectedResolution];
+                 var addViewDialog = dialog.DialogControl;
+                 var layout = addViewDialog.ViewGrid;
+                 var resolution = addViewDialog.Resolutions[addViewDialog.SelectedResolution];
                  var viewNode = new ViewNode
                                 {
                                     MasterParent = this,
-                                    Text = cameraAccessor.PtzTextBox.Text,
+                                    Text = addViewDialog.PtzTextBox.Text,
                                     Width = resolution.Width,
                                     Height = resolution.Height,
-                                    Title = cameraAccessor.CameraTextBox.Text,
-                                    Left = int.Parse(cameraAccessor.ColumnCountTextBox.Text),
-                                    Top = int.Parse(cameraAccessor.DescriptionTextBox.Text)
+                                    Title = addViewDialog.CameraTextBox.Text,
+                                    Left = int.Parse(addViewDialog.ColumnCountTextBox.Text),
+                                    Top = int.Parse(addViewDialog.DescriptionTextBox.Text)
                                 };
-                 if (cameraAccessor.SecondCheckBox.IsChecked.HasValue)
-                     viewNode.TopMost = cameraAccessor.SecondCheckBox.IsChecked.Value;
-                 if (cameraAccessor.AllowOverlapCheckBox.IsChecked.HasValue)
-                     viewNode.HasBorder = cameraAccessor.AllowOverlapCheckBox.IsChecked.Value;
-                 if (cameraAccessor.AllCheckBox.IsChecked.HasValue)
-                     viewNode.ShowOnStartup = cameraAccessor.AllCheckBox.IsChecked.Value;
-                 if (cameraAccessor.LockAspectCheckBox.IsChecked.HasValue)
-                     viewNode.AllowZoom = cameraAccessor.LockAspectCheckBox.IsChecked.Value;
-                 var maxX = view.Value.Select(gr => gr.x + gr.w).Max();
-                 var maxY = view.Value.Select(gr => gr.y + gr.h).Max();
+                 if (addViewDialog.SecondCheckBox.IsChecked.HasValue)
+                     viewNode.TopMost = addViewDialog.SecondCheckBox.IsChecked.Value;
+                 if (addViewDialog.AllowOverlapCheckBox.IsChecked.HasValue)
+                     viewNode.HasBorder = addViewDialog.AllowOverlapCheckBox.IsChecked.Value;
+                 if (addViewDialog.AllCheckBox.IsChecked.HasValue)
+                     viewNode.ShowOnStartup = addViewDialog.AllCheckBox.IsChecked.Value;
+                 if (addViewDialog.LockAspectCheckBox.IsChecked.HasValue)
+                     viewNode.AllowZoom = addViewDialog.LockAspectCheckBox.IsChecked.Value;
+                 var maxX = layout.Value.Select(gr => gr.x + gr.w).Max();
+                 var maxY = layout.Value.Select(gr => gr.y + gr.h).Max();
                  var cameras = Model.Root.Cameras.ToArray();
                  var cameraIndex = 0;
-                 foreach (var viewport in view.Value)
+                 foreach (var viewport in layout.Value)
                  {
                      var cameraControl = new CameraViewControl {ViewNode = viewNode};
                      if (cameraIndex >= cameras.Count())
@@ -65,8 +65,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views
                      if (cameraIndex < cameras.Count())
                          cameraControl.CameraID = cameras[cameraIndex].Id;
                      cameraControl.Stretch = System.Windows.Media.Stretch.UniformToFill;
-                     if (cameraAccessor.RecordCheckBox.IsChecked.HasValue)
-                         cameraControl.DimmMode = cameraAccessor.RecordCheckBox.IsChecked.Value;
+                     if (addViewDialog.RecordCheckBox.IsChecked.HasValue)
+                         cameraControl.DimmMode = addViewDialog.RecordCheckBox.IsChecked.Value;
                      var viewportControl = new AdornableControl((Double) viewport.x/maxX*resolution.Width, (Double) viewport.y/maxY*resolution.Height);
                      viewportControl.Width = (Double) viewport.w/maxX*resolution.Width;
                      viewportControl.Height = (Double) viewport.h/maxY*resolution.Height;

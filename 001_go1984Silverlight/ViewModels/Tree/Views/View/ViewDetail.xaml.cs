@@ -101,15 +101,15 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             adorner.MinWidth = 10;
 
             ( adorner as AdornableControl ).Content = viewControl;
-            var adornableContainer = ( adorner as AdornableControl );
+            var adornableControl = ( adorner as AdornableControl );
 
-            Node.AdornableContainer.AddAdornerControl( adornableContainer );
+            Node.AdornableContainer.AddAdornerControl( adornableControl );
 
             // Select Adorner
 
             Node.AdornableContainer.UnselectAllCommand.Execute(null);
 
-            adornableContainer.IsAdorned = true;
+            adornableControl.IsAdorned = true;
 
             e.Handled = true;
 

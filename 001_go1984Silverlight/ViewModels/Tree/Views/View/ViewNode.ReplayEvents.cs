@@ -66,22 +66,22 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         private async Task RefreshStartTimeAndEndTimeAsync()
         {
             DateTime
-                value118,
-                value119;
+                start,
+                end;
             this.ReplayGeometry
                 = this.GetReplayManager()
-                    .GetReplayGeometry(out value118, out value119,
+                    .GetReplayGeometry(out start, out end,
                         this.Cameras);
-            this.StartTime = value118;
-            this.EndTime = value119;
+            this.StartTime = start;
+            this.EndTime = end;
             if (ReplayManager.IsAfter(this.ReplayTime,
-                value119, 866, 848)
+                end, 866, 848)
                 )
-                await this.SeekToAsync(value119);
+                await this.SeekToAsync(end);
             if (PresetViewControl.IsEarlier(this.ReplayTime,
-                value118, '*', 8)
+                start, '*', 8)
                 )
-                await this.SeekToAsync(value118);
+                await this.SeekToAsync(start);
         }
 
         #endregion RefreshStartTimeAndEndTime

@@ -42,18 +42,18 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
                     int replayMinutes = Convert.ToInt32(elapsed.TotalMinutes - replayHours * 60);
 
-                    string temp;
+                    string elapsedText;
 
                     if (replayHours > 0)
                     {
-                        temp = String.Concat(new object[] { replayHours, CamerasNodeControl.DecryptString(3709240, null, 1), replayMinutes, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u0089', 1385596508, 5) });
+                        elapsedText = String.Concat(new object[] { replayHours, CamerasNodeControl.DecryptString(3709240, null, 1), replayMinutes, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u0089', 1385596508, 5) });
                     }
                     else
                     {
-                        temp = String.Concat(replayMinutes, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, 'N', 1385596510, 7));
+                        elapsedText = String.Concat(replayMinutes, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, 'N', 1385596510, 7));
                     }
 
-                    this.ReplayTimeText = String.Concat(this.ReplayTime.ToString(NodeDelegateCommand.DecodeString(7, null, null, 1542340050)), LocalizedStrings.ResolveString(2, 1437370184, null), temp);
+                    this.ReplayTimeText = String.Concat(this.ReplayTime.ToString(NodeDelegateCommand.DecodeString(7, null, null, 1542340050)), LocalizedStrings.ResolveString(2, 1437370184, null), elapsedText);
 
                     if (this.ReplayMode == true)
                     {

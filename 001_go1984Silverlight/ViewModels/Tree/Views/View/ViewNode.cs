@@ -101,7 +101,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             private set => viewState.ZoomAnimation = value;
         }
 
-        private void OnReplayTimerTick(object e, EventArgs h)
+        private void OnReplayTimerTick(object sender, EventArgs e)
         {
             GetReplayTimer().Stop();
             if (!AllowReplayMode) return;
