@@ -13,7 +13,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
     using System.Threading.Tasks;
     using System.Linq;
 
-    [PresetTag(I = "Button")]
+    [PresetTag(Name = "Button")]
     public sealed partial class ButtonViewControl : ViewControl
     {
         private RemanentProperty<string> textRemanentProperty;

@@ -25,7 +25,7 @@ using weldavia.SL.Core;
 
 namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 {
-    [PresetTag(I = "Camera")]
+    [PresetTag(Name = "Camera")]
     public sealed partial class CameraViewControl : ViewControl
     {
         private string _fPS;

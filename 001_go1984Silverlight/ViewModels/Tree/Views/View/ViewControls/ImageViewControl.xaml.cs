@@ -15,7 +15,7 @@ using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month;
 
 namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 {
-    [PresetTag(I = "Image")]
+    [PresetTag(Name = "Image")]
     public sealed class ImageViewControl : ViewControl
     {
         public ImageViewControl()

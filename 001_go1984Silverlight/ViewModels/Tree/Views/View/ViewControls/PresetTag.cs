@@ -8,11 +8,11 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public class PresetTag : Attribute
     {
-        public string I { get; set; }
+        public string Name { get; set; }
 
         public string GetName()
         {
-            return I;
+            return Name;
         }
     }
 }

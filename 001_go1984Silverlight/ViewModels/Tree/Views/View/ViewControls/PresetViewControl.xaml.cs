@@ -19,7 +19,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls {
 	using System.Windows.Data;
 	using System.Threading.Tasks;
 
-	[PresetTag(I = "Ptz Presets")]
+	[PresetTag(Name = "Ptz Presets")]
 	public sealed partial class PresetViewControl : ViewControl {
 		private RemanentProperty<String> _cameraIDRemanentProperty;
 		public PresetViewControl() {

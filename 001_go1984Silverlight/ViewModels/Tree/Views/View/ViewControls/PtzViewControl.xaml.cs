@@ -11,7 +11,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
     using go1984Silverlight.ViewModels.Tree.Servers.Server;
     using go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera;
 
-    [PresetTag(I = "Ptz Control")]
+    [PresetTag(Name = "Ptz Control")]
     public partial class PtzViewControl : ViewControl
     {
         #region Constructors and Destructors

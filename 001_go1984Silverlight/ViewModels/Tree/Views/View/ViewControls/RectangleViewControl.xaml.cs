@@ -5,7 +5,7 @@ using System.Windows;
 
 namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 {
-    [PresetTag(I = "Rectangle")]
+    [PresetTag(Name = "Rectangle")]
     public class RectangleViewControl : ViewControl
     {
         private bool _contentLoaded;

@@ -11,7 +11,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
     using weldavia.SL.Controls;
     using weldavia.SL.Core;
 
-    [PresetTag(I = "TextBlock")]
+    [PresetTag(Name = "TextBlock")]
     public class TextBlockViewControl : ViewControl
     {
         public TextBlockViewControl()
