@@ -198,15 +198,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             AdornableControl e
             )
         {
-            Couple<
-                    AdornableControl,
-                    CameraViewControl
-                >
-                value204
-                    = new Couple<AdornableControl, CameraViewControl>(e, e.Content as
-                        CameraViewControl
-                    );
-            return value204;
+            return new Couple<AdornableControl, CameraViewControl>(e, e.Content as
+                CameraViewControl
+            );
         }
 
         private static bool HasCamera2
@@ -222,9 +216,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             Couple<AdornableControl, CameraViewControl> e
             )
         {
-            CameraViewControl
-                value206 = e.Right;
-            return value206;
+            return e.Right;
         }
     }
 }
