@@ -678,21 +678,21 @@ namespace go1984Silverlight.ViewModels.Tree.Views
 				for (var i = 0; i < rows; i++)
 					grid.RowDefinitions.Add(new RowDefinition());
 
-				foreach (var v in list)
+				foreach (var rect in list)
 				{
-					var v1 = new Grid();
-					v1.SetValue(Grid.ColumnSpanProperty, v.w);
-					v1.SetValue(Grid.RowSpanProperty, v.h);
-					v1.SetValue(Grid.ColumnProperty, v.x);
-					v1.SetValue(Grid.RowProperty, v.y);
+					var cell = new Grid();
+					cell.SetValue(Grid.ColumnSpanProperty, rect.w);
+					cell.SetValue(Grid.RowSpanProperty, rect.h);
+					cell.SetValue(Grid.ColumnProperty, rect.x);
+					cell.SetValue(Grid.RowProperty, rect.y);
 
 					var rec = new Rectangle();
 					rec.Stroke = new SolidColorBrush(MonthNode.ChooseColor('ȴ', 619));
 					rec.StrokeThickness = 0.5;
 
-					v1.Children.Add(rec);
+					cell.Children.Add(rec);
 
-					grid.Children.Add(v1);
+					grid.Children.Add(cell);
 				}
 
 				ViewGrids.Add(grid, list);

@@ -148,8 +148,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       return e.GetCustomAttributes (false);
     }
 
-    static Slot <Type, object> CreateTypeObjectPair (Type e, object h) {
-      return new Slot <Type, object> (e, h);
+    static Slot <Type, object> CreateTypeObjectPair (Type type, object attribute) {
+      return new Slot <Type, object> (type, attribute);
     }
 
     static bool IsPresetMatch (Slot <Type, object> e) {
@@ -196,8 +196,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       return e.Value;
     }
 
-    static Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateCameraEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> e, ReplayEntry h) {
-      return new Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (e, h);
+    static Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateCameraEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> camera, ReplayEntry entry) {
+      return new Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (camera, entry);
     }
 
     static ReplayEntry GetEntry (Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> e) {
@@ -212,8 +212,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       return e.Value;
     }
 
-    static Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateTrackedEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> e, ReplayEntry h) {
-      return new Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (e, h);
+    static Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateTrackedEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> camera, ReplayEntry entry) {
+      return new Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (camera, entry);
     }
 
     static DateTime GetTimeStamp (Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> e) {

@@ -110,26 +110,26 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                                     stream.Read(bytes, 0, (int)stream.Length);
                                 }
 
-                                var remoteClassName = string.Empty;
+                                var imageName = string.Empty;
                                 this.AllowUserInteraction(true);
                                 try
                                 {
-                                    remoteClassName = MonthNodeControl.NormalizeName(info.Name, 827, 801);
-                                    this.SetImage(remoteClassName, new MemoryStream(bytes));
+                                    imageName = MonthNodeControl.NormalizeName(info.Name, 827, 801);
+                                    this.SetImage(imageName, new MemoryStream(bytes));
                                 }
                                 finally
                                 {
                                     this.AllowUserInteraction(false);
                                 }
 
-                                App.Model.Root.UploadImageAsync("Images/" + remoteClassName, bytes).ContinueWith(task =>
+                                App.Model.Root.UploadImageAsync("Images/" + imageName, bytes).ContinueWith(task =>
                                     {
-                                        if (!task.IsFaulted && !ReplayEntry.ParseFlag(remoteClassName, 236, '\u009F'))
+                                        if (!task.IsFaulted && !ReplayEntry.ParseFlag(imageName, 236, '\u009F'))
                                         {
                                             this.Dispatcher.BeginInvoke(() =>
                                                 {
-                                                    App.Model.Root.RemoteImageNames.Add(remoteClassName);
-                                                    this.ImageName(remoteClassName);
+                                                    App.Model.Root.RemoteImageNames.Add(imageName);
+                                                    this.ImageName(imageName);
                                                 });
                                         }
                                     });

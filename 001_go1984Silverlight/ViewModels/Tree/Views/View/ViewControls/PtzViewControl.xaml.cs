@@ -68,7 +68,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
             {
                 if (this.PtzCameraIDProperty == null)
                 {
-                    var camera = new RemanentProperty<string>(this, "CameraID", String.Empty, true, 0, false, null, this.CameraRemanentPropertyChanged, true)
+                    var cameraIDProperty = new RemanentProperty<string>(this, "CameraID", String.Empty, true, 0, false, null, this.CameraRemanentPropertyChanged, true)
                                      {
                                          GetCustomInplacePropertyEditor = () =>
                                          {
@@ -84,7 +84,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                                          PropertyDialog = this.ShowCameraDialog
                                      };
 
-                    this.PtzCameraIDProperty = camera;
+                    this.PtzCameraIDProperty = cameraIDProperty;
                 }
 
                 return this.PtzCameraIDProperty;
