@@ -96,7 +96,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             return 10.0 > SceneNodeControl.GetAbsoluteValue(e.ReplayDistanceInSeconds, 843, 847);
         }
 
-        private static double GetPropertyLeft(CameraViewControl e)
+        private static double GetAdornableLeft(CameraViewControl e)
         {
             return e.AdornableControl.Left;
         }
@@ -107,7 +107,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                    e.AdornableControl.Width;
         }
 
-        private static double GetPropertyTop(CameraViewControl e)
+        private static double GetAdornableTop(CameraViewControl e)
         {
             return e.AdornableControl.Top;
         }
@@ -123,7 +123,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             return e.AdornableControl.Left;
         }
 
-        private static double GetAdornableWidthSpan(CameraViewControl e)
+        private static double GetControlRight(CameraViewControl e)
         {
             return SceneNodeControl.GetAdornablePosition(e.AdornableControl, '̣', '̰') +
                    e.AdornableControl.Width;
@@ -134,7 +134,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             return e.AdornableControl.Top;
         }
 
-        private static double GetAdornableHeightSpan(CameraViewControl e)
+        private static double GetControlBottom(CameraViewControl e)
         {
             return SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ț', 'Ȏ') +
                    e.AdornableControl.Height;

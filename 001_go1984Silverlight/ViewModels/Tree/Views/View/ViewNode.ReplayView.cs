@@ -136,9 +136,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                     var replayControls = CamerasViewControls.Where(c => IsReplayNearby(c));
                     if (replayControls.Any())
                     {
-                        var left = replayControls.Min(c => GetPropertyLeft(c));
+                        var left = replayControls.Min(c => GetAdornableLeft(c));
                         var right = replayControls.Max(c => GetAdornableRight(c));
-                        var top = replayControls.Min(c => GetPropertyTop(c));
+                        var top = replayControls.Min(c => GetAdornableTop(c));
                         var bottom = replayControls.Max(c => GetAdornableBottom(c));
                         var rect = new Rect(left, top, right - left, bottom - top);
 
@@ -158,9 +158,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                 else if (activeControls.Any())
                 {
                     var left = activeControls.Min(c => GetControlLeft(c));
-                    var right = activeControls.Max(c => GetAdornableWidthSpan(c));
+                    var right = activeControls.Max(c => GetControlRight(c));
                     var top = activeControls.Min(c => GetControlTop(c));
-                    var bottom = activeControls.Max(c => GetAdornableHeightSpan(c));
+                    var bottom = activeControls.Max(c => GetControlBottom(c));
                     var rect = new Rect(left, top, right - left, bottom - top);
 
                     if (rect != GetZoomRect())
