@@ -14,7 +14,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls {
         
         internal System.Windows.Controls.TreeView ServerTree;
         
-        internal System.Windows.Controls.ListBox CameraList;
+        internal System.Windows.Controls.ListBox CommandPathList;
         
         private bool _contentLoaded;
         
@@ -35,7 +35,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls {
                         "eCommandSelectorControl.xaml", System.UriKind.Relative));
             this.RootGrid = ((System.Windows.Controls.Grid)(this.FindName("LayoutRoot")));
             this.ServerTree = ((System.Windows.Controls.TreeView)(this.FindName("CameraTreeViewControl")));
-            this.CameraList = ((System.Windows.Controls.ListBox)(this.FindName("CameraSelectedListBox")));
+            this.CommandPathList = ((System.Windows.Controls.ListBox)(this.FindName("CameraSelectedListBox")));
         }
 
         [System.Security.SecuritySafeCritical]
