@@ -51,7 +51,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.AutoPlayProperty ?? (viewState.AutoPlayProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, CameraSelectorUserControl.DecodeString(3, 10L, 2147296961), true, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, true));
+                return viewState.AutoPlayProperty ?? (viewState.AutoPlayProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, CameraSelectorUserControl.DecodeString(3, 10L, 2147296961), true, true, 0, false, null, null, true));
             }
         }
 
@@ -71,7 +71,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return backgroundOpacityRemanent ?? (backgroundOpacityRemanent = new weldavia.SL.Controls.RemanentProperty<Double>(this, ServerNodeControl.DecodeString(1, 15, 1, 1706827789), 1d, true, 0, false, (Func<double, double, double>)null, (Action<double, double>)null, true));
+                return backgroundOpacityRemanent ?? (backgroundOpacityRemanent = new weldavia.SL.Controls.RemanentProperty<Double>(this, ServerNodeControl.DecodeString(1, 15, 1, 1706827789), 1d, true, 0, false, null, null, true));
             }
         }
 
@@ -91,7 +91,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return backgroundStretchRemanent ?? (backgroundStretchRemanent = new weldavia.SL.Controls.RemanentProperty<Stretch>(this, CameraSelectorUserControl.DecodeString(5, 12L, 2147296811), Stretch.None, true, 0, false, (Func<Stretch, Stretch, Stretch>)null, (Action<Stretch, Stretch>)null, true));
+                return backgroundStretchRemanent ?? (backgroundStretchRemanent = new weldavia.SL.Controls.RemanentProperty<Stretch>(this, CameraSelectorUserControl.DecodeString(5, 12L, 2147296811), Stretch.None, true, 0, false, null, null, true));
             }
         }
 
@@ -111,7 +111,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return allowZoomRemanent ?? (allowZoomRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, NodeDelegateCommand.DecodeString(6, null, null, 1542339152), true, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, true));
+                return allowZoomRemanent ?? (allowZoomRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, NodeDelegateCommand.DecodeString(6, null, null, 1542339152), true, true, 0, false, null, null, true));
             }
         }
 
@@ -131,7 +131,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.LoopProperty ?? (viewState.LoopProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ServerNode.DecodeString(0, 622503746, 5), true, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, true));
+                return viewState.LoopProperty ?? (viewState.LoopProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ServerNode.DecodeString(0, 622503746, 5), true, true, 0, false, null, null, true));
             }
         }
 
@@ -151,7 +151,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.ReverseProperty ?? (viewState.ReverseProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '%', 1385596553, 5), true, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, true));
+                return viewState.ReverseProperty ?? (viewState.ReverseProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '%', 1385596553, 5), true, true, 0, false, null, null, true));
             }
         }
 
@@ -171,7 +171,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return clientPtzPinnedRemanent ?? (clientPtzPinnedRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, ServerNode.DecodeString(0, 622503859, 3), false, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, false));
+                return clientPtzPinnedRemanent ?? (clientPtzPinnedRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, ServerNode.DecodeString(0, 622503859, 3), false, true, 0, false, null, null, false));
             }
         }
 
@@ -191,7 +191,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return zoomVisualizerVisibleRemanent ?? (zoomVisualizerVisibleRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u000C', 1385596574, 7), true, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, true));
+                return zoomVisualizerVisibleRemanent ?? (zoomVisualizerVisibleRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u000C', 1385596574, 7), true, true, 0, false, null, null, true));
             }
         }
 
@@ -211,7 +211,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return replayPinnedRemanent ?? (replayPinnedRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, go1984Silverlight.ViewModels.Tree.PlayManager.DecodeString(2, 464566973, 3L), false, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, false));
+                return replayPinnedRemanent ?? (replayPinnedRemanent = new weldavia.SL.Controls.RemanentProperty<bool>(this, go1984Silverlight.ViewModels.Tree.PlayManager.DecodeString(2, 464566973, 3L), false, true, 0, false, null, null, false));
             }
         }
 
@@ -231,7 +231,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.MuteProperty ?? (viewState.MuteProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ServerNodeControl.DecodeString(8, 6, 17, 1706827816), true, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, true));
+                return viewState.MuteProperty ?? (viewState.MuteProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ServerNodeControl.DecodeString(8, 6, 17, 1706827816), true, true, 0, false, null, null, true));
             }
         }
 
@@ -251,7 +251,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.ShowControlsProperty ?? (viewState.ShowControlsProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, CameraSelectorUserControl.DecodeString(0, 6L, 2147296826), true, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, true));
+                return viewState.ShowControlsProperty ?? (viewState.ShowControlsProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, CameraSelectorUserControl.DecodeString(0, 6L, 2147296826), true, true, 0, false, null, null, true));
             }
         }
 
@@ -271,7 +271,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.FullScreenProperty ?? (viewState.FullScreenProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, NodeDelegateCommand.DecodeString(8, null, null, 1542339138), true, true, 0, false, (Func<bool, bool, bool>)null, (Action<bool, bool>)null, true));
+                return viewState.FullScreenProperty ?? (viewState.FullScreenProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, NodeDelegateCommand.DecodeString(8, null, null, 1542339138), true, true, 0, false, null, null, true));
             }
         }
 
