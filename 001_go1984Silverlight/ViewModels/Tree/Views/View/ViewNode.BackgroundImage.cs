@@ -39,15 +39,15 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
           BackgroundImage = App.Model.Root.RemoteImages[BackgroundImageName];
         else
         {
-          Stream streamTask = null;
+          Stream stream = null;
           try
           {
             ///Start the download
 
-            streamTask = await App.Model.Root.DownloadImageAsync(ServiceResourcesFolder + "/DayViewImages/" + BackgroundImageName);
+            stream = await App.Model.Root.DownloadImageAsync(ServiceResourcesFolder + "/DayViewImages/" + BackgroundImageName);
 
             ///resume execution, because DownloadImageAsync has finished
-            CacheBackgroundImage (BackgroundImageName, streamTask);
+            CacheBackgroundImage (BackgroundImageName, stream);
           }
           catch (Exception) { }
         }
