@@ -616,8 +616,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views
 				new GridRect{x = 5, y=  5, w= 1, h= 1 },
 			});
 			SetGridRows(grids);
-			var newGrids = GetGridRows();
-			SetGridRows(newGrids.OrderBy<List<GridRect>, int>(CountRows).ToList());
+			SetGridRows(GetGridRows().OrderBy<List<GridRect>, int>(CountRows).ToList());
 			GetGridRows().Add(BuildGridRects(4, 5, 7, 7));
 			GetGridRows().Add(BuildGridRects(6, 6, 6, 6));
 			GetGridRows().Add(BuildGridRects(6, 6, 6, 7));
@@ -664,37 +663,36 @@ namespace go1984Silverlight.ViewModels.Tree.Views
 			GetGridRows().Add(BuildGridRects(16, 16, 16, 16));
 			GetGridRows().Add(BuildGridRects(4, 4, 28, 28));
 			GetGridRows().Add(BuildGridRects(6, 9, 25, 25));
-			var newGrids2 = GetGridRows();
-			SetGridRows(newGrids2.OrderBy<List<GridRect>, int>(CountItems).ToList());
+			SetGridRows(GetGridRows().OrderBy<List<GridRect>, int>(CountItems).ToList());
 			ViewGrids = new Dictionary<Grid, List<GridRect>>();
 			
 			foreach (var list in GetGridRows())
 			{
-				var h = list.Select<GridRect, int>(RightEdge).Max();
-				var w = list.Select<GridRect, int>(BottomEdge).Max();
+				var columns = list.Select<GridRect, int>(RightEdge).Max();
+				var rows = list.Select<GridRect, int>(BottomEdge).Max();
 
 				// build a new grid control
 				var grid = new Grid { Width = 80, Height = 60 };
-				for (var i = 0; i < h; i++)
+				for (var i = 0; i < columns; i++)
 					grid.ColumnDefinitions.Add(new ColumnDefinition());
-				for (var i = 0; i < w; i++)
+				for (var i = 0; i < rows; i++)
 					grid.RowDefinitions.Add(new RowDefinition());
 
-				foreach (var v in list)
+				foreach (var rect in list)
 				{
-					var v1 = new Grid();
-					v1.SetValue(Grid.ColumnSpanProperty, v.w);
-					v1.SetValue(Grid.RowSpanProperty, v.h);
-					v1.SetValue(Grid.ColumnProperty, v.x);
-					v1.SetValue(Grid.RowProperty, v.y);
+					var cell = new Grid();
+					cell.SetValue(Grid.ColumnSpanProperty, rect.w);
+					cell.SetValue(Grid.RowSpanProperty, rect.h);
+					cell.SetValue(Grid.ColumnProperty, rect.x);
+					cell.SetValue(Grid.RowProperty, rect.y);
 
 					var rec = new Rectangle();
 					rec.Stroke = new SolidColorBrush(MonthNode.ChooseColor('ȴ', 619));
 					rec.StrokeThickness = 0.5;
 
-					v1.Children.Add(rec);
+					cell.Children.Add(rec);
 
-					grid.Children.Add(v1);
+					grid.Children.Add(cell);
 				}
 
 				ViewGrids.Add(grid, list);

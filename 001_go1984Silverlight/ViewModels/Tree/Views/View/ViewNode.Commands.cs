@@ -30,7 +30,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
     /// </summary>
     public NodeDelegateCommand ReplayFasterCommand {
       get {
-        return addControlCommandField ?? (addControlCommandField = new NodeDelegateCommand (this, true, ReplayFaster, CanReplayFaster, Properties.Resources.ReplayFasterCommandTextSource, null));
+        return replayFasterCommandField ?? (replayFasterCommandField = new NodeDelegateCommand (this, true, ReplayFaster, CanReplayFaster, Properties.Resources.ReplayFasterCommandTextSource, null));
       }
     }
 
@@ -89,17 +89,16 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       }
       ZoomAnimator.Reset();
       var cc = CreateSelectedViewControl();
-      ((ViewControl)cc).AddedManual();
+      cc.AddedManual();
       var ra = new AdornableControl (cp.AnchorPoint.X, cp.AnchorPoint.Y);
       ra.Width = 160;
       ra.Height = 80;
       ra.MinHeight = 10;
       ra.MinWidth = 10;
-      ra.Content = cc as ViewControl;
-      var vra = ra as AdornableControl;
-      AdornableContainer.AddAdornerControl (vra);
+      ra.Content = cc;
+      AdornableContainer.AddAdornerControl (ra);
       AdornableContainer.UnselectAllCommand.Execute (null);
-      (vra).IsAdorned = true;
+      ra.IsAdorned = true;
     }
 
     #endregion
@@ -145,12 +144,12 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       return e.IsSubclassOf (typeof (PropertyControl));
     }
 
-    static IEnumerable <object> GetMemberInfos (Type e) {
+    static IEnumerable <object> GetAttributes (Type e) {
       return e.GetCustomAttributes (false);
     }
 
-    static Slot <Type, object> CreateTypeObjectPair (Type e, object h) {
-      return new Slot <Type, object> (e, h);
+    static Slot <Type, object> CreateTypeObjectPair (Type type, object attribute) {
+      return new Slot <Type, object> (type, attribute);
     }
 
     static bool IsPresetMatch (Slot <Type, object> e) {
@@ -197,8 +196,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       return e.Value;
     }
 
-    static Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateCameraEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> e, ReplayEntry h) {
-      return new Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (e, h);
+    static Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateCameraEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> camera, ReplayEntry entry) {
+      return new Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (camera, entry);
     }
 
     static ReplayEntry GetEntry (Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> e) {
@@ -213,8 +212,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
       return e.Value;
     }
 
-    static Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateTrackedEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> e, ReplayEntry h) {
-      return new Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (e, h);
+    static Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> CreateTrackedEntryPair (KeyValuePair <CameraNode, List <ReplayEntry>> camera, ReplayEntry entry) {
+      return new Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> (camera, entry);
     }
 
     static DateTime GetTimeStamp (Pair <KeyValuePair <CameraNode, List <ReplayEntry>>, ReplayEntry> e) {

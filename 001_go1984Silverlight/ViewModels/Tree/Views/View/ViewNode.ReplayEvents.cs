@@ -38,20 +38,14 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         public class ReplayTimeBigChangeEventArgs : EventArgs
         {
-            private SceneImageInfo.TimestampHolder sceneInfo;
+            private SceneImageInfo.TimestampHolder oldTime;
 
             public DateTime OldReplayTime
             {
-                get { return this.sceneInfo.Stamp; }
+                get { return this.oldTime.Stamp; }
                 set
                 {
-                    ViewNode
-                        .ReplayTimeBigChangeEventArgs
-                        e = this;
-                    DateTime
-                        value1 = value;
-                    e.sceneInfo.Stamp
-                        = value1;
+                    this.oldTime.Stamp = value;
                 }
             }
 
@@ -69,25 +63,25 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         #region RefreshStartTimeAndEndTime
 
-        private async Task RequestNodesAsync()
+        private async Task RefreshStartTimeAndEndTimeAsync()
         {
             DateTime
-                value118,
-                value119;
+                start,
+                end;
             this.ReplayGeometry
                 = this.GetReplayManager()
-                    .GetReplayGeometry(out value118, out value119,
+                    .GetReplayGeometry(out start, out end,
                         this.Cameras);
-            this.StartTime = value118;
-            this.EndTime = value119;
+            this.StartTime = start;
+            this.EndTime = end;
             if (ReplayManager.IsAfter(this.ReplayTime,
-                value119, 866, 848)
+                end, 866, 848)
                 )
-                await this.SeekToAsync(value119);
+                await this.SeekToAsync(end);
             if (PresetViewControl.IsEarlier(this.ReplayTime,
-                value118, '*', 8)
+                start, '*', 8)
                 )
-                await this.SeekToAsync(value118);
+                await this.SeekToAsync(start);
         }
 
         #endregion RefreshStartTimeAndEndTime
@@ -102,30 +96,26 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             return 10.0 > SceneNodeControl.GetAbsoluteValue(e.ReplayDistanceInSeconds, 843, 847);
         }
 
-        private static double GetPropertyLeft(CameraViewControl e)
+        private static double GetAdornableLeft(CameraViewControl e)
         {
             return e.AdornableControl.Left;
         }
 
         private static double GetAdornableRight(CameraViewControl e)
         {
-            double value
-                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, '\u009C', '\u008F') +
-                   ((FrameworkElement)e.AdornableControl).Width);
-            return value;
+            return SceneNodeControl.GetAdornablePosition(e.AdornableControl, '\u009C', '\u008F') +
+                   e.AdornableControl.Width;
         }
 
-        private static double GetPropertyTop(CameraViewControl e)
+        private static double GetAdornableTop(CameraViewControl e)
         {
             return e.AdornableControl.Top;
         }
 
         private static double GetAdornableBottom(CameraViewControl e)
         {
-            double value
-                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ɍ', 'ɘ') +
-                   ((FrameworkElement)e.AdornableControl).Height);
-            return value;
+            return SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ɍ', 'ɘ') +
+                   e.AdornableControl.Height;
         }
 
         private static double GetControlLeft(CameraViewControl e)
@@ -133,12 +123,10 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             return e.AdornableControl.Left;
         }
 
-        private static double GetAdornableWidthSpan(CameraViewControl e)
+        private static double GetControlRight(CameraViewControl e)
         {
-            double value
-                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, '̣', '̰') +
-                   ((FrameworkElement)e.AdornableControl).Width);
-            return value;
+            return SceneNodeControl.GetAdornablePosition(e.AdornableControl, '̣', '̰') +
+                   e.AdornableControl.Width;
         }
 
         private static double GetControlTop(CameraViewControl e)
@@ -146,17 +134,15 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             return e.AdornableControl.Top;
         }
 
-        private static double GetAdornableHeightSpan(CameraViewControl e)
+        private static double GetControlBottom(CameraViewControl e)
         {
-            double value
-                = (SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ț', 'Ȏ') +
-                   ((FrameworkElement)e.AdornableControl).Height);
-            return value;
+            return SceneNodeControl.GetAdornablePosition(e.AdornableControl, 'Ț', 'Ȏ') +
+                   e.AdornableControl.Height;
         }
 
         private async void ReplayManagerStartOrEndChanged(object sender, ReplayManager.StartOrEndChangedEventArgs e)
         {
-            await this.RequestNodesAsync();
+            await this.RefreshStartTimeAndEndTimeAsync();
         }
 
         private static bool IsViewControl
@@ -212,15 +198,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             AdornableControl e
             )
         {
-            Couple<
-                    AdornableControl,
-                    CameraViewControl
-                >
-                value204
-                    = new Couple<AdornableControl, CameraViewControl>(e, e.Content as
-                        CameraViewControl
-                    );
-            return value204;
+            return new Couple<AdornableControl, CameraViewControl>(e, e.Content as
+                CameraViewControl
+            );
         }
 
         private static bool HasCamera2
@@ -236,9 +216,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             Couple<AdornableControl, CameraViewControl> e
             )
         {
-            CameraViewControl
-                value206 = e.Right;
-            return value206;
+            return e.Right;
         }
     }
 }

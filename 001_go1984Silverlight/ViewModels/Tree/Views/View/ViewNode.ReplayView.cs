@@ -27,13 +27,13 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         }
         public DateTime EndTime
         {
-            get { return replayTimestamp; }
+            get { return endTime; }
             set
             {
                 if (value == EndTime)
                     return;
 
-                replayTimestamp = value;
+                endTime = value;
                 NotifyPropertyChanged(() => EndTime);
             }
         }
@@ -97,13 +97,13 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         public string ReplayTimeText
         {
-            get { return liveReplayText; }
+            get { return replayTimeText; }
             set
             {
                 if (value == ReplayTimeText)
                     return;
 
-                liveReplayText = value;
+                replayTimeText = value;
                 NotifyPropertyChanged(() => ReplayTimeText);
             }
         }
@@ -136,9 +136,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                     var replayControls = CamerasViewControls.Where(c => IsReplayNearby(c));
                     if (replayControls.Any())
                     {
-                        var left = replayControls.Min(c => GetPropertyLeft(c));
+                        var left = replayControls.Min(c => GetAdornableLeft(c));
                         var right = replayControls.Max(c => GetAdornableRight(c));
-                        var top = replayControls.Min(c => GetPropertyTop(c));
+                        var top = replayControls.Min(c => GetAdornableTop(c));
                         var bottom = replayControls.Max(c => GetAdornableBottom(c));
                         var rect = new Rect(left, top, right - left, bottom - top);
 
@@ -158,9 +158,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                 else if (activeControls.Any())
                 {
                     var left = activeControls.Min(c => GetControlLeft(c));
-                    var right = activeControls.Max(c => GetAdornableWidthSpan(c));
+                    var right = activeControls.Max(c => GetControlRight(c));
                     var top = activeControls.Min(c => GetControlTop(c));
-                    var bottom = activeControls.Max(c => GetAdornableHeightSpan(c));
+                    var bottom = activeControls.Max(c => GetControlBottom(c));
                     var rect = new Rect(left, top, right - left, bottom - top);
 
                     if (rect != GetZoomRect())
@@ -182,12 +182,12 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             private set { viewState.replayModeFromAutomatic = value; }
         }
 
-        private DispatcherTimer GetReplayTimer2()
+        private DispatcherTimer GetViewUpdateTimer()
         {
             return viewState.replayTimer;
         }
 
-        private void SetReplayTimer(DispatcherTimer timer)
+        private void SetViewUpdateTimer(DispatcherTimer timer)
         {
             viewState.replayTimer = timer;
         }

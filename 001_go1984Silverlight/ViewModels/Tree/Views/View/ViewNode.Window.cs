@@ -58,7 +58,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
             Go1984TreeDetail.SetWindowContent(window,GetViewWindow());
             
-            Window=window as Window;
+            Window=window;
 
             if(HasBorder)
                 Window.WindowStyle=WindowStyle.SingleBorderWindow;
@@ -91,12 +91,12 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         #region Windows
 
         public NodeDelegateCommand CloseWindowCommand
-        { get { return(closeWindowCommandField??(closeWindowCommandField=new NodeDelegateCommand(this,true,ActivateWindow,CanCloseWindow,"CloseWindowCommand"))); } }
+        { get { return(closeWindowCommandField??(closeWindowCommandField=new NodeDelegateCommand(this,true,CloseWindow,CanCloseWindow,"CloseWindowCommand"))); } }
         
         private bool CanCloseWindow(object e)
         { return(Window!=null); }
 
-        private void ActivateWindow(object e)
+        private void CloseWindow(object e)
         { Window.Close(); }
 
         public Window Window { get { return(window); } private set { window=value; } }
@@ -175,12 +175,12 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         public bool ReplayPaused
         {
-            get { return(replayModeFromAutomatic); }
+            get { return(replayPaused); }
             set
 				{
                 if(value!=ReplayPaused)
                     { 
-                    replayModeFromAutomatic=value;
+                    replayPaused=value;
 
                     NotifyPropertyChanged("ReplayPaused");
                     }
@@ -189,7 +189,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         public RemanentProperty<double> ReplaySpeedRatioRemanentProperty
         {
-            get { return(replayTimeRemanent??(replayTimeRemanent=new RemanentProperty<double>(this,"ReplaySpeedRatio",4d,true,0,false,null,OnReplaySpeedRatioChanged,false))); }
+            get { return(replaySpeedRatioRemanent??(replaySpeedRatioRemanent=new RemanentProperty<double>(this,"ReplaySpeedRatio",4d,true,0,false,null,OnReplaySpeedRatioChanged,false))); }
         }
 
         private void OnReplaySpeedRatioChanged(double oldValue,double newValue)

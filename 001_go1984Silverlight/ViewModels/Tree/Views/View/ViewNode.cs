@@ -21,31 +21,31 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         NodeParentNodeChildBase<ViewsNode, ViewNode, NodeBase.NodeBase>
     {
         private Geometry replayGeometry;
-        private DateTime replayTimestamp;
-        private string liveReplayText;
+        private DateTime endTime;
+        private string replayTimeText;
         private ObservableCollection<MenuItem> windowMenuItems;
         private ZoomAnimator zoomAnimator;
         private AdornableContainer windowAdornableContainer;
         private static Dictionary<string, Type> viewControlTypes;
         private RemanentProperty<double> heightProperty;
         private RemanentProperty<double> leftProperty;
-        private RemanentProperty<double> replayZoomRemanent;
-        private RemanentProperty<bool> allowReplayModeRemanent;
-        private RemanentProperty<bool> autoReplayModeRemanent;
+        private RemanentProperty<double> topProperty;
+        private RemanentProperty<bool> topMostProperty;
+        private RemanentProperty<bool> hasBorderProperty;
         private RemanentProperty<string> backgroundImageNameProperty;
         private RemanentProperty<double> backgroundOpacityRemanent;
         private RemanentProperty<Stretch> backgroundStretchRemanent;
         private RemanentProperty<bool> allowZoomRemanent;
         private RemanentProperty<bool> clientPtzPinnedRemanent;
-        private RemanentProperty<bool> closeWindowRemanent;
-        private RemanentProperty<bool> copyRemanent;
+        private RemanentProperty<bool> zoomVisualizerVisibleRemanent;
+        private RemanentProperty<bool> replayPinnedRemanent;
         private NodeDelegateCommand showWindowCommand;
         private NodeDelegateCommand closeWindowCommandField;
         private ReplayModeChangedHandler replayModeChangedHandlerField;
-        private bool replayModeFromAutomatic;
-        private RemanentProperty<double> replayTimeRemanent;
+        private bool replayPaused;
+        private RemanentProperty<double> replaySpeedRatioRemanent;
         private NodeDelegateCommand copyCommandField;
-        private NodeDelegateCommand addControlCommandField;
+        private NodeDelegateCommand replayFasterCommandField;
         private ReplayTimeBigChangeHandler replayTimeBigChangeHandler;
         private DateTime lastReplayChange;
         private ViewWindow viewWindow;
@@ -55,7 +55,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             var entries = Assembly.GetExecutingAssembly().GetTypes()
                 .Where(IsPropertyControlType)
-                .SelectMany(GetMemberInfos, CreateTypeObjectPair)
+                .SelectMany(GetAttributes, CreateTypeObjectPair)
                 .Where(IsPresetMatch)
                 .Select(CreatePairWithPresetTag)
                 .Select(ToTypeNameKeyValue);
@@ -76,20 +76,20 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             Go1984TreeItem.SetEditMode(AdornableContainer, true, 'ƪ', 509);
             EventNode.SetSnapToRaster(AdornableContainer, true, 'ė', 355);
             AdornableContainer.AddCommandToPopupMenu(AddControlCommand, AdornableContainer.ControlContextMenuItems);
-            var x = new DispatcherTimer();
-            x.Interval = Tree.PlayManager.ToTimeSpan(300d, 'ŷ', 'œ');
-            SetReplayTimer(x);
-            GetReplayTimer2().Tick += UpdateReplayView;
-            GetReplayTimer2().Start();
-            var y = new DispatcherTimer();
-            y.Interval = Tree.PlayManager.ToTimeSpan(50d, 'ɸ', 'ɜ');
-            SetPlaybackTimer(y);
+            var viewUpdateTimer = new DispatcherTimer();
+            viewUpdateTimer.Interval = Tree.PlayManager.ToTimeSpan(300d, 'ŷ', 'œ');
+            SetViewUpdateTimer(viewUpdateTimer);
+            GetViewUpdateTimer().Tick += UpdateReplayView;
+            GetViewUpdateTimer().Start();
+            var playbackTimer = new DispatcherTimer();
+            playbackTimer.Interval = Tree.PlayManager.ToTimeSpan(50d, 'ɸ', 'ɜ');
+            SetPlaybackTimer(playbackTimer);
             GetPlaybackTimer().Tick += OnTimerTickAsync;
             GetReplayManager().StartOrEndChanged += ReplayManagerStartOrEndChanged;
-            RequestNodesAsync();
-            var z = new DispatcherTimer();
-            z.Interval = TimeSpan.FromSeconds(10);
-            SetReplayTimer2(z);
+            RefreshStartTimeAndEndTimeAsync();
+            var replayTimer = new DispatcherTimer();
+            replayTimer.Interval = TimeSpan.FromSeconds(10);
+            SetReplayTimer(replayTimer);
             GetReplayTimer().Tick += OnReplayTimerTick;
             ZoomAnimator = new ZoomAnimator();
             LiveReplayText = CameraSelectorUserControl.DecodeString(8, 11L, 2147295728);
@@ -101,7 +101,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             private set => viewState.ZoomAnimation = value;
         }
 
-        private void OnReplayTimerTick(object e, EventArgs h)
+        private void OnReplayTimerTick(object sender, EventArgs e)
         {
             GetReplayTimer().Stop();
             if (!AllowReplayMode) return;
@@ -121,7 +121,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         private DispatcherTimer GetReplayTimer() => viewState.HideTimer;
 
-        private void SetReplayTimer2(DispatcherTimer x) => viewState.HideTimer = x;
+        private void SetReplayTimer(DispatcherTimer x) => viewState.HideTimer = x;
 
         public IEnumerable<CameraViewControl> CamerasViewControls
         {

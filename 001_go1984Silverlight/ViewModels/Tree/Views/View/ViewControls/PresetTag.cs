@@ -8,21 +8,11 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public class PresetTag : Attribute
     {
-        public string I { get; set; }
+        public string Name { get; set; }
 
         public string GetName()
         {
-            return I;
-        }
-    }
-}
-
-namespace go1984Silverlight
-{
-    internal static class Ⴅ
-    {
-        internal sealed class PresetTag : ViewModels.Tree.Views.View.ViewControls.PresetTag
-        {
+            return Name;
         }
     }
 }

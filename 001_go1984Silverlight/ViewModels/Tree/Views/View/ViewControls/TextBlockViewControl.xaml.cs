@@ -11,7 +11,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
     using weldavia.SL.Controls;
     using weldavia.SL.Core;
 
-    [PresetTag(I = "TextBlock")]
+    [PresetTag(Name = "TextBlock")]
     public class TextBlockViewControl : ViewControl
     {
         public TextBlockViewControl()
@@ -102,9 +102,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
 
         public void InitializeComponent()
         {
-            if (this.IsActive)
+            if (this.TextBlockContentLoaded)
                 return;
-            this.IsActive = true;
+            this.TextBlockContentLoaded = true;
             System.Windows.Application.LoadComponent(this, new System.Uri("/go1984Silverlight;component/ViewModels/Tree/Views/View/ViewControls/TextBlockViewControl.xaml", System.UriKind.Relative));
         }
 

@@ -15,14 +15,14 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
     public class ViewControl : PropertyControl
     {
         internal RemanentProperty<TextAlignment> AlignmentProperty;
-        internal bool IsActive;
-        internal RemanentProperty<string> TitleProperty;
-        internal NodeDelegateCommand SelectCommand;
-        internal RemanentProperty<string> DescriptionProperty;
-        internal CameraNode Camera2;
+        internal bool TextBlockContentLoaded;
+        internal RemanentProperty<string> ButtonCommandPathProperty;
+        internal NodeDelegateCommand ButtonCommand;
+        internal RemanentProperty<string> PtzCameraIDProperty;
+        internal CameraNode PtzCamera;
         internal bool IsLoaded;
-        internal CameraNode PreviousCamera;
-        private PtzViewControl.RefreshCameraSelection cameraSelection = new PtzViewControl.RefreshCameraSelection();
+        internal CameraNode PresetsCamera;
+        private PtzViewControl.ModelAndViewNode modelAndViewNode = new PtzViewControl.ModelAndViewNode();
         public ViewControl()
         {
             if (!DelegateCommandSelectorControl.CheckEnvironment(245, 161))
@@ -34,27 +34,23 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
         {
             get
             {
-                return cameraSelection.CurrentModel;
+                return modelAndViewNode.CurrentModel;
             }
             set
             {
-                ViewControl h = this;
-                weldavia.Core.NotifiableObject e = value;
-                h.cameraSelection.CurrentModel = (Object)e as Model;
+                modelAndViewNode.CurrentModel = value;
             }
         }
         public ViewNode ViewNode
         {
             get
             {
-                return cameraSelection.CurrentViewNode;
+                return modelAndViewNode.CurrentViewNode;
 
             }
             set
             {
-                ViewControl h = this;
-                Object e = value;
-                h.cameraSelection.CurrentViewNode = e as ViewNode;
+                modelAndViewNode.CurrentViewNode = value;
             }
         }
         public virtual void AddedManual()
