@@ -73,7 +73,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
                                          GetCustomInplacePropertyEditor = () =>
                                          {
                                              var textBlock = new TextBlock();
-                                             var binding = new Binding(global::Helpers.LocalizedStrings.ResolveString(6, 1437370152, null))
+                                             var binding = new Binding(global::Pairs.LocalizedStrings.ResolveString(6, 1437370152, null))
                                                                {
                                                                    Source = this,
                                                                    Mode = BindingMode.OneWay
