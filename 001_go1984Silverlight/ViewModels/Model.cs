@@ -170,7 +170,7 @@ namespace go1984Silverlight.ViewModels
             }
 
             WebRequest.RegisterPrefix(ReplayManager.StartOrEndChangedEventArgs.HttpPrefix, WebRequestCreator.ClientHttp);
-            WebRequest.RegisterPrefix(ServersNode.MpegPeeGee2, WebRequestCreator.ClientHttp);
+            WebRequest.RegisterPrefix(ServersNode.HttpsPrefix, WebRequestCreator.ClientHttp);
 
             Children.CollectionChanged += new NotifyCollectionChangedEventHandler(Children_CollectionChanged);
         }

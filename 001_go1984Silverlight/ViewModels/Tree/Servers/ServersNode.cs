@@ -23,7 +23,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers
         /// <summary>
         /// The secure address prefix that goes through the client HTTP stack too.
         /// </summary>
-        public static string MpegPeeGee2
+        public static string HttpsPrefix
         {
             get { return "https://"; }
         }
