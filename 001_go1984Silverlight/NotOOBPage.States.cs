@@ -2,7 +2,7 @@ namespace go1984Silverlight
 {
     public sealed partial class NotOOBPage
     {
-        internal sealed class StateFlags
+        internal sealed class ComponentState
         {
             internal bool isReady;
         }

@@ -78,7 +78,7 @@ namespace go1984Silverlight.Dialogs
         internal Image IconImage;
         internal TextBlock MessageText;
 
-        private NotOOBPage.StateFlags loadState = new NotOOBPage.StateFlags();
+        private NotOOBPage.ComponentState loadState = new NotOOBPage.ComponentState();
 
         public MessageDialog()
         {

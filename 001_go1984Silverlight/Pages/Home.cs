@@ -5,7 +5,7 @@ namespace go1984Silverlight.Pages {
     using System.Windows.Navigation;
 
     public sealed class Home : System.Windows.Controls.Page {
-        private go1984Silverlight.NotOOBPage.StateFlags componentState = new go1984Silverlight.NotOOBPage.StateFlags();
+        private go1984Silverlight.NotOOBPage.ComponentState componentState = new go1984Silverlight.NotOOBPage.ComponentState();
 
         public Home() {
             this.InitializeComponent();

@@ -11,7 +11,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 {
     public sealed partial class ServerPropertiesDialog : FocusUserControl
     {
-        private NotOOBPage.StateFlags componentState = new NotOOBPage.StateFlags();
+        private NotOOBPage.ComponentState componentState = new NotOOBPage.ComponentState();
 
         public ServerPropertiesDialog()
         {
