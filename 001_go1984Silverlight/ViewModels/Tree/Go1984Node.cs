@@ -67,7 +67,7 @@ namespace go1984Silverlight.ViewModels.Tree
         private ICollectionView infosViewCache;
         private ViewsNode viewsNode;
         private bool isActive;
-        private EventNode.ServersViewState commands = new EventNode.ServersViewState();
+        private EventNode.Go1984NodeState commands = new EventNode.Go1984NodeState();
 
 		/// <summary>
 		/// Constructor.

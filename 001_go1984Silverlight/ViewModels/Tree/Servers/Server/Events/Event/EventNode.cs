@@ -102,7 +102,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event
       }
     }
 
-    internal sealed class ServersViewState
+    internal sealed class Go1984NodeState
     {
       internal NodeBase.NodeBase Node;
       internal ObservableCollection<CameraNode> Cameras;
