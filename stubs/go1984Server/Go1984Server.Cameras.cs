@@ -87,7 +87,7 @@ namespace go1984Server
         {
             switch (Get(pairs, "s"))
             {
-                case "info": // ServerNode.RefreshCamerasAsync: "/scene.aspx?s=info&t=" + ticks
+                case "info": // ServerNode.ConnectAsync: "/scene.aspx?s=info&t=" + ticks
                     return Answer.Text("info", ServerInfo());
                 case "cameras": // ServerNode.LoadCamerasAsync
                     return Answer.Text("cameras", CameraListXml().ToString(SaveOptions.DisableFormatting), "text/xml; charset=utf-8");

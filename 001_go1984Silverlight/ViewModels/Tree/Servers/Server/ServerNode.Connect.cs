@@ -52,7 +52,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
         #endregion
 
-        private async void RefreshCamerasAsync()
+        private async void ConnectAsync()
         {
             if (string.IsNullOrEmpty(Host))
             {

@@ -143,7 +143,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         {
             return new Holder<CameraNode, TimeSpan>(camera, Home.CurrentTimestamp(325, 298) - camera.JpegDateTime);
         }
-        private static bool IsRecent(Holder<CameraNode, TimeSpan> t)
+        private static bool IsStale(Holder<CameraNode, TimeSpan> t)
         {
             return t.Target > TextBlockViewControl.SecondsToTimeSpan(10d, 564, 559);
         }
@@ -203,7 +203,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
             return (key1 ^ key2) == 48 ? time.AddMinutes(minutes) : default(DateTime);
         }
         [SecuritySafeCritical]
-        internal static Stream GetResponseStream2<T>(T response, char key1, char key2) where T : WebResponse
+        internal static Stream GetResponseStream<T>(T response, char key1, char key2) where T : WebResponse
         {
             return (key2 ^ key1) == 80 ? response.GetResponseStream() : null;
         }

@@ -22,7 +22,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         public ConnectionType ConnectionType { get; set; }
 
         /// <summary>
-        /// Connects to the server (login, server info, licence: RefreshCamerasAsync). Once connected,
+        /// Connects to the server (login, server info, licence: ConnectAsync). Once connected,
         /// the camera list is loaded (SendRequestAsync) and the timers run: the refresh timer reloads
         /// the camera list, the multiplex timer starts the live stream loop (RequestAsync).
         /// </summary>
@@ -35,7 +35,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
                 return;
 
             GetPollTimer().Stop();
-            RefreshCamerasAsync();
+            ConnectAsync();
         }
 
         /// <summary>
@@ -66,7 +66,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         /// </summary>
         private void MultiplexTimerTick(object sender, EventArgs e)
         {
-            GetEvents();
+            StartLiveStream();
         }
 
         /// <summary>
@@ -81,7 +81,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         /// <summary>
         /// The request URL of the server for the given parameters.
         /// </summary>
-        internal string ParameterSetterGetter(string parameters, object key1, object key2)
+        internal string BuildUrlForParameters(string parameters, object key1, object key2)
         {
             return BuildUrl(parameters);
         }

@@ -34,7 +34,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
             var camera = GetCamerasNode().Children.
                 Select(CreateCameraEntry).
-                       Where(IsRecent).
+                       Where(IsStale).
                        Where(IsActive).
                        Where(HasNoError).
                        OrderByDescending(GetElapsed).

@@ -7,7 +7,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 {
     public sealed partial class ServerNode : NodeParentNodeChildBase<ServersNode, ServerNode, NodeBase.NodeBase>
     {
-        private async void GetEvents()
+        private async void StartLiveStream()
         {
             await RequestAsync();
         }

@@ -36,7 +36,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
                 Log(LogLevel.Detail, "C.AddNodeAsync.014:" + stampString, null);
 
                 using (var stream = await RequestStreamAsync(
-                    Server.ParameterSetterGetter(
+                    Server.BuildUrlForParameters(
                         "'"
                             + Text
                             + "'"
