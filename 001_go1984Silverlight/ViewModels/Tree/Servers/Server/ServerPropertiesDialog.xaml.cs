@@ -20,8 +20,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         internal TextBox portTextBox;
         internal TextBox userNameTextBox;
         internal PasswordBox passwordBox;
-        internal Slider timeoutSlider;
-        internal CheckBox enabledCheckBox;
+        internal Slider qualitySlider;
+        internal CheckBox useSslCheckBox;
 
         public void InitializeComponent()
         {
@@ -38,8 +38,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
             portTextBox = (TextBox)this.FindName(ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '4', 1385595060, 0));
             userNameTextBox = (TextBox)this.FindName(CameraSelectorUserControl.DecodeString(5, 2L, 2147295913));
             passwordBox = (PasswordBox)this.FindName(ServersNode.DecodeString(2002153186, typeof(CameraNode.CameraPollStateMachine), 4));
-            timeoutSlider = (Slider)this.FindName(global::Pairs.LocalizedStrings.ResolveString(2, 1437369994, null));
-            enabledCheckBox = (CheckBox)this.FindName(NodeDelegateCommand.DecodeString(4, null, null, 1542339983));
+            qualitySlider = (Slider)this.FindName(global::Pairs.LocalizedStrings.ResolveString(2, 1437369994, null));
+            useSslCheckBox = (CheckBox)this.FindName(NodeDelegateCommand.DecodeString(4, null, null, 1542339983));
         }
         #endregion
     }
