@@ -12,7 +12,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events
 	{
 		#region Class Variables
 
-		private Boolean _isOpened = false;
+		private Boolean _contentLoaded = false;
 
 		#endregion
 
@@ -25,8 +25,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events
 
 		public void InitializeComponent()
 		{
-			if (this._isOpened) { return; }
-			this._isOpened = true;
+			if (this._contentLoaded) { return; }
+			this._contentLoaded = true;
 			Application.LoadComponent(this, new Uri("/go1984Silverlight;component/ViewModels/Tree/Servers/Server/Events/EventsDetail.xaml", UriKind.Relative));
 		}
 		#endregion

@@ -4,7 +4,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event
 {
  public class EventNodeControl : NodeControl<EventNode>
  {
-  internal bool isActive;
+  internal bool contentLoaded;
 
   public EventNodeControl()
   {

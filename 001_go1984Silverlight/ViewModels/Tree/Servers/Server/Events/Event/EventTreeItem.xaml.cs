@@ -16,8 +16,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event
     
         public void InitializeComponent()
         {
-            if (this.isActive) return;
-            this.isActive = true;
+            if (this.contentLoaded) return;
+            this.contentLoaded = true;
             Application.LoadComponent(this, new Uri("/go1984Silverlight;component/ViewModels/Tree/Servers/Server/Events/Event/EventTreeItem.xaml", UriKind.Relative));
         }
     }
