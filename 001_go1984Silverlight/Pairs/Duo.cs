@@ -8,35 +8,35 @@ namespace Pairs
     {
         readonly TFirst first;
         readonly TSecond second;
-        public Duo(TFirst e, TSecond h)
+        public Duo(TFirst first, TSecond second)
         {
-            first = e;
-            second = h;
+            this.first = first;
+            this.second = second;
         }
         public TFirst First => first;
         public TSecond Second => second;
         public override string ToString()
         {
-            var e = new StringBuilder();
-            e.Append("KeyValuePair(");
-            e.Append(first);
-            e.Append(", ");
-            e.Append(second);
-            e.Append(")");
-            return e.ToString();
+            var builder = new StringBuilder();
+            builder.Append("KeyValuePair(");
+            builder.Append(first);
+            builder.Append(", ");
+            builder.Append(second);
+            builder.Append(")");
+            return builder.ToString();
         }
-        public override bool Equals(object e)
+        public override bool Equals(object obj)
         {
-            if (!(e is Duo<TFirst, TSecond>))
+            if (!(obj is Duo<TFirst, TSecond>))
                 return false;
-            return EqualityComparer<TFirst>.Default.Equals(first, (e as Duo<TFirst, TSecond>).first) && EqualityComparer<TSecond>.Default.Equals(second, (e as Duo<TFirst, TSecond>).second);
+            return EqualityComparer<TFirst>.Default.Equals(first, (obj as Duo<TFirst, TSecond>).first) && EqualityComparer<TSecond>.Default.Equals(second, (obj as Duo<TFirst, TSecond>).second);
         }
         public override int GetHashCode()
         {
-            var e = 167721592;
-            e = -1521134295 * e + EqualityComparer<TFirst>.Default.GetHashCode(first);
-            e = -1521134295 * e + EqualityComparer<TSecond>.Default.GetHashCode(second);
-            return e;
+            var hash = 167721592;
+            hash = -1521134295 * hash + EqualityComparer<TFirst>.Default.GetHashCode(first);
+            hash = -1521134295 * hash + EqualityComparer<TSecond>.Default.GetHashCode(second);
+            return hash;
         }
     }
 }

@@ -5,9 +5,9 @@ namespace Pairs {
     sealed class Holder<TOrigin, TTarget> {
         readonly TOrigin origin;
         readonly TTarget target;
-        public Holder(TOrigin e, TTarget h) {
-            origin = e;
-            target = h;
+        public Holder(TOrigin origin, TTarget target) {
+            this.origin = origin;
+            this.target = target;
         }
         public TOrigin Origin => origin;
         public TTarget Target => target;
@@ -15,9 +15,9 @@ namespace Pairs {
     sealed class Slot<TStart, TEnd> {
         readonly TStart start;
         readonly TEnd end;
-        public Slot(TStart e, TEnd h) {
-            start = e;
-            end = h;
+        public Slot(TStart start, TEnd end) {
+            this.start = start;
+            this.end = end;
         }
         public TStart Start => start;
         public TEnd End => end;

@@ -5,31 +5,31 @@ namespace Pairs {
     sealed class Pair<TFirst, TSecond> {
         readonly TFirst first;
         readonly TSecond second;
-        public Pair(TFirst e, TSecond h) {
-            first = e;
-            second = h;
+        public Pair(TFirst first, TSecond second) {
+            this.first = first;
+            this.second = second;
         }
         public TFirst First => first;
         public TSecond Second => second;
         public override string ToString() {
-            var e = new StringBuilder();
-            e.Append("KeyValuePair(");
-            e.Append(first);
-            e.Append(", ");
-            e.Append(second);
-            e.Append(")");
-            return e.ToString();
+            var builder = new StringBuilder();
+            builder.Append("KeyValuePair(");
+            builder.Append(first);
+            builder.Append(", ");
+            builder.Append(second);
+            builder.Append(")");
+            return builder.ToString();
         }
-        public override bool Equals(object e) {
-            if (!(e is Pair<TFirst, TSecond> h))
+        public override bool Equals(object obj) {
+            if (!(obj is Pair<TFirst, TSecond> other))
                 return false;
-            return EqualityComparer<TFirst>.Default.Equals(first, h.first) && EqualityComparer<TSecond>.Default.Equals(second, h.second);
+            return EqualityComparer<TFirst>.Default.Equals(first, other.first) && EqualityComparer<TSecond>.Default.Equals(second, other.second);
         }
         public override int GetHashCode() {
-            var e = -759848092;
-            e = -1521134295 * e + EqualityComparer<TFirst>.Default.GetHashCode(first);
-            e = -1521134295 * e + EqualityComparer<TSecond>.Default.GetHashCode(second);
-            return e;
+            var hash = -759848092;
+            hash = -1521134295 * hash + EqualityComparer<TFirst>.Default.GetHashCode(first);
+            hash = -1521134295 * hash + EqualityComparer<TSecond>.Default.GetHashCode(second);
+            return hash;
         }
     }
 }
