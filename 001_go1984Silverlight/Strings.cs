@@ -14,12 +14,12 @@ namespace go1984Silverlight
         internal const string ExistsWithThisName = " exists already.";
     }
 
-    internal static class BackgroundStrings
+    internal static class NodeTexts
     {
         internal const string EVENTS = "Events";
     }
 
-    internal static class Settings
+    internal static class NodeImages
     {
         internal static ImageSource iEvents
         {
@@ -27,12 +27,12 @@ namespace go1984Silverlight
         }
     }
 
-    internal static class LanguageCheck
+    internal static class DownloadMessages
     {
-        internal static readonly Dictionary<string, string> V_ShorterResource = new Dictionary<string, string>
+        internal static readonly Dictionary<string, string> Texts = new Dictionary<string, string>
         {
             { "OnGoingDownload", "A download is still running. Please wait until it has finished." },
-            { "AntonymsOfParticipants", "Download" },
+            { "DownloadCaption", "Download" },
         };
     }
 
@@ -58,16 +58,13 @@ namespace go1984Silverlight
     }
 }
 
-namespace go1984SQL.Resources
+namespace go1984Silverlight.Properties
 {
     internal static class UiStrings
     {
         internal const string ServerPropertiesTitle = "Server Properties";
     }
-}
 
-namespace go1984Silverlight.Properties
-{
     /// <summary>
     /// Texts and image names of the camera and view commands.
     /// </summary>

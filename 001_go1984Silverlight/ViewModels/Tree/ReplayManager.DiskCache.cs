@@ -47,7 +47,7 @@ namespace go1984Silverlight.ViewModels.Tree
 
                 if (!completed)
                 {
-                    await App.Model.ShowMessageBoxAsync(LanguageCheck.V_ShorterResource["OnGoingDownload"], LanguageCheck.V_ShorterResource["AntonymsOfParticipants"], null);
+                    await App.Model.ShowMessageBoxAsync(DownloadMessages.Texts["OnGoingDownload"], DownloadMessages.Texts["DownloadCaption"], null);
                 }
             }
         }

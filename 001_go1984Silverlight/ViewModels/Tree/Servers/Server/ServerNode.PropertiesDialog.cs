@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using go1984SQL.Resources;
+using go1984Silverlight.Properties;
 using go1984Silverlight.ViewModels.NodeBase;
 using weldavia.SL.Controls;
 

@@ -14,8 +14,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events
         public EventsNode()
             : base(false, false, false, true, false, false)
         {
-            this.Text = BackgroundStrings.EVENTS;
-            this.ImageSource = Settings.iEvents;
+            this.Text = NodeTexts.EVENTS;
+            this.ImageSource = NodeImages.iEvents;
         }
     
         /// <summary>
