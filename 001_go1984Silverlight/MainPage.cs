@@ -87,7 +87,7 @@ namespace go1984Silverlight {
         void ContentFrame_Navigated(object e, System.Windows.Navigation.NavigationEventArgs h) {
             string id = h.Uri.ToString().Replace(go1984Silverlight.ViewModels.Tree.Views.View.ViewControls.CameraSelectorUserControl.DecodeString(5, 8L, 2147295939), go1984Silverlight.ViewModels.Tree.ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u00B3', 1385595163, 1));
             go1984Silverlight.ViewModels.NodeBase.NodeBase node = App.Model.Root.GetNodeWidthId(id) as go1984Silverlight.ViewModels.NodeBase.NodeBase;
-            if ((node != null) && ((object)node.SelectedNode != (object)node)) {
+            if ((node != null) && (node.SelectedNode != node)) {
                 App.Model.Root.History.BrowserNavigatedTo(node);
             }
         }

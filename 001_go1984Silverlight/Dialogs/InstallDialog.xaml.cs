@@ -30,7 +30,7 @@ namespace go1984Silverlight.Dialogs
         [System.Security.SecuritySafeCriticalAttribute]
         internal static bool AreSameReference<T0, T1>(T0 first, T1 second, char key, int seed)
         {
-            return object.ReferenceEquals((object) first, (object) second);
+            return object.ReferenceEquals(first, second);
         }
 
         [System.Security.SecuritySafeCriticalAttribute]
@@ -43,7 +43,7 @@ namespace go1984Silverlight.Dialogs
         internal static void FailBuilder<T0>(ref AsyncTaskMethodBuilder builder, T0 exception, int seed, short key)
             where T0 : Exception
         {
-            builder.SetException((Exception) exception);
+            builder.SetException(exception);
         }
 
         [System.Security.SecuritySafeCriticalAttribute]
@@ -56,7 +56,7 @@ namespace go1984Silverlight.Dialogs
         internal static string GetPassword<T0>(T0 box, short key, char seed)
             where T0 : PasswordBox
         {
-            return ((PasswordBox) box).Password;
+            return box.Password;
         }
 
         [System.Security.SecuritySafeCriticalAttribute]
@@ -107,21 +107,21 @@ namespace go1984Silverlight.Dialogs
         internal static void MeasureElement<T0>(T0 element, Size availableSize, short key, char seed)
             where T0 : UIElement
         {
-            ((UIElement) element).Measure(availableSize);
+            element.Measure(availableSize);
         }
 
         [System.Security.SecuritySafeCriticalAttribute]
         internal static int ReadIntValue<T0>(T0 reader, char key, int seed)
             where T0 : BinaryReader
         {
-            return ((BinaryReader) reader).ReadInt32();
+            return reader.ReadInt32();
         }
 
         [System.Security.SecuritySafeCriticalAttribute]
         internal static void SetSuppressCollapse<T0>(T0 control, bool value, short key, int seed)
             where T0 : FadeInTemplatedControl
         {
-            ((FadeInTemplatedControl) control).SuppressCollapse = value;
+            control.SuppressCollapse = value;
         }
 
         [System.Security.SecuritySafeCriticalAttribute]
@@ -129,7 +129,7 @@ namespace go1984Silverlight.Dialogs
             where T0 : AdornableContainer
             where T1 : XElement
         {
-            ((AdornableContainer) container).SaveTo((XElement) element);
+            container.SaveTo(element);
         }
 
         internal sealed class TimerHolder

@@ -27,7 +27,7 @@ namespace go1984Silverlight.Pages {
 
         [System.Security.SecuritySafeCritical]
         internal static void ReleaseLock<T0>(T0 e, short h, int w) {
-            if (System.Threading.Monitor.IsEntered((object)e)) System.Threading.Monitor.Exit((object)e);
+            if (System.Threading.Monitor.IsEntered(e)) System.Threading.Monitor.Exit(e);
         }
 
         [System.Security.SecuritySafeCritical]

@@ -32,10 +32,10 @@ namespace go1984Silverlight.UserControls
 
         public void Refresh()
         {
-            IEnumerable<DayControl> visibleDays = (IEnumerable<DayControl>) MonthGrid.Children.Where(e => e is DayControl).Select(e => e as DayControl);
+            IEnumerable<DayControl> visibleDays = MonthGrid.Children.Where(e => e is DayControl).Select(e => e as DayControl);
 
             foreach (DayControl component in visibleDays)
-                (component as DayControl).Refresh();
+                component.Refresh();
         }
 
         /// <summary>

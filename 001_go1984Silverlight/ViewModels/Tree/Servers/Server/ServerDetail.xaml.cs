@@ -37,7 +37,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server {
         }
 
         internal static XName ToXName<T0>(T0 value, short key1, int key2) where T0 : class {
-            return (XName)(string)(object)value;
+            return (string)(object)value;
         }
 
         internal static object GetLogSource<T0>(T0 entry, char key1, int key2) where T0 : LogEntry {
@@ -49,7 +49,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server {
         }
 
         internal static void ExecuteCommand<T0, T1>(T1 command, T0 parameter, char key1, short key2) where T1 : DelegateCommand {
-            command.Execute((object)parameter);
+            command.Execute(parameter);
         }
 
         internal static long GetUsedSize<T0>(IsolatedStorageFile store, char key1, int key2) {
