@@ -75,8 +75,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(StartTimeProperty);
-                return (DateTime)value;
+                return (DateTime)GetValue(StartTimeProperty);
             }
             set { SetValue(StartTimeProperty, value); }
         }
@@ -100,8 +99,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(StartTimeTextProperty);
-                return (string)value;
+                return (string)GetValue(StartTimeTextProperty);
             }
             set { SetValue(StartTimeTextProperty, value); }
         }
@@ -114,8 +112,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(EndTimeProperty);
-                return (DateTime)value;
+                return (DateTime)GetValue(EndTimeProperty);
             }
             set { SetValue(EndTimeProperty, value); }
         }
@@ -139,8 +136,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(EndTimeTextProperty);
-                return (string)value;
+                return (string)GetValue(EndTimeTextProperty);
             }
             set { SetValue(EndTimeTextProperty, value); }
         }
@@ -153,8 +149,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(CurrentTimeProperty);
-                return (DateTime)value;
+                return (DateTime)GetValue(CurrentTimeProperty);
             }
             set { SetValue(CurrentTimeProperty, value); }
         }
@@ -185,8 +180,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(CurrentTimeTextProperty);
-                return (string)value;
+                return (string)GetValue(CurrentTimeTextProperty);
             }
             set { SetValue(CurrentTimeTextProperty, value); }
         }
@@ -199,8 +193,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(MouseTimeTextProperty);
-                return (string)value;
+                return (string)GetValue(MouseTimeTextProperty);
             }
             set { SetValue(MouseTimeTextProperty, value); }
         }
@@ -255,8 +248,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var timeSpan = EndTime - StartTime;
-                return timeSpan;
+                return EndTime - StartTime;
             }
         }
 
@@ -302,8 +294,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(IsMouseDownProperty);
-                return (bool)value;
+                return (bool)GetValue(IsMouseDownProperty);
             }
             set { SetValue(IsMouseDownProperty, value); }
         }
@@ -371,8 +362,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(PathDataProperty);
-                return (Geometry)value;
+                return (Geometry)GetValue(PathDataProperty);
             }
             set { SetValue(PathDataProperty, value); }
         }

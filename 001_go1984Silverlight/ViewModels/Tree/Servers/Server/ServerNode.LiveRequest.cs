@@ -16,9 +16,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
             req.ContentType = "text/plain; charset=UTF-8";
 
-            var reqStream = await req.GetRequestStreamAsync();
-
-            return reqStream;
+            return await req.GetRequestStreamAsync();
         }
     }
 }

@@ -15,7 +15,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         private async Task PropertiesAsync()
         {
             var dlg = new DialogBox<ServerPropertiesDialog>(UiStrings.ServerPropertiesTitle, parameter: this);
-            var button = await dlg.ShowAsync();
+            await dlg.ShowAsync();
         }
     }
 }

@@ -59,7 +59,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Events.Event
       try
       {
         DateTime now = go1984Silverlight.Pages.Home.CurrentTimestamp(384, 495);
-        string requireWtOrMtString =  await RequestStringAsync(GetServerNode().BuildUrl("VC,cm:GetBaseRow,9,1,9559827,0,22,12,31,mi:Port,29,10,mi:UserSessionId,17,13,st:," + Text + ",1,3," + (value?",1":",2") + ",-1,-1,0,23,'d',0," + go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.SceneImageInfo.ComputeTicksKey(ref now, 73, 46)));
+        await RequestStringAsync(GetServerNode().BuildUrl("VC,cm:GetBaseRow,9,1,9559827,0,22,12,31,mi:Port,29,10,mi:UserSessionId,17,13,st:," + Text + ",1,3," + (value?",1":",2") + ",-1,-1,0,23,'d',0," + go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.SceneImageInfo.ComputeTicksKey(ref now, 73, 46)));
         Value = value;
       }
       catch (Exception ex)
