@@ -94,11 +94,11 @@ namespace go1984Silverlight.UserControls
 
 		private void Control_MouseMove( object sender, MouseEventArgs e )
 		{
-			var p1 = e.GetPosition( LayoutGrid );
+			var position = e.GetPosition( LayoutGrid );
 			if ( !( DayDate is DateTime dayDate ) )
 				return;
 
-			var date = dayDate.AddDays( p1.X / LayoutGrid.ActualWidth );
+			var date = dayDate.AddDays( position.X / LayoutGrid.ActualWidth );
 			var scene = m_scenes.Where( h => h.Duration.HasValue
 				&& h.StartTime <= date
 				&& h.StartTime.Add( TimeSpan.FromTicks( Math.Max( h.Duration.Value.Ticks, TimeSpan.FromMinutes( 15 ).Ticks ) ) ) >= date ).FirstOrDefault();
@@ -127,45 +127,45 @@ namespace go1984Silverlight.UserControls
 			}
 			LayoutGrid.Visibility = Visibility.Visible;
 
-			var ss = CameraNode.Scenes.Where( s => s.StartTime > DayDate && s.StartTime < DayDate.Value.AddDays( 1 ) );
+			var dayScenes = CameraNode.Scenes.Where( s => s.StartTime > DayDate && s.StartTime < DayDate.Value.AddDays( 1 ) );
 			foreach ( var s in m_scenes )
 				if ( s.NotifyInfoReceived != null )
 					s.NotifyInfoReceived -= Refresh;
 			m_scenes.Clear();
-			m_scenes.AddRange( ss );
+			m_scenes.AddRange( dayScenes );
 
-			var fsd = new PathFigureCollection();
-			var fsl = new PathFigureCollection();
+			var withoutDurationFigures = new PathFigureCollection();
+			var withDurationFigures = new PathFigureCollection();
 
 			foreach ( var s in m_scenes )
 			{
 				s.NotifyInfoReceived += Refresh;
 
-				s.AddDurationFigures( fsl, fsd, LayoutGrid.ActualWidth, LayoutGrid.ActualHeight );
+				s.AddDurationFigures( withDurationFigures, withoutDurationFigures, LayoutGrid.ActualWidth, LayoutGrid.ActualHeight );
 			}
 
-			if ( fsl.Count > 0 )
+			if ( withDurationFigures.Count > 0 )
 			{
-				var g11 = new PathGeometry();
-				g11.Figures = fsl;
-				BarPath.Data = g11;
+				var barGeometry = new PathGeometry();
+				barGeometry.Figures = withDurationFigures;
+				BarPath.Data = barGeometry;
 			}
 			else
 				BarPath.Data = null;
 
-			if ( fsd.Count > 0 )
+			if ( withoutDurationFigures.Count > 0 )
 			{
-				var g01 = new PathGeometry();
-				g01.Figures = fsd;
-				OverlayPath.Data = g01;
+				var overlayGeometry = new PathGeometry();
+				overlayGeometry.Figures = withoutDurationFigures;
+				OverlayPath.Data = overlayGeometry;
 			}
 			else
 				OverlayPath.Data = null;
 
 			if ( DayDate.Value.DayOfWeek == DayOfWeek.Sunday || DayDate.Value.DayOfWeek == DayOfWeek.Saturday )
 			{
-				Color gb = ThemeSystemColors.ControlLightColor;
-				LayoutGrid.Background = new SolidColorBrush( Color.FromArgb( 50, gb.R, gb.G, gb.B ) );
+				Color lightColor = ThemeSystemColors.ControlLightColor;
+				LayoutGrid.Background = new SolidColorBrush( Color.FromArgb( 50, lightColor.R, lightColor.G, lightColor.B ) );
 			}
 			else
 				LayoutGrid.Background = null;
