@@ -42,14 +42,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
                        FirstOrDefault();
             foreach (CameraNode cameraNode in GetCamerasNode().Children)
             {
-                var e = new XElement("Camera");
-                e.Add(new XAttribute("id", cameraNode.Id),
+                var cameraEntry = new XElement("Camera");
+                cameraEntry.Add(new XAttribute("id", cameraNode.Id),
                       new XAttribute("itimestamp", cameraNode.LiveImageTimeString),
                       new XAttribute("rtimestamp", cameraNode.GetMotionTimeText()),
                       new XAttribute("quality", Quality.ToString(CultureInfo.InvariantCulture)),
                       new XAttribute("tilemode", ServersNode.DecodeString(2002152525, typeof(MonthNodeControl), 0)),
                       new XAttribute("active", !cameraNode.GetShowsRecordingThumbs() && !Model.EnforceLive && (cameraNode != camera)));
-                cameraElement.Add(e);
+                cameraElement.Add(cameraEntry);
             }
             var xml = new XDocument(new XDeclaration("1.0", null, null), rootElement);
 
@@ -80,14 +80,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
                         XElement events = post.Element(NotOOBPage.DecodeString(1578374591, 7L, 5));
                         if (events != null)
                         {
-                            foreach (XElement id in events.Elements(ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, 'ú', 1385596659, 6)))
+                            foreach (XElement eventElement in events.Elements(ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, 'ú', 1385596659, 6)))
                             {
                                 var matcher = new EventMatcher();
-                                matcher.ExpectedText = id.Attribute(LocalizedStrings.ResolveString(5, 1437369597, null)).Value;
+                                matcher.ExpectedText = eventElement.Attribute(LocalizedStrings.ResolveString(5, 1437369597, null)).Value;
                                 var evNode = GetEventsNode().Children.Where(matcher.MatchesText).FirstOrDefault();
                                 if (evNode != null)
                                 {
-                                    evNode.Value = id.Attribute(LocalizedStrings.ResolveString(8, 1437369595, null)).Value == CamerasNodeControl.DecryptString(3708967, null, 3);
+                                    evNode.Value = eventElement.Attribute(LocalizedStrings.ResolveString(8, 1437369595, null)).Value == CamerasNodeControl.DecryptString(3708967, null, 3);
                                 }
                                 else
                                 {
@@ -95,7 +95,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
                                                                  {
                                                                      MasterParent = GetEventsNode(),
                                                                      Text = matcher.ExpectedText,
-                                                                     Value = id.Attribute(LocalizedStrings.ResolveString(2, 1437369585, null)).Value == CamerasNodeControl.DecryptString(3708960, null, 4)
+                                                                     Value = eventElement.Attribute(LocalizedStrings.ResolveString(2, 1437369585, null)).Value == CamerasNodeControl.DecryptString(3708960, null, 4)
                                                                  });
                                 }
 
@@ -103,14 +103,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
                             }
                         }
 
-                        XElement c = post.Element(CameraSelectorUserControl.DecodeString(1, 2L, 2147295626));
-                        if (c == null)
+                        XElement cameraUpdate = post.Element(CameraSelectorUserControl.DecodeString(1, 2L, 2147295626));
+                        if (cameraUpdate == null)
                             continue;
                         var filter = new CameraIdFilter();
-                        filter.ExpectedId = c.Attribute(ServerNodeControl.DecodeString(6, 2, 6, 1706827795)).Value;
-                        string liveImageTime = c.Attribute(CamerasNodeControl.DecryptString(3709525, null, 1)).Value;
-                        string motionTime = c.Attribute(CameraSelectorUserControl.DecodeString(2, 5L, 2147296907)).Value;
-                        string serverTime = c.Attribute(DecodeString(12, 622503759, 7)).Value;
+                        filter.ExpectedId = cameraUpdate.Attribute(ServerNodeControl.DecodeString(6, 2, 6, 1706827795)).Value;
+                        string liveImageTime = cameraUpdate.Attribute(CamerasNodeControl.DecryptString(3709525, null, 1)).Value;
+                        string motionTime = cameraUpdate.Attribute(CameraSelectorUserControl.DecodeString(2, 5L, 2147296907)).Value;
+                        string serverTime = cameraUpdate.Attribute(DecodeString(12, 622503759, 7)).Value;
                         var cameraNode = GetCamerasNode().Children.Where(filter.MatchesId).FirstOrDefault();
                         if (!(cameraNode is CameraNode))
                         {
