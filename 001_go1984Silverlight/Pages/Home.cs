@@ -21,36 +21,36 @@ namespace go1984Silverlight.Pages {
         }
 
         [System.Security.SecuritySafeCritical]
-        internal static System.DateTime CurrentTimestamp(int e, short h) {
+        internal static System.DateTime CurrentTimestamp(int key1, short key2) {
             return System.DateTime.Now;
         }
 
         [System.Security.SecuritySafeCritical]
-        internal static void ReleaseLock<T0>(T0 e, short h, int w) {
-            if (System.Threading.Monitor.IsEntered(e)) System.Threading.Monitor.Exit(e);
+        internal static void ReleaseLock<T0>(T0 lockObject, short key1, int key2) {
+            if (System.Threading.Monitor.IsEntered(lockObject)) System.Threading.Monitor.Exit(lockObject);
         }
 
         [System.Security.SecuritySafeCritical]
-        internal static System.Windows.Interop.Settings GetHostSettings<T0>(T0 e, short h, short w)
+        internal static System.Windows.Interop.Settings GetHostSettings<T0>(T0 host, short key1, short key2)
             where T0 : System.Windows.Interop.SilverlightHost {
-            return e.Settings;
+            return host.Settings;
         }
 
         [System.Security.SecuritySafeCritical]
-        internal static void SetBindingMode<T0>(T0 e, System.Windows.Data.BindingMode h, char w, int x)
+        internal static void SetBindingMode<T0>(T0 binding, System.Windows.Data.BindingMode mode, char key1, int key2)
             where T0 : System.Windows.Data.Binding {
-            e.Mode = h;
+            binding.Mode = mode;
         }
 
         [System.Security.SecuritySafeCritical]
-        internal static void SetGridRow<T0>(T0 e, int h, short w, char x) where T0 : System.Windows.FrameworkElement {
-            System.Windows.Controls.Grid.SetRow(e, h);
+        internal static void SetGridRow<T0>(T0 element, int row, short key1, char key2) where T0 : System.Windows.FrameworkElement {
+            System.Windows.Controls.Grid.SetRow(element, row);
         }
 
         [System.Security.SecuritySafeCritical]
-        internal static void SetStrokeBrush<T0, T1>(T0 e, T1 h, short w, int x) where T0 : System.Windows.Shapes.Shape
+        internal static void SetStrokeBrush<T0, T1>(T0 shape, T1 brush, short key1, int key2) where T0 : System.Windows.Shapes.Shape
             where T1 : System.Windows.Media.Brush {
-            e.Stroke = h;
+            shape.Stroke = brush;
         }
     }
 }
