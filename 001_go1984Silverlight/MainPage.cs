@@ -39,14 +39,14 @@ namespace go1984Silverlight {
             go1984Silverlight.ViewModels.Model.Instance.Root.Exit += new go1984Silverlight.ViewModels.Tree.Go1984Node.ExitHandler(this.Root_Exit);
         }
 
-        void Root_Exit(object e, go1984Silverlight.ViewModels.Tree.Go1984Node.ExitEventArgs h) {
+        void Root_Exit(object sender, go1984Silverlight.ViewModels.Tree.Go1984Node.ExitEventArgs e) {
             FooterGrid.Visibility = System.Windows.Visibility.Visible;
             go1984Silverlight.ViewModels.Tree.Servers.Server.Events.EventsNode.ResetLogo(Logo, 821, '\u030A');
             go1984Silverlight.ViewModels.Tree.Views.AddViewDialog.StartLogo(Logo, '\u0307', 833);
             Logo.Storyboard.Completed += this.LogoStoryboard_Completed;
         }
 
-        void LogoStoryboard_Completed(object e, System.EventArgs h) {
+        void LogoStoryboard_Completed(object sender, System.EventArgs e) {
             System.Windows.Application.Current.MainWindow.Close();
         }
 
@@ -60,39 +60,39 @@ namespace go1984Silverlight {
             set { currentNode = value; }
         }
 
-        void RefreshTimer_Tick(object e, System.EventArgs h) {
+        void RefreshTimer_Tick(object sender, System.EventArgs e) {
             this.RefreshTimer.Stop();
             this.CurrentNode.Prepare();
             ContentFrame.Navigate(new System.Uri(string.Concat(go1984Silverlight.ViewModels.Tree.Views.View.ViewControls.CameraSelectorUserControl.DecodeString(3, 9L, 2147295941), this.CurrentNode.Id), UriKind.Relative));
         }
 
-        void NavigationTree_SelectedItemChanged(object e, System.Windows.RoutedPropertyChangedEventArgs<object> h) {
-            if (h.NewValue is go1984Silverlight.ViewModels.NodeBase.NodeBase) {
-                this.CurrentNode = h.NewValue as go1984Silverlight.ViewModels.NodeBase.NodeBase;
+        void NavigationTree_SelectedItemChanged(object sender, System.Windows.RoutedPropertyChangedEventArgs<object> e) {
+            if (e.NewValue is go1984Silverlight.ViewModels.NodeBase.NodeBase) {
+                this.CurrentNode = e.NewValue as go1984Silverlight.ViewModels.NodeBase.NodeBase;
                 this.CurrentNode.Expand();
                 App.Model.Root.History.TreeNodeSelected(this.CurrentNode);
                 this.RefreshTimer.Stop();
                 this.RefreshTimer.Start();
             }
-            else if (h.NewValue != null) {
+            else if (e.NewValue != null) {
                 throw new System.InvalidOperationException(go1984Silverlight.ViewModels.NodeBase.NodeDelegateCommand.DecodeString(3, null, null, 1542339599));
             }
         }
 
-        void ResetButton_Click(object e, System.Windows.RoutedEventArgs h) {
+        void ResetButton_Click(object sender, System.Windows.RoutedEventArgs e) {
             go1984Silverlight.ViewModels.Model.Instance.Root.Reset();
             go1984Silverlight.ViewModels.Model.Instance.Root.Reload();
         }
 
-        void ContentFrame_Navigated(object e, System.Windows.Navigation.NavigationEventArgs h) {
-            string id = h.Uri.ToString().Replace(go1984Silverlight.ViewModels.Tree.Views.View.ViewControls.CameraSelectorUserControl.DecodeString(5, 8L, 2147295939), go1984Silverlight.ViewModels.Tree.ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u00B3', 1385595163, 1));
+        void ContentFrame_Navigated(object sender, System.Windows.Navigation.NavigationEventArgs e) {
+            string id = e.Uri.ToString().Replace(go1984Silverlight.ViewModels.Tree.Views.View.ViewControls.CameraSelectorUserControl.DecodeString(5, 8L, 2147295939), go1984Silverlight.ViewModels.Tree.ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u00B3', 1385595163, 1));
             go1984Silverlight.ViewModels.NodeBase.NodeBase node = App.Model.Root.GetNodeWidthId(id) as go1984Silverlight.ViewModels.NodeBase.NodeBase;
             if ((node != null) && (node.SelectedNode != node)) {
                 App.Model.Root.History.BrowserNavigatedTo(node);
             }
         }
 
-        void UserControl_KeyDown(object e, System.Windows.Input.KeyEventArgs h) {
+        void UserControl_KeyDown(object sender, System.Windows.Input.KeyEventArgs e) {
         }
         
         public void InitializeComponent() {

@@ -61,19 +61,19 @@ namespace go1984Silverlight.UserControls
             set => SetValue(SceneProperty, value);
         }
 
-        private static void SceneChanged(DependencyObject e, DependencyPropertyChangedEventArgs h)
+        private static void SceneChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if ((e as SceneProgressControl) is not SceneProgressControl sceneProgressControl)
+            if ((d as SceneProgressControl) is not SceneProgressControl sceneProgressControl)
             {
                 return;
             }
 
-            if (h.OldValue is Scene oldScene && oldScene.NotifyImageInfosModified is not null)
+            if (e.OldValue is Scene oldScene && oldScene.NotifyImageInfosModified is not null)
             {
                 oldScene.NotifyImageInfosModified -= sceneProgressControl.UpdatePaths;
             }
 
-            if (h.NewValue is Scene newScene)
+            if (e.NewValue is Scene newScene)
             {
                 newScene.NotifyImageInfosModified += sceneProgressControl.UpdatePaths;
             }
@@ -101,9 +101,9 @@ namespace go1984Silverlight.UserControls
             set => SetValue(ErrorBrushProperty, value);
         }
 
-        private static void ErrorBrushChanged(DependencyObject e, DependencyPropertyChangedEventArgs h)
+        private static void ErrorBrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (e as SceneProgressControl is not { } sceneProgressControl)
+            if (d as SceneProgressControl is not { } sceneProgressControl)
             {
                 return;
             }
@@ -117,9 +117,9 @@ namespace go1984Silverlight.UserControls
             set => SetValue(DownloadingBrushProperty, value);
         }
 
-        private static void DownloadingBrushChanged(DependencyObject e, DependencyPropertyChangedEventArgs h)
+        private static void DownloadingBrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (e as SceneProgressControl is not { } sceneProgressControl)
+            if (d as SceneProgressControl is not { } sceneProgressControl)
             {
                 return;
             }
@@ -133,9 +133,9 @@ namespace go1984Silverlight.UserControls
             set => SetValue(ReceivedBrushProperty, value);
         }
 
-        private static void ReceivedBrushChanged(DependencyObject e, DependencyPropertyChangedEventArgs h)
+        private static void ReceivedBrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if (e as SceneProgressControl is not { } sceneProgressControl)
+            if (d as SceneProgressControl is not { } sceneProgressControl)
             {
                 return;
             }
@@ -149,9 +149,9 @@ namespace go1984Silverlight.UserControls
             set => SetValue(PendingBrushProperty, value);
         }
 
-        private static void PendingBrushChanged(DependencyObject e, DependencyPropertyChangedEventArgs h)
+        private static void PendingBrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if ((e as SceneProgressControl) is not SceneProgressControl sceneProgressControl)
+            if ((d as SceneProgressControl) is not SceneProgressControl sceneProgressControl)
             {
                 return;
             }
@@ -165,9 +165,9 @@ namespace go1984Silverlight.UserControls
             set => SetValue(SelectedBrushProperty, value);
         }
 
-        private static void SelectedBrushChanged(DependencyObject e, DependencyPropertyChangedEventArgs h)
+        private static void SelectedBrushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            if ((e as SceneProgressControl) is not SceneProgressControl sceneProgressControl)
+            if ((d as SceneProgressControl) is not SceneProgressControl sceneProgressControl)
             {
                 return;
             }
