@@ -29,8 +29,8 @@ namespace go1984Silverlight
         private void Application_Startup(object sender, StartupEventArgs e)
         {
             Global.Instance.Init();
-            // The model reads the version with a placeholder key that matches nothing in this
-            // build: once it has, the assembly's own version is the application's.
+            // The model's static constructor runs first and sets a version of its own; the
+            // assembly's version then replaces it.
             RuntimeHelpers.RunClassConstructor(typeof(Model).TypeHandle);
             Global.Instance.Version = typeof(App).Assembly.GetName().Version.ToString();
             if (!IsRunningOutOfBrowser)
