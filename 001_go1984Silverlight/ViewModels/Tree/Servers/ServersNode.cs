@@ -63,7 +63,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers
             }
         }
 
-        internal bool GetIsResettingForControl()
+        internal bool GetIsResetting()
         {
             return isResetting;
         }

@@ -56,7 +56,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
             BuildUrl(ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u009D', 1385596646, 1));
             try
             {
-                await ReadStream(xml.ToString(), 856, 837).CopyToAsync(requestStream);
+                await ToTextStream(xml.ToString(), 856, 837).CopyToAsync(requestStream);
                 await requestStream.FlushAsync();
             }
             finally

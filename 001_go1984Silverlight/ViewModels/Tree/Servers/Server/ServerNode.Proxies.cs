@@ -7,7 +7,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
     partial class ServerNode
     {
         [SecuritySafeCritical]
-        internal static Stream ReadStream(string text, int key1, int key2)
+        internal static Stream ToTextStream(string text, int key1, int key2)
         {
             return (key1 ^ key2) == 29 ? new MemoryStream(Encoding.UTF8.GetBytes(text)) : null;
         }

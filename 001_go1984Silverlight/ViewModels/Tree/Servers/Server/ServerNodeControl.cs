@@ -10,9 +10,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         {
         }
 
-        internal static string DecodeString(int a, int b, int c, int id)
+        internal static string DecodeString(int key1, int key2, int key3, int id)
         {
-            return weldavia.SL.Core.Internal.StringTable.Lookup("ServerNodeControl.DecodeString", id ^ a);
+            return weldavia.SL.Core.Internal.StringTable.Lookup("ServerNodeControl.DecodeString", id ^ key1);
         }
     }
 }

@@ -54,7 +54,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     #endregion
 
     private async void RequestRefresh() {
-      while (this.Root.Servers.GetIsResettingForControl()) {
+      while (this.Root.Servers.GetIsResetting()) {
         await Task.Delay(250);
       }
       while (Server.Cameras.GetIsResetting()) {
