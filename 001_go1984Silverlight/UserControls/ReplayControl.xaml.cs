@@ -27,7 +27,7 @@ namespace go1984Silverlight.UserControls
         public static readonly DependencyProperty MouseTimeTextProperty = DependencyProperty.Register("MouseTimeText", typeof(string), typeof(ReplayControl), new PropertyMetadata(new PropertyChangedCallback(OnMouseTimeTextProperty)));
 
         DateTime mouseTime;
-        double nextDoubleValue;
+        double mouseRatio;
         public static readonly DependencyProperty IsMouseDownProperty = DependencyProperty.Register("IsMouseDown", typeof(bool), typeof(ReplayControl), new PropertyMetadata(new PropertyChangedCallback(OnIsMouseDownProperty)));
 
         bool isMouseEntered;
@@ -211,7 +211,7 @@ namespace go1984Silverlight.UserControls
         void UpdateMouseTimeText()
         {
             TimeSpan calcTimeSpan = EndTime - StartTime;
-            DateTime timeAtMouse = StartTime.AddMilliseconds(calcTimeSpan.TotalMilliseconds * NextDoubleValue);
+            DateTime timeAtMouse = StartTime.AddMilliseconds(calcTimeSpan.TotalMilliseconds * MouseRatio);
             if (timeAtMouse < StartTime)
             {
                 timeAtMouse = StartTime;
@@ -255,7 +255,7 @@ namespace go1984Silverlight.UserControls
         void _GridForEvents_MouseMove(object sender, MouseEventArgs e)
         {
             Point point = e.GetPosition(trackGrid);
-            NextDoubleValue = point.X / trackGrid.ActualWidth;
+            MouseRatio = point.X / trackGrid.ActualWidth;
             if (IsMouseDown)
             {
                 if (!Timer.IsEnabled)
@@ -266,14 +266,14 @@ namespace go1984Silverlight.UserControls
             UpdateMouseTimeText();
         }
 
-        double NextDoubleValue
+        double MouseRatio
         {
-            get { return nextDoubleValue; }
+            get { return mouseRatio; }
             set
             {
-                if (nextDoubleValue != value)
+                if (mouseRatio != value)
                 {
-                    nextDoubleValue = value;
+                    mouseRatio = value;
                 }
             }
         }

@@ -62,12 +62,12 @@ namespace go1984Silverlight.UserControls
                 }
             }
 
-            this.RegisterDoubleClick((e, h, w) =>
+            this.RegisterDoubleClick((element, position, args) =>
             {
                 if (Node == null)
                     return;
 
-                w.Handled = Node.TreeItemDoubleClick();
+                args.Handled = Node.TreeItemDoubleClick();
             }, null);
         }
 
