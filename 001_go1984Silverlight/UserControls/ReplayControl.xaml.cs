@@ -27,7 +27,7 @@ namespace go1984Silverlight.UserControls
         public static readonly DependencyProperty MouseTimeTextProperty = DependencyProperty.Register("MouseTimeText", typeof(string), typeof(ReplayControl), new PropertyMetadata(new PropertyChangedCallback(OnMouseTimeTextProperty)));
 
         DateTime mouseTime;
-        double nextDoubleValue;
+        double mouseRatio;
         public static readonly DependencyProperty IsMouseDownProperty = DependencyProperty.Register("IsMouseDown", typeof(bool), typeof(ReplayControl), new PropertyMetadata(new PropertyChangedCallback(OnIsMouseDownProperty)));
 
         bool isMouseEntered;
@@ -75,8 +75,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(StartTimeProperty);
-                return (DateTime)value;
+                return (DateTime)GetValue(StartTimeProperty);
             }
             set { SetValue(StartTimeProperty, value); }
         }
@@ -100,8 +99,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(StartTimeTextProperty);
-                return (string)value;
+                return (string)GetValue(StartTimeTextProperty);
             }
             set { SetValue(StartTimeTextProperty, value); }
         }
@@ -114,8 +112,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(EndTimeProperty);
-                return (DateTime)value;
+                return (DateTime)GetValue(EndTimeProperty);
             }
             set { SetValue(EndTimeProperty, value); }
         }
@@ -139,8 +136,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(EndTimeTextProperty);
-                return (string)value;
+                return (string)GetValue(EndTimeTextProperty);
             }
             set { SetValue(EndTimeTextProperty, value); }
         }
@@ -153,8 +149,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(CurrentTimeProperty);
-                return (DateTime)value;
+                return (DateTime)GetValue(CurrentTimeProperty);
             }
             set { SetValue(CurrentTimeProperty, value); }
         }
@@ -185,8 +180,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(CurrentTimeTextProperty);
-                return (string)value;
+                return (string)GetValue(CurrentTimeTextProperty);
             }
             set { SetValue(CurrentTimeTextProperty, value); }
         }
@@ -199,8 +193,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(MouseTimeTextProperty);
-                return (string)value;
+                return (string)GetValue(MouseTimeTextProperty);
             }
             set { SetValue(MouseTimeTextProperty, value); }
         }
@@ -218,7 +211,7 @@ namespace go1984Silverlight.UserControls
         void UpdateMouseTimeText()
         {
             TimeSpan calcTimeSpan = EndTime - StartTime;
-            DateTime timeAtMouse = StartTime.AddMilliseconds(calcTimeSpan.TotalMilliseconds * NextDoubleValue);
+            DateTime timeAtMouse = StartTime.AddMilliseconds(calcTimeSpan.TotalMilliseconds * MouseRatio);
             if (timeAtMouse < StartTime)
             {
                 timeAtMouse = StartTime;
@@ -255,15 +248,14 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var timeSpan = EndTime - StartTime;
-                return timeSpan;
+                return EndTime - StartTime;
             }
         }
 
         void _GridForEvents_MouseMove(object sender, MouseEventArgs e)
         {
             Point point = e.GetPosition(trackGrid);
-            NextDoubleValue = point.X / trackGrid.ActualWidth;
+            MouseRatio = point.X / trackGrid.ActualWidth;
             if (IsMouseDown)
             {
                 if (!Timer.IsEnabled)
@@ -274,14 +266,14 @@ namespace go1984Silverlight.UserControls
             UpdateMouseTimeText();
         }
 
-        double NextDoubleValue
+        double MouseRatio
         {
-            get { return nextDoubleValue; }
+            get { return mouseRatio; }
             set
             {
-                if (nextDoubleValue != value)
+                if (mouseRatio != value)
                 {
-                    nextDoubleValue = value;
+                    mouseRatio = value;
                 }
             }
         }
@@ -302,8 +294,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(IsMouseDownProperty);
-                return (bool)value;
+                return (bool)GetValue(IsMouseDownProperty);
             }
             set { SetValue(IsMouseDownProperty, value); }
         }
@@ -371,8 +362,7 @@ namespace go1984Silverlight.UserControls
         {
             get
             {
-                var value = GetValue(PathDataProperty);
-                return (Geometry)value;
+                return (Geometry)GetValue(PathDataProperty);
             }
             set { SetValue(PathDataProperty, value); }
         }

@@ -1,5 +1,5 @@
 using System.Threading.Tasks;
-using go1984SQL.Resources;
+using go1984Silverlight.Properties;
 using go1984Silverlight.ViewModels.NodeBase;
 using weldavia.SL.Controls;
 
@@ -7,7 +7,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 {
     public sealed partial class ServerNode : NodeParentNodeChildBase<ServersNode, ServerNode, NodeBase.NodeBase>
     {
-        private async void GetEvents()
+        private async void StartLiveStream()
         {
             await RequestAsync();
         }
@@ -15,7 +15,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         private async Task PropertiesAsync()
         {
             var dlg = new DialogBox<ServerPropertiesDialog>(UiStrings.ServerPropertiesTitle, parameter: this);
-            var button = await dlg.ShowAsync();
+            await dlg.ShowAsync();
         }
     }
 }
