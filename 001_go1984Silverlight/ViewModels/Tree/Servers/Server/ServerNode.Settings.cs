@@ -45,7 +45,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
             dirty = value;
         }
 
-        public string LicenseID { get { return licenseID; } set { if(LicenseID != value) { licenseID = value; NotifyPropertyChanged("LicenseID"); } } }
+        public string LicenseID { get { return lastStatus; } set { if(LicenseID != value) { lastStatus = value; NotifyPropertyChanged("LicenseID"); } } }
 
         public string Edition { get { return serverSettings.Label; } set { if(Edition != value) { serverSettings.Label = value; NotifyPropertyChanged("Edition"); } } }
 

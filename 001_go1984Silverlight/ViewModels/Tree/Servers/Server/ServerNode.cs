@@ -22,7 +22,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 		private NodeDelegateCommand removeCommand;
 		private ConnectionState connectionState;
 		private string status;
-		private string licenseID;
+		private string lastStatus;
 
 		private RemanentProperty<string> nameValue;
 		private RemanentProperty<string> passwordValue;
