@@ -17,9 +17,9 @@ namespace weldavia.SL.Core
             internal ObservableCollection<string> imageNames;
         }
 
-        internal static string Ⴐ(object state, int id, int key, object tag)
+        internal static string DecodeString(object state, int id, int key, object tag)
         {
-            return Internal.StringTable.Lookup("BoolBrushConverter.Ⴐ", id ^ key);
+            return Internal.StringTable.Lookup("BoolBrushConverter.DecodeString", id ^ key);
         }
 
         [SecuritySafeCritical]

@@ -72,9 +72,9 @@ namespace weldavia.SL.Core
             }
         }
 
-        internal static string Ⴓ(int key, int seed, object state, int id)
+        internal static string DecodeString(int key, int seed, object state, int id)
         {
-            return Internal.StringTable.Lookup("DelegateCommand.Ⴓ", id ^ key);
+            return Internal.StringTable.Lookup("DelegateCommand.DecodeString", id ^ key);
         }
 
         [SecuritySafeCritical]

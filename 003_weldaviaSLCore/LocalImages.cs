@@ -25,14 +25,14 @@ namespace weldavia.SL.Core {
                 return;
             }
             using (IsolatedStorageFile store = (IsolatedStorageFile)EnumToIntConverter.GetUserStoreForApplication(876, 775)) {
-                if (!StorageExistsProxy.DirectoryOrFileExists<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(3, 18, null, 1442822520), 'ó', 212)) {
-                    EnumToIntConverter.CreateDirectory<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(2, 7, null, 1442822521), 981, 942);
+                if (!StorageExistsProxy.DirectoryOrFileExists<string, IsolatedStorageFile>(store, DelegateCommand.DecodeString(3, 18, null, 1442822520), 'ó', 212)) {
+                    EnumToIntConverter.CreateDirectory<string, IsolatedStorageFile>(store, DelegateCommand.DecodeString(2, 7, null, 1442822521), 981, 942);
                 }
-                string[] fileNames = (string[])StorageFileNamesProxy.GetFileNames<string, IsolatedStorageFile>(store, PathProxy.Combine<string, string>(DelegateCommand.Ⴓ(8, 16, null, 1442822515), DelegateCommand.Ⴓ(7, 1, null, 1442822507), 553, 632), '˹', 'ʋ');
+                string[] fileNames = (string[])StorageFileNamesProxy.GetFileNames<string, IsolatedStorageFile>(store, PathProxy.Combine<string, string>(DelegateCommand.DecodeString(8, 16, null, 1442822515), DelegateCommand.DecodeString(7, 1, null, 1442822507), 553, 632), '˹', 'ʋ');
                 for (int index = 0; index < fileNames.Length; index++) {
                     string fileName = fileNames[index];
                     try {
-                        IsolatedStorageFileStream stream = EnumToIEnumerableConverter.OpenFile<IsolatedStorageFile, string>(store, PathProxy.Combine<string, string>(DelegateCommand.Ⴓ(7, 13, null, 1442822524), fileName, 161, 240), FileMode.Open, 202, 249) as IsolatedStorageFileStream;
+                        IsolatedStorageFileStream stream = EnumToIEnumerableConverter.OpenFile<IsolatedStorageFile, string>(store, PathProxy.Combine<string, string>(DelegateCommand.DecodeString(7, 13, null, 1442822524), fileName, 161, 240), FileMode.Open, 202, 249) as IsolatedStorageFileStream;
                         try {
                             if (Helpers.CoreHelper.GetLength<Stream>(stream, 138, 'Ó') > 0L) {
                                 byte[] buffer = new byte[Helpers.CoreHelper.GetLength<Stream>(stream, 315, 'Ţ')];
@@ -70,14 +70,14 @@ namespace weldavia.SL.Core {
         public bool Add(string sourceFilename, byte[] image) {
             bool overwrite = false;
             using (IsolatedStorageFile store = (IsolatedStorageFile)EnumToIntConverter.GetUserStoreForApplication(833, 810)) {
-                if (!StorageExistsProxy.DirectoryOrFileExists<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(0, 18, null, 1442822523), 'ɿ', 600)) {
-                    EnumToIntConverter.CreateDirectory<string, IsolatedStorageFile>(store, DelegateCommand.Ⴓ(8, 7, null, 1442822515), 314, 321);
+                if (!StorageExistsProxy.DirectoryOrFileExists<string, IsolatedStorageFile>(store, DelegateCommand.DecodeString(0, 18, null, 1442822523), 'ɿ', 600)) {
+                    EnumToIntConverter.CreateDirectory<string, IsolatedStorageFile>(store, DelegateCommand.DecodeString(8, 7, null, 1442822515), 314, 321);
                 }
 
-                string path = PathProxy.Combine<string, string>(DelegateCommand.Ⴓ(7, 3, null, 1442822524), sourceFilename, 508, 429);
+                string path = PathProxy.Combine<string, string>(DelegateCommand.DecodeString(7, 3, null, 1442822524), sourceFilename, 508, 429);
 
                 if (StorageExistsProxy.DirectoryOrFileExists<string, IsolatedStorageFile>(store, path, 'ǭ', 453)) {
-                    if (MonthConverter.ShowMessageBox<string, string>(DelegateCommand.Concat<string, string>(path, DelegateCommand.Ⴓ(5, 2, null, 1442822511), 216, '¿'), DelegateCommand.Ⴓ(2, 2, null, 1442822404), System.Windows.MessageBoxButton.OKCancel, 251, 212) != System.Windows.MessageBoxResult.OK) {
+                    if (MonthConverter.ShowMessageBox<string, string>(DelegateCommand.Concat<string, string>(path, DelegateCommand.DecodeString(5, 2, null, 1442822511), 216, '¿'), DelegateCommand.DecodeString(2, 2, null, 1442822404), System.Windows.MessageBoxButton.OKCancel, 251, 212) != System.Windows.MessageBoxResult.OK) {
                         return false;
                     }
                     overwrite = true;

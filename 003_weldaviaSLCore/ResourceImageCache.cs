@@ -30,7 +30,7 @@ namespace weldavia.SL.Core {
 
             BitmapImage result;
             try {
-                string path = (string)MonthConverter.Format<string, string, string, string>(BoolBrushConverter.Ⴐ(null, 1185042892, 7, null), Global.Instance.ExeName, DelegateCommand.Ⴓ(7, 6, null, 1442822953), name, 768, 856);
+                string path = (string)MonthConverter.Format<string, string, string, string>(BoolBrushConverter.DecodeString(null, 1185042892, 7, null), Global.Instance.ExeName, DelegateCommand.DecodeString(7, 6, null, 1442822953), name, 768, 856);
                 StreamResourceInfo resource = (StreamResourceInfo)TextMonthHasDayConverter.GetResourceStream<Uri>(new Uri(path, UriKind.Relative), 960, 977);
                 BitmapImage image = new BitmapImage();
                 GoWebClient.SetSource<BitmapSource, Stream>(image, StreamResourceInfoProxy.GetStream<StreamResourceInfo>(resource, 555, 634), '\u031D', 777);

@@ -79,7 +79,7 @@ namespace weldavia.SL.Core {
                     return;
                 }
                 statistics.megabytes = value;
-                base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044360, 6, null));
+                base.NotifyPropertyChanged(BoolBrushConverter.DecodeString(null, 1185044360, 6, null));
             }
         }
 
@@ -92,7 +92,7 @@ namespace weldavia.SL.Core {
                     return;
                 }
                 statistics.count = value;
-                base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044357, 7, null));
+                base.NotifyPropertyChanged(BoolBrushConverter.DecodeString(null, 1185044357, 7, null));
             }
         }
 
@@ -105,7 +105,7 @@ namespace weldavia.SL.Core {
                     return;
                 }
                 statistics.shredCount = value;
-                base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044379, 1, null));
+                base.NotifyPropertyChanged(BoolBrushConverter.DecodeString(null, 1185044379, 1, null));
             }
         }
 
@@ -118,7 +118,7 @@ namespace weldavia.SL.Core {
                     return;
                 }
                 statistics.collectCount = value;
-                base.NotifyPropertyChanged(BoolBrushConverter.Ⴐ(null, 1185044328, 5, null));
+                base.NotifyPropertyChanged(BoolBrushConverter.DecodeString(null, 1185044328, 5, null));
             }
         }
 

@@ -124,14 +124,14 @@ namespace Helpers
         {
             if (store == null)
             {
-                throw new ArgumentNullException(weldavia.SL.Core.DelegateCommand.Ⴓ(7, 25, null, 1442822271));
+                throw new ArgumentNullException(weldavia.SL.Core.DelegateCommand.DecodeString(7, 25, null, 1442822271));
             }
             bool ret = true;
             if (store.DirectoryExists(path) == false)
             {
                 return ret;
             }
-            foreach (var fileName in store.GetFileNames(path + weldavia.SL.Core.BoolBrushConverter.Ⴐ(path, 1185042842, 7, null)))
+            foreach (var fileName in store.GetFileNames(path + weldavia.SL.Core.BoolBrushConverter.DecodeString(path, 1185042842, 7, null)))
             {
                 try
                 {
