@@ -188,16 +188,16 @@ namespace go1984Silverlight.ViewModels.Tree
 
         internal sealed class ViewState
         {
-            internal weldavia.SL.Controls.RemanentProperty<bool> AutoPlayProperty, FullScreenProperty, LoopProperty, MuteProperty, ReverseProperty, ShowControlsProperty, VisibleProperty;
-            internal weldavia.SL.Controls.RemanentProperty<string> NameProperty;
-            internal weldavia.SL.Controls.RemanentProperty<double> PositionProperty, ZoomProperty;
-            internal System.Windows.Threading.DispatcherTimer HideTimer, playbackTimer, replayTimer;
-            internal bool IsCaptured, ReplayMode, replayModeFromAutomatic;
-            internal DateTime LastReplayTime, storeddate;
-            internal NodeBase.NodeDelegateCommand PlayCommand;
-            internal weldavia.SL.Core.DelegateCommand StopCommand;
-            internal System.Windows.Media.Imaging.BitmapImage Thumbnail;
-            internal string Title, livereplaytxt;
+            internal weldavia.SL.Controls.RemanentProperty<bool> BackgroundVisibleProperty, ReplayAutoZoomProperty, AutoZoomProperty, AllowReplayModeProperty, ClientPtzVisibleProperty, AutoReplayModeProperty, ShowOnStartupProperty;
+            internal weldavia.SL.Controls.RemanentProperty<string> TitleProperty;
+            internal weldavia.SL.Controls.RemanentProperty<double> ReplayControlHeightProperty, WidthProperty;
+            internal System.Windows.Threading.DispatcherTimer ReplayTimer, playbackTimer, viewUpdateTimer;
+            internal bool IsUploading, ReplayMode, replayModeFromAutomatic;
+            internal DateTime LastReplayTime, startTime;
+            internal NodeBase.NodeDelegateCommand ReplaySlowerCommand;
+            internal weldavia.SL.Core.DelegateCommand AddControlCommand;
+            internal System.Windows.Media.Imaging.BitmapImage BackgroundImage;
+            internal string SelectedViewControl, livereplaytxt;
             internal weldavia.SL.Controls.ZoomAnimator ZoomAnimation;
             internal weldavia.SL.Controls.AdornableContainer adornableContainer;
             internal System.Windows.Rect zoomRect;

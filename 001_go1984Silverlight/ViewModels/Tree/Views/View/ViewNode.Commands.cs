@@ -48,7 +48,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
     /// </summary>
     public NodeDelegateCommand ReplaySlowerCommand {
       get {
-        return viewState.PlayCommand ?? (viewState.PlayCommand = new NodeDelegateCommand (this, true, ReplaySlower, CanReplaySlower, Properties.Resources.ReplaySlowerCommandTextSource, null));
+        return viewState.ReplaySlowerCommand ?? (viewState.ReplaySlowerCommand = new NodeDelegateCommand (this, true, ReplaySlower, CanReplaySlower, Properties.Resources.ReplaySlowerCommandTextSource, null));
       }
     }
 
@@ -66,7 +66,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
     /// </summary>
     public DelegateCommand AddControlCommand {
       get {
-        return viewState.StopCommand ?? (viewState.StopCommand = new DelegateCommand (AddControl, CanAddControl, Properties.Resources.AddControlCommandTextSource, Properties.Resources.AddControlCommandToolTipSource));
+        return viewState.AddControlCommand ?? (viewState.AddControlCommand = new DelegateCommand (AddControl, CanAddControl, Properties.Resources.AddControlCommandTextSource, Properties.Resources.AddControlCommandToolTipSource));
       }
     }
 
@@ -108,7 +108,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View {
     /// </summary>
     public RemanentProperty <double> ReplayControlHeightRemanentProperty {
       get {
-        return viewState.PositionProperty ?? (viewState.PositionProperty = new RemanentProperty<double> (this, "ReplayControlHeight", 80, true));
+        return viewState.ReplayControlHeightProperty ?? (viewState.ReplayControlHeightProperty = new RemanentProperty<double> (this, "ReplayControlHeight", 80, true));
       }
     }
 

@@ -34,7 +34,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.Thumbnail;
+                return viewState.BackgroundImage;
             }
             private set
             {
@@ -42,7 +42,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                 {
                     return;
                 }
-                viewState.Thumbnail = value;
+                viewState.BackgroundImage = value;
                 NotifyPropertyChanged(CameraSelectorUserControl.DecodeString(6, 7L, 2147297014));
             }
         }
@@ -51,7 +51,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.AutoPlayProperty ?? (viewState.AutoPlayProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, CameraSelectorUserControl.DecodeString(3, 10L, 2147296961), true, true, 0, false, null, null, true));
+                return viewState.BackgroundVisibleProperty ?? (viewState.BackgroundVisibleProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, CameraSelectorUserControl.DecodeString(3, 10L, 2147296961), true, true, 0, false, null, null, true));
             }
         }
 
@@ -131,7 +131,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.LoopProperty ?? (viewState.LoopProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ServerNode.DecodeString(0, 622503746, 5), true, true, 0, false, null, null, true));
+                return viewState.AutoZoomProperty ?? (viewState.AutoZoomProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ServerNode.DecodeString(0, 622503746, 5), true, true, 0, false, null, null, true));
             }
         }
 
@@ -151,7 +151,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.ReverseProperty ?? (viewState.ReverseProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '%', 1385596553, 5), true, true, 0, false, null, null, true));
+                return viewState.ClientPtzVisibleProperty ?? (viewState.ClientPtzVisibleProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '%', 1385596553, 5), true, true, 0, false, null, null, true));
             }
         }
 
@@ -231,7 +231,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.MuteProperty ?? (viewState.MuteProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ServerNodeControl.DecodeString(8, 6, 17, 1706827816), true, true, 0, false, null, null, true));
+                return viewState.AllowReplayModeProperty ?? (viewState.AllowReplayModeProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, ServerNodeControl.DecodeString(8, 6, 17, 1706827816), true, true, 0, false, null, null, true));
             }
         }
 
@@ -251,7 +251,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.ShowControlsProperty ?? (viewState.ShowControlsProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, CameraSelectorUserControl.DecodeString(0, 6L, 2147296826), true, true, 0, false, null, null, true));
+                return viewState.AutoReplayModeProperty ?? (viewState.AutoReplayModeProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, CameraSelectorUserControl.DecodeString(0, 6L, 2147296826), true, true, 0, false, null, null, true));
             }
         }
 
@@ -271,7 +271,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.FullScreenProperty ?? (viewState.FullScreenProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, NodeDelegateCommand.DecodeString(8, null, null, 1542339138), true, true, 0, false, null, null, true));
+                return viewState.ReplayAutoZoomProperty ?? (viewState.ReplayAutoZoomProperty = new weldavia.SL.Controls.RemanentProperty<bool>(this, NodeDelegateCommand.DecodeString(8, null, null, 1542339138), true, true, 0, false, null, null, true));
             }
         }
 

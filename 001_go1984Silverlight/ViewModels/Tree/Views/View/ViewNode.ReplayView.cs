@@ -15,13 +15,13 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
     {
         public DateTime StartTime
         {
-            get { return viewState.storeddate; }
+            get { return viewState.startTime; }
             set
             {
                 if (value == StartTime)
                     return;
 
-                viewState.storeddate = value;
+                viewState.startTime = value;
                 NotifyPropertyChanged(() => StartTime);
             }
         }
@@ -184,12 +184,12 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
 
         private DispatcherTimer GetViewUpdateTimer()
         {
-            return viewState.replayTimer;
+            return viewState.viewUpdateTimer;
         }
 
         private void SetViewUpdateTimer(DispatcherTimer timer)
         {
-            viewState.replayTimer = timer;
+            viewState.viewUpdateTimer = timer;
         }
 
         #endregion

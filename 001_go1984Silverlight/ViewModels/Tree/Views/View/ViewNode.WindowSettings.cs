@@ -43,7 +43,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.Title;
+                return viewState.SelectedViewControl;
             }
             set
             {
@@ -51,7 +51,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                 {
                     if (null == value)
                         return;
-                    viewState.Title = value;
+                    viewState.SelectedViewControl = value;
                     NotifyPropertyChanged("SelectedViewControl");
                 }
             }
@@ -68,8 +68,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                if (viewState.ZoomProperty == null)
-                    viewState.ZoomProperty =
+                if (viewState.WidthProperty == null)
+                    viewState.WidthProperty =
                         new RemanentProperty<double>
                         (
                             this,
@@ -82,7 +82,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                             null,
                             true
                         );
-                return viewState.ZoomProperty;
+                return viewState.WidthProperty;
             }
         }
         public double Width
@@ -200,8 +200,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                if (viewState.NameProperty == null)
-                    viewState.NameProperty =
+                if (viewState.TitleProperty == null)
+                    viewState.TitleProperty =
                         new RemanentProperty<string>
                         (
                             this,
@@ -214,7 +214,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                             null,
                             true
                         );
-                return viewState.NameProperty;
+                return viewState.TitleProperty;
             }
         }
         public string Title
@@ -299,8 +299,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                if (viewState.VisibleProperty == null)
-                    viewState.VisibleProperty =
+                if (viewState.ShowOnStartupProperty == null)
+                    viewState.ShowOnStartupProperty =
                         new RemanentProperty<bool>
                         (
                             this,
@@ -313,7 +313,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
                             null,
                             true
                         );
-                return viewState.VisibleProperty;
+                return viewState.ShowOnStartupProperty;
             }
         }
         public bool ShowOnStartup
@@ -445,11 +445,11 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
         {
             get
             {
-                return viewState.IsCaptured;
+                return viewState.IsUploading;
             }
             set
             {
-                viewState.IsCaptured = value;
+                viewState.IsUploading = value;
             }
         }
         private void CacheBackgroundImage(string imageID, Stream imageStream)

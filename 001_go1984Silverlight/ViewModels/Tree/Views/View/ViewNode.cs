@@ -119,9 +119,9 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View
             GetReplayTimer().Start();
         }
 
-        private DispatcherTimer GetReplayTimer() => viewState.HideTimer;
+        private DispatcherTimer GetReplayTimer() => viewState.ReplayTimer;
 
-        private void SetReplayTimer(DispatcherTimer x) => viewState.HideTimer = x;
+        private void SetReplayTimer(DispatcherTimer x) => viewState.ReplayTimer = x;
 
         public IEnumerable<CameraViewControl> CamerasViewControls
         {
