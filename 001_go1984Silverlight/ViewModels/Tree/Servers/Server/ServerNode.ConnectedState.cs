@@ -30,12 +30,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         {
             get
             {
-                if (serverSettings.IndexProperty == null)
+                if (serverSettings.QualityProperty == null)
                 {
-                    serverSettings.IndexProperty = new RemanentProperty<int>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '²', 1385596824, 8),
+                    serverSettings.QualityProperty = new RemanentProperty<int>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '²', 1385596824, 8),
                         100, true, 0, false, ComputeQuality, null, true);
                 }
-                return serverSettings.IndexProperty;
+                return serverSettings.QualityProperty;
             }
         }
         private int ComputeQuality(int oldValue, int newValue)
@@ -52,12 +52,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         {
             get
             {
-                if (serverSettings.ConnectionProperty == null)
+                if (serverSettings.ConnectedStateProperty == null)
                 {
-                    serverSettings.ConnectionProperty = new RemanentProperty<ConnectedState>(this, NotOOBPage.DecodeString(1578374366, 8L, 5), ConnectedState.Disconnected, true,
+                    serverSettings.ConnectedStateProperty = new RemanentProperty<ConnectedState>(this, NotOOBPage.DecodeString(1578374366, 8L, 5), ConnectedState.Disconnected, true,
                         99, false, null, LogStateChange, true);
                 }
-                return serverSettings.ConnectionProperty;
+                return serverSettings.ConnectedStateProperty;
             }
         }
 

@@ -47,7 +47,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
         public string LicenseID { get { return lastStatus; } set { if(LicenseID != value) { lastStatus = value; NotifyPropertyChanged("LicenseID"); } } }
 
-        public string Edition { get { return serverSettings.Label; } set { if(Edition != value) { serverSettings.Label = value; NotifyPropertyChanged("Edition"); } } }
+        public string Edition { get { return serverSettings.Edition; } set { if(Edition != value) { serverSettings.Edition = value; NotifyPropertyChanged("Edition"); } } }
 
         private static void ReadCameraAttributes(XElement CameraDetail, CameraNode CameraNode)
         {
@@ -100,7 +100,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
         public String Name { get { return NameRemanentProperty.Value; } set { NameRemanentProperty.Value = value; } }
 
-        public RemanentProperty<string> UsernameRemanentProperty { get { return serverSettings.NameProperty ?? (serverSettings.NameProperty = new RemanentProperty<string>(this, nameof(Username), String.Empty, true, 0, false, null, null, true)); } }
+        public RemanentProperty<string> UsernameRemanentProperty { get { return serverSettings.UsernameProperty ?? (serverSettings.UsernameProperty = new RemanentProperty<string>(this, nameof(Username), String.Empty, true, 0, false, null, null, true)); } }
 
         public String Username { get { return UsernameRemanentProperty.Value; } set { UsernameRemanentProperty.Value = value; } }
 
@@ -116,9 +116,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
         }
 
         public String Host { get { return HostRemanentProperty.Value; } set { HostRemanentProperty.Value = value; } }
-        public RemanentProperty<Int32> PortRemanentProperty { get { return serverSettings.CountProperty ?? (serverSettings.CountProperty = new RemanentProperty<Int32>(this, nameof(Port), 80, true, 0, false, null, null, true)); } }
+        public RemanentProperty<Int32> PortRemanentProperty { get { return serverSettings.PortProperty ?? (serverSettings.PortProperty = new RemanentProperty<Int32>(this, nameof(Port), 80, true, 0, false, null, null, true)); } }
         public Int32 Port { get { return PortRemanentProperty.Value; } set { PortRemanentProperty.Value = value; } }
-        public RemanentProperty<Boolean> UseSSLRemanentProperty { get { return serverSettings.EnabledProperty ?? (serverSettings.EnabledProperty = new RemanentProperty<Boolean>(this, nameof(UseSSL), false, true, 0, false, null, null, true)); } }
+        public RemanentProperty<Boolean> UseSSLRemanentProperty { get { return serverSettings.UseSSLProperty ?? (serverSettings.UseSSLProperty = new RemanentProperty<Boolean>(this, nameof(UseSSL), false, true, 0, false, null, null, true)); } }
         public Boolean UseSSL { get { return UseSSLRemanentProperty.Value; } set { UseSSLRemanentProperty.Value = value; } }
     }
 }

@@ -36,7 +36,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 		private Task<List<Task>> pendingChildTasks;
 		private string lastError;
 		private bool dirty;
-		private ViewControl.ViewControlFields serverSettings = new ViewControl.ViewControlFields();
+		private ViewControl.ServerNodeState serverSettings = new ViewControl.ServerNodeState();
 
 		public ServerNode()
 			: base(false, false, false, false, false, false)
@@ -102,8 +102,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
 		protected DispatcherTimer MultiplexTimer
 		{
-			get { return serverSettings.RefreshTimer; }
-			set { serverSettings.RefreshTimer = value; }
+			get { return serverSettings.MultiplexTimer; }
+			set { serverSettings.MultiplexTimer = value; }
 		}
 
 		protected DispatcherTimer RefreshTimer
@@ -133,12 +133,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
 		private DispatcherTimer GetMonitorTimer()
 		{
-			return serverSettings.PollTimer;
+			return serverSettings.MonitorTimer;
 		}
 
 		private void SetMonitorTimer(DispatcherTimer timer)
 		{
-			serverSettings.PollTimer = timer;
+			serverSettings.MonitorTimer = timer;
 		}
 
 		protected internal override void RequestSuccess()
@@ -167,12 +167,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
 		private EventsNode GetEventsNode()
 		{
-			return serverSettings.EventList;
+			return serverSettings.EventsNode;
 		}
 
 		private void SetEventsNode(EventsNode events)
 		{
-			serverSettings.EventList = events;
+			serverSettings.EventsNode = events;
 		}
 
 		internal CamerasNode GetCamerasNode()
@@ -204,8 +204,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 		{
 			get
 			{
-				return serverSettings.Command ??
-					(serverSettings.Command =
+				return serverSettings.ConnectCommand ??
+					(serverSettings.ConnectCommand =
 					new NodeDelegateCommand(this, showWhenDisabledNode: true, execute: OnConnect, canExecute: CanConnect, header: "Connect", inputGestureText: "Alt+N"));
 			}
 		}
@@ -279,12 +279,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server
 
 		private DispatcherTimer GetPollTimer()
 		{
-			return serverSettings.UpdateTimer;
+			return serverSettings.PollTimer;
 		}
 
 		private void SetPollTimer(DispatcherTimer timer)
 		{
-			serverSettings.UpdateTimer = timer;
+			serverSettings.PollTimer = timer;
 		}
 
 		public ConnectionState ConnectionState

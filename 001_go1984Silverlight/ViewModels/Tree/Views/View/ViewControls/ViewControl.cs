@@ -111,20 +111,20 @@ namespace go1984Silverlight.ViewModels.Tree.Views.View.ViewControls
             {
             }
         }
-        internal sealed class ViewControlFields
+        internal sealed class ServerNodeState
         {
-            internal NodeDelegateCommand Command;
-            internal string Label;
-            internal RemanentProperty<string> NameProperty;
-            internal RemanentProperty<int> CountProperty;
-            internal RemanentProperty<bool> EnabledProperty;
-            internal RemanentProperty<int> IndexProperty;
-            internal RemanentProperty<ConnectedState> ConnectionProperty;
-            internal DispatcherTimer RefreshTimer;
+            internal NodeDelegateCommand ConnectCommand;
+            internal string Edition;
+            internal RemanentProperty<string> UsernameProperty;
+            internal RemanentProperty<int> PortProperty;
+            internal RemanentProperty<bool> UseSSLProperty;
+            internal RemanentProperty<int> QualityProperty;
+            internal RemanentProperty<ConnectedState> ConnectedStateProperty;
+            internal DispatcherTimer MultiplexTimer;
+            internal DispatcherTimer MonitorTimer;
+            internal EventsNode EventsNode;
             internal DispatcherTimer PollTimer;
-            internal EventsNode EventList;
-            internal DispatcherTimer UpdateTimer;
-            internal ViewControlFields()
+            internal ServerNodeState()
             {
             }
         }
