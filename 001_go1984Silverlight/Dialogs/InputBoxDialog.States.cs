@@ -4,13 +4,13 @@ namespace go1984Silverlight.Dialogs
 {
     public sealed partial class InputBoxDialog
     {
-        internal sealed class DialogCommandState
+        internal sealed class NodeHistoryState
         {
-            internal bool IsEnabled;
-            internal bool IsVisible;
+            internal bool NavigatingBackward;
+            internal bool NavigatingForward;
             internal ViewModels.NodeBase.NodeBase Node;
-            internal DelegateCommand ConfirmCommand;
-            internal DelegateCommand CancelCommand;
+            internal DelegateCommand BackwardCommand;
+            internal DelegateCommand ForwardCommand;
         }
     }
 }

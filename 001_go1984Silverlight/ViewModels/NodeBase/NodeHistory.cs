@@ -10,7 +10,7 @@ namespace go1984Silverlight.ViewModels.NodeBase
     {
         private NodeHistory()
         {
-            _nodeHistoryState = new InputBoxDialog.DialogCommandState();
+            _nodeHistoryState = new InputBoxDialog.NodeHistoryState();
             Backward = new Stack<NodeBase>();
             Forward = new Stack<NodeBase>();
         }
@@ -32,14 +32,14 @@ namespace go1984Silverlight.ViewModels.NodeBase
 
         private bool NavigatingBackward
         {
-            get { return _nodeHistoryState.IsEnabled; }
-            set { _nodeHistoryState.IsEnabled = value; }
+            get { return _nodeHistoryState.NavigatingBackward; }
+            set { _nodeHistoryState.NavigatingBackward = value; }
         }
 
         private bool NavigatingForward
         {
-            get { return _nodeHistoryState.IsVisible; }
-            set { _nodeHistoryState.IsVisible = value; }
+            get { return _nodeHistoryState.NavigatingForward; }
+            set { _nodeHistoryState.NavigatingForward = value; }
         }
 
         private NodeBase CurrentNode
@@ -140,15 +140,15 @@ namespace go1984Silverlight.ViewModels.NodeBase
 
         public DelegateCommand BackwardCommand
         {
-            get { return _nodeHistoryState.ConfirmCommand ?? (_nodeHistoryState.ConfirmCommand = new DelegateCommand(n => GoBackward(), n => BackwardEnabled)); }
+            get { return _nodeHistoryState.BackwardCommand ?? (_nodeHistoryState.BackwardCommand = new DelegateCommand(n => GoBackward(), n => BackwardEnabled)); }
         }
 
         public DelegateCommand ForwardCommand
         {
-            get { return _nodeHistoryState.CancelCommand ?? (_nodeHistoryState.CancelCommand = new DelegateCommand(n => GoForward(), (n) => ForwardEnabled)); }
+            get { return _nodeHistoryState.ForwardCommand ?? (_nodeHistoryState.ForwardCommand = new DelegateCommand(n => GoForward(), (n) => ForwardEnabled)); }
         }
 
-        private InputBoxDialog.DialogCommandState _nodeHistoryState;
+        private InputBoxDialog.NodeHistoryState _nodeHistoryState;
 
         // called from browser
         public void BrowserNavigatedTo(NodeBase node)
