@@ -45,7 +45,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views
    return global.ProcessorCount;
   }
 
-  internal sealed class ViewState
+  internal sealed class CameraNodeState
   {
    internal bool IsAnimating;
    internal ZoomAnimator Animator;
@@ -93,7 +93,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views
    internal bool HasContextMenu;
    internal int MenuVersion;
 
-   internal ViewState()
+   internal CameraNodeState()
    {
    }
   }

@@ -74,7 +74,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         private DispatcherTimer motionTimer;
         private bool showsRecordingThumbs;
         private bool isExiting;
-        private ViewsNodeControl.ViewState controlState;
+        private ViewsNodeControl.CameraNodeState controlState;
 
         #region FPS
         void OnFpsTick(object sender, EventArgs e)
@@ -121,7 +121,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         public CameraNode()
             : base(false, false, false, false, false, false)
         {
-            controlState = new ViewsNodeControl.ViewState();
+            controlState = new ViewsNodeControl.CameraNodeState();
             controlState.Scenes = new List<Scene>();
             controlState.ScaleFactor = 1;
             motionTimeText = string.Empty;
