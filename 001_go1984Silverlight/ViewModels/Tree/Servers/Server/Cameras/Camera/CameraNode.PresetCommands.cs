@@ -21,9 +21,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 		{
 			get
 			{
-				if (controlState.CopyCommand == null)
-					controlState.CopyCommand = new NodeDelegateCommand(this, true, ExecutePreset2, CanExecutePreset2, ServerNode.DecodeString(12, 622501908, 0), null);
-				return controlState.CopyCommand;
+				if (controlState.Preset2Command == null)
+					controlState.Preset2Command = new NodeDelegateCommand(this, true, ExecutePreset2, CanExecutePreset2, ServerNode.DecodeString(12, 622501908, 0), null);
+				return controlState.Preset2Command;
 			}
 		}
 
@@ -121,9 +121,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 		{
 			get
 			{
-				if (controlState.PasteCommand == null)
-					controlState.PasteCommand = new NodeDelegateCommand(this, true, ExecutePreset7, CanExecutePreset7, ServerNodeControl.DecodeString(3, 4, 8, 1706828023), null);
-				return controlState.PasteCommand;
+				if (controlState.Preset7Command == null)
+					controlState.Preset7Command = new NodeDelegateCommand(this, true, ExecutePreset7, CanExecutePreset7, ServerNodeControl.DecodeString(3, 4, 8, 1706828023), null);
+				return controlState.Preset7Command;
 			}
 		}
 
@@ -181,9 +181,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 		{
 			get
 			{
-				if (controlState.ZoomInCommand == null)
-					controlState.ZoomInCommand = new DelegateCommand(ExecutePreset10, CanExecutePreset10, ServerNodeControl.DecodeString(2, 5, 11, 1706828012), null);
-				return controlState.ZoomInCommand;
+				if (controlState.Preset10Command == null)
+					controlState.Preset10Command = new DelegateCommand(ExecutePreset10, CanExecutePreset10, ServerNodeControl.DecodeString(2, 5, 11, 1706828012), null);
+				return controlState.Preset10Command;
 			}
 		}
 
@@ -201,9 +201,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 		{
 			get
 			{
-				if (controlState.ZoomOutCommand == null)
-					controlState.ZoomOutCommand = new DelegateCommand(ExecutePreset11, CanExecutePreset11, CameraSelectorUserControl.DecodeString(6, 13L, 2147297232), null);
-				return controlState.ZoomOutCommand;
+				if (controlState.Preset11Command == null)
+					controlState.Preset11Command = new DelegateCommand(ExecutePreset11, CanExecutePreset11, CameraSelectorUserControl.DecodeString(6, 13L, 2147297232), null);
+				return controlState.Preset11Command;
 			}
 		}
 
@@ -241,9 +241,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 		{
 			get
 			{
-				if (controlState.ShowCommand == null)
-					controlState.ShowCommand = new NodeDelegateCommand(this, true, ExecutePreset13, CanExecutePreset13, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u00B6', 1385596869, 4), null);
-				return controlState.ShowCommand;
+				if (controlState.Preset13Command == null)
+					controlState.Preset13Command = new NodeDelegateCommand(this, true, ExecutePreset13, CanExecutePreset13, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u00B6', 1385596869, 4), null);
+				return controlState.Preset13Command;
 			}
 		}
 
@@ -281,9 +281,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 		{
 			get
 			{
-				if (controlState.HideCommand == null)
-					controlState.HideCommand = new NodeDelegateCommand(this, true, ExecutePreset15, CanExecutePreset15, ServersNode.DecodeString(2002152765, typeof(UserControls.DayControl.DayFilter), 5), null);
-				return controlState.HideCommand;
+				if (controlState.Preset15Command == null)
+					controlState.Preset15Command = new NodeDelegateCommand(this, true, ExecutePreset15, CanExecutePreset15, ServersNode.DecodeString(2002152765, typeof(UserControls.DayControl.DayFilter), 5), null);
+				return controlState.Preset15Command;
 			}
 		}
 

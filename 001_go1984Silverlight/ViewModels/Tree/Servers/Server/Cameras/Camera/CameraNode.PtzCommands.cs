@@ -18,13 +18,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                if (controlState.EditCommand == null)
-                    controlState.EditCommand = new NodeDelegateCommand(this, true,
+                if (controlState.PtzLeftDownCommand == null)
+                    controlState.PtzLeftDownCommand = new NodeDelegateCommand(this, true,
                         OnPtzLeftDown,
                         AlwaysAllow,
                         ServersNode.DecodeString(2002152799, typeof(NodeParentNodeChildBase<,,>.AddFolderStateMachine), 0),
                         null);
-                return controlState.EditCommand;
+                return controlState.PtzLeftDownCommand;
             }
         }
 
@@ -43,13 +43,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                if (controlState.MoveUpCommand == null)
-                    controlState.MoveUpCommand = new NodeDelegateCommand(this, true,
+                if (controlState.PtzDownCommand == null)
+                    controlState.PtzDownCommand = new NodeDelegateCommand(this, true,
                         OnPtzDown,
                         CanPtzDown,
                         Pairs.LocalizedStrings.ResolveString(2, 1437369783, null),
                         null);
-                return controlState.MoveUpCommand;
+                return controlState.PtzDownCommand;
             }
         }
 
@@ -91,13 +91,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                if (controlState.MoveDownCommand == null)
-                    controlState.MoveDownCommand = new NodeDelegateCommand(this, true,
+                if (controlState.PtzHomeCommand == null)
+                    controlState.PtzHomeCommand = new NodeDelegateCommand(this, true,
                         OnPtzHome,
                         CanPtzHome,
                         go1984Silverlight.ViewModels.Tree.Views.View.ViewControls.CameraSelectorUserControl.DecodeString(2, 0L, 2147297267),
                         null);
-                return controlState.MoveDownCommand;
+                return controlState.PtzHomeCommand;
             }
         }
 
@@ -116,13 +116,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                if (controlState.ExportCommand == null)
-                    controlState.ExportCommand = new NodeDelegateCommand(this, true,
+                if (controlState.ZoomInCommand == null)
+                    controlState.ZoomInCommand = new NodeDelegateCommand(this, true,
                         OnZoomIn,
                         CanZoomIn,
                         NodeDelegateCommand.DecodeString(7, null, null, 1542339215),
                         null);
-                return controlState.ExportCommand;
+                return controlState.ZoomInCommand;
             }
         }
         private bool CanZoomIn(object parameter)

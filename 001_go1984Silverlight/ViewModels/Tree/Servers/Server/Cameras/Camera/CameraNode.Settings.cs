@@ -241,9 +241,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        if (controlState.OpenCommand == null)
+        if (controlState.StretchUniformCommand == null)
         {
-          controlState.OpenCommand = new NodeDelegateCommand(
+          controlState.StretchUniformCommand = new NodeDelegateCommand(
             this,
             false,
             SetStretchUniform,
@@ -251,7 +251,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             Properties.Resources.STRETCH_UNIFORM,
             null);
         } //  if
-        return controlState.OpenCommand;
+        return controlState.StretchUniformCommand;
       }
     }
 
@@ -274,9 +274,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        if (ReferenceEquals(controlState.DeleteCommand, null))
+        if (ReferenceEquals(controlState.StretchUniformToFillCommand, null))
         {
-          controlState.DeleteCommand = new NodeDelegateCommand(
+          controlState.StretchUniformToFillCommand = new NodeDelegateCommand(
             this,
             false,
             SetStretchUniformToFill,
@@ -284,7 +284,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             Properties.Resources.STRETCH_UNIFORMTOFILL,
             null);
         } //  if
-        return controlState.DeleteCommand;
+        return controlState.StretchUniformToFillCommand;
       }
     }
 
@@ -307,9 +307,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        if (controlState.RefreshCommand == null)
+        if (controlState.SaveImageCommand == null)
         {
-          controlState.RefreshCommand =
+          controlState.SaveImageCommand =
             new DelegateCommand(
               SaveImageAsync,
               CanSaveImage,
@@ -317,7 +317,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
               Properties.Resources.p_KEY_S
             );
         } //  if
-        return controlState.RefreshCommand;
+        return controlState.SaveImageCommand;
       }
     }
     #endregion
@@ -368,9 +368,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        if (controlState.AddCommand == null)
+        if (controlState.PtzUpCommand == null)
         {
-          controlState.AddCommand = new NodeDelegateCommand(
+          controlState.PtzUpCommand = new NodeDelegateCommand(
            this,
             true,
             ExecutePtzUp,
@@ -378,7 +378,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
             Properties.Resources.p_PTZ_UP,
             null);
         }
-        return controlState.AddCommand;
+        return controlState.PtzUpCommand;
       }
     }
 
