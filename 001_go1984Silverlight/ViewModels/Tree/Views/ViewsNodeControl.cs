@@ -47,33 +47,33 @@ namespace go1984Silverlight.ViewModels.Tree.Views
 
   internal sealed class CameraNodeState
   {
-   internal bool IsAnimating;
+   internal bool ReplayAvailable;
    internal ZoomAnimator Animator;
-   internal RemanentProperty<int> RememberedIndex;
+   internal RemanentProperty<int> RecordingThumbWidth;
    internal WriteableBitmap Thumbnail;
    internal List<go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.Day.Scene.Scene> Scenes;
-   internal bool IsSelected;
-   internal bool IsExpanded;
-   internal bool IsVisible;
-   internal bool IsActive;
-   internal bool IsFocused;
-   internal bool IsRecording;
-   internal string TitleText;
-   internal string SubtitleText;
-   internal string DescriptionText;
-   internal string StatusText;
-   internal bool IsLocked;
-   internal bool IsHidden;
-   internal double ScaleFactor;
-   internal string LabelText;
-   internal bool IsReadOnly;
-   internal DateTime StartTime;
-   internal string TimeText;
-   internal DateTime EndTime;
+   internal bool IsPtz;
+   internal bool CanManualFocus;
+   internal bool CanZoom;
+   internal bool CanStepMove;
+   internal bool CanAutoFocus;
+   internal bool CanAreaZoom;
+   internal string Preset4;
+   internal string Preset5;
+   internal string Preset12;
+   internal string Preset13;
+   internal bool Error;
+   internal bool IsIP;
+   internal double MotionOpacity;
+   internal string ServerTimeString;
+   internal bool IsStreaming;
+   internal DateTime MotionDateTime;
+   internal string LiveImageTimeString;
+   internal DateTime LiveImageDateTime;
    internal DateTime LastUpdated;
    internal RemanentProperty<Stretch> StretchMode;
-   internal RemanentProperty<bool> IsPinned;
-   internal RemanentProperty<bool> IsCollapsed;
+   internal RemanentProperty<bool> PresetsPinned;
+   internal RemanentProperty<bool> PtzPinned;
    internal NodeDelegateCommand StretchUniformCommand;
    internal NodeDelegateCommand StretchUniformToFillCommand;
    internal DelegateCommand SaveImageCommand;
@@ -82,7 +82,7 @@ namespace go1984Silverlight.ViewModels.Tree.Views
    internal NodeDelegateCommand PtzDownCommand;
    internal NodeDelegateCommand PtzHomeCommand;
    internal NodeDelegateCommand ZoomInCommand;
-   internal int SelectedIndex;
+   internal int SceneAccessCount;
    internal NodeDelegateCommand Preset2Command;
    internal NodeDelegateCommand Preset7Command;
    internal DelegateCommand Preset10Command;
@@ -90,8 +90,8 @@ namespace go1984Silverlight.ViewModels.Tree.Views
    internal NodeDelegateCommand Preset13Command;
    internal NodeDelegateCommand Preset15Command;
    internal ObservableCollection<MenuItem> ContextMenuItems;
-   internal bool HasContextMenu;
-   internal int MenuVersion;
+   internal bool ScenesLoaded;
+   internal int FrameCount;
 
    internal CameraNodeState()
    {

@@ -42,11 +42,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public bool CanZoom {
             get {
-                return controlState.IsVisible;
+                return controlState.CanZoom;
             }
             set {
                 if (value != CanZoom) {
-                    controlState.IsVisible = value;
+                    controlState.CanZoom = value;
                     NotifyPropertyChanged("CanZoom");
                 }
             }
@@ -78,11 +78,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public bool CanStepMove {
             get {
-                return controlState.IsActive;
+                return controlState.CanStepMove;
             }
             set {
                 if (value != CanStepMove) {
-                    controlState.IsActive = value;
+                    controlState.CanStepMove = value;
                     NotifyPropertyChanged("CanStepMove");
                 }
             }
@@ -138,11 +138,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public bool CanAutoFocus {
             get {
-                return controlState.IsFocused;
+                return controlState.CanAutoFocus;
             }
             set {
                 if (value != CanAutoFocus) {
-                    controlState.IsFocused = value;
+                    controlState.CanAutoFocus = value;
                     NotifyPropertyChanged("CanAutoFocus");
                 }
             }
@@ -162,11 +162,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public bool CanAreaZoom {
             get {
-                return controlState.IsRecording;
+                return controlState.CanAreaZoom;
             }
             set {
                 if (value != CanAreaZoom) {
-                    controlState.IsRecording = value;
+                    controlState.CanAreaZoom = value;
                     NotifyPropertyChanged("CanAreaZoom");
                 }
             }
@@ -210,11 +210,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public String Preset4 {
             get {
-                return controlState.TitleText;
+                return controlState.Preset4;
             }
             set {
                 if (!string.Equals(value, Preset4)) {
-                    controlState.TitleText = value;
+                    controlState.Preset4 = value;
                     NotifyPropertyChanged("Preset4");
                 }
             }
@@ -222,11 +222,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public String Preset5 {
             get {
-                return controlState.SubtitleText;
+                return controlState.Preset5;
             }
             set {
                 if (!string.Equals(value, Preset5)) {
-                    controlState.SubtitleText = value;
+                    controlState.Preset5 = value;
                     NotifyPropertyChanged("Preset5");
                 }
             }
@@ -306,11 +306,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public String Preset12 {
             get {
-                return controlState.DescriptionText;
+                return controlState.Preset12;
             }
             set {
                 if (!string.Equals(value, Preset12)) {
-                    controlState.DescriptionText = value;
+                    controlState.Preset12 = value;
                     NotifyPropertyChanged("Preset12");
                 }
             }
@@ -318,11 +318,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera {
         
         public String Preset13 {
             get {
-                return controlState.StatusText;
+                return controlState.Preset13;
             }
             set {
                 if (!string.Equals(value, Preset13)) {
-                    controlState.StatusText = value;
+                    controlState.Preset13 = value;
                     NotifyPropertyChanged("Preset13");
                 }
             }

@@ -235,12 +235,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
         public void SceneAccess()
         {
-            controlState.SelectedIndex++;
+            controlState.SceneAccessCount++;
         }
         public void SceneUnAccess()
         {
-            controlState.SelectedIndex--;
-            if (controlState.SelectedIndex < 0)
+            controlState.SceneAccessCount--;
+            if (controlState.SceneAccessCount < 0)
                 throw new InvalidOperationException("Scene is not currently accessed. Check your design.");
         }
 
@@ -248,7 +248,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                return controlState.SelectedIndex > 0;
+                return controlState.SceneAccessCount > 0;
             }
         }
 

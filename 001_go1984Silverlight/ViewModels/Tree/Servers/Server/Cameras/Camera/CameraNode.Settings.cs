@@ -105,11 +105,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        if (controlState.IsPinned == null)
+        if (controlState.PresetsPinned == null)
         {
-          controlState.IsPinned = new RemanentProperty<bool>(this, "PresetsPinned", false, true, 0, false, null, null, true);
+          controlState.PresetsPinned = new RemanentProperty<bool>(this, "PresetsPinned", false, true, 0, false, null, null, true);
         } //  if
-        return controlState.IsPinned;
+        return controlState.PresetsPinned;
       }
     }
     #endregion
@@ -139,11 +139,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     {
       get
       {
-        if (controlState.IsCollapsed == null)
+        if (controlState.PtzPinned == null)
         {
-          controlState.IsCollapsed = new RemanentProperty<bool>(this, "PtzPinned", false, true, 0, false, null, null, true);
+          controlState.PtzPinned = new RemanentProperty<bool>(this, "PtzPinned", false, true, 0, false, null, null, true);
         } //  if
-        return controlState.IsCollapsed;
+        return controlState.PtzPinned;
       }
     }
     #endregion

@@ -42,10 +42,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     #endregion
     #region bool Error
     public bool Error {
-      get { return this.controlState.IsLocked;}
+      get { return this.controlState.Error;}
       set {
         if (value != this.Error) {
-          this.controlState.IsLocked = value;
+          this.controlState.Error = value;
           this.RequestRefresh();
           this.NotifyPropertyChanged("Error"); 
         }
@@ -85,10 +85,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region bool IsIP
     public bool IsIP {
-      get { return this.controlState.IsHidden; }
+      get { return this.controlState.IsIP; }
       set {
         if (value != this.IsIP) {
-          this.controlState.IsHidden = value;
+          this.controlState.IsIP = value;
           this.NotifyPropertyChanged("IsIP");
         }
       }
@@ -110,10 +110,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region double MotionOpacity
     public double MotionOpacity {
-      get { return this.controlState.ScaleFactor; }
+      get { return this.controlState.MotionOpacity; }
       set {
         if (Math.Abs(value - this.MotionOpacity) > 1e-09) {
-          this.controlState.ScaleFactor = value;
+          this.controlState.MotionOpacity = value;
           if (this.MotionOpacity <= 0.2) {
             if (GetMotionTimer() != null) { GetMotionTimer().Stop(); }
           }
@@ -150,13 +150,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     }
 
     public string ServerTimeString {
-      get { return this.controlState.LabelText;}
+      get { return this.controlState.ServerTimeString;}
       set {
         try {
-          if (this.controlState.LabelText != value) {
-            this.controlState.LabelText = value; 
-            if (!string.IsNullOrEmpty(this.controlState.LabelText)) {
-              var dx = DateTime.ParseExact(this.controlState.LabelText, "yyyy-MM-dd HH:mm:ss", null) - MotionDateTime;
+          if (this.controlState.ServerTimeString != value) {
+            this.controlState.ServerTimeString = value; 
+            if (!string.IsNullOrEmpty(this.controlState.ServerTimeString)) {
+              var dx = DateTime.ParseExact(this.controlState.ServerTimeString, "yyyy-MM-dd HH:mm:ss", null) - MotionDateTime;
               if (dx.TotalMilliseconds > 10000) {
                 if (this.MotionOpacity > this.Model.Root.DimmValue) {
                   SetStreaming(false);
@@ -175,10 +175,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
     }
 
     #region bool IsStreaming
-    internal bool IsStreaming() { return this.controlState.IsReadOnly; }
+    internal bool IsStreaming() { return this.controlState.IsStreaming; }
     void SetStreaming(bool value) {
-      if (this.controlState.IsReadOnly != value) {
-        this.controlState.IsReadOnly = value;
+      if (this.controlState.IsStreaming != value) {
+        this.controlState.IsStreaming = value;
         this.RequestRefresh();
       }
     }
@@ -186,10 +186,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region DateTime MotionDateTime
     public DateTime MotionDateTime {
-      get { return this.controlState.StartTime; }
+      get { return this.controlState.MotionDateTime; }
       set {
         if (value != this.MotionDateTime) {
-          this.controlState.StartTime = value; 
+          this.controlState.MotionDateTime = value; 
           this.NotifyPropertyChanged("MotionDateTime");
         }
       }
@@ -199,12 +199,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region string LiveImageTimeString
     public string LiveImageTimeString {
-      get { return this.controlState.TimeText; }
+      get { return this.controlState.LiveImageTimeString; }
       set {
-        if (this.controlState.TimeText != value) {
-          this.controlState.TimeText = value;
-          if (!string.IsNullOrEmpty(this.controlState.TimeText)) {
-            LiveImageDateTime = DateTime.ParseExact(this.controlState.TimeText, "yyyy-MM-dd HH:mm:ss", null);
+        if (this.controlState.LiveImageTimeString != value) {
+          this.controlState.LiveImageTimeString = value;
+          if (!string.IsNullOrEmpty(this.controlState.LiveImageTimeString)) {
+            LiveImageDateTime = DateTime.ParseExact(this.controlState.LiveImageTimeString, "yyyy-MM-dd HH:mm:ss", null);
           }
         }
       }
@@ -213,10 +213,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     #region DateTime LiveImageDateTime
     public DateTime LiveImageDateTime {
-      get { return this.controlState.EndTime; }
+      get { return this.controlState.LiveImageDateTime; }
       set {
         if (value != this.LiveImageDateTime) {
-          this.controlState.EndTime = value; 
+          this.controlState.LiveImageDateTime = value; 
           this.NotifyPropertyChanged("LiveImageDateTime"); 
         }
       }
@@ -233,8 +233,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
 
     internal System.IO.Stream GetSnapshotStream() { return this.imageStream; }
 
-    private int GetFrameCount() { return this.controlState.MenuVersion; }
-    private void SetFrameCount(int value) { this.controlState.MenuVersion = value; }
+    private int GetFrameCount() { return this.controlState.FrameCount; }
+    private void SetFrameCount(int value) { this.controlState.FrameCount = value; }
 
     public string FPS {
       get { return this.fpsText; }

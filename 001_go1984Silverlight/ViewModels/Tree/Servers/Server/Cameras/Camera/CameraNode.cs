@@ -123,10 +123,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             controlState = new ViewsNodeControl.CameraNodeState();
             controlState.Scenes = new List<Scene>();
-            controlState.ScaleFactor = 1;
+            controlState.MotionOpacity = 1;
             motionTimeText = string.Empty;
-            controlState.StartTime = DateTime.Now;
-            controlState.TimeText = string.Empty;
+            controlState.MotionDateTime = DateTime.Now;
+            controlState.LiveImageTimeString = string.Empty;
             controlState.LastUpdated = DateTime.Now;
 
             ImageSource = ImageResources.GetImage("CamIcon");
@@ -182,13 +182,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                return controlState.IsAnimating;
+                return controlState.ReplayAvailable;
             }
             set
             {
                 if (value != ReplayAvailable)
                 {
-                    controlState.IsAnimating = value;
+                    controlState.ReplayAvailable = value;
                     NotifyPropertyChanged("ReplayAvailable");
                 }
             }
@@ -276,11 +276,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                if (controlState.RememberedIndex == null)
+                if (controlState.RecordingThumbWidth == null)
                 {
-                    controlState.RememberedIndex = new RemanentProperty<int>(this, "RecordingThumbWidth", 240, true, 0, false, (int x, int y) => Math.Min(800, Math.Max(80, y)), OnRecordingThumbWidthChanged, true);
+                    controlState.RecordingThumbWidth = new RemanentProperty<int>(this, "RecordingThumbWidth", 240, true, 0, false, (int x, int y) => Math.Min(800, Math.Max(80, y)), OnRecordingThumbWidthChanged, true);
                 }
-                return controlState.RememberedIndex;
+                return controlState.RecordingThumbWidth;
             }
         }
 
@@ -339,12 +339,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         #region ScenesLoaded
         private bool GetScenesLoaded()
         {
-            return controlState.HasContextMenu;
+            return controlState.ScenesLoaded;
         }
 
         private void SetScenesLoaded(bool value)
         {
-            controlState.HasContextMenu = value;
+            controlState.ScenesLoaded = value;
         }
 
         #endregion
@@ -438,13 +438,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                return controlState.IsExpanded;
+                return controlState.CanManualFocus;
             }
             set
             {
                 if (value != CanManualFocus)
                 {
-                    controlState.IsExpanded = value;
+                    controlState.CanManualFocus = value;
                     NotifyPropertyChanged("CanManualFocus");
                 }
             }
@@ -457,13 +457,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
         {
             get
             {
-                return controlState.IsSelected;
+                return controlState.IsPtz;
             }
             set
             {
                 if (value != IsPtz)
                 {
-                    controlState.IsSelected = value;
+                    controlState.IsPtz = value;
                     NotifyPropertyChanged("IsPtz");
                 }
             }
