@@ -24,7 +24,7 @@ namespace go1984Silverlight.ViewModels.Tree
     {
       get
       {
-        return this.commands.RemoveCommand ?? (this.commands.RemoveCommand = new NodeDelegateCommand(this, true, new Action<object>(this.ExitAsync), new Func<object, bool>(this.CanExit), PlayManager.DecodeString(1, 464567169, 5L), NodeDelegateCommand.DecodeString(7, null, null, 1542337992)));
+        return this.commands.ExitCommand ?? (this.commands.ExitCommand = new NodeDelegateCommand(this, true, new Action<object>(this.ExitAsync), new Func<object, bool>(this.CanExit), PlayManager.DecodeString(1, 464567169, 5L), NodeDelegateCommand.DecodeString(7, null, null, 1542337992)));
       }
     }
 
@@ -47,7 +47,7 @@ namespace go1984Silverlight.ViewModels.Tree
     {
       get
       {
-        return this.commands.EditCommand ?? (this.commands.EditCommand = new NodeDelegateCommand(this, true, new Action<object>(this.EnterFullScreen), new Func<object, bool>(this.CanEnterFullScreen), ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, 'S', 1385596989, 3), CameraSelectorUserControl.DecodeString(6, 7L, 2147296403)));
+        return this.commands.FullScreenCommand ?? (this.commands.FullScreenCommand = new NodeDelegateCommand(this, true, new Action<object>(this.EnterFullScreen), new Func<object, bool>(this.CanEnterFullScreen), ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, 'S', 1385596989, 3), CameraSelectorUserControl.DecodeString(6, 7L, 2147296403)));
       }
     }
 
@@ -83,7 +83,7 @@ namespace go1984Silverlight.ViewModels.Tree
     {
       get
       {
-        return this.commands.ExportCommand ?? (this.commands.ExportCommand = new NodeDelegateCommand(this, false, new Action<object>(this.Play), new Func<object, bool>(this.CanPlay), Pairs.LocalizedStrings.GetFallbackText(), CamerasNodeControl.DecryptString(3710124, null, 2)));
+        return this.commands.PlayCommand ?? (this.commands.PlayCommand = new NodeDelegateCommand(this, false, new Action<object>(this.Play), new Func<object, bool>(this.CanPlay), Pairs.LocalizedStrings.GetFallbackText(), CamerasNodeControl.DecryptString(3710124, null, 2)));
       }
     }
 
@@ -101,7 +101,7 @@ namespace go1984Silverlight.ViewModels.Tree
     {
       get
       {
-        return this.commands.ReloadCommand ?? (this.commands.ReloadCommand = new NodeDelegateCommand(this, false, new Action<object>(this.Pause), new Func<object, bool>(this.CanPause), Pairs.LocalizedStrings.ResolveString(4, 1437369661, null), NotOOBPage.DecodeString(1578373995, 14L, 0)));
+        return this.commands.PauseCommand ?? (this.commands.PauseCommand = new NodeDelegateCommand(this, false, new Action<object>(this.Pause), new Func<object, bool>(this.CanPause), Pairs.LocalizedStrings.ResolveString(4, 1437369661, null), NotOOBPage.DecodeString(1578373995, 14L, 0)));
       }
     }
 
@@ -134,13 +134,13 @@ namespace go1984Silverlight.ViewModels.Tree
     {
       get
       {
-        return this.commands.IsLoaded;
+        return this.commands.IsCheckingUpdate;
       }
       set
       {
-        if (this.commands.IsLoaded == value)
+        if (this.commands.IsCheckingUpdate == value)
           return;
-        this.commands.IsLoaded = value;
+        this.commands.IsCheckingUpdate = value;
         ViewsNode.UpdateCommands<object, object>(this, null, 'ɨ', 633);
       }
     }
@@ -149,7 +149,7 @@ namespace go1984Silverlight.ViewModels.Tree
     {
       get
       {
-        return this.commands.ClearCommand ?? (this.commands.ClearCommand = new NodeDelegateCommand(this, false, new Action<object>(this.CheckForUpdate), new Func<object, bool>(this.CanCheckForUpdate), ServersNode.DecodeString(2002152149, typeof (ServerNodeControl), 2), CamerasNodeControl.DecryptString(3710139, null, 4)));
+        return this.commands.CheckForUpdateCommand ?? (this.commands.CheckForUpdateCommand = new NodeDelegateCommand(this, false, new Action<object>(this.CheckForUpdate), new Func<object, bool>(this.CanCheckForUpdate), ServersNode.DecodeString(2002152149, typeof (ServerNodeControl), 2), CamerasNodeControl.DecryptString(3710139, null, 4)));
       }
     }
 
@@ -164,7 +164,7 @@ namespace go1984Silverlight.ViewModels.Tree
     {
       get
       {
-        return this.commands.SelectCommand ?? (this.commands.SelectCommand = new NodeDelegateCommand(this, true, new Action<object>(this.ClearLocalCache), new Func<object, bool>(this.CanClearLocalCache), ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u0013', 1385596982, 6), null));
+        return this.commands.ClearLocalCacheCommand ?? (this.commands.ClearLocalCacheCommand = new NodeDelegateCommand(this, true, new Action<object>(this.ClearLocalCache), new Func<object, bool>(this.CanClearLocalCache), ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u0013', 1385596982, 6), null));
       }
     }
 

@@ -65,10 +65,10 @@ namespace go1984Silverlight.ViewModels.Tree {
     public static DependencyProperty UnhandledExceptionTextProperty = DependencyProperty.Register(LocalizedStrings.ResolveString(5, 1437369652, null), typeof(object), typeof(Go1984Node), new PropertyMetadata(null));
     public CheckProperty HPCActiveCheckProperty {
       get {
-        if (commands.SelectionCheck == null) {
-          commands.SelectionCheck = new CheckProperty(this, CameraSelectorUserControl.DecodeString(0, 8L, 2147296487), true, go1984Silverlight.ViewModels.Tree.ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '7', 1385596956, 0), LocalizedStrings.ResolveString(7, 1437369625, null), true, 0, false, null, null);
+        if (commands.HPCActive == null) {
+          commands.HPCActive = new CheckProperty(this, CameraSelectorUserControl.DecodeString(0, 8L, 2147296487), true, go1984Silverlight.ViewModels.Tree.ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '7', 1385596956, 0), LocalizedStrings.ResolveString(7, 1437369625, null), true, 0, false, null, null);
         }
-        return commands.SelectionCheck;
+        return commands.HPCActive;
       }
     }
     public bool HPCActive {

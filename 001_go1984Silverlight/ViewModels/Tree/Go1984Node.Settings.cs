@@ -91,11 +91,11 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.commands.AutoRefresh == null)
+                if (this.commands.TreePinned == null)
                 {
-                    this.commands.AutoRefresh = new RemanentProperty<bool>(this, PlayManager.DecodeString(0, 464567187, 7L), true, true, 0, false, null, this.OnTreePinnedChanged, true);
+                    this.commands.TreePinned = new RemanentProperty<bool>(this, PlayManager.DecodeString(0, 464567187, 7L), true, true, 0, false, null, this.OnTreePinnedChanged, true);
                 }
-                return this.commands.AutoRefresh;
+                return this.commands.TreePinned;
             }
         }
 
@@ -124,11 +124,11 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.commands.ZoomLevel == null)
+                if (this.commands.ViewPropertyGridWidth == null)
                 {
-                    this.commands.ZoomLevel = new RemanentProperty<double>(this, ServerNode.DecodeString(5, 622502098, 1), 200, true, 0, false, null, null, true);
+                    this.commands.ViewPropertyGridWidth = new RemanentProperty<double>(this, ServerNode.DecodeString(5, 622502098, 1), 200, true, 0, false, null, null, true);
                 }
-                return this.commands.ZoomLevel;
+                return this.commands.ViewPropertyGridWidth;
             }
         }
 
@@ -152,11 +152,11 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.commands.ShowEvents == null)
+                if (this.commands.ViewPropertyGridPinned == null)
                 {
-                    this.commands.ShowEvents = new RemanentProperty<bool>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, 'ÿ', 1385597005, 7), true, true, 0, false, null, null, true);
+                    this.commands.ViewPropertyGridPinned = new RemanentProperty<bool>(this, ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, 'ÿ', 1385597005, 7), true, true, 0, false, null, null, true);
                 }
-                return this.commands.ShowEvents;
+                return this.commands.ViewPropertyGridPinned;
             }
         }
 
@@ -237,11 +237,11 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.commands.ShowAlerts == null)
+                if (this.commands.PlayPinned == null)
                 {
-                    this.commands.ShowAlerts = new RemanentProperty<bool>(this, global::Pairs.LocalizedStrings.ResolveString(3, 1437369820, null), true, true, 0, false, null, null, true);
+                    this.commands.PlayPinned = new RemanentProperty<bool>(this, global::Pairs.LocalizedStrings.ResolveString(3, 1437369820, null), true, true, 0, false, null, null, true);
                 }
-                return this.commands.ShowAlerts;
+                return this.commands.PlayPinned;
             }
         }
 
@@ -387,11 +387,11 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.commands.ScrollOffset == null)
+                if (this.commands.DimmValue == null)
                 {
-                    this.commands.ScrollOffset = new RemanentProperty<double>(this, NotOOBPage.DecodeString(1578373956, 9L, 0), 0.3, true, 0, false, null, null, true);
+                    this.commands.DimmValue = new RemanentProperty<double>(this, NotOOBPage.DecodeString(1578373956, 9L, 0), 0.3, true, 0, false, null, null, true);
                 }
-                return this.commands.ScrollOffset;
+                return this.commands.DimmValue;
             }
         }
 
@@ -411,11 +411,11 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.commands.RefreshCommand == null)
+                if (this.commands.DarkCommand == null)
                 {
-                    this.commands.RefreshCommand = new NodeDelegateCommand(this, false, this.ExecuteDark, this.CanExecuteDark, NotOOBPage.DecodeString(1578374001, 15L, 1), null);
+                    this.commands.DarkCommand = new NodeDelegateCommand(this, false, this.ExecuteDark, this.CanExecuteDark, NotOOBPage.DecodeString(1578374001, 15L, 1), null);
                 }
-                return this.commands.RefreshCommand;
+                return this.commands.DarkCommand;
             }
         }
 
@@ -433,11 +433,11 @@ namespace go1984Silverlight.ViewModels.Tree
         {
             get
             {
-                if (this.commands.AddCommand == null)
+                if (this.commands.LightCommand == null)
                 {
-                    this.commands.AddCommand = new NodeDelegateCommand(this, false, this.ExecuteLight, this.CanExecuteLight, ServerNode.DecodeString(11, 622502178, 8), null);
+                    this.commands.LightCommand = new NodeDelegateCommand(this, false, this.ExecuteLight, this.CanExecuteLight, ServerNode.DecodeString(11, 622502178, 8), null);
                 }
-                return this.commands.AddCommand;
+                return this.commands.LightCommand;
             }
         }
 

@@ -229,12 +229,12 @@ namespace go1984Silverlight.ViewModels.Tree
 
         private InfoRow GetUsernameInfo()
         {
-            return commands.RowHeader;
+            return commands.UsernameInfo;
         }
 
         private void SetUsernameInfo(InfoRow value)
         {
-            commands.RowHeader = value;
+            commands.UsernameInfo = value;
         }
 
         private InfoRow GetSourceInfo()
