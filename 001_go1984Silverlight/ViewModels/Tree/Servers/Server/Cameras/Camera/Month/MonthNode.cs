@@ -145,10 +145,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
             {
                 internal DateTime Date;
                 internal int Index;
-                internal bool IsBusy;
-                internal bool IsLoaded;
-                internal bool IsSelected;
-                internal Action OnLoaded;
+                internal bool InfosReceived;
+                internal bool Finished;
+                internal bool Accessed;
+                internal Action NotifyInfoReceived;
                 internal System.Collections.ObjectModel.ObservableCollection<Day.Scene.SceneImageInfo> Scenes;
             }
 

@@ -116,8 +116,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         
         internal bool Finished
         {
-            get { return state.IsLoaded; }
-            set { state.IsLoaded = value; }
+            get { return state.Finished; }
+            set { state.Finished = value; }
         }
 		
         private int? RequestedPosition
@@ -221,14 +221,14 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         
         internal bool InfosReceived
         {
-            get { return state.IsBusy; }
-            private set { state.IsBusy = value; }
+            get { return state.InfosReceived; }
+            private set { state.InfosReceived = value; }
         }
         
         public Action NotifyInfoReceived
         {
-            get { return state.OnLoaded; }
-            set { state.OnLoaded = value; }
+            get { return state.NotifyInfoReceived; }
+            set { state.NotifyInfoReceived = value; }
         }
         
         public Action NotifyImageInfosModified
@@ -263,8 +263,8 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
 		
         public bool Accessed
         {
-            get { return state.IsSelected; }
-            private set { state.IsSelected = value; }
+            get { return state.Accessed; }
+            private set { state.Accessed = value; }
         }
 		
         public bool RequestedPositionIsReceived
