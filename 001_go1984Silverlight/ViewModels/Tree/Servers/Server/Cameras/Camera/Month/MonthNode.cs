@@ -149,7 +149,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
                 internal bool Finished;
                 internal bool Accessed;
                 internal Action NotifyInfoReceived;
-                internal System.Collections.ObjectModel.ObservableCollection<Day.Scene.SceneImageInfo> Scenes;
+                internal System.Collections.ObjectModel.ObservableCollection<Day.Scene.SceneImageInfo> ImageInfos;
             }
 
             [System.Security.SecuritySafeCritical]

@@ -44,7 +44,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
 		{
             state = new MonthNode.RefreshEventArgs.LoadState();
             bitmap = NoBitmap;
-            state.Scenes = new ObservableCollection<SceneImageInfo>();
+            state.ImageInfos = new ObservableCollection<SceneImageInfo>();
             Camera = camera;
             StartTime = startTime;
             EndTime = endTime;
@@ -138,9 +138,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             {
                 if (!InfosReceived)
                     return string.Empty;
-                if (Position >= state.Scenes.Count)
+                if (Position >= state.ImageInfos.Count)
                     return string.Empty;
-                SceneImageInfo positionImageInfo = state.Scenes[Position];
+                SceneImageInfo positionImageInfo = state.ImageInfos[Position];
                 return positionImageInfo.Timestamp.ToString("dd.MM.yyyy HH:mm:ss:fff") + "; " + (Position + 1) + " / " + Count + ReplayManager.StartOrEndChangedEventArgs.DecodeString(null, '\u0015', 1385595723, 1);
             }
         }
@@ -290,18 +290,18 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
                     return;
                 if (value < 0)
                     return;
-                if (state.Scenes.Count > 0)
+                if (state.ImageInfos.Count > 0)
                 {
-                    state.Scenes[state.Index].Selected = false;
-                    state.Scenes[value].Selected = true;
+                    state.ImageInfos[state.Index].Selected = false;
+                    state.ImageInfos[value].Selected = true;
                 }
                 state.Index = value;
-                if (value < state.Scenes.Count)
+                if (value < state.ImageInfos.Count)
                 {
                     if (state.Index == RequestedPosition)
                         RequestedPosition = null;
                 }
-                if (state.Scenes != null && state.Scenes[Position].State != PositionState.Received)
+                if (state.ImageInfos != null && state.ImageInfos[Position].State != PositionState.Received)
                 {
                     Bitmap = NoBitmap;
                     RequestImage(Position);
@@ -404,13 +404,13 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             string[] offsets = lines[lines.Length - 1].Split(new string[] { NotOOBPage.DecodeString(1578374910, 1L, 1) }, StringSplitOptions.None);
             if (imageCount > offsets.Length)
                 throw new Exception(PlayManager.DecodeString(0, 464568115, 7L));
-            if (state.Scenes.Count > 0)
-                state.Scenes.Clear();
+            if (state.ImageInfos.Count > 0)
+                state.ImageInfos.Clear();
             for (int i = 0; i < imageCount; i++)
             {
                 int offset = int.Parse(offsets[i]);
                 timestamp = timestamp.AddMilliseconds(offset);
-                state.Scenes.Add(new SceneImageInfo(this, i, timestamp, offset));
+                state.ImageInfos.Add(new SceneImageInfo(this, i, timestamp, offset));
             }
             Count = imageCount;
             InfosReceived = true;
@@ -434,15 +434,15 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             if (exception != null)
             {
                 request.Node.Log(LogLevel.Error, "Importing Image Info for Position " + requestPosition, null);
-                state.Scenes[requestPosition].State = PositionState.Missing;
+                state.ImageInfos[requestPosition].State = PositionState.Missing;
                 return;
             }
             if (requestPosition < 0)
                 return;
             if (requestPosition >= Count)
                 return;
-            state.Scenes[requestPosition].Stream = stream;
-            state.Scenes[requestPosition].State = PositionState.Received;
+            state.ImageInfos[requestPosition].Stream = stream;
+            state.ImageInfos[requestPosition].State = PositionState.Received;
             if (requestPosition == RequestedPosition)
                 Position = RequestedPosition.Value;
             UpdateBitmap();
@@ -451,18 +451,18 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         private void ImageRequest_Requested(NodeRequest request)
         {
             int requestPosition = (int)request.UserData;
-            state.Scenes[requestPosition].State = PositionState.Downloading;
+            state.ImageInfos[requestPosition].State = PositionState.Downloading;
         }
 		
         private void ImageRequest_Error(NodeRequest request)
         {
             int requestPosition = (int)request.UserData;
-            state.Scenes[requestPosition].State = PositionState.Missing;
+            state.ImageInfos[requestPosition].State = PositionState.Missing;
         }
         
         private void RequestImage(int position)
         {
-            if (state.Scenes[position].State == PositionState.Received)
+            if (state.ImageInfos[position].State == PositionState.Received)
                 return;
             object[] requestParts = new object[10];
             requestParts[0] = ServerNode.DecodeString(position, 622503349, 0);
@@ -476,7 +476,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             requestParts[8] = ServerNode.DecodeString(position, 622503324, 2);
             requestParts[9] = position;
             string requestUrl = Server.BuildRequestUrl(string.Concat(requestParts));
-            state.Scenes[position].State = PositionState.Queued;
+            state.ImageInfos[position].State = PositionState.Queued;
             NodeRequest request = Camera.RequestStream(requestUrl, ImageRequest_Receive, ImageRequest_Requested, ImageRequest_Error, this, true, null);
             request.UserData = position;
         }
@@ -485,7 +485,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         {
             if (position >= Count)
                 return null;
-            SceneImageInfo imageInfo = state.Scenes[position];
+            SceneImageInfo imageInfo = state.ImageInfos[position];
             if (imageInfo.State == PositionState.Received)
             {
                 RequestedPosition = null;
@@ -503,11 +503,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         {
             if (!InfosReceived)
                 return;
-            if (state.Scenes == null)
+            if (state.ImageInfos == null)
                 return;
-            if (Position >= state.Scenes.Count)
+            if (Position >= state.ImageInfos.Count)
                 return;
-            if (state.Scenes[Position].State != PositionState.Received)
+            if (state.ImageInfos[Position].State != PositionState.Received)
                 return;
             if (SelectedPosition != null && SelectedPosition.Value == Position)
             {
@@ -526,7 +526,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             CurrentDispatcher.BeginInvoke(() =>
             {
                 BitmapImage image = new BitmapImage();
-                Stream stream = state.Scenes[index].Stream;
+                Stream stream = state.ImageInfos[index].Stream;
                 if (stream == null)
                     return;
                 stream.Seek(0, SeekOrigin.Begin);
@@ -585,11 +585,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         {
             if (!InfosReceived)
                 return null;
-            if (state.Scenes.Count == 0)
+            if (state.ImageInfos.Count == 0)
                 return null;
             PathFigureCollection Figures = new PathFigureCollection();
             SceneImageInfo missingInfo = null;
-            foreach (SceneImageInfo imageInfo in state.Scenes)
+            foreach (SceneImageInfo imageInfo in state.ImageInfos)
             {
                 if (missingInfo == null)
                 {
@@ -597,10 +597,10 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
                         continue;
                     missingInfo = imageInfo;
                 }
-                if (imageInfo.State == positionState && imageInfo.Position != state.Scenes.Count - 1)
+                if (imageInfo.State == positionState && imageInfo.Position != state.ImageInfos.Count - 1)
                     continue;
                 double right = (double)imageInfo.Position / (double)Count;
-                if (imageInfo.Position == state.Scenes.Count - 1)
+                if (imageInfo.Position == state.ImageInfos.Count - 1)
                     right = 1;
                 PathFigure figure = new PathFigure();
                 figure.StartPoint = new Point((double)missingInfo.Position / Count, 0);
@@ -618,7 +618,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         {
             if (!InfosReceived)
                 return null;
-            if (state.Scenes.Count == 0)
+            if (state.ImageInfos.Count == 0)
                 return null;
 			PathFigureCollection figures = new PathFigureCollection();
             double startPosition = (double)Position / (double)Count;
@@ -638,9 +638,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         
         private int GetPositionForTime(DateTime forTime)
         {
-            if (state.Scenes == null)
+            if (state.ImageInfos == null)
                 return -1;
-            SceneImageInfo firstAdditionalInfo = state.Scenes.OrderBy((SceneImageInfo imageInfo) => Math.Abs((imageInfo.Timestamp - forTime).TotalMilliseconds)).FirstOrDefault();
+            SceneImageInfo firstAdditionalInfo = state.ImageInfos.OrderBy((SceneImageInfo imageInfo) => Math.Abs((imageInfo.Timestamp - forTime).TotalMilliseconds)).FirstOrDefault();
             if (firstAdditionalInfo == null)
                 return -1;
             return firstAdditionalInfo.Position;
@@ -648,9 +648,9 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         
         private int GetReceivedPositionForTime(DateTime forTime)
         {
-            if (state.Scenes == null)
+            if (state.ImageInfos == null)
                 return -1;
-            SceneImageInfo firstAdditionalInfo = (from imageInfo in state.Scenes
+            SceneImageInfo firstAdditionalInfo = (from imageInfo in state.ImageInfos
                                                   where imageInfo.State == PositionState.Received && imageInfo.Timestamp <= forTime
                                                   orderby Math.Abs((imageInfo.Timestamp - forTime).TotalMilliseconds)
                                                   select imageInfo).FirstOrDefault();
@@ -681,7 +681,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             DateTime? foundimageForTime = GotoPosition(position, false);
             if (requestFuturePositions)
             {
-                DateTime positionTime = state.Scenes[Position].Timestamp;
+                DateTime positionTime = state.ImageInfos[Position].Timestamp;
                 int futurePosition = GetPositionForTime(positionTime.AddSeconds(1));
                 if (futurePosition != -1)
                     RequestImage(futurePosition);
@@ -713,7 +713,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
 			if (position < 0)
 				return null;
             if (setPlayTime)
-                App.Model.Root.PlayManager.GotoPlayTime(state.Scenes[position].Timestamp);
+                App.Model.Root.PlayManager.GotoPlayTime(state.ImageInfos[position].Timestamp);
             return ShowPosition(position);
 		}
 		
@@ -775,11 +775,11 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         {
             if (!InfosReceived)
                 return StartTime;
-            if (state.Scenes == null)
+            if (state.ImageInfos == null)
                 return StartTime;
-            if (this.Position >= state.Scenes.Count())
+            if (this.Position >= state.ImageInfos.Count())
                 return StartTime;
-            return state.Scenes[Position].Timestamp;
+            return state.ImageInfos[Position].Timestamp;
         }
         
         public void CheckForStartPosition()
@@ -788,7 +788,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
                 return;
             if (Position == Count / 2)
             {
-                int IndexCount = state.Scenes.Where((SceneImageInfo imageInfo) => imageInfo.State != PositionState.Missing).Count();
+                int IndexCount = state.ImageInfos.Where((SceneImageInfo imageInfo) => imageInfo.State != PositionState.Missing).Count();
                 if (IndexCount == 1)
                     GotoPosition(0, true);
             }
@@ -799,7 +799,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         {
             bitmap = NoBitmap;
             SelectedPosition = null;
-            foreach (var info in state.Scenes)
+            foreach (var info in state.ImageInfos)
             {
                 info.Shred();
             }
@@ -808,7 +808,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         
         public async Task SaveCurrentPositionAsync(Stream savestream)
         {
-            SceneImageInfo currentPosition = state.Scenes[Position];
+            SceneImageInfo currentPosition = state.ImageInfos[Position];
             if (currentPosition.State != PositionState.Received)
                 return;
             if (currentPosition.Stream == null)
@@ -835,7 +835,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
                 return false;
             if (Position == 0 || Position != Count / 2)
                 return false;
-            return state.Scenes.Where((SceneImageInfo imageInfo) => imageInfo.State != PositionState.Missing).Count() == 1;
+            return state.ImageInfos.Where((SceneImageInfo imageInfo) => imageInfo.State != PositionState.Missing).Count() == 1;
         }
         
         /// <summary>
