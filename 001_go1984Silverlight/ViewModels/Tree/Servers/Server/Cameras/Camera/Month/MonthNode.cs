@@ -141,7 +141,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
                 internal Day.Scene.Scene Scene;
             }
 
-            internal sealed class LoadState
+            internal sealed class SceneState
             {
                 internal DateTime Date;
                 internal int Index;

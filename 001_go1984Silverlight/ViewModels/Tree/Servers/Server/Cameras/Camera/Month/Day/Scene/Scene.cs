@@ -37,12 +37,12 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
         private bool loading;
         private Action imageInfosModified;
 		private int accessCount;
-		private MonthNode.RefreshEventArgs.LoadState state;
+		private MonthNode.RefreshEventArgs.SceneState state;
 		#endregion
 		
         public Scene(CameraNode camera, DateTime startTime, DateTime endTime, int count, bool finished)
 		{
-            state = new MonthNode.RefreshEventArgs.LoadState();
+            state = new MonthNode.RefreshEventArgs.SceneState();
             bitmap = NoBitmap;
             state.ImageInfos = new ObservableCollection<SceneImageInfo>();
             Camera = camera;
