@@ -41,7 +41,7 @@ namespace go1984Silverlight.ViewModels.Tree
     private StartOrEndChangedHandler startOrEndChangedDelegate;
     private static CancellationTokenSource cancellationSource;
 
-    private SceneDetail.SceneDetailState state = new SceneDetail.SceneDetailState();
+    private SceneDetail.ReplayManagerState state = new SceneDetail.ReplayManagerState();
 
     protected bool StartOrEndModified
     {

@@ -88,7 +88,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             Dialogs.MessageDialog.SetSuppressCollapse<FadeInTemplatedControl>(this.Overlay, false, 721, 666);
         }
 
-        internal sealed class SceneDetailState
+        internal sealed class ReplayManagerState
         {
             internal DateTime StartTime;
             internal DateTime EndTime;
@@ -96,7 +96,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month.
             internal DispatcherTimer StartOrEndModifiedTimer;
             internal Dictionary<CameraNode, List<ReplayEntry>> RTPs;
 
-            internal SceneDetailState()
+            internal ReplayManagerState()
             {
             }
         }
