@@ -4,7 +4,7 @@ namespace go1984Silverlight.UserControls
     {
         internal sealed class StateHolder
         {
-            internal string Label;
+            internal string Value;
         }
     }
 }

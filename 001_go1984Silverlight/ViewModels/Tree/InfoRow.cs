@@ -19,11 +19,11 @@ namespace go1984Silverlight.ViewModels.Tree
 
         public string Value
         {
-            get { return _value.Label; }
+            get { return _value.Value; }
             set
             {
                 if (value == Value) return;
-                _value.Label = value;
+                _value.Value = value;
                 NotifyPropertyChanged("Value");
             }
         }
