@@ -172,11 +172,11 @@ namespace go1984Silverlight.ViewModels.Tree.Views
         {
             get
             {
-                return state.Name;
+                return state.SelectedResolution;
             }
             set
             {
-                state.Name = value;
+                state.SelectedResolution = value;
             }
         }
 

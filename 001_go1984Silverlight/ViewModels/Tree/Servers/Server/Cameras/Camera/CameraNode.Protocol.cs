@@ -77,7 +77,7 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera
       {
         internal System.Collections.Generic.KeyValuePair<System.Windows.Controls.Grid, System.Collections.Generic.List<Views.GridRect>> GridEntry;
         internal bool IsReady;
-        internal string Name;
+        internal string SelectedResolution;
         internal System.Collections.Generic.Dictionary<string, System.Windows.Size> SizeByName;
       }
     }
