@@ -141,15 +141,15 @@ namespace go1984Silverlight.ViewModels.Tree.Servers.Server.Cameras.Camera.Month
                 internal Day.Scene.Scene Scene;
             }
 
-            internal sealed class LoadState
+            internal sealed class SceneState
             {
                 internal DateTime Date;
                 internal int Index;
-                internal bool IsBusy;
-                internal bool IsLoaded;
-                internal bool IsSelected;
-                internal Action OnLoaded;
-                internal System.Collections.ObjectModel.ObservableCollection<Day.Scene.SceneImageInfo> Scenes;
+                internal bool InfosReceived;
+                internal bool Finished;
+                internal bool Accessed;
+                internal Action NotifyInfoReceived;
+                internal System.Collections.ObjectModel.ObservableCollection<Day.Scene.SceneImageInfo> ImageInfos;
             }
 
             [System.Security.SecuritySafeCritical]
